@@ -1,0 +1,71 @@
+using SelraTix.Commons;
+using SelraTix.Package;
+using SelraTix.Tpw.SignTool;
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+namespace SelraTix.Msix.Builder
+{
+    #region MsixSigningSettings
+
+    public class MsixSigningSettings
+    {
+        public MsixSigningPreference SigningPreference { get; set; }
+        public string CertificatePath { get; set; }
+        public System.Security.SecureString CertificatePassword { get; set; }
+        public string TimestampServer { get; set; }
+    }
+
+    #endregion MsixSigningSettings
+
+    #region MsixSigningPreference
+
+    public enum MsixSigningPreference
+    {
+        None,
+        SelfSigned,
+        PFX
+    }
+
+    #endregion MsixSigningPreference
+
+    internal class SignPackageOperation : IMsixBuildOperation
+    {
+        #region Methods
+
+        public void Execute(MsixBuildContext context)
+        {
+            // Signing
+            MsixSigningSettings settings = context.SigningSettings;
+
+            // A certificate is generated only for SelfSigned with a path set and no file there
+            // yet; an existing file is reused as is, so later builds sign with the same
+            // certificate.
+            if (settings.SigningPreference == MsixSigningPreference.SelfSigned && settings.CertificatePath.IsNotEmpty() && File.Exists(settings.CertificatePath) == false)
+            {
+                using (ECDsa ecdsa = ECDsa.Create())
+                {
+                    CertificateRequest req = new CertificateRequest(((BasePackage)context.Request).Publisher, ecdsa, HashAlgorithmName.SHA256);
+                    // Valid from now for two days, so a generated certificate expires soon after
+                    // the build.
+                    using (X509Certificate2 cert = req.CreateSelfSigned(System.DateTimeOffset.Now, System.DateTimeOffset.Now.AddDays(2)))
+                    {
+                        // The PFX export is written without a password, while CertificatePassword
+                        // is still passed when signing.
+                        File.WriteAllBytes(settings.CertificatePath, cert.Export(X509ContentType.Pfx));
+                    }
+                }
+            }
+
+            // None skips signing entirely; SelfSigned signs with the file at CertificatePath,
+            // whether generated above or already present.
+            if (settings.SigningPreference == MsixSigningPreference.PFX || settings.SigningPreference == MsixSigningPreference.SelfSigned)
+            {
+                SignToolWrapper.Sign(settings.CertificatePath, settings.CertificatePassword, context.PackagePath, settings.TimestampServer);
+            }
+        }
+
+        #endregion Methods
+    }
+}

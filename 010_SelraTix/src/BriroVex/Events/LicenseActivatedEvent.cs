@@ -1,0 +1,14 @@
+using SelraTix.Commons.Events;
+
+namespace BriroVex.Events
+{
+    /// <summary>
+    /// Raised with an empty payload; subscribers learn only that activation happened.
+    /// </summary>
+    class LicenseActivatedEvent : ApplicationEvent
+    {
+        public LicenseActivatedEvent() : base(string.Empty)
+        {
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using SelraTix.Commons;
+
+using SelraTix.Comparators;
+
+using SelraTix.Database;
+
+using SelraTix.Services.Errors;
+
+using SelraTix.Services.Msi;
+
+
+using System.Collections.Generic;
+
+
+
+
+namespace SelraTix.Services {
+    /// <summary>
+    /// Imports files into the open database under the given settings and reports per-file errors,
+    /// not exceptions.
+    /// </summary>
+    public interface IFileImportService {
+        FileImportResult Import(ICollection<PathReference> sourcePaths, FileImportSettings fileImportSettings);
+    }
+
+}

@@ -1,0 +1,25 @@
+namespace SelraTix.Updater.Api
+{
+    /// <summary>
+    /// Explicit values start at 1 and are matched by name when parsed from the log, so renaming a
+    /// member changes parsing.
+    /// </summary>
+    public enum UpdaterServiceFaultType
+    {
+        GenericError = 1,
+        ConnectionError = 2,
+        AlreadyUpToDate = 3,
+        InvalidDirectory = 4,
+        CommunicationWithSchedulerFailed = 5,
+        CommunicationWithUpdaterFailed = 6,
+        LatestVersionInfoCheckFailed = 7,
+        InvalidLatestVersionInfo = 8,
+        ProcessConflictDetected = 9,
+        InstallerConflictDetected = 10,
+        InstallerDownloadFailed = 11,
+        ExecutableIntegrityCheckFailed = 12,
+        InstallerIntegrityCheckFailed = 13,
+        InstallationFailed = 14,
+        UserCancelled= 15
+    }
+}

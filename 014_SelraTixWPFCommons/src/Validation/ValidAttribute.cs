@@ -1,0 +1,21 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace SelraTix.WPF.Commons.Validation
+{
+    public class ValidAttribute : ValidationAttribute
+    {
+        /// <summary>
+        /// Fails only for an ObservableValidatorExt that already has errors. Any other value,
+        /// including null, passes.
+        /// </summary>
+        protected override ValidationResult IsValid(object? value, ValidationContext validationContext)
+        {
+            if (value is not ObservableValidatorExt vm)
+            {
+                return ValidationResult.Success!;
+            }
+
+            return vm.HasErrors ? new ValidationResult("Validation failed on the object.") : ValidationResult.Success!;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelraTix.WinUI.Commons;
+
+/// <summary>
+/// Contract for showing and closing the application window.
+/// </summary>
+public interface IWindowManager
+{
+    void Show();
+    void Close();
+}

@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Xml.Linq;
+using System.Xml.XPath;
+using SelraTix.AppDeployToolkit;
+using SelraTix.Blueprints.Api.Models;
+using SelraTix.Commons;
+
+namespace MasterWrapper.Services;
+
+internal class MsixExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuilder
+{
+	public string BuildInstallCommand(string filePath, AdtVersion version)
+	{
+		return DoBuildInstallCommand(filePath, version);
+	}
+
+	public string BuildUninstallCommand(string filePath, AdtVersion version)
+	{
+		return DoBuildUninstallCommand(filePath, version);
+	}
+
+	public string BuildRepairCommand(string filePath, AdtVersion version)
+	{
+		return null;
+	}
+
+	public string BuildInstallCommand(MainAction action, AdtVersion version)
+	{
+		throw new NotSupportedException();
+	}
+
+	public string BuildUninstallCommand(MainAction action, AdtVersion version)
+	{
+		throw new NotSupportedException();
+	}
+
+	public string BuildRepairCommand(MainAction action, AdtVersion version)
+	{
+		throw new NotSupportedException();
+	}
+
+	public virtual string SupportedFileExtension()
+	{
+		return ".msix";
+	}
+
+	public bool RequiresDatabase()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// Inside the double quotes only the file name is escaped, so the files folder variable still
+	/// expands when the script runs.
+	/// </summary>
+	private static string DoBuildInstallCommand(string filePathArg, AdtVersion version)
+	{
+		var filename = EscapeDoubleQuoted(Path.GetFileName(filePathArg));
+		if (version == AdtVersion.ADT4)
+		{
+			return "Add-AppxProvisionedPackage -Online -PackagePath \"$($adtSession.DirFiles)\\" + filename + "\" -SkipLicense";
+		}
+		return "Add-AppxProvisionedPackage -Online -PackagePath \"$DirFiles\\" + filename + "\" -SkipLicense";
+	}
+
+	/// <summary>
+	/// An empty result means there is no manifest or no Name, and the caller then gets no uninstall
+	/// line.
+	/// </summary>
+	private static string DoBuildUninstallCommand(string filePath, AdtVersion version)
+	{
+		var packageName = GetPackageName(filePath);
+		if (string.IsNullOrEmpty(packageName))
+		{
+			return string.Empty;
+		}
+		return "Get-AppxPackage \"" + EscapeDoubleQuoted(packageName) + "\" -AllUsers | ForEach-Object {Remove-AppxProvisionedPackage -PackageName $_.PackageFullName -AllUsers -online}";
+	}
+
+	private static string? EscapeDoubleQuoted(string? value)
+	{
+		if (value == null)
+		{
+			return null;
+		}
+		var builder = new StringBuilder(value.Length);
+		foreach (var c in value)
+		{
+			if (c is '`' or '$' or '"' or '\u201C' or '\u201D' or '\u201E')
+			{
+				builder.Append('`');
+			}
+			builder.Append(c);
+		}
+		return builder.ToString();
+	}
+
+	private static string GetPackageName(string filePath)
+	{
+		using (var archive = ZipFile.OpenRead(filePath))
+		{
+			// The manifest is looked up only at the package root. A missing manifest gives an
+			// empty string and a console message.
+			var manifest = archive.GetEntry("AppxManifest.xml");
+			if (manifest == null)
+			{
+				Console.WriteLine("Error: AppxManifest.xml not found in the package");
+				return string.Empty;
+			}
+			using var manifestStream = manifest.Open();
+			var xDoc = XDocument.Load(manifestStream);
+			// Matches on the local name so the manifest namespace does not matter, and takes the
+			// first Identity element.
+			var identity = xDoc.Root!.XPathSelectElement("//*[local-name()='Identity']");
+			if (identity != null)
+			{
+				var name = identity.Attribute("Name")?.Value;
+				if (name.IsNotEmpty())
+				{
+					return name;
+				}
+			}
+		}
+		return null;
+	}
+}

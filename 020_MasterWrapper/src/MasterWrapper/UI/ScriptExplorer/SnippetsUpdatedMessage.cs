@@ -1,0 +1,9 @@
+namespace MasterWrapper.UI.ScriptExplorer
+{
+    /// <summary>
+    /// Carries no data; receivers react to the message type alone.
+    /// </summary>
+    internal class SnippetsUpdatedMessage
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace SelraTix.Licensing;
+
+/// <summary>
+/// The EnumMember values are the short codes used when an edition is serialized.
+/// </summary>
+public enum LicenseEdition
+{
+    [EnumMember(Value = "T")]
+    Trial,
+
+    [EnumMember(Value = "P")]
+    Pro,
+
+    [EnumMember(Value = "SP")]
+    SP
+}

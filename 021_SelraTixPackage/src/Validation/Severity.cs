@@ -1,0 +1,10 @@
+namespace SelraTix.Package.Validation;
+
+public enum Severity
+{
+	/// <summary>
+	/// Order matters to any comparison: WARNING is less than ERROR.
+	/// </summary>
+	WARNING,
+	ERROR
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using SelraTix.Commons;
+
+namespace SelraTix.Package.Validation
+{
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
+    internal class UnknownFieldsValidationAttribute : ValidationAttribute
+    {
+        /// <summary>
+        /// Collects every key that did not map to a known property and reports each one under its
+        /// own member name.
+        /// </summary>
+        protected override ValidationResult IsValid(object value, ValidationContext validationContext)
+        {
+            var stuff = value as Dictionary<string, object>;
+            if (stuff == null || stuff.Count == 0)
+            {
+                return ValidationResult.Success;
+            }
+
+            // faultyResultsAsErrors is true, so every unknown key counts as an error.
+            var composite = new CompositeValidationResult(validationContext.MemberName, faultyResultsAsErrors: true);
+            foreach (var key in stuff.Keys)
+            {
+                if ("$schema".Equals(key, StringComparison.OrdinalIgnoreCase) && validationContext.ObjectInstance is Package)
+                {
+                    // The $schema element of the package is not flagged as an unknown field
+                    continue;
+                }
+
+                // A custom ErrorMessage on the attribute replaces the default text for every key.
+                composite.AddResult(new ValidationResult(
+                    ErrorMessage.IsNotEmpty() ? ErrorMessage : "Unrecognized property.", new[] { key }));
+            }
+
+            return composite;
+        }
+    }
+}

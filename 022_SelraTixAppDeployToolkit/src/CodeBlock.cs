@@ -1,0 +1,9 @@
+namespace SelraTix.AppDeployToolkit;
+
+/// <summary>
+/// Composite grouping a block of code lines.
+/// </summary>
+public class CodeBlock(int depth)
+    : CompositeTextFragment(depth)
+{
+}

@@ -1,0 +1,26 @@
+using SelraTix.CLBase;
+using SelraTix.Commons;
+using System.Diagnostics;
+using System.Reflection;
+
+namespace SelraTix.GalbeRio.Exe
+{
+    internal class VersionCommand : CLCommand
+    {
+        public override string[] Commands => ["--version", "version"];
+
+        public override void Execute(string[] args)
+        {
+            GalbeRioConsole.WriteLine(GetVersion(), severity: ProgressCallback.MessageSeverity.Info);
+        }
+
+        /// <summary>
+        /// Reads the file version of the entry executable, not the assembly version used in
+        /// telemetry events.
+        /// </summary>
+        private static string GetVersion()
+        {
+            return FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SelraTix.Database
+{
+    /// <summary>
+    /// Apply is 0, so it is the value of an unset field.
+    /// </summary>
+    public enum MsmErrorHandlingAction
+    {
+        Apply,
+        Rollback
+    }
+}

@@ -1,0 +1,18 @@
+using SelraTix.Commons;
+using SelraTix.Database;
+using SelraTix.Models;
+using SelraTix.UI.FileEditor;
+
+namespace SelraTix.Config
+{
+    /// <summary>
+    /// Shows the installer target path of the row through the file editor's directory tree.
+    /// </summary>
+    public class MsiTargetPathValueResolver : IValueResolver<TableEditorRow, string>
+    {
+        public string Resolve(TableEditorRow inObject)
+        {
+            return DependencyManager.Find<FileEditorViewModel>().DirectoryTree.GetMsiTargetPath(inObject.DatabaseRow);
+        }
+    }
+}

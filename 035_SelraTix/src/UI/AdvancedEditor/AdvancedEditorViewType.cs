@@ -1,0 +1,11 @@
+namespace SelraTix.UI.AdvancedEditor
+{
+	/// <summary>
+	/// Advanced editor shows one record or a grid.
+	/// </summary>
+	public enum AdvancedEditorViewType
+	{
+		Single,
+		Grid
+	}
+}

@@ -1,0 +1,21 @@
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SelraTix.UI.AppSearch
+{
+    /// <summary>
+    /// Interaction logic for AppSearchAddButtonSelectionView.xaml
+    /// </summary>
+    public partial class AppSearchAddButtonSelectionView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML layout, so it must run before any named element is
+        /// touched.
+        /// </summary>
+        public AppSearchAddButtonSelectionView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace SelraTix.UI.IniFiles;
+
+public partial class IniFileEditorView : UserControl
+{
+    public IniFileEditorView()
+    {
+        InitializeComponent();
+    }
+}

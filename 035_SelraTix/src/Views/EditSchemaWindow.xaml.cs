@@ -1,0 +1,12 @@
+using MahApps.Metro.Controls;
+
+namespace SelraTix.Views
+{
+    public partial class EditSchemaWindow : MetroWindow
+    {
+        public EditSchemaWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using SelraTix.Commons;
+using SelraTix.ViewModels;
+using System.Windows.Controls;
+
+namespace SelraTix.Views
+{
+    public partial class GenericStatusBarView : UserControl
+    {
+        public GenericStatusBarView()
+        {
+            InitializeComponent();
+            // The view model comes from DependencyManager instead of being created here.
+            DataContext = DependencyManager.Find<GenericStatusBarViewModel>();
+        }
+    }
+}
