@@ -12,7 +12,7 @@ public static class CertificateHelpers
     /// <summary>
     /// The initial values are overwritten by the out overload and then discarded.
     /// </summary>
-    public static X509Certificate2 FindCertificateByThumbprint(string thumbprint)
+    public static X509Certificate2 FindCertificateByThumbprint(this string thumbprint)
     {
         var storeName = StoreName.My;
         var storeLocation = StoreLocation.CurrentUser;
@@ -25,7 +25,7 @@ public static class CertificateHelpers
     /// parameters report where the certificate was found.
     /// </summary>
     public static X509Certificate2 FindCertificateByThumbprint(
-        string thumbprint,
+        this string thumbprint,
         out StoreName storeName,
         out StoreLocation storeLocation
     )
@@ -77,7 +77,7 @@ public static class CertificateHelpers
     /// case-insensitively, or null.
     /// </summary>
     public static X509Certificate2 FindCertificateByThumbprint(
-        string thumbprint,
+        this string thumbprint,
         StoreName storeName,
         StoreLocation storeLocation
     )
@@ -98,14 +98,22 @@ public static class CertificateHelpers
                     .FirstOrDefault();
     }
 
-    public static X509Certificate2 ReadCertificate(string path, SecureString password)
+    public static X509Certificate2 ReadCertificate(this string path, SecureString password)
     {
         return new X509Certificate2(path, password);
     }
 
-    public static X509Certificate2 ReadCertificate(string path, string password)
+    public static X509Certificate2 ReadCertificate(this string path, string password)
     {
         return new X509Certificate2(path, password);
+    }
+
+    /// <summary>
+    /// For a certificate file without password, e.g. a PFX exported with none.
+    /// </summary>
+    public static X509Certificate2 ReadCertificate(this string path)
+    {
+        return new X509Certificate2(path);
     }
 
     /// <summary>
@@ -123,7 +131,7 @@ public static class CertificateHelpers
     /// <summary>
     /// Returns null when the signature algorithm name contains none of the supported hash names.
     /// </summary>
-    public static string GetHashingAlgorithmName(X509Certificate2 certificate)
+    public static string GetHashingAlgorithmName(this X509Certificate2 certificate)
     {
         return
             SupportedHashingAlgos

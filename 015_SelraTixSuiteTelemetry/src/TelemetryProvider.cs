@@ -47,15 +47,15 @@ namespace SelraTix.Suite.Telemetry
             {
                 // The status check runs only for launch events, adding one round trip per launch.
                 var connectionStatus = await this.TestConnections();
-                // A down server drops the launch event silently.
-                if (connectionStatus == TelemetryServerStatus.ServerDown)
+                // A disabled or refusing server drops the launch event silently.
+                if (connectionStatus == TelemetryServerStatus.DISABLED)
                 {
                     return;
                 }
 
                 // Offline still sends the event after notifying, leaving delivery to the inner
                 // provider.
-                if (connectionStatus == TelemetryServerStatus.Offline && this._telemetryOfflineNotificationProvider != null)
+                if (connectionStatus == TelemetryServerStatus.OFFLINE && this._telemetryOfflineNotificationProvider != null)
                 {
                     await this._telemetryOfflineNotificationProvider.ProvideAsync();
                 }
