@@ -14,7 +14,7 @@ namespace SelraTix.WPF.Commons
         /// The search starts at the parent, so current itself is never returned even when it is a
         /// T.
         /// </summary>
-        public static T? FindAncestor<T>(DependencyObject current) where T : DependencyObject
+        public static T? FindAncestor<T>(this DependencyObject current) where T : DependencyObject
         {
             current = VisualTreeHelper.GetParent(current);
 
@@ -35,7 +35,7 @@ namespace SelraTix.WPF.Commons
         /// Depth-first and pre-order: a matching child wins over a match deeper in an earlier
         /// sibling's subtree.
         /// </summary>
-        public static T? FindVisualChild<T>(DependencyObject parent, Predicate<T>? predicate = null) where T : DependencyObject
+        public static T? FindVisualChild<T>(this DependencyObject parent, Predicate<T>? predicate = null) where T : DependencyObject
         {
             if (parent == null)
             {
@@ -76,7 +76,7 @@ namespace SelraTix.WPF.Commons
         /// Column is an index into the row's cells. Returns null when the row has no cells
         /// presenter even after its template is applied.
         /// </summary>
-        public static DataGridCell? FindCell(DataGrid dataGrid, DataGridRow rowContainer, int column)
+        public static DataGridCell? FindCell(this DataGrid dataGrid, DataGridRow rowContainer, int column)
         {
             var presenter = FindVisualChild<DataGridCellsPresenter>(rowContainer);
 
@@ -111,7 +111,7 @@ namespace SelraTix.WPF.Commons
         /// <summary>
         /// Lazy and depth-first: each match is yielded before its own descendants.
         /// </summary>
-        public static IEnumerable<T> FindVisualChildren<T>(DependencyObject depObj) where T : DependencyObject
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject depObj) where T : DependencyObject
         {
             if (depObj != null)
             {

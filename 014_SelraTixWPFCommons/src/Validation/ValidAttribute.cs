@@ -1,4 +1,6 @@
 using System.ComponentModel.DataAnnotations;
+// WPF's System.Windows.Controls.ValidationResult is also imported globally (_Imports.cs).
+using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
 
 namespace SelraTix.WPF.Commons.Validation
 {
