@@ -3,7 +3,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Shapes;
-using SelraTix.WinUI.Commons.Icons;
 using Microsoft.UI.Xaml.Controls;
 using SelraTix.Commons;
 using Microsoft.UI.Xaml.Data;

@@ -3,7 +3,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Data;
 using SelraTix.Commons;
-using SelraTix.WinUI.Commons.Icons;
 using System;
 using System.Reflection;
 using System.Windows.Input;

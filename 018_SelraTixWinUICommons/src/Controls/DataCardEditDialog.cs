@@ -6,7 +6,6 @@ using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Shapes;
 using SelraTix.WinUI.Commons.Dialogs;
-using SelraTix.WinUI.Commons.Icons;
 using System;
 using System.ComponentModel;
 using System.Linq;

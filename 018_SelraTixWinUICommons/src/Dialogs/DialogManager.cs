@@ -29,6 +29,11 @@ public class DialogManager<[DynamicallyAccessedMembers(DynamicallyAccessedMember
     private readonly ImmutableDictionary<Type, TypeDescriptor> _dialogRegistry = dialogRegistry.ToImmutableDictionary();
     private readonly Stack<ContentDialog> _dialogChain = [];
 
+    public Task<ContentDialogResult> ShowDialogAsync(string title, string message, string closeButtonLabel)
+    {
+        return ShowDialogAsync(title, message, null, null, closeButtonLabel);
+    }
+
     public Task<ContentDialogResult> ShowDialogAsync(string title, string message, string primaryButtonText,
         string closeButtonText)
     {

@@ -10,6 +10,14 @@ namespace SelraTix.WinUI.Commons.Dialogs;
 public interface IDialogManager
 {
     /// <summary>
+    /// Shows a message dialog with a close button only.
+    /// </summary>
+    /// <param name="title">The title of the dialog window.</param>
+    /// <param name="message">The message to be shown in the dialog message box.</param>
+    /// <param name="closeButtonLabel">The text for the close button.</param>
+    Task<ContentDialogResult> ShowDialogAsync(string title, string message, string closeButtonLabel);
+
+    /// <summary>
     /// Shows a dialog with the specified message and button text values.
     /// </summary>
     /// <param name="title">The title of the dialog window.</param>

@@ -3,9 +3,9 @@ using System.Linq;
 using Microsoft.UI.Xaml.Data;
 using SelraTix.Commons;
 
-namespace SelraTix.Toolbox.UI.Converters;
+namespace SelraTix.WinUI.Commons.Converters;
 
-internal class StringArrayToStringConverter : IValueConverter
+public class StringArrayToStringConverter : IValueConverter
 {
     static readonly string Separator = ";";
 
