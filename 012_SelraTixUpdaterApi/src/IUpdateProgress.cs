@@ -3,12 +3,11 @@ using System.ServiceModel;
 namespace SelraTix.Updater.Api
 {
     /// <summary>
-    /// Callback contract through which the updater service reports each stage and receives the
-    /// user's answer.
+    /// Callback contract through which the updater service reports each stage of the session.
     /// </summary>
     public interface IUpdateProgress
     {
         [OperationContract]
-        UpdateProgressResponse Report(UpdateProgress progress);
+        void OnReport(UpdateProgress progress);
     }
 }

@@ -12,9 +12,15 @@ namespace SelraTix.Updater.Api
         public int Id { get; set; }
 
         [DataMember]
-        public string ProcessName { get; set; }
+        public string Name { get; set; }
 
         [DataMember]
         public string Path { get; set; }
+
+        /// <summary>
+        /// Why the process blocks the update, as shown to the user.
+        /// </summary>
+        [DataMember]
+        public string Reason { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace SelraTix.Updater.Api
@@ -10,6 +11,7 @@ namespace SelraTix.Updater.Api
     [KnownType(typeof(double))]
     [KnownType(typeof(ProcessConflict[]))]
     [KnownType(typeof(PromptAppAfterInstall[]))]
+    [KnownType(typeof(InstallException))]
     public class UpdateProgress
     {
         [DataMember]
@@ -19,6 +21,15 @@ namespace SelraTix.Updater.Api
         public bool CanCancel { get; set; }
 
         [DataMember]
-        public object Data { get; set; }
+        public UpdateProgressData Data { get; set; }
+
+        [DataMember]
+        public string Message { get; set; }
+
+        /// <summary>
+        /// Set with the Failed stage: what stopped the update (an InstallException when the installer failed).
+        /// </summary>
+        [DataMember]
+        public Exception UpdateError { get; set; }
     }
 }

@@ -8,6 +8,7 @@ namespace SelraTix.Updater.Api
         None,
         PrimaryAction,
         SecondaryAction,
-        Cancel
+        Cancel,
+        Continue
     }
 }

@@ -12,6 +12,32 @@ namespace SelraTix.Updater.Api
         ResolvingProcessConflicts,
         Installing,
         Restart,
-        PromptAppsAfterInstall
+        PromptAppsAfterInstall,
+
+        // Stages of the update session that the updater UI (028) follows.
+        ResolveInstalledAppInfo,
+        CheckLatestVersionInfo,
+        IsNewerVersionAvailable,
+        PreviewTncAndLatestVersionInfo,
+        WaitingForUserConfirmationForUpdate,
+        ConfirmUpdatePromptsThenUpdate,
+        DownloadInstaller,
+        CheckArtifactIntegrity,
+        AcquiringInstallationLock,
+        DetectInstallationConflicts,
+        WaitingForProcessesClose,
+        ConfirmUpdatePromptsThenWaitingForProcessesClose,
+        RepairPrerequisites,
+        RepairPrerequisitesThenWaitingForProcessesClose,
+        ConfirmatoryUpdatePromptsConfirmed,
+        ConfirmatoryUpdatePromptsTimedOut,
+        ConfirmatoryUpdatePromptsCancelled,
+        Install,
+        Committing,
+        Rollback,
+        RegisterNotifications,
+        InstallationCompleted,
+        Failed,
+        Cancelled
     }
 }

@@ -12,4 +12,3 @@ using System.Runtime.Versioning;
 [assembly: AssemblyVersion("26.4.9803.0")]
 [assembly: AssemblyFileVersion("26.4.9803.0")]
 [assembly: AssemblyInformationalVersion("26.4.9803.0")]
-[assembly: TargetFramework(".NETFramework,Version=v4.8", FrameworkDisplayName = ".NET Framework 4.8")]

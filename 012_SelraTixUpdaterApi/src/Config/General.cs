@@ -11,7 +11,7 @@ namespace SelraTix.Updater.Api.Config
         private readonly System.Lazy<string> _appPublisher;
         private readonly System.Lazy<string> _appVersion;
         private readonly System.Lazy<string> _appLogo;
-        public General()
+        public General(string filePath) : base(filePath)
         {
             // Lazy defers each read until first access, so a key that is never used is never read.
             _id = new System.Lazy<string>(() => ReadAsString("Id"));

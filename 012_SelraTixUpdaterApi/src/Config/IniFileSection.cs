@@ -57,6 +57,12 @@ namespace SelraTix.Updater.Api.Config
         {
             // Values longer than 1023 characters are truncated by the 1024-character buffer.
             var builder = new StringBuilder(1024);
+            if (!OperatingSystem.IsWindows())
+            {
+                // kernel32 exists on Windows only; elsewhere the same file is read by ManagedProfileFile.
+                return ManagedProfileFile.GetString(_sectionName, key, string.Empty, builder.Capacity, _filePath);
+            }
+
             // A missing key or file yields the empty default, never null.
             GetPrivateProfileString(_sectionName, key, string.Empty, builder, builder.Capacity, _filePath);
             return builder.ToString();
@@ -70,6 +76,12 @@ namespace SelraTix.Updater.Api.Config
 
         protected void WriteAsString(string key, string value)
         {
+            if (!OperatingSystem.IsWindows())
+            {
+                ManagedProfileFile.WriteString(_sectionName, key, value, _filePath);
+                return;
+            }
+
             // Zero signals failure, so the last Win32 error is thrown.
             if (WritePrivateProfileString(_sectionName, key, value, _filePath) == 0)
             {

@@ -10,6 +10,7 @@ namespace SelraTix.Updater.Api.Config
     {
         private readonly string _filePath;
 
+        private readonly General _general;
         private readonly App _app;
         private readonly LatestVersionDescriptor _latestVersionDescriptor;
         private readonly Scheduling _scheduling;
@@ -21,6 +22,7 @@ namespace SelraTix.Updater.Api.Config
             // The file is expected beside the running executable, not in the working directory.
             _filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelraTix.Updater.ini");
 
+            _general = new General(_filePath);
             _app = new App(_filePath);
             _latestVersionDescriptor = new LatestVersionDescriptor(_filePath);
             _scheduling = new Scheduling(_filePath);
@@ -31,6 +33,15 @@ namespace SelraTix.Updater.Api.Config
         public string FilePath
         {
             get { return _filePath; }
+        }
+
+        /// <summary>
+        /// The older "General" section (Id, AppName, AppPublisher, AppVersion, AppLogo); current files hold
+        /// the same data in the App section.
+        /// </summary>
+        public General General
+        {
+            get { return _general; }
         }
 
         public App App

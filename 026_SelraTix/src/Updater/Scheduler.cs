@@ -200,7 +200,7 @@ namespace SelraTix.Updater
             return $"SELECT * FROM __InstanceCreationEvent WITHIN 1 WHERE TargetInstance ISA 'Win32_Process' {triggerProcessNames}";
         }
 
-        private static string GetProcessNameWithoutExe(string processName)
+        internal static string GetProcessNameWithoutExe(string processName)
         {
             return Regex.Replace(processName, @"\.exe$", string.Empty, RegexOptions.IgnoreCase);
         }
@@ -209,7 +209,7 @@ namespace SelraTix.Updater
         /// An unparseable version on either side counts as no update, so bad data never starts the
         /// updater.
         /// </summary>
-        private static bool IsUpdateAvailable(string currentVersionString, string latestVersionString)
+        internal static bool IsUpdateAvailable(string currentVersionString, string latestVersionString)
         {
             if (Version.TryParse(latestVersionString, out Version latestVersion) == false)
             {
