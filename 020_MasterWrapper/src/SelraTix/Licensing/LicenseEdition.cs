@@ -14,5 +14,8 @@ public enum LicenseEdition
     Pro,
 
     [EnumMember(Value = "SP")]
-    SP
+    SP,
+
+    // No edition: the 020 app's offline check asks for activation (TelemetryOfflineNotificationProvider).
+    Null
 }
