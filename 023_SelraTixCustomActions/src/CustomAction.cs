@@ -171,6 +171,11 @@ namespace SelraTix.CustomActions
 
         static string GetExecutablePath(int dwProcessId)
         {
+            // kernel32 exists on Windows only; elsewhere no path can be read, as when OpenProcess fails below.
+            if (!OperatingSystem.IsWindows())
+            {
+                return string.Empty;
+            }
             var path = new StringBuilder(1024);
             // 0x1000 is PROCESS_QUERY_LIMITED_INFORMATION, enough for QueryFullProcessImageName.
             // Opening some processes, such as protected or other users' processes, can still fail.
