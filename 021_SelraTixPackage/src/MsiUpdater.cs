@@ -45,5 +45,10 @@ namespace SelraTix.Package
         [DefaultValueMetadata(Description = "{\r\n  \"installerLogsRetentionDays\": 30\r\n}", AsJson = true)]
         [PropertyMetadata(Description = "Logging configuration.")]
         public MsiUpdaterLogging Logging { get; set; }
+
+        [DefaultValue(typeof(MsiUpdaterCurrentVersionProvider))]
+        [DefaultValueMetadata(Description = "<code>$.version</code>")]
+        [PropertyMetadata(Description = "Currently installed app version, compared against the latest available version.")]
+        public string CurrentVersion { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SelraTix.Package.Defaults;
-using SelraTix.Package.Extensions;
 using SelraTix.Package.Metadata;
 using SelraTix.Package.Validation;
 

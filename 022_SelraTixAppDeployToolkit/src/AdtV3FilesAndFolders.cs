@@ -24,10 +24,10 @@ public class AdtV3FilesAndFolders : IAdtFilesAndFolders
     public System.Collections.Immutable.ImmutableList<string> Signables => [
         "Deploy-Application.exe",
         ADTScriptRelativePath,
-        "AppDeployToolkit\\AppDeployToolkitExtensions.ps1",
-        "AppDeployToolkit\\AppDeployToolkitHelp.ps1",
-        "AppDeployToolkit\\AppDeployToolkitMain.ps1",
-        "AppDeployToolkit\\RunHidden.vbs",
+        Path.Combine("AppDeployToolkit", "AppDeployToolkitExtensions.ps1"),
+        Path.Combine("AppDeployToolkit", "AppDeployToolkitHelp.ps1"),
+        Path.Combine("AppDeployToolkit", "AppDeployToolkitMain.ps1"),
+        Path.Combine("AppDeployToolkit", "RunHidden.vbs"),
         ((IAdtFilesAndFolders)this).DetectionScriptSupportFileRelativePath
     ];
 }

@@ -16,7 +16,7 @@ public class AdtV4FilesAndFolders : IAdtFilesAndFolders
 
     public string ADTExeRelativePath { get => "Invoke-AppDeployToolkit.exe"; }
 
-    public string ModuleScriptRelativePath { get => "PSAppDeployToolkit\\PSAppDeployToolkit.psm1"; }
+    public string ModuleScriptRelativePath { get => Path.Combine("PSAppDeployToolkit", "PSAppDeployToolkit.psm1"); }
 
     /// <summary>
     /// The detection script support file comes from the interface's default member, which is why
@@ -26,11 +26,11 @@ public class AdtV4FilesAndFolders : IAdtFilesAndFolders
         ADTScriptRelativePath,
         ((IAdtFilesAndFolders)this).DetectionScriptSupportFileRelativePath,
         ModuleScriptRelativePath,
-        "PSAppDeployToolkit.Extensions\\PSAppDeployToolkit.Extensions.psm1"
+        Path.Combine("PSAppDeployToolkit.Extensions", "PSAppDeployToolkit.Extensions.psm1")
     ];
 
     /// <summary>
     /// The manifest is not included in Signables, so it is left unsigned.
     /// </summary>
-    public string ModuleManifest { get => "PSAppDeployToolkit\\PSAppDeployToolkit.psd1"; }
+    public string ModuleManifest { get => Path.Combine("PSAppDeployToolkit", "PSAppDeployToolkit.psd1"); }
 }

@@ -14,7 +14,7 @@ public interface IAdtFilesAndFolders
     string DefaultToolkitDirectory { get; }
 
     /// <summary>
-    /// Paths below are relative to the package root and use Windows separators.
+    /// Paths below are relative to the package root and use the platform's separator.
     /// </summary>
     public string FilesDirectoryRelativePath => "Files";
 
@@ -22,15 +22,15 @@ public interface IAdtFilesAndFolders
 
     public string VsCodeDirectoryRelativePath => ".vscode";
 
-    public string DescriptionSupportFileRelativePath => "SupportFiles\\AppDescription.txt";
+    public string DescriptionSupportFileRelativePath => Path.Combine("SupportFiles", "AppDescription.txt");
 
-    public string NotesSupportFileRelativePath => "SupportFiles\\AppNotes.txt";
+    public string NotesSupportFileRelativePath => Path.Combine("SupportFiles", "AppNotes.txt");
 
-    public string AppLogoRelativePath => "SupportFiles\\AppLogo.png";
+    public string AppLogoRelativePath => Path.Combine("SupportFiles", "AppLogo.png");
 
-    public string PackageInfoSupportFileRelativePath => "SupportFiles\\PackageInfo.json";
+    public string PackageInfoSupportFileRelativePath => Path.Combine("SupportFiles", "PackageInfo.json");
 
-    public string DetectionScriptSupportFileRelativePath => "SupportFiles\\AppDetectionScript.ps1";
+    public string DetectionScriptSupportFileRelativePath => Path.Combine("SupportFiles", "AppDetectionScript.ps1");
 
     string ADTScriptRelativePath { get; }
 

@@ -171,7 +171,7 @@ public static class ScriptUtils
     /// <summary>
     /// An unknown or null quote type leaves the text unchanged.
     /// </summary>
-    public static string? EscapeString(string? text, string? quoteType = null)
+    public static string? EscapeString(this string? text, string? quoteType = null)
     {
         if (text.IsEmpty())
         {
@@ -199,7 +199,7 @@ public static class ScriptUtils
         return text;
     }
 
-    public static string UnEscapeString(string? text, string quoteType)
+    public static string UnEscapeString(this string? text, string quoteType)
     {
         if (text.IsEmpty())
         {

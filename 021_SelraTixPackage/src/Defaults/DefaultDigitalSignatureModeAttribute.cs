@@ -1,6 +1,4 @@
 using System;
-using SelraTix.Commons.Defaults;
-using SelraTix.Commons.Utils;
 
 namespace SelraTix.Package.Defaults
 {

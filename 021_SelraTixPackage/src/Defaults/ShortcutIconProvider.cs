@@ -41,7 +41,7 @@ public class ShortcutIconProvider : IDefaultValueProvider<Shortcut, IconSource>
 			return null;
 		}
 
-		return IconSource.FromPath(path: sourcePath, findRelativePaths: false);
+		return IconSource.FromPath(sourcePath);
 	}
 
 	public object Provide(BasePackage package, object propertyHolder)

@@ -1,6 +1,7 @@
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using SelraTix.Commons;
 
 namespace SelraTix.Package.Serialization
 {

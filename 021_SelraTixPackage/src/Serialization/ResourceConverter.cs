@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using SelraTix.CSharp;
+using SelraTix.Commons;
 
 namespace SelraTix.Package.Serialization;
 internal class ResourceConverter : JsonConverter<Resource>

@@ -20,8 +20,8 @@ namespace SelraTix.Package.Validation
                 return ValidationResult.Success;
             }
 
-            // faultyResultsAsErrors is true, so every unknown key counts as an error.
-            var composite = new CompositeValidationResult(validationContext.MemberName, faultyResultsAsErrors: true);
+            // Flattened, so every unknown key is reported at its own path, not under this member.
+            var composite = new CompositeValidationResult(validationContext.MemberName, flatten: true);
             foreach (var key in stuff.Keys)
             {
                 if ("$schema".Equals(key, StringComparison.OrdinalIgnoreCase) && validationContext.ObjectInstance is Package)

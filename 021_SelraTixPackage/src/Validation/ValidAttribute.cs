@@ -20,7 +20,7 @@ namespace SelraTix.Package.Validation
                 return ValidationResult.Success;
             }
 
-            var composite = new CompositeValidationResult(validationContext.MemberName, faultyResultsAsErrors: false);
+            var composite = new CompositeValidationResult(validationContext.MemberName, flatten: false);
             var valueEnum = value as IEnumerable;
             if (valueEnum != null)
             {
@@ -44,8 +44,8 @@ namespace SelraTix.Package.Validation
                 composite.AddResults(results);
             }
 
-            // Returns Success when nothing was found. faultyResultsAsErrors is false here, so
-            // nested warnings are not raised to errors.
+            // Returns Success when nothing was found. The composite is not flattened, so nested
+            // results keep this member in their path.
             return composite.Results.IsNotEmpty() ? composite : ValidationResult.Success;
         }
     }

@@ -26,7 +26,7 @@ namespace SelraTix.Package.Validation
             // As opposed to most other validation attributes, this validator handles IEnumerable too, to simplify validation of enums.
             if (value is IEnumerable enumerable)
             {
-                var composite = new CompositeValidationResult(validationContext.MemberName, faultyResultsAsErrors: false);
+                var composite = new CompositeValidationResult(validationContext.MemberName, flatten: false);
                 int i = 0;
                 foreach (var val in enumerable)
                 {

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
-using SelraTix.CSharp;
+using SelraTix.Commons;
 using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
 
 namespace SelraTix.Package.Validation;

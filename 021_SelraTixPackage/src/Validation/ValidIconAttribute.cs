@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using SelraTix.CSharp;
+using SelraTix.Commons;
 using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
 
 namespace SelraTix.Package.Validation;

@@ -24,14 +24,15 @@ namespace SelraTix.Package.Validation
 		/////////////////////////////////////////////////////////////////////////////////////////////////////////
 		protected override ValidationResult IsValid(object value, ValidationContext validationContext)
 		{
-			// Strings are parsed with exceptions suppressed, so an unparsable path simply leaves
-			// this null.
+			// Strings are parsed asking for an invalid result, so a path whose icon cannot be read
+			// still gives an IconSource (without Icon) that the checks below report; an empty path
+			// leaves this null.
 			IconSource? iconSource = null;
 
 			switch (value)
 			{
 				case string stringPath:
-					iconSource = IconSource.FromPath(stringPath, suppressExceptions: true);
+					iconSource = IconSource.FromPath(stringPath, returnInvalid: true);
 					break;
 
 				case IconSource icon:

@@ -49,5 +49,21 @@ namespace SelraTix.Package.Validation
 
             return parentContext.GetParentInstance<T>();
         }
+
+        /// <summary>
+        /// Same walk as GetParentInstance: the nearest ancestor instance of type T, or default.
+        /// </summary>
+        internal static T FindParentInstance<T>(this ValidationContext validationContext)
+        {
+            return validationContext.GetParentInstance<T>();
+        }
+
+        /// <summary>
+        /// The package (common or MSI/MSIX section) that holds the object being validated.
+        /// </summary>
+        internal static BasePackage GetPackage(this ValidationContext validationContext)
+        {
+            return validationContext.GetParentInstance<BasePackage>();
+        }
     }
 }

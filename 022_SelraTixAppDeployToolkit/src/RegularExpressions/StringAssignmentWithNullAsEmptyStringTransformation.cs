@@ -40,7 +40,7 @@ public class StringAssignmentWithNullAsEmptyStringTransformation : IValueTransfo
                 res = res.RemoveFirst().RemoveLast();
                 // Unescaping uses the same quote character that enclosed the value, e.g. " =
                 // 'it''s'" could yield "it's" if doubling is the escape.
-                res = UnEscapeString(res, _lastReadEnclosingQuotes);
+                res = ScriptUtils.UnEscapeString(res, _lastReadEnclosingQuotes);
             }
         }
 
@@ -52,7 +52,7 @@ public class StringAssignmentWithNullAsEmptyStringTransformation : IValueTransfo
         // With no quote style seen yet, single quotes are used by default.
         if (_lastReadEnclosingQuotes.IsEmpty()) _lastReadEnclosingQuotes = "'";
 
-        var escapedString = EscapeString(fromDomain, _lastReadEnclosingQuotes);
+        var escapedString = ScriptUtils.EscapeString(fromDomain, _lastReadEnclosingQuotes);
         return $" = {_lastReadEnclosingQuotes}{escapedString}{_lastReadEnclosingQuotes}";
     }
 }

@@ -17,10 +17,10 @@ public class AdtConfig : IAdtConfig
     private readonly XmlNode _uiOptions;
     private readonly XmlNode? _toastOptions;
 
-    private static readonly string ConfigRelativePath = @"AppDeployToolkit\AppDeployToolkitConfig.xml";
-    private static readonly string LogoRelativePath = @"AppDeployToolkit\AppDeployToolkitLogo.ico";
-    private static readonly string BannerRelativePath = @"AppDeployToolkit\AppDeployToolkitBanner.png";
-    private static readonly string ToastLogoRelativePath = @"AppDeployToolkit\AppDeployToolkitLogo.png";
+    private static readonly string ConfigRelativePath = Path.Combine("AppDeployToolkit", "AppDeployToolkitConfig.xml");
+    private static readonly string LogoRelativePath = Path.Combine("AppDeployToolkit", "AppDeployToolkitLogo.ico");
+    private static readonly string BannerRelativePath = Path.Combine("AppDeployToolkit", "AppDeployToolkitBanner.png");
+    private static readonly string ToastLogoRelativePath = Path.Combine("AppDeployToolkit", "AppDeployToolkitLogo.png");
 
 
     public AdtConfig(string sourcePath)

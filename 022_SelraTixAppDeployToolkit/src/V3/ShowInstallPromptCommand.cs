@@ -67,8 +67,8 @@ namespace SelraTix.AppDeployToolkit.V3
                 }
                 else
                 {
-                    val = ScriptUtils.EscapeString(value);
-                    val = ScriptUtils.EncloseString(val);
+                    val = ScriptUtils.EscapeString(value, "\"");
+                    val = ScriptUtils.EncloseString(val, "\"");
                 }
 
                 UpdateCommandArgument("-Message", val);

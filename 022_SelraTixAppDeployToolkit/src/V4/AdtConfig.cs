@@ -8,7 +8,7 @@ namespace SelraTix.AppDeployToolkit.V4;
 
 public partial class AdtConfig : IAdtConfig
 {
-    private static readonly string ConfigRelativePath = @"Config\config.psd1";
+    private static readonly string ConfigRelativePath = Path.Combine("Config", "config.psd1");
     
     private static readonly ImmutableDictionary<string, bool> FileCopyModes = ImmutableDictionary.ToImmutableDictionary(
         new Dictionary<string, bool>
@@ -91,7 +91,7 @@ public partial class AdtConfig : IAdtConfig
         
         if (!File.Exists(sourcePath))
         {
-            _root = new HashTable(Depth: 1);
+            _root = new HashTable(level: 1);
             return;
         }
 
@@ -99,7 +99,7 @@ public partial class AdtConfig : IAdtConfig
 
         if (configSource.IsEmpty())
         {
-            _root = new HashTable(Depth: 1);
+            _root = new HashTable(level: 1);
             return;
         }
 
@@ -109,7 +109,7 @@ public partial class AdtConfig : IAdtConfig
         // content is ignored.
         _root = rootFragment.Children.Count > 0 && rootFragment.Children[0] is HashTable root
             ? root
-            : new HashTable(Depth: 1);
+            : new HashTable(level: 1);
 
         ReadSection(_root, string.Empty);
     }
@@ -446,7 +446,7 @@ public partial class AdtConfig : IAdtConfig
         
         // HashTable building
         Dictionary<string, HashTable> subSections = new Dictionary<string, HashTable>();
-        var configHashTable = new HashTable(Depth: _root.Depth);
+        var configHashTable = new HashTable(level: _root.Depth);
         configHashTable.Children.Add(new TextFragment("@{"));
         configHashTable.Children.Add(TextFragment.NewLine);
 
@@ -485,7 +485,7 @@ public partial class AdtConfig : IAdtConfig
                 {
                     // First time encountering this element, create a new section for it
 
-                    subSection = new HashTable(Depth: currentMap.Depth + 1);
+                    subSection = new HashTable(level: currentMap.Depth + 1);
                     // The header line is indented at the parent depth while the section's own
                     // entries use Depth + 1.
                     subSection.Children.Add(CreateTextLineFromKeyValuePair(keyParts[i], "@{", currentMap.Depth));
@@ -569,9 +569,9 @@ public partial class AdtConfig : IAdtConfig
 
     protected virtual void SaveAssets(string targetDir)
     {
-        IAdtConfig.CopyImage(ResolveAssetFullPath(Assets_Logo), Path.Combine(targetDir, @"Assets\AppIcon.png"));
-        IAdtConfig.CopyImage(ResolveAssetFullPath(Assets_LogoDark), Path.Combine(targetDir, @"Assets\AppIconDark.png"));
-        IAdtConfig.CopyImage(ResolveAssetFullPath(Assets_Banner), Path.Combine(targetDir, @"Assets\Banner.Classic.png"));
+        IAdtConfig.CopyImage(ResolveAssetFullPath(Assets_Logo), Path.Combine(targetDir, "Assets", "AppIcon.png"));
+        IAdtConfig.CopyImage(ResolveAssetFullPath(Assets_LogoDark), Path.Combine(targetDir, "Assets", "AppIconDark.png"));
+        IAdtConfig.CopyImage(ResolveAssetFullPath(Assets_Banner), Path.Combine(targetDir, "Assets", "Banner.Classic.png"));
         
         // set asset references to hardcoded paths
         if (Assets_Logo.IsNotEmpty()) Assets_Logo = @"..\Assets\AppIcon.png";
@@ -583,10 +583,11 @@ public partial class AdtConfig : IAdtConfig
     {
         if (path.IsEmpty()) return path;
         
-        // Only relative paths are rebased; fully qualified paths are returned as they are.
+        // Only relative paths are rebased; fully qualified paths are returned as they are. The
+        // config writes relative paths with backslashes, read here with the platform's separator.
         return Path.IsPathFullyQualified(path) 
             ? path 
-            : Path.GetFullPath(path, _baseConfigPath);
+            : Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar), _baseConfigPath);
     }
     
     private static string ReadConfigFromSource(string sourcePath)

@@ -1,4 +1,3 @@
-using SelraTix.AppDeployToolkit.Config;
 
 namespace SelraTix.AppDeployToolkit.V4
 {

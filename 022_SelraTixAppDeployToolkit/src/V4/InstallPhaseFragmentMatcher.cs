@@ -43,7 +43,7 @@ partial class InstallPhaseFragmentMatcher : IInstallPhaseFragmentMatcher
         int matchIndex = sectionStartMatch.CompositeOwner.Children.IndexOf(sectionStartMatch.TextLine) + 1;
 
         // copy the remaining children into a composite fragment
-        InstallPhaseCompositeFragment fragment = new InstallPhaseCompositeFragment(sectionStartMatch.CompositeOwner.Depth, isDirty: true);
+        InstallPhaseCompositeFragment fragment = new InstallPhaseCompositeFragment(sectionStartMatch.CompositeOwner.Depth, addExtraNewLines: true);
         // This is a scratch copy used only to find the next InstallPhase assignment after the
         // start. The copy does not change the owner.
         fragment.Children.AddRange(sectionStartMatch.CompositeOwner.Children.Skip(matchIndex));
@@ -71,7 +71,7 @@ partial class InstallPhaseFragmentMatcher : IInstallPhaseFragmentMatcher
         // 5, covering children 4 to 8.
         int rangeSize = closingIndex - matchIndex;
 
-        InstallPhaseCompositeFragment detectedFragment = new InstallPhaseCompositeFragment(sectionStartMatch.CompositeOwner.Depth, isDirty: true);
+        InstallPhaseCompositeFragment detectedFragment = new InstallPhaseCompositeFragment(sectionStartMatch.CompositeOwner.Depth, addExtraNewLines: true);
         detectedFragment.Children.AddRange(sectionStartMatch.CompositeOwner.Children.GetRange(matchIndex, rangeSize));
         // Removal must come before the insert so that matchIndex still points at the gap the lines
         // left.

@@ -6,7 +6,7 @@ namespace SelraTix.AppDeployToolkit.V4
     public class UninstallScript : InstallPhaseFragment
     {
         public UninstallScript(ITextFragment ps1File)
-            : base(ps1File, new InstallPhaseFragmentMatcher("Uninstall"))
+            : base(ps1File, new InstallPhaseFragmentMatcher("Uninstall", null))
         {
         }
     }

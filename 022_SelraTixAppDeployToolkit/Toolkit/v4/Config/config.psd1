@@ -1,0 +1,6 @@
+@{
+    Toolkit = @{
+        # Company name used in the registry and folder paths.
+        CompanyName = 'PSAppDeployToolkit'
+    }
+}
