@@ -31,7 +31,7 @@ namespace SelraTix.Commons.Config
             _userSettings = userPath == null ? _appSettings : Read(_userPath);
         }
 
-        protected T Get<T>([CallerMemberName] string key = null, bool useApp = false)
+        public T Get<T>([CallerMemberName] string key = null, bool useApp = false)
         {
             if (!useApp && _userSettings.Settings.TryGetValue(key, out var value))
             {
@@ -44,7 +44,7 @@ namespace SelraTix.Commons.Config
             return default;
         }
 
-        protected void Set<T>(string key, T value, bool useApp = false)
+        public void Set<T>(string key, T value, bool useApp = false)
         {
             (useApp ? _appSettings : _userSettings).Settings[key] = value;
         }

@@ -19,7 +19,7 @@ namespace SelraTix.Intune.Config
         /// The type list passed to the base covers the value types stored in this file. A new
         /// setting of another type may need its type added here.
         /// </summary>
-        public IntuneSettings() : base(null, "intune.config", "%AppData%\\SelraTix\\intune.config", typeof(string[]), typeof(byte[]), typeof(IntuneAccountSettings), typeof(List<IntuneAccountSettings>), typeof(IntuneAppTemplateSettings))
+        public IntuneSettings() : base(null, "intune.config", "%AppData%\\SelraTix\\intune.config", typeof(string[]), typeof(byte[]), typeof(IntuneAccountSettings), typeof(List<IntuneAccountSettings>), typeof(IntuneAppTemplateSettings), typeof(IntuneAppGroupAssignmentsTemplateSettings[]))
         {
             _auth = new IntuneAuthSettings(this);
             _upload = new IntuneUploadSettings(this);

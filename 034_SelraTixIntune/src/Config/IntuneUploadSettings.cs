@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using Microsoft.Graph.Beta.DeviceAppManagement.MobileApps.Count;
 using SelraTix.Commons.Config;
 using System.Runtime.CompilerServices;
 
