@@ -1,31 +1,30 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace SelraTix.Commons;
 
 /// <summary>
 /// A dictionary that keeps several values per key, in the order they were put; an absent key
-/// reads as an empty sequence.
+/// reads as an empty collection.
 /// </summary>
-public class MultiMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, IList<TValue>>>
+public class MultiMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, ICollection<TValue>>>
 {
-    private readonly Dictionary<TKey, IList<TValue>> _map;
+    private readonly Dictionary<TKey, ICollection<TValue>> _map;
 
     public MultiMap()
     {
-        _map = new Dictionary<TKey, IList<TValue>>();
+        _map = new Dictionary<TKey, ICollection<TValue>>();
     }
 
     public MultiMap(IEqualityComparer<TKey> comparer)
     {
-        _map = new Dictionary<TKey, IList<TValue>>(comparer);
+        _map = new Dictionary<TKey, ICollection<TValue>>(comparer);
     }
 
-    public IEnumerable<TKey> Keys => _map.Keys;
+    public ICollection<TKey> Keys => _map.Keys;
 
-    public IEnumerable<TValue> this[TKey key] =>
-        _map.TryGetValue(key, out var values) ? values : Enumerable.Empty<TValue>();
+    public ICollection<TValue> this[TKey key] =>
+        _map.TryGetValue(key, out var values) ? values : new List<TValue>();
 
     public void Put(TKey key, TValue value)
     {
@@ -42,7 +41,7 @@ public class MultiMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, IList<TValu
         return _map.Remove(key);
     }
 
-    public IEnumerator<KeyValuePair<TKey, IList<TValue>>> GetEnumerator() => _map.GetEnumerator();
+    public IEnumerator<KeyValuePair<TKey, ICollection<TValue>>> GetEnumerator() => _map.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }

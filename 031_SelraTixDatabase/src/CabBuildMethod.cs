@@ -7,6 +7,21 @@ namespace SelraTix.Database
     {
         Inside,
         Outside,
-        Noncompressed
+        Noncompressed,
+
+        /// <summary>
+        /// Files laid out flat beside the package, one external file each.
+        /// </summary>
+        PerMsi,
+
+        // The builders (004, 010) name the same methods differently.
+        Embedded = Inside,
+        Internal = Inside,
+        Public = Outside,
+        External = Outside,
+        Private = Noncompressed,
+        Uncompressed = Noncompressed,
+        NonCompressed = Noncompressed,
+        CreateSeparateExternalFiles = PerMsi
     }
 }

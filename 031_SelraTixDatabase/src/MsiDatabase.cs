@@ -677,6 +677,24 @@ namespace SelraTix.Database
             return false;
         }
 
+        /// <summary>
+        /// The property's value in this database; null when it is not set.
+        /// </summary>
+        public string GetProperty(string propertyName)
+        {
+            return MsiDatabaseUtils.FindPropertyRow(FindTable("Property"), propertyName)?["Value"].ValueAsString();
+        }
+
+        public string GetFileVersion(string filePath)
+        {
+            return MsiDatabaseUtils.GetFileVersion(filePath);
+        }
+
+        public string GetFileLanguage(string filePath)
+        {
+            return MsiDatabaseUtils.GetFileLanguage(filePath);
+        }
+
         public void WithStorage(Action action)
         {
             WithStorage((_) => action());

@@ -40,6 +40,7 @@ public static class MsiDatabaseConstants
     public const string CreateFolderTable = "CreateFolder";
     public const string FeatureTable = "Feature";
     public const string FeatureComponentTable = "FeatureComponents";
+    public const string FeatureComponentsTable = FeatureComponentTable;
     public const string MediaTable = "Media";
     public const string MsiFileHashTable = "MsiFileHash";
     public const string IconTable = "Icon";
@@ -224,7 +225,15 @@ public static class MsiDatabaseConstants
         UpgradeAttributeIgnoreRemoveFailureValue = 0x0004,
         UpgradeAttributeVersionMinInclusiveValue = 0x0100,
         UpgradeAttributeVersionMaxInclusiveValue = 0x0200,
-        UpgradeAttributeLanguagesExclusiveValue = 0x0400
+        UpgradeAttributeLanguagesExclusiveValue = 0x0400,
+
+        // Windows Installer's msidbUpgradeAttributes names, as the editor (035) uses them.
+        msidbUpgradeAttributesMigrateFeatures = UpgradeAttributeMigrateFeaturesValue,
+        msidbUpgradeAttributesOnlyDetect = UpgradeAttributeDetectOnlyValue,
+        msidbUpgradeAttributesIgnoreRemoveFailure = UpgradeAttributeIgnoreRemoveFailureValue,
+        msidbUpgradeAttributesVersionMinInclusive = UpgradeAttributeVersionMinInclusiveValue,
+        msidbUpgradeAttributesVersionMaxInclusive = UpgradeAttributeVersionMaxInclusiveValue,
+        msidbUpgradeAttributesLanguagesExclusive = UpgradeAttributeLanguagesExclusiveValue
     }
     #endregion
 
@@ -253,7 +262,12 @@ public static class MsiDatabaseConstants
     {
         ServiceStartTypeAutoStart = 0x00000002,
         ServiceStartTypeDemandStart = 0x00000003,
-        ServiceStartTypeDisabled = 0x00000004
+        ServiceStartTypeDisabled = 0x00000004,
+
+        // Names used by the builder (004).
+        AutoStart = ServiceStartTypeAutoStart,
+        DemandStart = ServiceStartTypeDemandStart,
+        Disabled = ServiceStartTypeDisabled
     }
     // Service Error Type
     [Flags]
@@ -261,7 +275,12 @@ public static class MsiDatabaseConstants
     {
         ServiceErrorControlIgnore=0x00000000,
         ServiceErrorControlNormal=0x00000001,
-        ServiceErrorControlCritical=0x00000003
+        ServiceErrorControlCritical=0x00000003,
+
+        // Names used by the builder (004).
+        Ignore = ServiceErrorControlIgnore,
+        NormalLogging = ServiceErrorControlNormal,
+        CriticalLogging = ServiceErrorControlCritical
     }
     // Service Service Type
     [Flags]
@@ -269,7 +288,17 @@ public static class MsiDatabaseConstants
     {
         ServiceTypeOwnProcess=0x00000010,
         ServiceTypeShareProcess=0x00000020,
-        ServiceTypeInteractive=0x00000100
+        ServiceTypeInteractive=0x00000100,
+
+        // Names used by the builder (004) and the two service editors of 035.
+        None = 0,
+        OwnProcess = ServiceTypeOwnProcess,
+        ShareProcess = ServiceTypeShareProcess,
+        InteractiveProcess = ServiceTypeInteractive,
+        Interactive = ServiceTypeInteractive,
+        OWN_PROCESS = ServiceTypeOwnProcess,
+        SHARE_PROCESS = ServiceTypeShareProcess,
+        INTERACTIVE = ServiceTypeInteractive
     }
     /// <summary>
     /// These are true bits, and install and uninstall events combine. For example, Start |
@@ -283,7 +312,38 @@ public static class MsiDatabaseConstants
         ServiceControlEventDelete=0x00000008,
         ServiceControlEventUninstallStart=0x00000010,
         ServiceControlEventUninstallStop=0x00000020,
-        ServiceControlEventUninstallDelete=0x00000080
+        ServiceControlEventUninstallDelete=0x00000080,
+
+        // Names used by the builder (004) and the service control editor of 035.
+        Start = ServiceControlEventStart,
+        UninstallStop = ServiceControlEventUninstallStop,
+        UninstallDelete = ServiceControlEventUninstallDelete,
+        StartOnInstall = ServiceControlEventStart,
+        StopOnInstall = ServiceControlEventStop,
+        DeleteOnInstall = ServiceControlEventDelete,
+        StartOnUninstall = ServiceControlEventUninstallStart,
+        StopOnUninstall = ServiceControlEventUninstallStop,
+        DeleteOnUninstall = ServiceControlEventUninstallDelete
+    }
+
+    /// <summary>
+    /// ServiceInstall.StartType values under the names the editor (035) uses.
+    /// </summary>
+    public enum ServiceStartType
+    {
+        Automatic = (int)ServiceStartTypes.ServiceStartTypeAutoStart,
+        Manual = (int)ServiceStartTypes.ServiceStartTypeDemandStart,
+        Disabled = (int)ServiceStartTypes.ServiceStartTypeDisabled
+    }
+
+    /// <summary>
+    /// ServiceInstall.ErrorControl values under the names the editor (035) uses.
+    /// </summary>
+    public enum ServiceErrorControl
+    {
+        Ignore = (int)ServiceErrorControlTypes.ServiceErrorControlIgnore,
+        Normal = (int)ServiceErrorControlTypes.ServiceErrorControlNormal,
+        Critical = (int)ServiceErrorControlTypes.ServiceErrorControlCritical
     }
     #endregion
 
@@ -477,6 +537,12 @@ public static class MsiDatabaseConstants
         });
 
 
+    /// <summary>
+    /// The platform values of the summary information Template property, as a list for choosers.
+    /// </summary>
+    public static readonly IList<string> PlatformSmummaryInfo = new ReadOnlyCollection<string>(
+        new[] { IntelPlatform, X64Platform, Intel64Platform, ArmPlatform, Arm64Platform });
+
     // Schema Values Summary
     public static readonly IList<int> SchemaSummaryInfo = new ReadOnlyCollection<int>(
         new[] { 200, 300, 301, 400, 405, 500 });
@@ -641,4 +707,82 @@ public static class MsiDatabaseConstants
             { 0, "Per machine." },
             { 1, "Per user." }
         });
+
+    #region Column names by table, as the builder (004) uses them
+    public static class AppSearchColumns
+    {
+        public const string Property = "Property";
+        public const string Signature = "Signature_";
+    }
+
+    public static class ComponentColumns
+    {
+        public const string Component = "Component";
+        public const string ComponentId = "ComponentId";
+        public const string Directory = "Directory_";
+        public const string Attributes = "Attributes";
+        public const string Condition = "Condition";
+        public const string KeyPath = "KeyPath";
+    }
+
+    public static class DirectoryColumns
+    {
+        public const string Directory = "Directory";
+        public const string DirectoryParent = "Directory_Parent";
+        public const string DefaultDir = "DefaultDir";
+    }
+
+    public static class DrLocatorColumns
+    {
+        public const string Signature = "Signature_";
+        public const string Parent = "Parent";
+        public const string Path = "Path";
+        public const string Depth = "Depth";
+    }
+
+    public static class FeatureComponentsColumns
+    {
+        public const string Feature = "Feature_";
+        public const string Component = "Component_";
+    }
+
+    public static class FileColumns
+    {
+        public const string File = "File";
+        public const string Component = "Component_";
+        public const string FileName = "FileName";
+    }
+
+    public static class InstallExecuteSequenceColumns
+    {
+        public const string Action = "Action";
+        public const string Condition = "Condition";
+        public const string Sequence = "Sequence";
+    }
+
+    public static class RegLocatorColumns
+    {
+        public const string Signature = "Signature_";
+        public const string Root = "Root";
+        public const string Key = "Key";
+        public const string Name = "Name";
+        public const string Type = "Type";
+    }
+
+    public static class RegistryColumns
+    {
+        public const string Registry = "Registry";
+        public const string Root = "Root";
+        public const string Key = "Key";
+        public const string Name = "Name";
+        public const string Value = "Value";
+        public const string Component = "Component_";
+    }
+
+    public static class SignatureColumns
+    {
+        public const string Signature = "Signature";
+        public const string FileName = "FileName";
+    }
+    #endregion
 }

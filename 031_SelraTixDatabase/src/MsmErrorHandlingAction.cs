@@ -6,6 +6,11 @@ namespace SelraTix.Database
     public enum MsmErrorHandlingAction
     {
         Apply,
-        Rollback
+        Rollback,
+
+        // The editor (035) names the same choices differently.
+        Accept = Apply,
+        Continue = Apply,
+        Cancel = Rollback
     }
 }

@@ -14,14 +14,14 @@ public sealed class CustomActionRun : IDisposable
     public CustomActionRun()
     {
         Folder = Directory.CreateTempSubdirectory("ca-tests-").FullName;
-        Database = new Database(Path.Combine(Folder, "run.msi"), DatabaseOpenMode.Create);
+        Database = new Microsoft.Deployment.WindowsInstaller.Database(Path.Combine(Folder, "run.msi"), DatabaseOpenMode.Create);
         Database.Execute("CREATE TABLE `Property` (`Property` CHAR(72) NOT NULL, `Value` LONGCHAR NOT NULL LOCALIZABLE PRIMARY KEY `Property`)");
         Database.Execute("INSERT INTO `Property` (`Property`, `Value`) VALUES ('ProductName', 'Custom action tests')");
     }
 
     public string Folder { get; }
 
-    public Database Database { get; }
+    public Microsoft.Deployment.WindowsInstaller.Database Database { get; }
 
     public Session NewSession() => Session.Create(Database);
 

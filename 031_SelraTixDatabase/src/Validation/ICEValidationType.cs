@@ -8,6 +8,11 @@ namespace SelraTix.Database.Validation
         Unknown,
         Info,
         Warning,
-        Error
+        Error,
+
+        // The editor (035) uses the evaluation message type names.
+        ICE_INFO = Info,
+        ICE_WARNING = Warning,
+        ICE_ERROR = Error
     }
 }

@@ -1,0 +1,11 @@
+namespace SelraTix.Database
+{
+    /// <summary>
+    /// The Component Attributes bits that the registry import of 010 sets, under its names.
+    /// </summary>
+    public enum ComponentAttributes
+    {
+        ComponentRegistryKeyPath = (int)MsiComponentAttributesFlags.msidbComponentAttributesRegistryKeyPath,
+        Component_64bit = (int)MsiComponentAttributesFlags.msidbComponentAttributes64bit
+    }
+}
