@@ -32,6 +32,19 @@ public static class CollectionExtensions
     }
 
     /// <summary>
+    /// For untyped collections such as IList, which would otherwise bind to the object overload.
+    /// </summary>
+    public static bool IsEmpty(this IEnumerable source)
+    {
+        return source == null || !source.GetEnumerator().MoveNext();
+    }
+
+    public static bool IsNotEmpty(this IEnumerable source)
+    {
+        return !source.IsEmpty();
+    }
+
+    /// <summary>
     /// A null source is ignored; a null action throws once there is an item.
     /// </summary>
     public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)

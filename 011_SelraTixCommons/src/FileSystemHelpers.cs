@@ -28,10 +28,12 @@ public static class FileSystemHelpers
     /// Total size in bytes and number of the files in the directory and all its subdirectories; a
     /// missing directory gives (0, 0).
     /// </summary>
-    public static (long FileSize, int FileCount) GetDirectorySizeAndFileCount(string directoryPath)
+    public static (long FileSize, int FileCount) GetDirectorySizeAndFileCount(string path)
     {
         long size = 0;
         var count = 0;
+        // Callers pass a package's setup file: its folder is what gets measured.
+        var directoryPath = File.Exists(path) ? Path.GetDirectoryName(path) : path;
         if (Directory.Exists(directoryPath))
         {
             foreach (var file in new DirectoryInfo(directoryPath).EnumerateFiles("*", SearchOption.AllDirectories))

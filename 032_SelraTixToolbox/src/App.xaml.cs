@@ -24,6 +24,7 @@ using SelraTix.Toolbox.UI.Detection;
 using SelraTix.Licensing;
 using SelraTix.Suite.Telemetry;
 using SelraTix.Intune.Config;
+using SelraTix.AppLibrary;
 using pmpc.appcatbroker.sdk.Extensions;
 
 namespace SelraTix.Toolbox;
@@ -47,7 +48,7 @@ public partial class App : Application
         CultureInfoExtensions.ConfigureAsInvariant();
 
         var v = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-        Logger.Configure(tags: "mpt", version: v);
+        Logger.Configure(logFileName: "mpt", version: v);
 
         // Attached after the logger is configured, so the handler can always log.
         this.UnhandledException += App_UnhandledException;
@@ -84,7 +85,7 @@ public partial class App : Application
         services.AddSingleton<IWindowManager, WindowManager<MainWindow>>();
        // Each key is the type being edited and each value is the dialog shown for it; a new edit
        // dialog needs an entry here.
-       services.AddSingleton<IDialogManager>(sp => new DialogManager<MainWindow>(windowProvider: sp.GetService<WindowProvider<MainWindow>>(), dialogTypes: new Dictionary<Type, TypeDescriptor>()
+       services.AddSingleton<IDialogManager>(sp => new DialogManager<MainWindow>(windowProvider: sp.GetService<WindowProvider<MainWindow>>(), dialogRegistry: new Dictionary<Type, TypeDescriptor>()
         {
             { typeof(IntuneAppTemplate), new TypeDescriptor(typeof(EditIntuneAppTemplateDialog)) },
             { typeof(ActivateLicenseViewModel), new TypeDescriptor(typeof(ActivateLicenseDialog)) },
@@ -95,7 +96,7 @@ public partial class App : Application
             { typeof(IntuneAppGeneralInfo), new TypeDescriptor(typeof(EditIntuneAppGeneralInfoDialog)) },
             { typeof(PMPCAppGeneralInfo), new TypeDescriptor(typeof(EditPMPCAppGeneralInfoDialog)) },
             { typeof(PMPCAppDeployment), new TypeDescriptor(typeof(EditPMPCAppDeploymentDialog)) },
-            { typeof(PMPCAppDetection), new TypeDescriptor(typeof(EditPMPCAppDetectionDialog)) },
+            { typeof(VELVERENAppDetection), new TypeDescriptor(typeof(EditPMPCAppDetectionDialog)) },
             { typeof(PMPCAppAdditionalInformation), new TypeDescriptor(typeof(EditPMPCAppAdditionalInformationDialog)) },
             { typeof(IntuneAppDeploymentCommandLines), new TypeDescriptor(typeof(EditIntuneAppDeploymentCommandLinesDialog)) },
             { typeof(IntuneAppDeploymentRequirements), new TypeDescriptor(typeof(EditIntuneAppDeploymentRequirementsDialog)) },
@@ -108,6 +109,9 @@ public partial class App : Application
 
         // The factory runs on first resolve, not at registration, and takes the dispatcher queue
         // of whatever window the provider returns at that moment.
+        // The installed-apps scan matches apps against the app library.
+        services.AddMpAppLibrary();
+
         services.AddSingleton<IUIDispatcher>(sp => new UIDispatcher(
             sp.GetService<WindowProvider<MainWindow>>().Provide().DispatcherQueue));
 

@@ -60,6 +60,7 @@ namespace Microsoft.Graph.Beta.Models
         public WindowsArchitecture? AllowedArchitectures { get; set; }
         public string? MinimumSupportedWindowsRelease { get; set; }
         public List<Win32LobAppRule>? Rules { get; set; }
+        public bool? AllowAvailableUninstall { get; set; }
     }
 
     public class Win32LobAppInstallExperience
@@ -168,6 +169,44 @@ namespace Microsoft.Graph.Beta.Models
 
     public class MobileAppAssignment : Entity
     {
+        public InstallIntent? Intent { get; set; }
+        public DeviceAndAppManagementAssignmentTarget? Target { get; set; }
+    }
+
+    public enum InstallIntent
+    {
+        Available,
+        Required,
+        Uninstall,
+        AvailableWithoutEnrollment
+    }
+
+    public class DeviceAndAppManagementAssignmentTarget
+    {
+    }
+
+    public class GroupAssignmentTarget : DeviceAndAppManagementAssignmentTarget
+    {
+        public string? GroupId { get; set; }
+    }
+
+    public class ExclusionGroupAssignmentTarget : GroupAssignmentTarget
+    {
+    }
+
+    public class AllDevicesAssignmentTarget : DeviceAndAppManagementAssignmentTarget
+    {
+    }
+
+    public class AllLicensedUsersAssignmentTarget : DeviceAndAppManagementAssignmentTarget
+    {
+    }
+
+    public class Win32LobAppPowerShellScriptRule : Win32LobAppRule
+    {
+        public string? ScriptContent { get; set; }
+        public bool? EnforceSignatureCheck { get; set; }
+        public bool? RunAs32Bit { get; set; }
     }
 
     public class MobileAppContent : Entity

@@ -26,6 +26,22 @@ public static class ImageHelpers
     public static void SetSource(DependencyObject d, object value) =>
         d.SetValue(SourceProperty, value);
 
+    /// <summary>
+    /// On by default: the image is decoded at the element's size. Off decodes it at the chosen
+    /// frame's own size. Set it before Source, which starts the load.
+    /// </summary>
+    public static readonly DependencyProperty UseDecodePixelSizeProperty = DependencyProperty.RegisterAttached(
+        "UseDecodePixelSize",
+        typeof(bool),
+        typeof(ImageHelpers),
+        new PropertyMetadata(true)
+    );
+
+    public static bool GetUseDecodePixelSize(DependencyObject d) => (bool)d.GetValue(UseDecodePixelSizeProperty);
+
+    public static void SetUseDecodePixelSize(DependencyObject d, bool value) =>
+        d.SetValue(UseDecodePixelSizeProperty, value);
+
     private static async Task<BitmapFrame> SelectBestFrameAsync(
         BitmapDecoder decoder,
         System.Drawing.Size requestedSize
@@ -109,7 +125,7 @@ public static class ImageHelpers
     {
         try
         {
-            BitmapImage img = await ToImageSourceAsync(imageBytes, size);
+            BitmapImage img = await ToImageSourceAsync(imageBytes, size, GetUseDecodePixelSize(d));
 
             // Avoid race conditions if Source changed while loading
             if (GetSource(d) != source)
@@ -125,7 +141,8 @@ public static class ImageHelpers
 
     private static async Task<BitmapImage> ToImageSourceAsync(
         byte[] imageBytes,
-        System.Drawing.Size size
+        System.Drawing.Size size,
+        bool useDecodePixelSize = true
     )
     {
         using InMemoryRandomAccessStream ras = new InMemoryRandomAccessStream();
@@ -166,7 +183,7 @@ public static class ImageHelpers
 
         // Decoding at the control's size keeps memory tied to the control rather than to the
         // source pixels.
-        if (size.Height > 0 && size.Width > 0)
+        if (useDecodePixelSize && size.Height > 0 && size.Width > 0)
         {
             image.DecodePixelHeight = size.Height;
             image.DecodePixelWidth = size.Width;

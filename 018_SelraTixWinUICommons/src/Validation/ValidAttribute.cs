@@ -10,9 +10,9 @@ namespace SelraTix.WinUI.Commons.Validation;
 /// </summary>
 public class ValidAttribute : ValidationAttribute
 {
-    private readonly bool reportErrors;
+    private bool reportErrors;
 
-    public bool ReportErrors => reportErrors;
+    public bool ReportErrors { get => reportErrors; set => reportErrors = value; }
 
     protected override ValidationResult? IsValid(object? value, ValidationContext validationContext)
     {

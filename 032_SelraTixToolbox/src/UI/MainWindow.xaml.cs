@@ -8,7 +8,6 @@ using SelraTix.Telemetry;
 using SelraTix.Toolbox.UI.MainMenu;
 using SelraTix.Toolbox.UI.Messages;
 using SelraTix.WinUI.Commons;
-using SelraTix.WinUI.Commons.Controls.BusyIndicator;
 using SelraTix.WinUI.Commons.Dialogs;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;

@@ -1,7 +1,10 @@
 using SelraTix.AppLibrary;
 using SelraTix.Commons;
 using SelraTix.Logging;
-using SelraTix.Toolbox.Converters;
+using SelraTix.Toolbox.UI;
+using SelraTix.Toolbox.UI.InstalledApps;
+using SelraTix.WinUI.Commons;
+using SelraTix.WinUI.Commons.Converters;
 using SelraTix.Toolbox.Helpers;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -18,8 +21,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Threading;
 using Win32Environment = System.Environment;
 
 namespace SelraTix.Toolbox.ViewModels
@@ -47,6 +48,7 @@ namespace SelraTix.Toolbox.ViewModels
 		private readonly IDictionary<string, InstalledApp> _postReadApps;
 		private readonly Windows.Management.Deployment.PackageManager _packageManager;
 		private readonly AppLibrarySearchService _appLibrarySearchService;
+		private readonly IUIDispatcher _uiDispatcher;
 		private readonly byte[] _defaultIcon;
 
 		[ObservableProperty]
@@ -62,9 +64,10 @@ namespace SelraTix.Toolbox.ViewModels
 		#endregion
 
 		#region Constructors
-		public InstalledApps(Windows.Management.Deployment.PackageManager packageManager, AppLibrarySearchService appLibrarySearchService)
+		public InstalledApps(Windows.Management.Deployment.PackageManager packageManager, AppLibrarySearchService appLibrarySearchService, IUIDispatcher uiDispatcher)
 		{
 			_packageManager = packageManager;
+			_uiDispatcher = uiDispatcher;
 			_appLibrarySearchService = appLibrarySearchService;
 			_executablesByProductGuid = new Dictionary<string, List<string>>();
 			_upgradeCodesByProductGuid = new Dictionary<string, string>();
@@ -93,25 +96,10 @@ namespace SelraTix.Toolbox.ViewModels
 
 			_invalidInstallLocationPaths = invalidInstallLocationPaths.AsReadOnly();
 
-			// The default icon bytes are read once and shared by every entry without a logo.
-			var defaultIconStreamResource = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Icons/InstalledAppsDataGrid_NoIconApp.ico"));
-			using (defaultIconStreamResource.Stream)
-			{
-				var iconStream = defaultIconStreamResource.Stream;
-				// A pack resource stream may already be a MemoryStream. Otherwise its data is
-				// copied into one so ToArray can be used.
-				var memoryStream = iconStream as MemoryStream;
-				if (memoryStream == null)
-				{
-					memoryStream = new MemoryStream();
-					iconStream.CopyTo(memoryStream);
-				}
-
-				using (memoryStream)
-				{
-					_defaultIcon = memoryStream.ToArray();
-				}
-			}
+			// The default icon bytes are read once and shared by every entry without a logo. The WinUI
+			// app reads the icon from beside the program; without it such entries show no logo.
+			var defaultIconPath = Path.Combine(AppContext.BaseDirectory, "Resources", "Icons", "InstalledAppsDataGrid_NoIconApp.ico");
+			_defaultIcon = File.Exists(defaultIconPath) ? File.ReadAllBytes(defaultIconPath) : null;
 
 			ReadApps();
 		}
@@ -202,26 +190,25 @@ namespace SelraTix.Toolbox.ViewModels
 		}
 
 		[RelayCommand]
-		private void ExportLogoAsIcon()
+		private async Task ExportLogoAsIcon()
 		{
-			var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
-			saveFileDialog.Filter = "ICO Files (*.ico)|*.ico";
-			saveFileDialog.Title = "Save File";
+			var saveFileDialog = new Microsoft.Windows.Storage.Pickers.FileSavePicker(App.Window.AppWindow.Id);
+			saveFileDialog.FileTypeChoices.Add("ICO Files", new List<string> { ".ico" });
 
 			// The extension replaces whatever follows the last dot in the name, so Tool 2.5
 			// becomes Tool 2.ico.
 			var fileName = Path.ChangeExtension(SelectedApp.Name, ".ico");
-			saveFileDialog.FileName = fileName;
+			saveFileDialog.SuggestedFileName = fileName;
 
 			// Show the save file dialog
-			var result = saveFileDialog.ShowDialog();
-			if (result != true || saveFileDialog.FileName.IsEmpty()) { return; }
+			var result = await saveFileDialog.PickSaveFileAsync();
+			if (result == null || result.Path.IsEmpty()) { return; }
 
 			using (System.IO.Stream stream = new MemoryStream(SelectedApp.Logo.Data))
 			{
 				if (stream != null)
 				{
-					using (Stream file = File.Create(saveFileDialog.FileName))
+					using (Stream file = File.Create(result.Path))
 					{
 						stream.CopyTo(file);
 					}
@@ -230,21 +217,20 @@ namespace SelraTix.Toolbox.ViewModels
 		}
 
 		[RelayCommand]
-		private void ExportLogoAsPng()
+		private async Task ExportLogoAsPng()
 		{
-			var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
-			saveFileDialog.Filter = "PNG Files (*.png)|*.png";
-			saveFileDialog.Title = "Save File";
+			var saveFileDialog = new Microsoft.Windows.Storage.Pickers.FileSavePicker(App.Window.AppWindow.Id);
+			saveFileDialog.FileTypeChoices.Add("PNG Files", new List<string> { ".png" });
 
 			var fileName = Path.ChangeExtension(SelectedApp.Name, ".png");
-			saveFileDialog.FileName = fileName;
+			saveFileDialog.SuggestedFileName = fileName;
 
 			// Show the save file dialog
-			var result = saveFileDialog.ShowDialog();
-			if (result != true || saveFileDialog.FileName.IsEmpty()) { return; }
+			var result = await saveFileDialog.PickSaveFileAsync();
+			if (result == null || result.Path.IsEmpty()) { return; }
 
 			var pngBytes = IconExtractor.ImageToPng(SelectedApp.Logo.Data);
-			File.WriteAllBytes(saveFileDialog.FileName, pngBytes);
+			File.WriteAllBytes(result.Path, pngBytes);
 		}
 
 		private void DoCopyUninstallCommands(Func<InstalledApp, string> commandSupplier, Func<InstalledApp, string> notFoundMessageSupplier = null)
@@ -274,7 +260,9 @@ namespace SelraTix.Toolbox.ViewModels
 				}
 			}
 
-			System.Windows.Clipboard.SetText(stringBuilder.ToString());
+			var dataPackage = new Windows.ApplicationModel.DataTransfer.DataPackage();
+			dataPackage.SetText(stringBuilder.ToString());
+			Windows.ApplicationModel.DataTransfer.Clipboard.SetContent(dataPackage);
 		}
 		#endregion
 
@@ -296,8 +284,8 @@ namespace SelraTix.Toolbox.ViewModels
 
 					// Waiting here means the list is empty and IsLoading is set before the
 					// registry scan starts.
-					System.Windows.Application.Current?.Dispatcher?
-						.BeginInvoke(new Action(() =>
+					_uiDispatcher
+						.EnqueueAsync(new Action(() =>
 						{
 							_apps.Clear();
 							ProgressCurrent = -1;
@@ -307,9 +295,9 @@ namespace SelraTix.Toolbox.ViewModels
 
 					ReadComponentsAndUpgradeCodes(cancel);
 					// Loading ends after the component scan; the app keys are read afterwards.
-					System.Windows.Application.Current?.Dispatcher?.BeginInvoke(new Action(() => IsLoading = false));
+					_uiDispatcher.EnqueueAsync(new Action(() => IsLoading = false));
 
-					List<DispatcherOperation> operations = new List<DispatcherOperation>();
+					List<Task> operations = new List<Task>();
 					operations.AddRange(ReadWin32Apps(Registry.LocalMachine, InstalledAppRegistrySubKey, RegistryView.Registry64, cancel));
 					operations.AddRange(ReadWin32Apps(Registry.LocalMachine, InstalledAppX86RegistrySubKey, RegistryView.Registry32, cancel));
 					operations.AddRange(ReadWin32Apps(Registry.CurrentUser, InstalledAppRegistrySubKey, null, cancel));
@@ -317,7 +305,7 @@ namespace SelraTix.Toolbox.ViewModels
 
 					// Every add was queued on the dispatcher. Waiting for all of them makes _apps
 					// complete before this thread walks it below.
-					Task.WaitAll(operations.Select((op) => op.Task).ToArray());
+					Task.WaitAll(operations.ToArray());
 
 					if (cancel.IsCancellationRequested)
 					{
@@ -347,8 +335,8 @@ namespace SelraTix.Toolbox.ViewModels
 						_postReadApps[CreateAppId(app)] = app;
 					}
 
-					System.Windows.Application.Current?.Dispatcher?
-						.BeginInvoke(new Action(() =>
+					_uiDispatcher
+						.EnqueueAsync(new Action(() =>
 						{
 							// Entries from the previous read that no longer exist stay in the
 							// list, flagged Removed. They are also carried into the new baseline,
@@ -413,8 +401,8 @@ namespace SelraTix.Toolbox.ViewModels
 								var componentsSubKeys = RegistryKeyHelpers.GetSubKeyNamesSafe(componentsKey);
 								// The total grows as each components key is found, so the maximum
 								// climbs while the scan runs.
-								System.Windows.Application.Current?.Dispatcher?
-									.BeginInvoke(new Action(() => ProgressTotal += componentsSubKeys.Length));
+								_uiDispatcher
+									.EnqueueAsync(new Action(() => ProgressTotal += componentsSubKeys.Length));
 
 								// Value names are used as packed product codes and the values as
 								// file paths. Only paths ending in .exe are collected, so one
@@ -451,8 +439,8 @@ namespace SelraTix.Toolbox.ViewModels
 										// Counted in finally so progress advances for every
 										// subkey, even when it throws or the loop returns on
 										// cancellation.
-										System.Windows.Application.Current?.Dispatcher?
-											.BeginInvoke(new Action(() => ProgressCurrent = ProgressCurrent + 1));
+										_uiDispatcher
+											.EnqueueAsync(new Action(() => ProgressCurrent = ProgressCurrent + 1));
 									}
 								}
 							}
@@ -466,8 +454,8 @@ namespace SelraTix.Toolbox.ViewModels
 				if (upgradeCodesKey != null)
 				{
 					var upgradeCodeSubKeys = RegistryKeyHelpers.GetSubKeyNamesSafe(upgradeCodesKey);
-					System.Windows.Application.Current?.Dispatcher?
-						.BeginInvoke(new Action(() => ProgressTotal += upgradeCodeSubKeys.Length));
+					_uiDispatcher
+						.EnqueueAsync(new Action(() => ProgressTotal += upgradeCodeSubKeys.Length));
 
 					foreach (var upgradeCodeSubKey in upgradeCodeSubKeys)
 					{
@@ -493,8 +481,8 @@ namespace SelraTix.Toolbox.ViewModels
 						}
 						finally
 						{
-							System.Windows.Application.Current?.Dispatcher?
-								.BeginInvoke(new Action(() => ProgressCurrent = ProgressCurrent + 1));
+							_uiDispatcher
+								.EnqueueAsync(new Action(() => ProgressCurrent = ProgressCurrent + 1));
 						}
 					}
 				}
@@ -505,9 +493,9 @@ namespace SelraTix.Toolbox.ViewModels
 		/// Entries without a DisplayName are skipped. A failure on one entry is logged, and only
 		/// that entry is left out.
 		/// </summary>
-		private List<DispatcherOperation> ReadWin32Apps(RegistryKey root, string subKey, RegistryView? registryView, CancellationToken cancel)
+		private List<Task> ReadWin32Apps(RegistryKey root, string subKey, RegistryView? registryView, CancellationToken cancel)
 		{
-			var dispatcherOperations = new List<DispatcherOperation>();
+			var dispatcherOperations = new List<Task>();
 			using (var uninstallKey = RegistryKeyHelpers.OpenSubKeySafe(root, subKey))
 			{
 				if (uninstallKey == null)
@@ -590,9 +578,9 @@ namespace SelraTix.Toolbox.ViewModels
 		#endregion
 
 		#region Read MSIX App data
-		private List<DispatcherOperation> ReadMsixApps(CancellationToken cancel)
+		private List<Task> ReadMsixApps(CancellationToken cancel)
 		{
-			var dispatcherOperations = new List<DispatcherOperation>();
+			var dispatcherOperations = new List<Task>();
 
 			IEnumerable<Windows.ApplicationModel.Package> packages;
 			IEnumerable<Windows.ApplicationModel.Package> resourcePackages;
@@ -715,12 +703,12 @@ namespace SelraTix.Toolbox.ViewModels
 		/// <summary>
 		/// Adds run on the dispatcher thread because _apps is bound to the UI. An entry counts as
 		/// unchanged only when the baseline has the same id and that entry's state is still
-		/// Unknown. A new id, or one previously flagged, is marked Added.
+		/// Normal. A new id, or one previously flagged, is marked Added.
 		/// </summary>
-		private DispatcherOperation AddInstalledApp(InstalledApp installedApp)
+		private Task AddInstalledApp(InstalledApp installedApp)
 		{
-			return System.Windows.Application.Current?.Dispatcher?
-				.BeginInvoke(new Action(() =>
+			return _uiDispatcher
+				.EnqueueAsync(new Action(() =>
 				{
 					lock (_apps)
 					{
@@ -728,7 +716,7 @@ namespace SelraTix.Toolbox.ViewModels
 						if (_preReadApps.IsNotEmpty())
 						{
 							if (!_preReadApps.TryGetValue(appId, out InstalledApp app) || 
-								app.State != InstalledApp.InstalledAppState.Unknown ||
+								app.State != InstalledApp.InstalledAppState.Normal ||
 								app == null)
 							{
 								installedApp.State = InstalledApp.InstalledAppState.Added;
@@ -1518,18 +1506,18 @@ namespace SelraTix.Toolbox.ViewModels
 		/// </summary>
 		private void ReadAppLibrary(InstalledApp app)
 		{
-			app.AppLibrary = new ObservableCollection<AppLibraryKnowledgeArticle>();
+			app.AppLibrary = new ObservableCollection<InstalledAppLibraryKnowledgeArticle>();
 			_appLibrarySearchService.AppLibrary
 				.ContinueWith((task) =>
 				{
 					var matchingLibraries = _appLibrarySearchService.GetMatchingArticles(app.Name).OrderByDescending((library) => library.Version, AlphanumericComparer.Default).ToList();
-					System.Windows.Application.Current?.Dispatcher?.BeginInvoke(new Action(() =>
+					_uiDispatcher.EnqueueAsync(new Action(() =>
 					{
 						if (matchingLibraries.Count > 0)
 						{
 							foreach (var matchingLibrary in matchingLibraries)
 							{
-								app.AppLibrary.Add(matchingLibrary);
+								app.AppLibrary.Add(new InstalledAppLibraryKnowledgeArticle(matchingLibrary));
 							}
 							app.AppLibraryState = InstalledApp.InstalledAppLibraryState.Match;
 						}

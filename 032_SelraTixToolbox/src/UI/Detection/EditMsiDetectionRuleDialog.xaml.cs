@@ -1,4 +1,3 @@
-using SelraTix.Toolbox.Data.Detection;
 using Microsoft.UI.Xaml.Controls;
 
 namespace SelraTix.Toolbox.UI.Detection

@@ -93,6 +93,16 @@ internal partial class InstalledApp : ObservableObject, INavigableViewModel
     /// </summary>
     [ObservableProperty]
     public partial InstalledAppState State { get; set; }
+    /// <summary>
+    /// Initialized (0) until the app library search has answered for this app.
+    /// </summary>
+    [ObservableProperty]
+    public partial InstalledAppLibraryState AppLibraryState { get; set; }
+    /// <summary>
+    /// The app library's knowledge articles matching the app, highest version first.
+    /// </summary>
+    [ObservableProperty]
+    public partial System.Collections.ObjectModel.ObservableCollection<InstalledAppLibraryKnowledgeArticle> AppLibrary { get; set; }
     #endregion
 
     #region Enums
@@ -161,6 +171,13 @@ internal partial class InstalledApp : ObservableObject, INavigableViewModel
         SubjectCertificateRevoked = 10,
         [Description("Invalid - a certification chain processed correctly but terminated in a root certificate that is not trusted by the trust provider")]
         UntrustedRoot = 11,
+    }
+
+    internal enum InstalledAppLibraryState
+    {
+        Initialized = 0,
+        Match = 1,
+        NoMatch = 2,
     }
 
     internal enum InstalledAppState

@@ -1,5 +1,3 @@
-using SelraTix.Intune.Models.Utilities;
-using SelraTix.Toolbox.ViewModels.Intune;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 

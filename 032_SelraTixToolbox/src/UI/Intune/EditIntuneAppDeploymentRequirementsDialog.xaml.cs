@@ -1,4 +1,3 @@
-using SelraTix.WinUI.Commons.Controls.Validation.Rules;
 using System.Linq;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Commons.Utilities;
-using SelraTix.Intune.Authentication;
 using SelraTix.Logging;
 using SelraTix.Toolbox;
-using SelraTix.Toolbox.Utility;
 using Microsoft.Identity.Client;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Input;
 using SelraTix.Commons.Utilities;
 using SelraTix.Logging;
 using SelraTix.Toolbox;
-using SelraTix.Toolbox.Utility;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;

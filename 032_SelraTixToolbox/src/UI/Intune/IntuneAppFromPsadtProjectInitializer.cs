@@ -65,7 +65,7 @@ internal class IntuneAppFromPsadtProjectInitializer : IIntuneAppInitializer
         }
 
         // Every major version other than v3 gets the v4 command lines.
-        if (project.MajorVersion == AdtVersion.AdtV3)
+        if (project.MajorVersion == AdtVersion.V3)
         {
             app.Deployment.CommandLines.InstallationCommandLine =
                 _intunePackageTemplateSettings.PSADTv3InstallCommand;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using SelraTix.Commons;
 using SelraTix.Intune.Config;
-using SelraTix.Toolbox.Commons.Controls.Table;
 using SelraTix.WinUI.Commons.Dialogs;
 using Microsoft.Graph.Beta.Models;
 using System;

@@ -1,4 +1,3 @@
-using SelraTix.Toolbox.Commons.Controls.Table;
 using SelraTix.WinUI.Commons.Dialogs;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Data;

@@ -1,12 +1,8 @@
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.WinUI.Controls;
-using CommunityToolkit.WinUI.Extensions;
 using SelraTix.WinUI.Commons;
 using SelraTix.WinUI.Commons.Controls;
 using SelraTix.WinUI.Commons.Helpers;
-using SelraTix.WinUI.Commons.Models;
-using SelraTix.WinUI.Commons.Services;
-using SelraTix.WinUI.Commons.ViewModels;
 using Microsoft.UI;
 using Microsoft.UI.Input;
 using Microsoft.UI.Windowing;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using SelraTix.Commons;
 using SelraTix.Intune;
 using SelraTix.Logging;
 using SelraTix.Toolbox.Helpers;

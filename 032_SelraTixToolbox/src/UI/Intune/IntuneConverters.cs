@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using static Database.Models.IntuneApp;
+using static SelraTix.Toolbox.UI.Intune.IntuneApp;
 
 namespace SelraTix.Toolbox.UI.Intune
 {

@@ -9,7 +9,6 @@ using SelraTix.Intune;
 using SelraTix.Logging;
 using SelraTix.Toolbox.Config;
 using SelraTix.Toolbox.UI.Intune;
-using SelraTix.Toolbox.UI.Logging;
 using SelraTix.Toolbox.UI.Tenants;
 using SelraTix.WinUI.Commons;
 using SelraTix.WinUI.Commons.Dialogs;

@@ -1,9 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using SelraTix.Commons.Interfaces;
-using SelraTix.Toolbox.IntuneTab;
-using SelraTix.Toolbox.Services;
 using SelraTix.WinUI.Commons.Navigation;
-using SelraTix.WinUI.Commons.Services;
 
 namespace SelraTix.Toolbox.UI.Intune
 {

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using SelraTix.Toolbox.IntuneTab;
 using Microsoft.Graph.Beta.Models;
 
 namespace SelraTix.Toolbox.UI.Intune

@@ -215,8 +215,8 @@ public partial class MainMenuPage : Page
             { typeof(SelraTix.Toolbox.UI.Intune.IntuneApps), typeof(SelraTix.Toolbox.UI.Intune.IntuneAppsPage) },
             { typeof(SelraTix.Toolbox.UI.Intune.IntuneApp), typeof(SelraTix.Toolbox.UI.Intune.IntuneAppPage) },
             { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCPageViewModel), typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCPage) },
-            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCCompany), typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCCompanyPage) },
-            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCApp), typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCAppPage) },
+            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCCompany), typeof(SelraTix.Toolbox.UI.VELVEREN.VELVERENCompanyPage) },
+            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCApp), typeof(SelraTix.Toolbox.UI.VELVEREN.VELVERENAppPage) },
             { typeof(IntuneWinFileConverterPageViewModel), typeof(IntuneWinFileConverterPage) },
             { typeof(WimFileConverterPageViewModel), typeof(WimFileConverterPage) },
             { typeof(SettingsPageViewModel), typeof(SettingsPage) }

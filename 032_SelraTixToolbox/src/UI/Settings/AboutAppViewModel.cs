@@ -5,7 +5,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using SelraTix.Licensing;
-using SelraTix.Toolbox.UI.Licensing;
 using SelraTix.WinUI.Commons.Dialogs;
 
 namespace SelraTix.Toolbox.UI.Settings
@@ -50,11 +49,11 @@ namespace SelraTix.Toolbox.UI.Settings
         {
             switch (licenseEdition)
             {
-                case LicenseEdition.Trial:
+                case SelraTix.Licensing.LicenseEdition.Trial:
                     return "Trial";
-                case LicenseEdition.Pro:
+                case SelraTix.Licensing.LicenseEdition.Pro:
                     return "Professional";
-                case LicenseEdition.SP:
+                case SelraTix.Licensing.LicenseEdition.SP:
                     return "Service Provider";
                 // Any edition without its own case, including future ones, is shown as
                 // "Community".
@@ -67,15 +66,15 @@ namespace SelraTix.Toolbox.UI.Settings
         {
             // Edition is checked before Type, so a trial always reads "Trial | Per-user" whatever
             // its Type is.
-            if (license.Edition == LicenseEdition.Trial)
+            if (license.Edition == SelraTix.Licensing.LicenseEdition.Trial)
             {
                 return "Trial | Per-user";
             }
-            else if (license.Type == LicenseType.Perpetual)
+            else if (license.LicenseType == SelraTix.Licensing.LicenseType.Perpetual)
             {
                 return "Perpetual | Per-user";
             }
-            else if (license.Type == LicenseType.Subscription)
+            else if (license.LicenseType == SelraTix.Licensing.LicenseType.Subscription)
             {
                 return "Subscription | Per-user";
             }

@@ -5,9 +5,9 @@ namespace SelraTix.Toolbox.UI.VELVEREN
     public partial class EditPMPCAppDetectionDialog : UserControl
     {
         /// <summary>
-        /// Returns null when DataContext is unset or not a PMPCAppDetection.
+        /// Returns null when DataContext is unset or not a VELVERENAppDetection.
         /// </summary>
-        internal PMPCAppDetection ViewModel => DataContext as PMPCAppDetection;
+        internal VELVERENAppDetection ViewModel => DataContext as VELVERENAppDetection;
 
         public EditPMPCAppDetectionDialog()
         {

@@ -53,7 +53,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
 
         [ObservableProperty]
         [Valid]
-        private PMPCAppDetection _detection;
+        private VELVERENAppDetection _detection;
 
         [ObservableProperty]
         [Valid]
@@ -190,7 +190,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             _company = company;
             _generalInfo = new PMPCAppGeneralInfo(company.Tenant.DialogManager);
             _deployment = new PMPCAppDeployment(company.Tenant.DialogManager);
-            _detection = new PMPCAppDetection(company.Tenant.DialogManager);
+            _detection = new VELVERENAppDetection(company.Tenant.DialogManager);
             _additionalInformation = new PMPCAppAdditionalInformation(company.Tenant.DialogManager);
             _progress = new PMPCUploadProgress(company.Tenant.UIDispatcher);
             _generalInformationExpanded = true;
@@ -277,6 +277,27 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             }
         }
 
+        /// <summary>
+        /// Prepares a local package (a new app or a new version): the matching initializer reads
+        /// it, the folder's size and file count are shown (the whole folder is uploaded) and the
+        /// sections are validated; from then on State follows the validation. Throws when the
+        /// package cannot be read, so the caller can drop the entry.
+        /// </summary>
+        internal async Task InitializeNew()
+        {
+            State = PMPCAppState.Initializing;
+            await GetInitializer(this).InitAsync(this);
+
+            DirectoryPath = Path.GetDirectoryName(FullPath);
+            var (fileSize, fileCount) = await Task.Run(GetDirectorySizeAndFileCount);
+            TotalSizeString = FileSystemHelpers.FormatFileSize(fileSize);
+            FileCountString = $"| {fileCount:N0} files";
+
+            Validate();
+            ErrorsChanged += PMPCApp_ErrorsChanged;
+            CalculateStateBasedOnValidation();
+        }
+
         private static IPMPCAppInitializer GetInitializer(PMPCApp app)
         {
             // Order matters. A known Id wins over any local path, and a new version needs both a
@@ -306,7 +327,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             string extension = Path.GetExtension(app.FullPath);
             if (".msi".Equals(extension, StringComparison.OrdinalIgnoreCase))
             {
-                return new PMPCAppFromMsiInitializer();
+                return new VELVERENAppFromMsiInitializer();
             }
 
             if (".mst".Equals(extension, StringComparison.OrdinalIgnoreCase))
@@ -316,7 +337,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
 
             if (".exe".Equals(extension, StringComparison.OrdinalIgnoreCase))
             {
-                return new PMPCAppFromExeInitializer();
+                return new VELVERENAppFromExeInitializer();
             }
 
             // Extensions are compared case-insensitively, and unknown ones are uploaded as they

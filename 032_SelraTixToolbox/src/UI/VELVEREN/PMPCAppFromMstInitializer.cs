@@ -12,7 +12,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN;
 /// Opens the MSI that sits beside the given MST and applies the transform; the MSI must be the only
 /// one in the MST's folder because the whole folder is uploaded.
 /// </summary>
-internal class PMPCAppFromMstInitializer(IDialogManager dialogManager) : PMPCAppFromMsiDatabaseInitializer
+internal class PMPCAppFromMstInitializer(IDialogManager dialogManager) : VELVERENAppFromMsiDatabaseInitializer
 {
     protected override async Task<MsiDatabase> OpenDatabaseAsync(string mstPath)
     {
@@ -23,7 +23,7 @@ internal class PMPCAppFromMstInitializer(IDialogManager dialogManager) : PMPCApp
             // Take(2) stops enumerating after a second match, so zero or one MSI passes and any
             // more aborts.
             if (files.Take(2).Count() <= 1) return files;
-            throw new PMPCAppInitializationCancelledException("Multiple MSI files were detected in the folder. Please ensure that there is only one MSI file in the folder. Please note that all files in the same folder will be uploaded to Patch My PC.");
+            throw new VELVERENAppInitializationCancelledException("Multiple MSI files were detected in the folder. Please ensure that there is only one MSI file in the folder. Please note that all files in the same folder will be uploaded to Patch My PC.");
         });
 
         string msiPath;
@@ -38,7 +38,7 @@ internal class PMPCAppFromMstInitializer(IDialogManager dialogManager) : PMPCApp
             var file = await dialogManager.PickFile(".msi");
             if (file is null || file.Path.IsEmpty())
             {
-                throw new PMPCAppInitializationCancelledException();
+                throw new VELVERENAppInitializationCancelledException();
             }
 
             msiPath = file.Path;
@@ -46,7 +46,7 @@ internal class PMPCAppFromMstInitializer(IDialogManager dialogManager) : PMPCApp
             // folder.
             if (Path.GetDirectoryName(mstPath) != Path.GetDirectoryName(msiPath))
             {
-                throw new PMPCAppInitializationCancelledException("MSI and MST file must be in the same folder.");
+                throw new VELVERENAppInitializationCancelledException("MSI and MST file must be in the same folder.");
             }
         }
 

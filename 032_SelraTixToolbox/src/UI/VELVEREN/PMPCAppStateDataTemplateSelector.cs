@@ -1,6 +1,5 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using PMPCApp = pmpc.appcatbroker.PackagerProject.PMPCApp;
 
 namespace SelraTix.Toolbox.UI.VELVEREN;
 

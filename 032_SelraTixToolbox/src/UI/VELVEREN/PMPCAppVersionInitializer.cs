@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using pmpc.appcatbroker.PackagerProject;
 
 namespace SelraTix.Toolbox.UI.VELVEREN;
 

@@ -398,7 +398,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
 
         private async Task ProcessInitializeNewExceptions(Exception ex)
         {
-            if (ex is not PMPCAppInitializationCancelledException)
+            if (ex is not VELVERENAppInitializationCancelledException)
             {
                 Logger.Error("Failed to prepare selected package for Patch My PC upload review.", ex);
             }
@@ -406,7 +406,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             // A cancellation message is shown as is; any other failure shows a generic message.
             var msg = ex switch
             {
-                PMPCAppInitializationCancelledException => ex.Message,
+                VELVERENAppInitializationCancelledException => ex.Message,
                 _ => "Unable to initialize application details.",
             };
 
@@ -418,7 +418,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
         {
             // Apps is ordered newest first by LastModified; an app without a date goes to the top.
             // With dates 10, 8, 5, an app dated 7 goes to index 2.
-            if (app.LastModified is not DateTime lastModified)
+            if (app.LastModified is not DateTimeOffset lastModified)
             {
                 return 0;
             }
@@ -427,7 +427,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             {
                 var a = Apps[i];
                 // Entries without a date are passed over.
-                if (a.LastModified is DateTime lm && lastModified >= lm)
+                if (a.LastModified is DateTimeOffset lm && lastModified >= lm)
                 {
                     return i;
                 }

@@ -3,13 +3,13 @@
   using System.Text.RegularExpressions;
   using SelraTix.Commons;
   using SelraTix.Toolbox.Helpers;
-  using velveren.appcatbroker.client;
+  using pmpc.appcatbroker.client;
   namespace SelraTix.Toolbox.UI.VELVEREN;
   
   // ReSharper disable once SuggestVarOrType_Elsewhere
   internal partial class VELVERENAppFromExeInitializer : IPMPCAppInitializer
   {
-      public async Task InitAsync(VELVERENApp app)
+      public async Task InitAsync(PMPCApp app)
       {
           var filePath = app.FullPath;
           var fileVersionInfo = await Task.Run(() => FileVersionInfo.GetVersionInfo(filePath));

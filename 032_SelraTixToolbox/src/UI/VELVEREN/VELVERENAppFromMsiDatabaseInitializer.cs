@@ -2,7 +2,7 @@
   using SelraTix.Commons;
   using SelraTix.Database;
   using SelraTix.Database.Services;
-  using velveren.appcatbroker.client;
+  using pmpc.appcatbroker.client;
   
   namespace SelraTix.Toolbox.UI.VELVEREN;
   
@@ -15,7 +15,7 @@
       
       protected abstract Task<MsiDatabase> OpenDatabaseAsync(string path);
       
-      public async Task InitAsync(VELVERENApp app)
+      public async Task InitAsync(PMPCApp app)
       {
           // The database is closed in the finally block even when reading its properties throws.
           var database = await OpenDatabaseAsync(app.FullPath);
@@ -29,7 +29,7 @@
           }
       }
       
-      private static async Task<VELVERENApp> SetAppInfo(VELVERENApp app, MsiDatabase database)
+      private static async Task<PMPCApp> SetAppInfo(PMPCApp app, MsiDatabase database)
       {
           var propertyTable = database.FindTable("Property");
           // A missing Property table leaves the name null. A missing or duplicate row yields null
@@ -294,7 +294,7 @@
           };
       }
       
-      private static async Task SetLogo(VELVERENApp app, MsiDatabase database, MsiDataTable propertyTable)
+      private static async Task SetLogo(PMPCApp app, MsiDatabase database, MsiDataTable propertyTable)
       {
           var iconName = propertyTable.FindRows().Where("Property", "ARPPRODUCTICON").GetSingleResult()?["Value"].ValueAsString();
           // Without an ARPPRODUCTICON property there is no logo to extract, so the caller's logo

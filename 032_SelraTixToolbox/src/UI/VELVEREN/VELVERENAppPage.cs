@@ -3,7 +3,7 @@ namespace SelraTix.Toolbox.UI.VELVEREN
     public sealed partial class VELVERENAppPage : global::Microsoft.UI.Xaml.Controls.Page
     {
         /// <summary>
-        /// Code-behind for the app detail page; all state lives in the VELVERENApp passed as the
+        /// Code-behind for the app detail page; all state lives in the PMPCApp passed as the
         /// navigation parameter.
         /// </summary>
         public VELVERENAppPage()
@@ -11,12 +11,12 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             InitializeComponent();
         }
 
-        internal VELVERENApp ViewModel { get; private set; }
+        internal PMPCApp ViewModel { get; private set; }
         protected override void OnNavigatedTo(global::Microsoft.UI.Xaml.Navigation.NavigationEventArgs e)
         {
             // A parameter of another type leaves ViewModel null, so the x:Bind paths resolve
             // nothing.
-            ViewModel = e.Parameter as VELVERENApp;
+            ViewModel = e.Parameter as PMPCApp;
             // x:Bind is compiled and not driven by DataContext, so bindings must be refreshed by
             // hand after ViewModel is replaced.
             Bindings.Update();

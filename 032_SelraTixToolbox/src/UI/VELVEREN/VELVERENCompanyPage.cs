@@ -9,13 +9,13 @@ namespace SelraTix.Toolbox.UI.VELVEREN
             this.InitializeComponent();
         }
 
-        internal VELVERENCompany ViewModel { get; private set; }
+        internal PMPCCompany ViewModel { get; private set; }
 
         protected override void OnNavigatedTo(global::Microsoft.UI.Xaml.Navigation.NavigationEventArgs e)
         {
-            // A parameter that is not a VELVERENCompany leaves ViewModel null, and the shortcut
+            // A parameter that is not a PMPCCompany leaves ViewModel null, and the shortcut
             // handlers then throw.
-            ViewModel = e.Parameter as VELVERENCompany;
+            ViewModel = e.Parameter as PMPCCompany;
             Bindings.Update();
         }
 

@@ -37,6 +37,7 @@ namespace SelraTix.Toolbox.UI.WIM
         internal enum WimExtractItemState
         {
             Opening,
+            Opened,
             Extracting,
             Extracted,
             Error

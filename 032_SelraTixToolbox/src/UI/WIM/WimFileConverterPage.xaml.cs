@@ -11,8 +11,8 @@ namespace SelraTix.Toolbox.UI.WIM
         public WimFileConverterPage()
         {
             this.InitializeComponent();
-            this.WimConvert = SelraTix.Toolbox.ViewModelLocator.WimFileConverterPage.WimConvert;
-            this.WimExtract = SelraTix.Toolbox.ViewModelLocator.WimFileConverterPage.WimExtract;
+            this.WimConvert = SelraTix.Toolbox.UI.ViewModelLocator.WimFileConverterPage.WimConvert;
+            this.WimExtract = SelraTix.Toolbox.UI.ViewModelLocator.WimFileConverterPage.WimExtract;
         }
 
         /// <summary>
