@@ -111,7 +111,7 @@ namespace SelraTix.Msix.Builder
 					var imageTargetFile = Path.Combine(MsixFormatHelpers.AssetsDir, assetFilePath);
 					context.PackageWriter?.AddFile(imageStream, imageTargetFile);
 					context.FilesInPackage.Add(imageTargetFile);
-					context.PackageWriter?.IndexResource(assetFilePath);
+					context.PackageWriter?.IndexResource(imageTargetFile);
 				}
 
 				// Returns the unqualified path even when only qualified variants were written; the

@@ -20,7 +20,7 @@ namespace SelraTix.Msix.Builder
         /// IncludeOriginal is only settable through this overload. The other constructor leaves it
         /// false.
         /// </summary>
-        public MsixImageConfig(int widht, int height, ImageFormat imageFormat, bool includeOriginal, IEnumerable<string> qualifiers)
+        public MsixImageConfig(int widht, int height, ImageFormat imageFormat, IEnumerable<string> qualifiers, bool includeOriginal)
         {
             Width = widht;
             Height = height;

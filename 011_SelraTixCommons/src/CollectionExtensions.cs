@@ -68,15 +68,6 @@ public static class CollectionExtensions
     }
 
     /// <summary>
-    /// Wraps rather than copies, so later changes to the source dictionary show through; null gives
-    /// an empty one.
-    /// </summary>
-    public static IReadOnlyDictionary<TK, TV> AsReadOnly<TK, TV>(this IDictionary<TK, TV> source)
-    {
-        return new ReadOnlyDictionary<TK, TV>(source ?? new Dictionary<TK, TV>());
-    }
-
-    /// <summary>
     /// Stops at the first item of toMatch found in source; an empty toMatch always gives false.
     /// </summary>
     public static bool ContainsAtLeastOne<T>(this IEnumerable<T> source, IEnumerable<T> toMatch)

@@ -18,6 +18,10 @@ namespace SelraTix.Package
         [ValidTimestampServer]
         public string? TimestampServer { get; set; }
 
+        [PropertyMetadata("Regular expressions matched against the target paths of the package's files; " +
+            "matching files are not signed.")]
+        public List<string>? Exclusions { get; set; }
+
         [JsonIgnore]
         [PropertyMetadata(Ignore = true)]
         public string? Subject { get; set; }

@@ -8,7 +8,6 @@ namespace IWshRuntimeLibrary
     [ComImport]
     [DefaultMember("FullName")]
     [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
-    [TypeIdentifier]
     public interface IWshShortcut
     {
         [DispId(0)]

@@ -1,6 +1,7 @@
 using SelraTix.Commons;
+using SelraTix.Package;
 
-namespace SelraTix.Package.Builder
+namespace SelraTix.Signature.Builder
 {
     /// <summary>
     /// Both methods return without doing anything when the package has no digital signature

@@ -6,15 +6,16 @@ using System.Text.RegularExpressions;
 using SelraTix.Commons;
 using SelraTix.Package;
 using SelraTix.Tpw.SignTool;
+using SelraTix.WinTrust;
 using System.Security.Cryptography;
 
-namespace SelraTix.Package.Builder
+namespace SelraTix.Signature.Builder
 {
     /// <summary>
     /// Signs the built package and the unsigned files it contains, using either a store certificate
     /// found by thumbprint or a generated self-signed test certificate.
     /// </summary>
-    internal class DigitalSignatureBuilder : IDigitalSignatureBuilder
+    public class DigitalSignatureBuilder : IDigitalSignatureBuilder
     {
         public void SignPackage(BasePackage package, ProgressCallback progressCallback)
         {
@@ -29,6 +30,22 @@ namespace SelraTix.Package.Builder
 
             System.Action<string> signingAction = ResolveSigningAction(package);
             signingAction(signable); // Sign the package here...
+        }
+
+        /// <summary>
+        /// Signs one file with the package's signature; subjectName is given to the signature as
+        /// the description of the signed file.
+        /// </summary>
+        public void SignFile(BasePackage package, string filePath, ProgressCallback progressCallback, string subjectName)
+        {
+            if (package.DigitalSignature == null)
+            {
+                return;
+            }
+
+            progressCallback.SetMessage("Signing \"" + Path.GetFullPath(filePath) + "\".");
+            System.Action<string> signingAction = ResolveSigningAction(package, subjectName);
+            signingAction(filePath);
         }
 
         public void SignFiles(BasePackage package, ProgressCallback progressCallback)
@@ -74,7 +91,7 @@ namespace SelraTix.Package.Builder
         {
             try
             {
-                return WinTrust.VerifyEmbeddedSignature(file);
+                return WinTrustVerifier.IsTrusted(file);
             }
             catch
             {
@@ -82,20 +99,21 @@ namespace SelraTix.Package.Builder
             }
         }
 
-        private Action<string> ResolveSigningAction(BasePackage package)
+        private Action<string> ResolveSigningAction(BasePackage package, string description = null)
         {
-            // A thumbprint takes precedence over test certificate generation when both are set.
-            if (package.DigitalSignature.Thumbprint.IsNotEmpty())
+            // The signature's type picks the certificate: a store certificate for a thumbprint
+            // signature, a generated one for a test certificate signature.
+            if (package.DigitalSignature is ThumbprintSignature thumbprintSignature && thumbprintSignature.Thumbprint.IsNotEmpty())
             {
                 return signable =>
                 {
                     // The certificate is looked up again on every signing call and supplies its
                     // hash algorithm and store location.
-                    System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = CertificateHelpers.FindCertificateByThumbprint(package.DigitalSignature.Thumbprint, out _, out System.Security.Cryptography.X509Certificates.StoreLocation location);
-                    SignToolWrapper.Sign(signable, certificate.GetHashingAlgorithmName(), package.DigitalSignature.Thumbprint, package.DigitalSignature.TimestampServer, location);
+                    System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = CertificateHelpers.FindCertificateByThumbprint(thumbprintSignature.Thumbprint, out _, out System.Security.Cryptography.X509Certificates.StoreLocation location);
+                    SignToolWrapper.Sign(signable, certificate.GetHashingAlgorithmName(), thumbprintSignature.Thumbprint, package.DigitalSignature.TimestampServer, location, description);
                 };
             }
-            else if (package.DigitalSignature.GenerateTestCertificate)
+            else if (package.DigitalSignature is TestCertificateSignature)
             {
                 string certPath = Path.Combine(package.OutputDirectory, "Self-signed certificate (for testing only).pfx");
                 // An existing certificate file is reused, so its publisher name and 30-day
@@ -112,7 +130,7 @@ namespace SelraTix.Package.Builder
                 return signable =>
                 {
                     using System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = CertificateHelpers.ReadCertificate(certPath);
-                    SignToolWrapper.Sign(signable, certificate.GetHashingAlgorithmName(), certPath, timestampServer: package.DigitalSignature.TimestampServer);
+                    SignToolWrapper.Sign(signable, certificate.GetHashingAlgorithmName(), certPath, timestampServer: package.DigitalSignature.TimestampServer, description: description);
                 };
             }
 
