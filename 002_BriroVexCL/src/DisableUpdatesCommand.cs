@@ -6,11 +6,11 @@ namespace BriroVexCL
 {
     public class DisableUpdatesCommand : CLCommand
     {
-        public override string[] Commands
+        public override string CommandName
         {
             get
             {
-                return new string[] { "disableUpdates" };
+                return "disableUpdates";
             }
         }
 

@@ -14,7 +14,7 @@ namespace BriroVexCL
     {
         private static readonly CommandLineArg PathParam = new CommandLineArg("-Path");
 
-        public override string[] Commands { get; } = new string[] { "PSADTtoIntunewin" };
+        public override string CommandName { get; } = "PSADTtoIntunewin";
 
         public static void DownloadFile(string url, string filePath)
         {

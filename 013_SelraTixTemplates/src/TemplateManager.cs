@@ -1,6 +1,4 @@
 using SelraTix.Commons;
-using SelraTix.Database.Commons;
-using SelraTix.Database.Database;
 using SelraTix.Logging;
 using System;
 using System.Collections.Generic;
@@ -50,7 +48,7 @@ namespace SelraTix.Templates
         /// user's copy win. Example: shared "A", user "A" yields only the user's "A".
         /// </summary>
         public IReadOnlyCollection<TemplatePowerShellProperty> PowerShellProperties =>
-            _commonAppDataPshProperties.Elements.Concat(_userPathPshProperties.Elements)
+            _commonAppDataPshProperties.PowerShellProperties.Concat(_userPathPshProperties.PowerShellProperties)
                 .GroupBy(psh => psh.Name)
                 .Select(group => group.Last())
                 .AsReadOnly();
@@ -70,7 +68,7 @@ namespace SelraTix.Templates
             foreach (var property in properties)
             {
                 var existingProperty =
-                    template.Properties?.Elements?.FirstOrDefault(x => x.Name.Equals(property.Name));
+                    template.Properties?.Properties?.FirstOrDefault(x => x.Name.Equals(property.Name));
                 if (existingProperty != null)
                 {
                     existingProperty.Value = property.Value;
@@ -82,10 +80,10 @@ namespace SelraTix.Templates
                     if (template.Properties == null)
                     {
                         template.Properties = new TemplateProperties();
-                        template.Properties.Elements = new List<TemplateProperty>();
+                        template.Properties.Properties = new List<TemplateProperty>();
                     }
 
-                    template.Properties.Elements.Add(property);
+                    template.Properties.Properties.Add(property);
                 }
             }
 
@@ -107,7 +105,7 @@ namespace SelraTix.Templates
             foreach (var registry in registries)
             {
                 var existingRegistry =
-                    template.Registries?.Elements?.FirstOrDefault(x => x.Registry.Equals(registry.Registry));
+                    template.Registries?.Registries?.FirstOrDefault(x => x.Registry.Equals(registry.Registry));
                 if (existingRegistry != null)
                 {
                     existingRegistry.Root = registry.Root;
@@ -122,10 +120,10 @@ namespace SelraTix.Templates
                     if (template.Registries == null)
                     {
                         template.Registries = new TemplateRegistries();
-                        template.Registries.Elements = new List<TemplateRegistry>();
+                        template.Registries.Registries = new List<TemplateRegistry>();
                     }
 
-                    template.Registries.Elements.Add(registry);
+                    template.Registries.Registries.Add(registry);
                 }
             }
 
@@ -147,7 +145,7 @@ namespace SelraTix.Templates
             foreach (var action in actions)
             {
                 var existingAction =
-                    template.CustomActions?.Elements?.FirstOrDefault(x => x.Action.Equals(action.Action));
+                    template.CustomActions?.CustomActions?.FirstOrDefault(x => x.Action.Equals(action.Action));
                 if (existingAction != null)
                 {
                     existingAction.Type = action.Type;
@@ -162,10 +160,10 @@ namespace SelraTix.Templates
                     if (template.CustomActions == null)
                     {
                         template.CustomActions = new TemplateCustomActions();
-                        template.CustomActions.Elements = new List<TemplateCustomAction>();
+                        template.CustomActions.CustomActions = new List<TemplateCustomAction>();
                     }
 
-                    template.CustomActions.Elements.Add(action);
+                    template.CustomActions.CustomActions.Add(action);
                 }
             }
 
@@ -259,21 +257,21 @@ namespace SelraTix.Templates
 
         public void RemovePropertyFromTemplate(TemplateProperty property, Template template)
         {
-            // Throws if the template has no Properties, since Elements is used without a null
+            // Throws if the template has no Properties, since the list is used without a null
             // check.
-            RemoveAndSerializeWithRecovery(template.Properties.Elements, property,
+            RemoveAndSerializeWithRecovery(template.Properties.Properties, property,
                 () => { SerializeProperties(template); });
         }
 
         public void RemoveRegistryFromTemplate(TemplateRegistry registry, Template template)
         {
-            RemoveAndSerializeWithRecovery(template.Registries.Elements, registry,
+            RemoveAndSerializeWithRecovery(template.Registries.Registries, registry,
                 () => { SerializeRegistries(template); });
         }
 
         public void RemoveCustomActionFromTemplate(TemplateCustomAction customAction, Template template)
         {
-            RemoveAndSerializeWithRecovery(template.CustomActions.Elements, customAction,
+            RemoveAndSerializeWithRecovery(template.CustomActions.CustomActions, customAction,
                 () => { SerializeCustomActions(template); });
         }
 
@@ -293,7 +291,7 @@ namespace SelraTix.Templates
             }
 
             // Additions always go to the user file, never to the shared one.
-            _userPathPshProperties.Elements.Add(property);
+            _userPathPshProperties.PowerShellProperties.Add(property);
             SerializePowerShellProperties(_userPathPshProperties, _userPath);
         }
 
@@ -301,9 +299,9 @@ namespace SelraTix.Templates
         {
             // The property is removed from both files; a name with copies in each needs both gone,
             // or the other copy would reappear in the merged view.
-            RemoveAndSerializeWithRecovery(_userPathPshProperties.Elements, property,
+            RemoveAndSerializeWithRecovery(_userPathPshProperties.PowerShellProperties, property,
                 () => { SerializePowerShellProperties(_userPathPshProperties, _userPath); });
-            RemoveAndSerializeWithRecovery(_commonAppDataPshProperties.Elements, property,
+            RemoveAndSerializeWithRecovery(_commonAppDataPshProperties.PowerShellProperties, property,
                 () => { SerializePowerShellProperties(_commonAppDataPshProperties, _commonAppDataPath); });
         }
 
@@ -491,16 +489,16 @@ namespace SelraTix.Templates
                 Logger.Error($"Failed to read Powershell properties from {path}", e);
             }
 
-            // A missing or unreadable file yields an empty list, so callers can add to Elements
+            // A missing or unreadable file yields an empty list, so callers can add to the list
             // without null checks.
             if (elements == null)
             {
                 elements = new TemplatePowerShellProperties();
             }
 
-            if (elements.Elements == null)
+            if (elements.PowerShellProperties == null)
             {
-                elements.Elements = new List<TemplatePowerShellProperty>();
+                elements.PowerShellProperties = new List<TemplatePowerShellProperty>();
             }
 
             return elements;

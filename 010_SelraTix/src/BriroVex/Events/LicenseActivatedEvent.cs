@@ -5,7 +5,7 @@ namespace BriroVex.Events
     /// <summary>
     /// Raised with an empty payload; subscribers learn only that activation happened.
     /// </summary>
-    class LicenseActivatedEvent : ApplicationEvent
+    public class LicenseActivatedEvent : ApplicationEvent
     {
         public LicenseActivatedEvent() : base(string.Empty)
         {

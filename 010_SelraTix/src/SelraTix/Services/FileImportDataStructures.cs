@@ -45,9 +45,9 @@ namespace SelraTix.Services {
             _errors = new List<FileImportError>();
 
             // adding only the system drive, as some drives which are not ready can fail while trying to get access 
-            // (network drives don't have to be available all the time)
+            // (network drives don't have to be available all the time); outside Windows the system drive is "/"
             var fixedDrives = DriveInfo.GetDrives().Where(driveInfo => driveInfo.DriveType == DriveType.Fixed)
-                .Where(driveInfo => Path.GetPathRoot(Environment.SystemDirectory) == driveInfo.Name && driveInfo.IsReady);
+                .Where(driveInfo => Path.GetPathRoot(OperatingSystem.IsWindows() ? Environment.SystemDirectory : "/") == driveInfo.Name && driveInfo.IsReady);
             foreach (var driveInfo in fixedDrives) {
                 var rootNode = new DirectoryNode(new PathReference(driveInfo.RootDirectory.FullName));
                 _roots.Add(rootNode);

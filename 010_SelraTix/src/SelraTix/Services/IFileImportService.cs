@@ -1,12 +1,9 @@
 using SelraTix.Commons;
 
-using SelraTix.Comparators;
 
 using SelraTix.Database;
 
-using SelraTix.Services.Errors;
 
-using SelraTix.Services.Msi;
 
 
 using System.Collections.Generic;

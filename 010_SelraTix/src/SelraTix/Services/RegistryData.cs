@@ -238,7 +238,7 @@ namespace SelraTix.Services {
         public object OriginalValue { get;  private set; }
     }
 
-    class RegistryImportService : IRegistryImportService {
+    public class RegistryImportService : IRegistryImportService {
         readonly IEnumerable<IRegistryImportProvider> registryImportProviders = new List<IRegistryImportProvider> {
             new CLSIDRegistryImportProvider(),
             new FileExtensionRegistryImportProvider(),

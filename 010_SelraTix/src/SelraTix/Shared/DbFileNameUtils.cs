@@ -113,7 +113,7 @@ namespace SelraTix.Shared {
         /// For a path without an extension that does not exist as a directory, returns the first
         /// file whose base name matches exactly, ignoring case, or null when none matches.
         /// </summary>
-        public static string ExpandAndHandlePathsWithoutExtensions(string filePath) {
+        public static string ExpandAndHandlePathsWithoutExtensions(this string filePath) {
             try {
                 if (filePath.IsEmpty()) {
                     return filePath;
