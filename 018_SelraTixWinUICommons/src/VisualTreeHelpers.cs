@@ -4,10 +4,26 @@ using Microsoft.UI.Xaml.Media;
 namespace SelraTix.WinUI.Commons;
 
 /// <summary>
-/// Searches of the WinUI visual tree below an element.
+/// Searches of the WinUI visual tree below and above an element.
 /// </summary>
 public static class VisualTreeHelpers
 {
+    /// <summary>
+    /// The nearest parent of type T in the visual tree; null when there is none.
+    /// </summary>
+    public static T? FindAncestor<T>(this DependencyObject element) where T : DependencyObject
+    {
+        for (var parent = VisualTreeHelper.GetParent(element); parent is not null; parent = VisualTreeHelper.GetParent(parent))
+        {
+            if (parent is T ancestor)
+            {
+                return ancestor;
+            }
+        }
+
+        return null;
+    }
+
     /// <summary>
     /// Depth-first and pre-order: the first descendant of type T that the predicate accepts (any T
     /// when there is no predicate), or null.

@@ -12,6 +12,11 @@ public class WindowProvider<[DynamicallyAccessedMembers(DynamicallyAccessedMembe
 {
     private T? _window;
 
+    /// <summary>
+    /// Whether the window has been created and not closed, without creating it.
+    /// </summary>
+    public bool IsProvided => _window is not null;
+
     public T Provide()
     {
         if (_window is null)

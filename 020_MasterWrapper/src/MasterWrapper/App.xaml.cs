@@ -360,7 +360,7 @@ namespace MasterWrapper
             }
             else
             {
-                licenseManager.ValidateFromFile(MpFilesAndDirectories.BaseLicenseFilePath);
+                licenseManager.ValidateFromFile(Ioc.Default.GetService<MwFilesAndDirectories>()!.BaseLicenseFilePath);
             }
 
             // Configure SignTool binary probing path

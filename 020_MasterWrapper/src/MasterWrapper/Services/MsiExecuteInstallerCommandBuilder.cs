@@ -105,9 +105,9 @@ internal class MsiExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
 		// Doubles each single quote, because the value is placed inside single quotes below;
 		// "O'Neil.msi" becomes 'O''Neil.msi'.
 		var quotedFilePathArg = filePathArg?.Replace("'", "''");
-		// Any version other than ADT4 gets the Execute-MSI form, which always uses -Path whatever
+		// Any version other than V4 gets the Execute-MSI form, which always uses -Path whatever
 		// argument name the caller passed.
-		if (version == AdtVersion.ADT4)
+		if (version == AdtVersion.V4)
 		{
 			string cmd = $"Start-ADTMsiProcess -Action '{action}' -{filePathArgName} '{quotedFilePathArg}'";
 			if (addArguments)

@@ -59,9 +59,9 @@ internal class MsixBundleExecuteInstallerCommandBuilder : IExecuteInstallerComma
 	private static string DoBuildInstallCommand(string filePathArg, AdtVersion version)
 	{
 		var filename = EscapeDoubleQuoted(Path.GetFileName(filePathArg));
-		if (version == AdtVersion.ADT4)
+		if (version == AdtVersion.V4)
 		{
-			// ADT4 reads the files folder from the session object, and other versions from
+			// V4 reads the files folder from the session object, and other versions from
 			// $DirFiles.
 			return "Add-AppxProvisionedPackage -Online -PackagePath \"$($adtSession.DirFiles)\\" + filename + "\" -SkipLicense";
 		}

@@ -59,7 +59,7 @@ internal class MsixExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuil
 	private static string DoBuildInstallCommand(string filePathArg, AdtVersion version)
 	{
 		var filename = EscapeDoubleQuoted(Path.GetFileName(filePathArg));
-		if (version == AdtVersion.ADT4)
+		if (version == AdtVersion.V4)
 		{
 			return "Add-AppxProvisionedPackage -Online -PackagePath \"$($adtSession.DirFiles)\\" + filename + "\" -SkipLicense";
 		}

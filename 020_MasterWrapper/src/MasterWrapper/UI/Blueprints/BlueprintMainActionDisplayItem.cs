@@ -24,15 +24,15 @@ namespace MasterWrapper.UI.Blueprints
             // an empty description.
             return mainAction.Kind switch
             {
-                MainAction_kind.EXE => CombineArguments(
+                MainAction_kind.Exe => CombineArguments(
                     mainAction.FilePath,
                     mainAction.Arguments),
 
-                MainAction_kind.MSI => CombineArguments(
+                MainAction_kind.Msi => CombineArguments(
                     mainAction.FileName,
                     mainAction.Arguments),
 
-                MainAction_kind.EXECUTESCRIPT => mainAction.Script,
+                MainAction_kind.Script => mainAction.Script,
 
                 _ => string.Empty
             };
@@ -57,11 +57,11 @@ namespace MasterWrapper.UI.Blueprints
         {
             return mainAction.Kind switch
             {
-                MainAction_kind.EXE => "EXE",
+                MainAction_kind.Exe => "EXE",
 
-                MainAction_kind.MSI => FormatMSIHeader(mainAction),
+                MainAction_kind.Msi => FormatMSIHeader(mainAction),
 
-                MainAction_kind.EXECUTESCRIPT => FormatScriptHeader(mainAction.Comment),
+                MainAction_kind.Script => FormatScriptHeader(mainAction.Comment),
 
                 _ => string.Empty
             };

@@ -87,7 +87,7 @@ internal partial class BlueprintsWindowViewModel : ObservableRecipient, IProject
     /// </summary>
     public void Process(ProjectActionProcessorArgs args)
     {
-        if (args.Action == ProjectAction.NewProject || args.Action == ProjectAction.Close)
+        if (args.Action == ProjectAction.Open || args.Action == ProjectAction.Close)
         {
             Loader?.Cancel();
             BlueprintLookup = null;

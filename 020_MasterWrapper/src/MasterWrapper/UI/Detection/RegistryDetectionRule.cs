@@ -160,7 +160,7 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         }
     }
 
-    public IAppDetectionRule ToPackageInfoDetectionRule()
+    public SelraTix.AppDeployToolkit.Detection.IAppDetectionRule ToPackageInfoDetectionRule()
     {
         return new AppDetectionRule
         {
@@ -221,11 +221,11 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         // "HKCU\Software\X".
         if (KeyPath != null && KeyPath.StartsWith("HKLM", StringComparison.OrdinalIgnoreCase))
         {
-            KeyPath = "HKCU" + KeyPath.AsSpan(4);
+            KeyPath = "HKCU" + KeyPath[4..];
         }
         else if (KeyPath != null && KeyPath.StartsWith("HKCU", StringComparison.OrdinalIgnoreCase))
         {
-            KeyPath = "HKLM" + KeyPath.AsSpan(4);
+            KeyPath = "HKLM" + KeyPath[4..];
         }
     }
 

@@ -13,6 +13,7 @@ using SelraTix.Package.Helpers;
 using SelraTix.Package.Serialization;
 using SelraTix.Signature;
 using SelraTix.WinUI.Commons.Controls;
+using RequiredAttribute = System.ComponentModel.DataAnnotations.RequiredAttribute;
 
 namespace MasterWrapper.UI.DigitalSignature
 {

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using SelraTix.AppDeployToolkit;
 using SelraTix.AppDeployToolkit.V41;
 using SelraTix.Blueprints.Api.Models;
@@ -7,6 +8,7 @@ using SelraTix.Commons;
 using SelraTix.WinUI.Commons.Dialogs;
 using MasterWrapper.UI.Messages;
 using Microsoft.UI.Xaml.Controls;
+using IAdtSessionVariables = SelraTix.AppDeployToolkit.V41.IAdtSessionVariables;
 
 namespace MasterWrapper.UI.Processes;
 

@@ -112,9 +112,9 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
     /// <inheritdoc/>
     public void Process(ProjectActionProcessorArgs args)
     {
-        // Only New and Close reset the window; other project actions leave the current list and
+        // Only Open and Close reset the window; other project actions leave the current list and
         // search untouched.
-        if (args.Action is ProjectAction.New or ProjectAction.Close)
+        if (args.Action is ProjectAction.Open or ProjectAction.Close)
         {
             // Clearing the list first runs ApplySearch through OnAllFunctionsChanged, so stale
             // results disappear before the new project is read.

@@ -1,5 +1,6 @@
 using SelraTix.Commons;
 using MasterWrapper.UI.Dialogs;
+using SelraTix.WinUI.Commons.Dialogs;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.Web.WebView2.Core;

@@ -82,7 +82,7 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
     private static List<string> GetAdditionalModules(AppDeployToolkitProject project)
     {
         List<string> result = [];
-        if (project.MajorVersion == AdtVersion.ADT3)
+        if (project.MajorVersion == AdtVersion.V3)
         {
             result.Add(Path.Combine(project.Path, "AppDeployToolkit", "AppDeployToolkitMain.ps1"));
             result.Add(Path.Combine(project.Path, "AppDeployToolkit", "AppDeployToolkitExtensions.ps1"));
@@ -141,13 +141,13 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
     {
         List<string> result = [];
 
-        if (project.MajorVersion == AdtVersion.ADT3)
+        if (project.MajorVersion == AdtVersion.V3)
         {
             result.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitExtensions.ps1"));
             result.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitHelp.ps1"));
             result.Add(Path.Combine(Workspace!, "AppDeployToolkit", "AppDeployToolkitMain.ps1"));
         }
-        else if (project.MajorVersion == AdtVersion.PSADT4)
+        else if (project.MajorVersion == AdtVersion.V4)
         {
             result.Add(Path.Combine(Workspace!, "PSAppDeployToolkit", "PSAppDeployToolkit.psm1"));
             result.Add(Path.Combine(Workspace!, "PSAppDeployToolkit.Extensions",

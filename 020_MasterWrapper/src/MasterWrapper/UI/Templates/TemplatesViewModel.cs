@@ -18,6 +18,7 @@ using MasterWrapper.UI.Settings;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.Windows.Storage.Pickers;
+using IAdtConfig = SelraTix.AppDeployToolkit.V4.IAdtConfig;
 
 namespace MasterWrapper.UI.Templates
 {

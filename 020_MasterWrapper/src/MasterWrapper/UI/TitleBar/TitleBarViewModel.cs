@@ -73,7 +73,7 @@ namespace MasterWrapper.UI.TitleBar
 
         public void Process(ProjectActionProcessorArgs args)
         {
-            if (args.Action == ProjectAction.New || args.Action == ProjectAction.ReadScript)
+            if (args.Action == ProjectAction.Open || args.Action == ProjectAction.ReadScript)
             {
                 IsProjectOpened = true;
                 ProjectName = CreateProjectName(args.Project);
@@ -253,7 +253,7 @@ namespace MasterWrapper.UI.TitleBar
                 // evaluation.
                 var latestToolkitVersion = _appDeployToolkitProjectManager.GetProject().Config.LatestVersion;
                 // Version 3 projects only get the notice; no upgrade is offered.
-                if (_appDeployToolkitProjectManager.GetProject().MajorVersion == AdtVersion.v3)
+                if (_appDeployToolkitProjectManager.GetProject().MajorVersion == AdtVersion.V3)
                 {
                     await _dialogManager.ShowDialogAsync(string.Empty, $"Project is using an outdated version of PSAppDeployToolkit. Latest toolkit version available in Master Wrapper is {latestToolkitVersion}, however current project version is using {PsadtVersion}.", null, "Ok");
                 }

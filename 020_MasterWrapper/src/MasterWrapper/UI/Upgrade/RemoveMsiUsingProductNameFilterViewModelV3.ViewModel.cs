@@ -2,7 +2,7 @@ using System.Collections.Immutable;
 using System.ComponentModel.DataAnnotations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SelraTix.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript;
+using static SelraTix.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript;
 using SelraTix.Commons;
 using SelraTix.WinUI.Commons.Validation;
 
@@ -82,7 +82,7 @@ internal partial class RemoveMsiUsingProductNameFilterViewModelV3 : ObservableVa
         DialogTitle = "Add filter";
         // Field assignment skips the change hooks, so the descriptions for the default "Contains"
         // are set explicitly below.
-        _property = RemoveMsiUsingProductNameFilterProperty.None;
+        _property = null;
         _matchType = RemoveMsiUsingProductNameFilterMatchType.Contains.ToString();
 
         MatchTypeDescription = MatchTypeDescriptionsList[MatchType];

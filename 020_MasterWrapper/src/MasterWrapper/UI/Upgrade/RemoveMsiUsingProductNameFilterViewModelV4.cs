@@ -5,7 +5,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SelraTix.AppDeployToolkit.V4.RemoveMsiUsingProductNameFilterScript;
+using static SelraTix.AppDeployToolkit.V4.RemoveMsiUsingProductNameFilterScript;
 using SelraTix.Commons;
 using SelraTix.WinUI.Commons.Validation;
 

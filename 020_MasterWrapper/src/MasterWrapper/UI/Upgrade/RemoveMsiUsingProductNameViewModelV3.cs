@@ -15,6 +15,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.DataTransfer;
+using IRemoveMsiUsingProductNameScript = SelraTix.AppDeployToolkit.V3.IRemoveMsiUsingProductNameScript;
 
 namespace MasterWrapper.UI.Upgrade
 {

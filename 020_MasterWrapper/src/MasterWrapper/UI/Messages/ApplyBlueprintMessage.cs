@@ -1,0 +1,16 @@
+using SelraTix.Blueprints.Api.Models;
+
+namespace MasterWrapper.UI.Messages;
+
+/// <summary>
+/// Sent when the user applies a blueprint; each page takes the part of the recipe it edits.
+/// </summary>
+internal class ApplyBlueprintMessage
+{
+    public ApplyBlueprintMessage(BlueprintLookup blueprint)
+    {
+        Blueprint = blueprint;
+    }
+
+    public BlueprintLookup Blueprint { get; }
+}

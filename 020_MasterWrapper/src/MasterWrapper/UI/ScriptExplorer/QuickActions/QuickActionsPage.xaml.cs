@@ -1,0 +1,21 @@
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Navigation;
+
+namespace MasterWrapper.UI.ScriptExplorer.QuickActions;
+
+/// <summary>
+/// Shown by QuickActionsNavigationService, which passes the view model as the navigation parameter.
+/// </summary>
+public sealed partial class QuickActionsPage : Page
+{
+    public QuickActionsPage()
+    {
+        InitializeComponent();
+    }
+
+    protected override void OnNavigatedTo(NavigationEventArgs e)
+    {
+        base.OnNavigatedTo(e);
+        DataContext = e.Parameter;
+    }
+}
