@@ -21,15 +21,15 @@ namespace SelraTix.Msi.Builder
 
         /// <summary>
         /// Returns null for any type/value pair not matched below, e.g. a Binary type whose value
-        /// is not a byte array. With formatToKey false, strings pass through with no path
+        /// is not a byte array. With transformValue false, strings pass through with no path
         /// replacement or bracket escaping.
         /// </summary>
         protected virtual object TransformValue(RegistryImportContext context, string key, RegistryType type, object value,
-            bool formatToKey = true)
+            bool transformValue = true)
         {
             if (type == RegistryType.String || type == RegistryType.ExpandString || type == RegistryType.DWord)
             {
-                if (!formatToKey)
+                if (!transformValue)
                 {
                     return value.SafeToString();
                 }

@@ -534,7 +534,7 @@ namespace SelraTix.Msi.Builder
                 }
 
                 // The long name is taken from the FileName column for the path key.
-                var fileName = DbFileNameUtils.GetTargetName(fileRow["FileName"].ValueAsString(), ignoreShortName: false);
+                var fileName = DbFileNameUtils.GetTargetName(fileRow["FileName"].ValueAsString(), useShortNames: false);
                 var paths = GetDirectoryPath(directoryRow);
                 foreach (var path in paths)
                 {
@@ -582,7 +582,7 @@ namespace SelraTix.Msi.Builder
 
         private string GetTargetDir(MsiDataRow directoryRow)
         {
-            var targetName = DbFileNameUtils.GetTargetName(directoryRow["DefaultDir"].ValueAsString(), ignoreShortName: false);
+            var targetName = DbFileNameUtils.GetTargetName(directoryRow["DefaultDir"].ValueAsString(), useShortNames: false);
             if (targetName == ".")
             {
                 return string.Empty;

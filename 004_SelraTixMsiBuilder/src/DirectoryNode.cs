@@ -30,7 +30,7 @@ namespace SelraTix.Msi.Builder
 		/// </summary>
 		private static string GetDirectoryName(string path)
 		{
-			string dirName = System.IO.Path.GetFileName(path);
+			string dirName = SelraTix.Msi.Builder.Path.GetFileName(path);
 			if (dirName.IsEmpty() && path.IsNotEmpty())
 			{
                 if (!path.EndsWith("\\"))

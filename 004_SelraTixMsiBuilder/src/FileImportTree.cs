@@ -152,7 +152,7 @@ namespace SelraTix.Msi.Builder
                 var directoryNode = _indexedNodes[normalizedPath];
                 if (directoryNode == null)
                 {
-                    var parentNode = _indexedNodes[normalizedParentPath];
+                    var parentNode = normalizedParentPath == null ? null : _indexedNodes[normalizedParentPath];
                     if (parentNode != null)
                     {
                         directoryNode = new DirectoryNode(new FileSystemEntry { SourcePath = normalizedPath, TargetPath = normalizedPath });

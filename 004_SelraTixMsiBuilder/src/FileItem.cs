@@ -13,7 +13,7 @@ namespace SelraTix.Msi.Builder
         {
             Path = pathReference;
             // The file name is taken from the target path, not from the source path.
-            FileName = System.IO.Path.GetFileName(pathReference.TargetPath);
+            FileName = SelraTix.Msi.Builder.Path.GetFileName(pathReference.TargetPath);
             Size = size;
             Attributes = attributes;
         }

@@ -257,7 +257,7 @@ namespace SelraTix.Msi.Builder
             // no path segment.
             if (directoryNode.Parent == null)
             {
-                string systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
+                string systemRoot = Path.GetPathRoot(Path.SystemDirectory);
 
                 if (string.Equals(directoryNode.DirectoryName, systemRoot, StringComparison.OrdinalIgnoreCase))
                 {
@@ -304,7 +304,7 @@ namespace SelraTix.Msi.Builder
                 }
                 else if (directoryNode.Parent == null)
                 {
-                    IList<MsiDataRow> conflictingRows = context.FindDirectoryRows(directoryNode.DirectoryName);
+                    ICollection<MsiDataRow> conflictingRows = context.FindDirectoryRows(directoryNode.DirectoryName);
 
                     if (conflictingRows.IsEmpty())
                     {
@@ -451,7 +451,7 @@ namespace SelraTix.Msi.Builder
                 return true;
             }
 
-            IList<MsiDataRow> existingRows = context.FindDirectoryRows(directoryNode.Path.TargetPath);
+            ICollection<MsiDataRow> existingRows = context.FindDirectoryRows(directoryNode.Path.TargetPath);
 
             return existingRows.IsEmpty() && NotAnEmptyParentOfOtherPredefinedDir(context, directoryNode);
         }
@@ -942,7 +942,7 @@ namespace SelraTix.Msi.Builder
         /// </summary>
         private string ConvertPaths(BuilderContext context, string text)
         {
-            IList<PathToKeySearchResult> searchResult = _pathToKeySearchService.Search(
+            IEnumerable<PathToKeySearchResult> searchResult = _pathToKeySearchService.Search(
                 text, context.FindFileKey, context.FindDirectoryKey);
 
             foreach (PathToKeySearchResult pathToKeySearchResult in searchResult)
@@ -1469,7 +1469,7 @@ namespace SelraTix.Msi.Builder
 
         private void ConfigureRootDrives(BuilderContext context, IEnumerable<DirectoryNode> roots)
         {
-            var systemDrive = Path.GetPathRoot(Environment.SystemDirectory);
+            var systemDrive = Path.GetPathRoot(Path.SystemDirectory);
 
             SetProperty(context.PropertyTable, "ROOTDRIVE", systemDrive);
 

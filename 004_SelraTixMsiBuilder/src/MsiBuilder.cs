@@ -107,6 +107,7 @@ namespace SelraTix.Msi.Builder
 				_importUrlShortcutsOperation.Build(context);
 				_importEnvironmentVariablesOperation.Build(context);
 				_importFileAssociationsOperation.Build(context);
+				_importContextMenuOperation.Build(context);
 				_upgradePreviousVersionOperation.Build(context);
 				_importMsiPropertiesOperation.Build(context);
 				_importMsiCustomActionsOperation.Build(context);
@@ -212,6 +213,7 @@ namespace SelraTix.Msi.Builder
 		private readonly IMsiBuildOperation _importEnvironmentVariablesOperation = new ImportEnvironmentVariablesOperation();
 		private readonly IMsiBuildOperation _upgradePreviousVersionOperation = new UpgradePreviousVersionOperation();
 		private readonly IMsiBuildOperation _importFileAssociationsOperation = new ImportFileAssociationsOperation();
+		private readonly IMsiBuildOperation _importContextMenuOperation = new ImportContextMenuOperation();
 		private readonly IMsiBuildOperation _importMsiPropertiesOperation = new ImportMsiPropertyOperation();
 		private readonly IMsiBuildOperation _importMsiCustomActionsOperation = new ImportMsiCustomActionOperation();
 		private readonly IMsiBuildOperation _importServicesOperation = new ImportServicesOperation();

@@ -17,7 +17,7 @@ namespace SelraTix.Msi.Builder
             var result = new List<PathToKeySearchResult>();
             // Lower-cased drive root of the system directory, e.g. "c:\"; matching against it
             // below ignores case.
-            var rootDir = Path.GetPathRoot(Environment.SystemDirectory).ToLower();
+            var rootDir = Path.GetPathRoot(Path.SystemDirectory).ToLower();
 
             if (text.IsNotEmpty())
             {

@@ -19,7 +19,7 @@ namespace SelraTix.Msi.Builder
             _generatedNames.Clear();
             foreach (var row in table.Rows)
             {
-                var name = DbFileNameUtils.GetTargetName(row[columnName].ValueAsString(), forceToUsShortFileName: true);
+                var name = DbFileNameUtils.GetTargetName(row[columnName].ValueAsString(), useShortNames: true);
                 if (name.IsNotEmpty())
                 {
                     _generatedNames.Add(name);

@@ -21,8 +21,8 @@ namespace SelraTix.Msi.Builder {
         /// </summary>
         private readonly IDictionary<string, BigInteger> QuickSearchForNumber = new SafeKeyAccessDictionary<string, BigInteger>();
 
-        public UniqueColumnValueGenerator(MsiDataTable table, string columnName, string suffix = null, bool caseInsensetive = false) {
-            if (caseInsensetive) {
+        public UniqueColumnValueGenerator(MsiDataTable table, string columnName, string suffix = null, bool caseInsensitive = false) {
+            if (caseInsensitive) {
                 LoadedAndGenerated = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 QuickSearchForNumber = new SafeKeyAccessDictionary<string, BigInteger>(StringComparer.OrdinalIgnoreCase);
             }

@@ -163,7 +163,7 @@ public partial class PackageBuilder : IPackageBuilder
     private static void ExpandFileSystemEntries(BasePackage package)
     {
         // Use LINQ to group and reduce the file list for the build to weed out duplicates and to ensure the sort order is consistent.
-        package.FileSystemEntries = package.FileSystemEntries
+        package.FileSystemEntries = (package.FileSystemEntries ?? [])
             .SelectMany(fse =>
             {
                 // Entries without a source pass through untouched and are exempt from
@@ -189,7 +189,7 @@ public partial class PackageBuilder : IPackageBuilder
                     if (fse.TargetPath.EndsWith("\\"))
                     {
                         string sourceFileName = Path.GetFileName(fse.SourcePath);
-                        fse.TargetPath = Path.Combine(fse.TargetPath, sourceFileName);
+                        fse.TargetPath = CombineTargetPath(fse.TargetPath, sourceFileName);
                     }
                     return fse.ToSingletonList();
                 }
@@ -203,7 +203,7 @@ public partial class PackageBuilder : IPackageBuilder
                         // This assumes the enumerated paths start with fse.SourcePath exactly as
                         // written, so the slice leaves only the relative part.
                         string relativePath = path[fse.SourcePath.Length..].TrimStart('\\');
-                        string targetPath = Path.Combine(fse.TargetPath, relativePath);
+                        string targetPath = CombineTargetPath(fse.TargetPath, relativePath);
 
                         return new FileSystemEntry
                         {
@@ -218,7 +218,7 @@ public partial class PackageBuilder : IPackageBuilder
                 // Do not de-duplicate entries without a source path
                 if (group.Key.IsEmpty())
                 {
-                    return group;
+                    return group.AsEnumerable();
                 }
 
                 // Only return the last entry for a given source
@@ -270,7 +270,7 @@ public partial class PackageBuilder : IPackageBuilder
                     string fileFullPathAsAbsolute = Path.GetFullPath(originalSourcePath);
                     if (shortcutIconFullPath.Equals(fileFullPathAsAbsolute, StringComparison.OrdinalIgnoreCase)) // path ignore case used for building on Windows
                     {
-                        shortcut.Icon = IconSource.FromPath(fileFullPath, forShortcut: false);
+                        shortcut.Icon = IconSource.FromPath(fileFullPath, returnInvalid: false);
                     }
                 }
             }
@@ -578,8 +578,8 @@ public partial class PackageBuilder : IPackageBuilder
         var validationResults = _packageValidator.Validate(package)
             .OrderBy(result => result.Severity).ThenBy(result => result.XPath, new AlphanumericComparer()).ThenBy(result => result.Message);
 
-        var warnings = validationResults.Where(validationResult => validationResult.Severity == Severity.Warning).ToList();
-        var errors = validationResults.Where(validationResult => validationResult.Severity == Severity.Error).ToList();
+        var warnings = validationResults.Where(validationResult => validationResult.Severity == Severity.WARNING).ToList();
+        var errors = validationResults.Where(validationResult => validationResult.Severity == Severity.ERROR).ToList();
 
         if (errors.IsNotEmpty())
         {

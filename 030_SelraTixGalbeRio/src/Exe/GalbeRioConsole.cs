@@ -173,7 +173,11 @@ namespace SelraTix.GalbeRio.Exe
         internal static bool IsVirtualTerminalEnabled()
         {
             // A zero handle or a failed GetConsoleMode call, for example when output is
-            // redirected, counts as not enabled.
+            // redirected, counts as not enabled. Outside Windows the console mode cannot be read
+            // (there is no kernel32), which counts the same.
+            if (!OperatingSystem.IsWindows())
+                return false;
+
             var handle = GetStdHandle(STD_OUTPUT_HANDLE);
             if (handle == IntPtr.Zero)
                 return false;
