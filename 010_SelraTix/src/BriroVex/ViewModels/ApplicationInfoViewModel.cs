@@ -209,7 +209,7 @@ namespace BriroVex.ViewModels
             var resourceIndex = path.Length > 1 ? path[1] : "0";
             if (exePath.IsNotEmpty() && resourceIndex.IsNotEmpty() && resourceIndex.IsInt() && File.Exists(exePath))
             {
-                MemoryStream stream = IconExtractor.ExtractIconAsStream(exePath, resourceIndex.ToInt());
+                MemoryStream stream = SelraTix.Commons.IconExtractor.ExtractIconAsStream(exePath, resourceIndex.ToInt());
                 if (stream != null)
                 {
                     return new Icon(stream);

@@ -394,16 +394,16 @@ namespace BriroVex.ViewModels
             // being silently ignored.
             switch (buildResult)
             {
-                case BuildResult.Success:
+                case BuildResult.Successful:
                     await WindowManager.ShowMessageAsync("Build successful!");
                     OpenProjectDirectory();
                     break;
-                case BuildResult.NoNewFiles:
+                case BuildResult.NoFilesAdded:
                     await WindowManager.ShowMessageAsync(
                         "No new files were added to database. CAB build was skipped");
                     OpenProjectDirectory();
                     break;
-                case BuildResult.CabBuildSkipped:
+                case BuildResult.Skipped:
                     await WindowManager.ShowMessageAsync(
                         "MSI created successfully however CAB build was aborted by user");
                     OpenProjectDirectory();
@@ -579,7 +579,7 @@ namespace BriroVex.ViewModels
                     OutputType = "msi"
                 };
 
-                var telemetryProvider = DependencyManager.Find<TelemetryProvider>();
+                var telemetryProvider = DependencyManager.Find<SelraTix.Suite.Telemetry.TelemetryProvider>();
                 await telemetryProvider.SendEvent(telemetryEvent);
             });
         }

@@ -58,11 +58,11 @@ namespace SelraTix.Models
                 {
                     return "Trial | Per-user";
                 }
-                else if(license != null && license.Type == Licensing.LicenseType.Perpetual)
+                else if(license != null && license.LicenseType == Licensing.LicenseType.Perpetual)
                 {
                     return "Perpetual | Per-user";
                 }
-                else if (license?.Type == Licensing.LicenseType.Subscription)
+                else if (license?.LicenseType == Licensing.LicenseType.Subscription)
                 {
                     return "Subscription | Per-user";
                 }

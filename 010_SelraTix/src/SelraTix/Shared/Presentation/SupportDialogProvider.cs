@@ -76,7 +76,7 @@ namespace SelraTix.Shared.Presentation
                 // The checks run in order and each later match overwrites message. Only the most
                 // advanced stage that applies is shown, but every matching stage is marked as
                 // shown.
-                if (supportSpan.TotalDays < 91 && license.Type == Licensing.LicenseType.Subscription && firstSubscriptionNotification == false)
+                if (supportSpan.TotalDays < 91 && license.LicenseType == Licensing.LicenseType.Subscription && firstSubscriptionNotification == false)
                 {
                     message = $"Please note that your license will expire in {supportSpan.TotalDays.ToInt().SafeToString()} days. Would you like to extend your subscription?";
 
@@ -87,7 +87,7 @@ namespace SelraTix.Shared.Presentation
 
                 if (supportSpan.TotalDays < 31 && firstSupportNotification == false)
                 {
-                    if (license.Type == Licensing.LicenseType.Subscription)
+                    if (license.LicenseType == Licensing.LicenseType.Subscription)
                     {
                         message = $"Please note that your license will expire in {supportSpan.TotalDays.ToInt().SafeToString()} days. Would you like to extend your subscription?";
                     }
@@ -106,7 +106,7 @@ namespace SelraTix.Shared.Presentation
                 // nearest value. This stage also marks the 30-day stage as done.
                 if (supportSpan.TotalDays.ToInt() == 1 && secondSupportNotification == false)
                 {
-                    if (license.Type == Licensing.LicenseType.Subscription)
+                    if (license.LicenseType == Licensing.LicenseType.Subscription)
                     {
                         message = $"Please note that your license will expire in {supportSpan.TotalDays.ToInt().SafeToString()} day. Would you like to extend your subscription?";
                     }
@@ -126,7 +126,7 @@ namespace SelraTix.Shared.Presentation
                 // stage nor the next one.
                 if (supportSpan.TotalDays < 0 && supportSpan.TotalDays > -31 && thirdSupportNotification == false)
                 {
-                    if (license.Type == Licensing.LicenseType.Subscription)
+                    if (license.LicenseType == Licensing.LicenseType.Subscription)
                     {
                         message = $"Please note that your license has expired. Pro features are disabled. Would you like to extend your subscription?";
                     }
@@ -145,7 +145,7 @@ namespace SelraTix.Shared.Presentation
 
                 if (supportSpan.TotalDays < -31 && forthSupportNotification == false)
                 {
-                    if (license.Type == Licensing.LicenseType.Subscription)
+                    if (license.LicenseType == Licensing.LicenseType.Subscription)
                     {
                         message = $"Please note that your license has expired. Pro features are disabled. Would you like to extend your subscription?";
                     }

@@ -28,8 +28,8 @@ public class UpdatesDialogProvider
                 {
                     string s = Assembly.GetExecutingAssembly().GetName().Name;
                     Version currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
-                    const UpdateApi checkCommunity = UpdateApi.GetLatestVersionMP;
-                    const UpdateApi checkPro = UpdateApi.GetLatestVersionMRP;
+                    var checkCommunity = UpdateApi.GetLatestVersionMP;
+                    var checkPro = UpdateApi.GetLatestVersionMRP;
                     Version versionOnRemote;
 
                     // The assembly name selects which release is queried.

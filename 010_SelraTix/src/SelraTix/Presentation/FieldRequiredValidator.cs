@@ -1,0 +1,16 @@
+namespace SelraTix.Presentation
+{
+    using SelraTix.Commons;
+
+    /// <summary>
+    /// A required field: null, empty or blank text fails. Written for its callers; it was missing from
+    /// the code.
+    /// </summary>
+    public class FieldRequiredValidator : IPropertyValidator
+    {
+        public bool Validate(NotifyDataErrorInfoSupport sender, object objectToValidate)
+        {
+            return !string.IsNullOrWhiteSpace(objectToValidate.SafeToString());
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace SelraTix.Presentation
+{
+    using System.Linq;
+    using SelraTix.Commons;
+
+    /// <summary>
+    /// Digits only; an empty value passes (pair it with FieldRequiredValidator where a value is
+    /// required). Written for its callers; it was missing from the code.
+    /// </summary>
+    public class NumbersOnlyValidator : IPropertyValidator
+    {
+        public bool Validate(NotifyDataErrorInfoSupport sender, object objectToValidate)
+        {
+            return objectToValidate.SafeToString().All(char.IsDigit);
+        }
+    }
+}
