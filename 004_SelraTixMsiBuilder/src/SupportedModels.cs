@@ -13,7 +13,9 @@ namespace SelraTix.Msi.Builder {
         File,
         Directory,
         Registry,
-        Error
+        Error,
+        // An entry whose type is not known yet: no locator row matches it.
+        None = Error
     }
 
     /// <summary>

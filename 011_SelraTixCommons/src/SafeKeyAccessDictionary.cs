@@ -15,6 +15,10 @@ public class SafeKeyAccessDictionary<TKey, TValue> : Dictionary<TKey, TValue>, I
     {
     }
 
+    public SafeKeyAccessDictionary(IDictionary<TKey, TValue> dictionary) : base(dictionary)
+    {
+    }
+
     public new TValue this[TKey key]
     {
         get => TryGetValue(key, out var value) ? value : default;

@@ -141,6 +141,27 @@ namespace SelraTix.Presentation
         }
 
         /// <summary>
+        /// The icon in .ico format, positioned at its start.
+        /// </summary>
+        public static MemoryStream IconToStream(Icon icon)
+        {
+            var stream = new MemoryStream();
+            icon.Save(stream);
+            stream.Seek(0, SeekOrigin.Begin);
+            return stream;
+        }
+
+        /// <summary>
+        /// Since Windows 10 the icons of system files such as shell32.dll live in
+        /// %WINDIR%\SystemResources\&lt;name&gt;.mun; a file without such a twin is returned as is.
+        /// </summary>
+        public static string GetMunIcons(string filePath)
+        {
+            var munPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "SystemResources", Path.GetFileName(filePath) + ".mun");
+            return File.Exists(munPath) ? munPath : filePath;
+        }
+
+        /// <summary>
         /// Returns null when nothing matches; the Icon constructor path ignores position and gives
         /// its single icon.
         /// </summary>
