@@ -51,7 +51,6 @@ using SelraTix.UI.StartupWindow;
 using SelraTix.Converters;
 using SelraTix.Presentation;
 using System.Text.Json;
-using Microsoft.IdentityModel.Tokens;
 
 namespace SelraTix;
 
@@ -90,7 +89,7 @@ public partial class App : Application
 
         // Runs before anything else is built, so settings and views created afterwards use the
         // invariant culture configured here.
-        CultureInfoExtensions.ConfigureAsInvariant();
+        SelraTix.WPF.Commons.CultureInfoExtensions.ConfigureAsInvariant();
 
         StartupWindowLogo splashScreen = null;
 
@@ -179,7 +178,7 @@ public partial class App : Application
         {
             InitAsync(() => Environment.SetEnvironmentVariable("MpHome", AppDomain.CurrentDomain.BaseDirectory)),
 
-            InitAsync(() => Logger.Configure("mp", Assembly.GetEntryAssembly().GetName().Version)),
+            InitAsync(() => Logging.Logger.Configure("mp", Assembly.GetEntryAssembly().GetName().Version)),
 
             InitAsync(() =>
             {
@@ -197,6 +196,7 @@ public partial class App : Application
 
                 DependencyManager.Register(settings);
                 DependencyManager.Register(new TemplateManager(settings.AppTemplatePath, settings.UserTemplatePath));
+                DependencyManager.Register(new TemplateConfigManager(settings.UserTemplatePath));
                 DependencyManager.Register(new TemplateService());
                 DependencyManager.Register(new RecentlyOpenedFileManager());
                 DependencyManager.Register(new MenuViewModel());
@@ -318,7 +318,7 @@ public partial class App : Application
                 DependencyManager.Register<NewMsiService>();
 
                 DependencyManager.Register<TextSearchService>();
-                DependencyManager.Register<FileImportService>();
+                DependencyManager.Register<Msi.Builder.FileImportService>();
                 DependencyManager.Register<ResponseTransformService>();
 
                 DependencyManager.Register<ComponentInFeatureDropProvider>();
@@ -340,7 +340,7 @@ public partial class App : Application
                 DependencyManager.Register<RegistryInRegistriesDropProvider>();
                 DependencyManager.Register<RegistriesInRegistriesDropProvider>();
 
-                DependencyManager.Register<CustomActionService>();
+                DependencyManager.Register<Msi.Builder.CustomActionService>();
 
                 // Registered as a ready instance rather than by type.
                 DependencyManager.Register(new UI.Common.CommonViewModelActions());

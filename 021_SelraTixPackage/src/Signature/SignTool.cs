@@ -2,35 +2,84 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
 namespace SelraTix.Signature
 {
     /// <summary>
-    /// Signs files with signtool.exe (Windows SDK). The app ships signtool and the Azure Artifact
-    /// Signing client library (Azure.CodeSigning.Dlib.dll) in a SignTool folder, which
-    /// ConfigureBinaries points at; without it signtool.exe is looked up on the PATH. signtool exists
-    /// only on Windows: elsewhere signing fails with a SigningException saying so.
+    /// Signs files with signtool.exe (Windows SDK), found in the program's SignTool folder (or the one
+    /// ConfigureBinaries points at) or else on the PATH: with a certificate file and its password, with a certificate of the user's or
+    /// the machine's store (by thumbprint), or with a certificate profile of Azure Artifact Signing
+    /// (through its signtool client library, Azure.CodeSigning.Dlib.dll). The file is timestamped
+    /// when a timestamp server is given. signtool exists only on Windows: elsewhere signing fails
+    /// with a SigningException saying so.
     /// </summary>
     public static class SignTool
     {
         private const string SignToolFileName = "signtool.exe";
         private const string ArtifactSigningDlibFileName = "Azure.CodeSigning.Dlib.dll";
-
-        private static string? _binariesDirectory;
+        private static string BinariesDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SignTool");
 
         public static void ConfigureBinaries(string directory)
         {
-            _binariesDirectory = directory;
+            BinariesDirectory = directory;
+        }
+
+        public static void SignWithPathAndPassword(string file, string hashAlgorithm, string timestampServer, string certificatePath, SecureString password)
+        {
+            var arguments = CreateSignArguments(hashAlgorithm, timestampServer);
+            arguments.Append(" /f ").Append(Quote(certificatePath));
+            if (password != null && password.Length > 0)
+            {
+                arguments.Append(" /p ").Append(Quote(ToPlainText(password)));
+            }
+
+            arguments.Append(' ').Append(Quote(file));
+            Run(arguments.ToString(), null, CancellationToken.None);
+        }
+
+        public static void SignWithThumbprint(string file, string hashAlgorithm, string timestampServer, string thumbprint, StoreLocation storeLocation)
+        {
+            var arguments = CreateSignArguments(hashAlgorithm, timestampServer);
+            arguments.Append(" /sha1 ").Append(thumbprint);
+            if (storeLocation == StoreLocation.LocalMachine)
+            {
+                arguments.Append(" /sm");
+            }
+
+            arguments.Append(' ').Append(Quote(file));
+            Run(arguments.ToString(), null, CancellationToken.None);
         }
 
         /// <summary>
-        /// Signs a file with a certificate profile of Azure Artifact Signing, described by the
-        /// metadata (manifest) file, and timestamps it.
+        /// The manifest (metadata) file names the Artifact Signing endpoint, account and profile;
+        /// description and descriptionUrl are shown by Windows for the signed file.
         /// </summary>
-        public static void SignWithArtifactSigning(string file, string hashAlgorithm, string? timestampServer, string manifestFile,
-            TimeSpan? timeout = null, CancellationToken cancellationToken = default)
+        public static void SignWithArtifactSigning(string file, string hashAlgorithm, string timestampServer, string manifestFile,
+            string description = null, string descriptionUrl = null, TimeSpan? timeout = null, CancellationToken cancellationToken = default)
+        {
+            var arguments = CreateSignArguments(hashAlgorithm, timestampServer);
+            if (!string.IsNullOrEmpty(description))
+            {
+                arguments.Append(" /d ").Append(Quote(description));
+            }
+
+            if (!string.IsNullOrEmpty(descriptionUrl))
+            {
+                arguments.Append(" /du ").Append(Quote(descriptionUrl));
+            }
+
+            arguments.Append(" /dlib ").Append(Quote(GetBinaryPath(ArtifactSigningDlibFileName)));
+            arguments.Append(" /dmdf ").Append(Quote(manifestFile));
+            arguments.Append(' ').Append(Quote(file));
+            Run(arguments.ToString(), timeout, cancellationToken);
+        }
+
+        private static StringBuilder CreateSignArguments(string hashAlgorithm, string timestampServer)
         {
             var arguments = new StringBuilder("sign /v");
             arguments.Append(" /fd ").Append(hashAlgorithm);
@@ -39,10 +88,7 @@ namespace SelraTix.Signature
                 arguments.Append(" /tr ").Append(Quote(timestampServer)).Append(" /td ").Append(hashAlgorithm);
             }
 
-            arguments.Append(" /dlib ").Append(Quote(GetBinaryPath(ArtifactSigningDlibFileName)));
-            arguments.Append(" /dmdf ").Append(Quote(manifestFile));
-            arguments.Append(' ').Append(Quote(file));
-            Run(arguments.ToString(), timeout, cancellationToken);
+            return arguments;
         }
 
         private static void Run(string arguments, TimeSpan? timeout, CancellationToken cancellationToken)
@@ -58,7 +104,7 @@ namespace SelraTix.Signature
             Process process;
             try
             {
-                process = Process.Start(startInfo)!;
+                process = Process.Start(startInfo);
             }
             catch (Win32Exception e)
             {
@@ -100,16 +146,21 @@ namespace SelraTix.Signature
 
         private static string GetBinaryPath(string fileName)
         {
-            if (_binariesDirectory is not null)
-            {
-                var path = Path.Combine(_binariesDirectory, fileName);
-                if (File.Exists(path))
-                {
-                    return path;
-                }
-            }
+            var path = Path.Combine(BinariesDirectory, fileName);
+            return File.Exists(path) ? path : fileName;
+        }
 
-            return fileName;
+        private static string ToPlainText(SecureString secureString)
+        {
+            var pointer = Marshal.SecureStringToGlobalAllocUnicode(secureString);
+            try
+            {
+                return Marshal.PtrToStringUni(pointer);
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(pointer);
+            }
         }
 
         private static string Quote(string value) => "\"" + value.TrimEnd('\\') + "\"";

@@ -7,7 +7,7 @@ namespace SelraTix.AttachedProperties
 	/// <summary>
 	/// Attached property holding the MSI data object of a DataGrid cell.
 	/// </summary>
-	public sealed class DataGridCellPropertyExtensions
+	public static class DataGridCellPropertyExtensions
 	{
 		/// <summary>
 		/// Registered with DataGridCell as owner under a name differing from the field; only a
@@ -18,7 +18,7 @@ namespace SelraTix.AttachedProperties
 				typeof(object), typeof(DataGridCell),
 				new FrameworkPropertyMetadata(null));
 
-		public static MsiDataObject GetMsiDataObject(DependencyObject obj)
+		public static MsiDataObject GetMsiDataObject(this DependencyObject obj)
 		{
 			return (MsiDataObject) obj.GetValue(MsiDataObjectPath);
 		}

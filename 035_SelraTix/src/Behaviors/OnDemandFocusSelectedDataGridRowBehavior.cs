@@ -96,7 +96,7 @@ namespace SelraTix.Behaviors
                 {
                     // Focus goes to the first column's cell, since the row itself does not take
                     // keyboard focus the same way.
-                    DataGridCell cell = Presentation.VisualTreeHelpers.FindCell(AssociatedObject, row, 0);
+                    DataGridCell cell = VisualTreeHelpers.FindCell(AssociatedObject, row, 0);
                     if (cell != null)
                     {
                         cell.Focus();

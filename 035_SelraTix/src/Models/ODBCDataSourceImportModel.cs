@@ -1,6 +1,7 @@
 using SelraTix.Commons;
 using System.Collections.Generic;
 using SelraTix.Presentation;
+using SelraTix.UI.ODBC;
 
 namespace SelraTix.Models
 {

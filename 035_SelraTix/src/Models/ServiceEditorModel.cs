@@ -5,6 +5,7 @@ namespace SelraTix.Models
     using SelraTix.Presentation;
     using SelraTix.ViewModels;
     using System;
+    using SelraTix.UI.FileEditor;
 
     /// <summary>
     /// Service Editor Model

@@ -1,6 +1,7 @@
 using SelraTix.Commons;
 using SelraTix.Database;
 using SelraTix.Presentation;
+using SelraTix.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,3 +1,4 @@
+using SelraTix.Commons;
 using SelraTix.Presentation;
 using SelraTix.Templates;
 

@@ -34,5 +34,18 @@ namespace SelraTix.Shared
 		[SuppressUnmanagedCodeSecurity]
 		public static extern int GetMappedFileName(IntPtr hProcess, IntPtr lpv, StringBuilder lpFilename, int nSize);
 
+		[DllImport("shlwapi.dll", CharSet = CharSet.Unicode, ExactSpelling = true, EntryPoint = "StrCmpLogicalW")]
+		[SuppressUnmanagedCodeSecurity]
+		private static extern int ShlwapiStrCmpLogicalW(string x, string y);
+
+		/// <summary>
+		/// Compares as Explorer sorts names (digits by number: "Row2" before "Row10"); shlwapi exists
+		/// on Windows only, elsewhere the same order comes from the alphanumeric comparer.
+		/// </summary>
+		public static int StrCmpLogicalW(string x, string y)
+		{
+			return OperatingSystem.IsWindows() ? ShlwapiStrCmpLogicalW(x, y) : SelraTix.Commons.AlphanumericComparer.Default.Compare(x, y);
+		}
+
 	}
 }

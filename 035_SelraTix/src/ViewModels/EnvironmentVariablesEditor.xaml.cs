@@ -4,6 +4,7 @@ using SelraTix.Controls;
 using SelraTix.Models;
 using SelraTix.Presentation;
 using SelraTix.Services;
+using SelraTix.UI.EnvVars;
 
 namespace SelraTix.ViewModels
 {

@@ -3,6 +3,7 @@ using SelraTix.Presentation;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using SelraTix.UI.FileExtensions;
 
 namespace SelraTix.ViewModels
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using GongSolutions.Wpf.DragDrop;
 using SelraTix.Commons;
 using SelraTix.Models;
+using SelraTix.UI.FileEditor;
 
 namespace SelraTix.ViewModels
 {

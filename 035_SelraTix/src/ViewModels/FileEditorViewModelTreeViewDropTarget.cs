@@ -8,6 +8,7 @@ using SelraTix.Database;
 using SelraTix.Models;
 using SelraTix.Presentation;
 using SelraTix.Services;
+using SelraTix.UI.FileEditor;
 
 namespace SelraTix.ViewModels
 {

@@ -4,6 +4,7 @@ using SelraTix.Presentation;
 using MSI;
 using System;
 using System.Windows.Input;
+using SelraTix.UI.Property;
 
 namespace SelraTix.ViewModels
 {

@@ -26,7 +26,7 @@ public class SelectFileFromMsiViewModel : WindowViewModel
 
         // A separate editor model is built so selection in this dialog does not disturb the main
         // editor's tree.
-        _updatedFileEditorViewModel = new FileEditorViewModel(false)
+        _updatedFileEditorViewModel = new FileEditorViewModel(false, false)
         {
             IsViewSelected = true
         };

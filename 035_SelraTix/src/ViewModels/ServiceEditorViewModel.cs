@@ -110,7 +110,7 @@ namespace SelraTix.ViewModels
             base.OnTableAdded(appEvent);
         }
 
-        public override void OnTableImported(TableImportedEvent appEvent)
+        public override void OnTableImported(Events.TableImportedEvent appEvent)
         {
             if (IsDependentTableModified(appEvent.Table))
                 Models.Refresh();
@@ -118,7 +118,7 @@ namespace SelraTix.ViewModels
             base.OnTableImported(appEvent);
         }
 
-        public override void OnTableDropped(TableDroppedEvent appEvent)
+        public override void OnTableDropped(Events.TableDroppedEvent appEvent)
         {
             if (IsDependentTableModified(appEvent.Table))
                 Models.Refresh();

@@ -3,6 +3,7 @@ using SelraTix.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using SelraTix.UI.FileEditor;
 
 namespace SelraTix.Views
 {

@@ -2,6 +2,7 @@ using System.Windows.Controls;
 
 using SelraTix.Commons;
 using SelraTix.ViewModels;
+using SelraTix.UI.ODBC;
 
 namespace SelraTix.Views
 {

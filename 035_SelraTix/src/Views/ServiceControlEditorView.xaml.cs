@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using SelraTix.Commons;
 using SelraTix.ViewModels;
+using SelraTix.UI.ServiceControl;
 
 namespace SelraTix.Views
 {

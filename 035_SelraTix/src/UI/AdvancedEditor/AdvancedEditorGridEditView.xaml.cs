@@ -1,5 +1,6 @@
 #region
 
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
@@ -7,7 +8,7 @@ using System.Windows.Input;
 
 namespace SelraTix.UI.AdvancedEditor;
 
-public partial class AdvancedEditorGridEditView
+public partial class AdvancedEditorGridView
 {
     #region Events
 
@@ -17,7 +18,7 @@ public partial class AdvancedEditorGridEditView
 
     #region Constructors
 
-    public AdvancedEditorGridEditView()
+    public AdvancedEditorGridView()
     {
         InitializeComponent();
     }
@@ -36,6 +37,25 @@ public partial class AdvancedEditorGridEditView
         // GridItemGotFocus is raised without a null check, so a handler must be attached before
         // any input arrives.
         this.GridItemGotFocus(this, new GridItemGotFocusEventArgs(sender as FrameworkElement));
+    }
+
+    /// <summary>
+    /// Selects the editor named like the checked menu entry (the others are deselected) and brings
+    /// it into view.
+    /// </summary>
+    public void AdvancedEditor_MenuItemChecked(
+        object sender,
+        RoutedEventArgs e)
+    {
+        if (sender is FrameworkElement menuItem && FindName(menuItem.Name) is AdvancedEditorGroupBox selected)
+        {
+            foreach (var groupBox in EditorsPanel.Children.OfType<AdvancedEditorGroupBox>())
+            {
+                groupBox.IsEditorSelected = groupBox == selected;
+            }
+
+            selected.BringIntoView();
+        }
     }
 
     private void SelectOnGotFocus(

@@ -424,7 +424,7 @@ namespace SelraTix.UI.AppSearch
             // formatted with a short-name generator built over the Directory table.
             if (!PredefinedDirectoryConfig.Default.GetDirectoryKeys().Contains(key))
             {
-                insertedRow["DefaultDir"].Value = defaultDir.FormatFileName(new ShortNameGenerator(dirTable, "Directory"));
+                insertedRow["DefaultDir"].Value = DbFileNameUtils.FormatFileName(defaultDir, new ShortNameGenerator(dirTable, "Directory"));
             }
             else
             {

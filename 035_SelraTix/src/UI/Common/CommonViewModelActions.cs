@@ -15,6 +15,7 @@ using SelraTix.Presentation;
 using SelraTix.ViewModels;
 using SelraTix.Views;
 using SelraTix.Models;
+using CompressionLevel = SelraTix.Database.CompressionLevel;
 
 namespace SelraTix.UI.Common;
 

@@ -87,7 +87,7 @@ public class ExportImageCommands
         using MemoryStream stream = IconExtractor.IconToStream(icon);
         // The icon stream bytes are passed through a signature correction before being written as
         // the PNG file.
-        var adjustedPng = IconExtractor.ImageToPngWithSignatureCorrection(stream.ToArray());
+        var adjustedPng = SelraTix.Commons.IconExtractor.ImageToPngWithSignatureCorrection(stream.ToArray());
         File.WriteAllBytes(dialog.FileName, adjustedPng);
     }
 

@@ -27,7 +27,7 @@ namespace SelraTix.UI.CustomActions
             if (editorViewModel == null)
                 return value;
 
-            if (editorViewModel.ViewType == AdvancedEditorViewModel.AdvancedEditorViewType.Hidden)
+            if (DependencyManager.Find<SelraTix.ViewModels.MainApplicationViewModel>()?.SelectedPage != UIPage.AdvancedEditor)
                 return value;
 
             var calculatedWidth = width - 50;

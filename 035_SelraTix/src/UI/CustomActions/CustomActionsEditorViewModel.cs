@@ -37,6 +37,9 @@ namespace SelraTix.UI.CustomActions
 		private const int JScriptTextType = 37;
 		private const int VBScriptTextType = 38;
 
+		public const string CustomActionTableName = "CustomAction";
+		public const string SourceColumnName = "Source";
+
 		public ObservableList<CustomActionsEditorModel> CustomActionMPModels { get; } = new ObservableList<CustomActionsEditorModel>();
 
 		public CustomActionsEditorViewModel()
@@ -646,7 +649,7 @@ namespace SelraTix.UI.CustomActions
                     }
                     else if (item == SelraTix.UI.CustomActions.Predefined_CA.PredefinedCAUninstallDriverViewModel.SelectionName)
                     {
-                        await SelraTix.UI.CustomActions.Predefined_CA.PredefinedCAUninstallDriverViewModel.AddCustomAction();
+                        SelraTix.UI.CustomActions.Predefined_CA.PredefinedCAUninstallDriverViewModel.AddCustomAction();
                     }
 
                 }
@@ -804,7 +807,7 @@ namespace SelraTix.UI.CustomActions
 
         private void SelectFileFromMsi()
         {
-            var dir = new SelectFileFromMsiViewModel(EditedModel.Source, onlyDirectory: false);
+            var dir = new SelectFileFromMsiViewModel(EditedModel.Source, false);
             WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(dir);
             dir.ShowModalWindow();
             if (dir.Confirmed)
@@ -826,7 +829,7 @@ namespace SelraTix.UI.CustomActions
 
         private void SelectDirectory()
         {
-            var dir = new SelectDirectoryFromMsiViewModel(EditedModel.Source, onlyDirectory: false);
+            var dir = new SelectDirectoryFromMsiViewModel(EditedModel.Source, false);
             WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(dir);
             dir.ShowModalWindow();
             if (dir.Confirmed && dir.SelectedDirectory != null)
@@ -847,7 +850,7 @@ namespace SelraTix.UI.CustomActions
             // TrimStart takes a set of characters, not a prefix. Any leading '[' or '#' characters
             // are stripped, so "[#File1]" becomes "File1".
             var existingValueFormatted = existingValue?.TrimStart("[#".ToArray()).TrimEnd(']');
-            var dir = new SelectFileFromMsiViewModel(existingValueFormatted, onlyDirectory: false);
+            var dir = new SelectFileFromMsiViewModel(existingValueFormatted, false);
             WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(dir);
             dir.ShowModalWindow();
             if (dir.Confirmed)

@@ -4,6 +4,7 @@ using MahApps.Metro.Controls;
 using SelraTix.Commons;
 using SelraTix.Presentation;
 using SelraTix.ViewModels;
+using SelraTix.Views;
 using SelraTix.WPF.Commons;
 using SelraTix.UI.AdvancedEditor;
 

@@ -29,6 +29,8 @@ using SelraTix.UI.Permissions;
 using SelraTix.Utils;
 using SelraTix.Validations;
 using SelraTix.ViewModels;
+using CustomActionService = SelraTix.Msi.Builder.CustomActionService;
+using ShortNameGenerator = SelraTix.Msi.Builder.ShortNameGenerator;
 
 namespace SelraTix.UI.FileEditor
 {

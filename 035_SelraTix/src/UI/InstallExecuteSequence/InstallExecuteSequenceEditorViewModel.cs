@@ -381,7 +381,7 @@ namespace SelraTix.UI.InstallExecuteSequence
             var sortableModels = Models.ToList();
             // Sequences are compared as strings in natural order, so "9" sorts before "10". A null
             // Sequence goes through SafeToString rather than failing.
-            sortableModels.Sort((a, b) => NativeMethods.StrCmpLogicalW(a.Sequence.SafeToString(), b.Sequence.SafeToString()));
+            sortableModels.Sort((a, b) => Shared.NativeMethods.StrCmpLogicalW(a.Sequence.SafeToString(), b.Sequence.SafeToString()));
             this.Models.Reset(sortableModels);
         }
 

@@ -1,4 +1,5 @@
 using SelraTix.Commons;
+using SelraTix.Config;
 using SelraTix.Database;
 using SelraTix.Models;
 using SelraTix.Presentation;

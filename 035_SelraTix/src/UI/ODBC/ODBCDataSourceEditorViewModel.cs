@@ -465,7 +465,7 @@ namespace SelraTix.UI.ODBC
 
 			// Per-user sources are read from the current user's hive with the default view and are
 			// always marked as not 64-bit. ImportODBC stores them with Registration 1.
-			RegistryKey userODBCSourceRegistryKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources");
+			RegistryKey userODBCSourceRegistryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources");
 			if(userODBCSourceRegistryKey.IsNotEmpty())
 			{
 				foreach(var odbcSource in userODBCSourceRegistryKey.GetValueNames())
@@ -475,7 +475,7 @@ namespace SelraTix.UI.ODBC
 					importModel.Driver = userODBCSourceRegistryKey.GetValue(odbcSource).SafeToString();
 					importModel.Is64Bit = false;
 
-					RegistryKey odbcSourceRegistryKeys = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + odbcSource);
+					RegistryKey odbcSourceRegistryKeys = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + odbcSource);
 					if(odbcSourceRegistryKeys.IsNotEmpty())
 					{
 						foreach(var valueName in odbcSourceRegistryKeys.GetValueNames())

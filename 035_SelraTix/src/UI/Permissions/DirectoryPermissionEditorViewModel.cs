@@ -96,7 +96,7 @@ namespace SelraTix.UI.Permissions
             if (dfExistingComponent == null)
             {
                 dfExistingComponent = componentTable.CreateRow();
-                dfExistingComponent[AppResources.Mappings.Component.Component].Value = MsiDatabaseUtils.GenerateUniqueKey(table: componentTable, columnName: AppResources.Mappings.Component.Component, key: this.DirectoryKey, suffix: "_C");
+                dfExistingComponent[AppResources.Mappings.Component.Component].Value = MsiDatabaseUtils.GenerateUniqueKey(table: componentTable, columnName: AppResources.Mappings.Component.Component, value: this.DirectoryKey, suffix: "_C");
                 dfExistingComponent[AppResources.Mappings.Component.ComponentId].Value = MsiDatabaseUtils.GenerateGuid();
                 dfExistingComponent[AppResources.Mappings.Component.Directory_].Value = this.DirectoryKey;
                 dfExistingComponent[AppResources.Mappings.Component.Attributes].Value = 0;

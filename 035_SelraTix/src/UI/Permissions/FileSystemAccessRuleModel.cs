@@ -143,7 +143,7 @@ namespace SelraTix.UI.Permissions
 
             // A flag combination with no matching rule code falls back to the first entry in the
             // description table, so the AppliesTo picker always shows a listed choice.
-            if (this.AppliesTo == PATRuleCode.NONE)
+            if (this.AppliesTo == PATRuleCode.Unkonwn)
             {
                 this.AppliesTo = PermissionAppliesToRules.DirectoryPATDescriptions.First().Key;
             }

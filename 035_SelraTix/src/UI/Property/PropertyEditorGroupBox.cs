@@ -13,7 +13,7 @@ namespace SelraTix.UI.Property
             InitializeComponent();
             // The view model comes from DependencyManager rather than XAML, so bindings use
             // whatever instance it returns.
-            this.DataContext = DependencyManager.Find<ViewModels.PropertyEditorViewModel>();
+            this.DataContext = DependencyManager.Find<PropertyEditorViewModel>();
         }
     }
 }

@@ -15,11 +15,11 @@ namespace SelraTix.UI.Registry
         /// <summary>
         /// Shared by all Type rows; both bindings resolve against each row's DataContext.
         /// </summary>
-        private static readonly DataGridComboBoxColumn delegateColumn;
+        private static readonly Views.DataGridComboBoxColumn delegateColumn;
 
         static AddRegistryTypeRowModel()
         {
-            delegateColumn = new DataGridComboBoxColumn();
+            delegateColumn = new Views.DataGridComboBoxColumn();
             delegateColumn.Binding = new Binding("Value")
             {
                 Converter = new NullValueConverter()

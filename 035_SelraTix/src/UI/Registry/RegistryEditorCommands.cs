@@ -17,6 +17,7 @@ using SelraTix.ViewModels;
 using SelraTix.Views;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;
+using CustomActionService = SelraTix.Msi.Builder.CustomActionService;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -262,7 +263,7 @@ namespace SelraTix.UI.Registry
                     worker.SetMessage("Updating component key paths...");
                     // After the delete, component key paths that pointed at the deleted rows are
                     // re-evaluated or cleaned up.
-                    deletedRows.EvaluateKeyPathOrCleanup();
+                    ComponentUtils.EvaluateKeyPathOrCleanup(deletedRows);
                 }
             };
 
@@ -682,7 +683,7 @@ namespace SelraTix.UI.Registry
                 CompletedAfterEvent = (worker, deletedRows) =>
                 {
                     worker.SetMessage("Updating registry tree...");
-                    deletedRows.EvaluateKeyPathOrCleanup();
+                    ComponentUtils.EvaluateKeyPathOrCleanup(deletedRows);
                 }
             };
 

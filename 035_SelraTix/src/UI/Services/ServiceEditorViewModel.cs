@@ -7,6 +7,8 @@ using SelraTix.Commons;
 using SelraTix.Database;
 using SelraTix.Database.Events;
 using SelraTix.Events;
+using TableDroppedEvent = SelraTix.Events.TableDroppedEvent;
+using TableImportedEvent = SelraTix.Events.TableImportedEvent;
 using SelraTix.Msi.Builder;
 using SelraTix.Presentation;
 using SelraTix.ViewModels;

@@ -243,7 +243,7 @@ namespace SelraTix.UI.Upgrade
     {
       await ProLicenseFeatureController.EvaluateAndRun(() =>
       {
-        var path = OpenFileServiceHelpers.SelectFileWithDialog(".msi", "Windows Installer Files (.msi)|*.msi");
+        var path = SelraTix.Services.OpenFileServiceHelpers.SelectFileWithDialog(".msi", "Windows Installer Files (.msi)|*.msi");
 
         if (path.IsEmpty())
         {

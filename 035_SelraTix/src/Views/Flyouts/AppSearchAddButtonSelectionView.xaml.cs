@@ -1,6 +1,7 @@
 using SelraTix.Commons;
 using SelraTix.ViewModels;
 using System.Windows.Controls;
+using SelraTix.UI.AppSearch;
 
 namespace SelraTix.Views.Flyouts
 {

@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using SelraTix.Commons;
 using SelraTix.ViewModels;
+using SelraTix.UI.AppSearch;
 
 namespace SelraTix.Views.Flyouts
 {

@@ -7,6 +7,7 @@ using MahApps.Metro.Controls;
 using SelraTix.Commons;
 using SelraTix.Presentation;
 using SelraTix.ViewModels;
+using SelraTix.UI.AppSearch;
 
 namespace SelraTix.Views.Flyouts
 {

@@ -3,6 +3,7 @@ using MahApps.Metro.Controls;
 using SelraTix.Commons;
 using SelraTix.ViewModels;
 using System.Windows.Input;
+using SelraTix.UI.CustomActions;
 
 namespace SelraTix.Views.Flyouts
 {

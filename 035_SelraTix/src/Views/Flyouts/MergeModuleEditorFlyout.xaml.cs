@@ -4,6 +4,7 @@ using SelraTix.Presentation;
 using SelraTix.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
+using SelraTix.UI.MergeModules;
 
 namespace SelraTix.Views.Flyouts
 {

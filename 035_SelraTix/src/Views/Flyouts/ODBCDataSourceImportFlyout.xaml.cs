@@ -3,6 +3,7 @@ using SelraTix.Presentation;
 using SelraTix.ViewModels;
 using System.Windows;
 using System.Windows.Input;
+using SelraTix.UI.ODBC;
 
 namespace SelraTix.Views.Flyouts
 {

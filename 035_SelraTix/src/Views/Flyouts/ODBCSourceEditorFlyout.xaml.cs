@@ -4,6 +4,7 @@ using MahApps.Metro.Controls;
 using SelraTix.Commons;
 using SelraTix.Presentation;
 using SelraTix.ViewModels;
+using SelraTix.UI.ODBC;
 
 namespace SelraTix.Views.Flyouts
 {

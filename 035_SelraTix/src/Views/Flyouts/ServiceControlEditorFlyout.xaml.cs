@@ -7,6 +7,7 @@ using MahApps.Metro.Controls;
 using SelraTix.Commons;
 using SelraTix.Presentation;
 using SelraTix.ViewModels;
+using SelraTix.UI.ServiceControl;
 
 namespace SelraTix.Views.Flyouts
 {

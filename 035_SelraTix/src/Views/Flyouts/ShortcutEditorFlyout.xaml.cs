@@ -4,6 +4,7 @@ using MahApps.Metro.Controls;
 
 using SelraTix.Commons;
 using SelraTix.ViewModels;
+using SelraTix.UI.Shortcuts;
 
 namespace SelraTix.Views.Flyouts
 {

@@ -55,7 +55,7 @@ internal abstract partial class SigningMethodViewModel : ObservableValidatorExt,
     public virtual void SaveToSettings()
     {
         SigningSettings.TimeStampServerUrl = TimeStampServerUrl;
-        SigningSettings.SigningMethod = ConfigName;
+        SigningSettings.SelectedSigningMethod = ConfigName;
         SigningSettings.Save();
     }
 

@@ -182,15 +182,15 @@ namespace SelraTix.UI.CustomActions.Predefined_CA {
             // as "...\Tools\app.exe" the name is "app.exe".
             if (trimmedSource.StartsWith("[#") || trimmedSource.StartsWith("[")) {
                 var diskTargetPath = directoryTree.GetDiskTargetPath(trimmedSource);
-                if (diskTargetPath.IsNotEmpty()) targetFileName = Path.GetFileName(diskTargetPath);
+                if (diskTargetPath.IsNotEmpty()) targetFileName = System.IO.Path.GetFileName(diskTargetPath);
             } else {
-                targetFileName = Path.GetFileName(trimmedSource);
+                targetFileName = System.IO.Path.GetFileName(trimmedSource);
             }
 
             // If nothing resolves, the raw source text is used as the name.
             if (targetFileName.IsEmpty()) targetFileName = trimmedSource;
             // Example: target "AppData\Roaming" and name "app.exe" give "AppData\Roaming\app.exe".
-            if (userProfileTarget.IsNotEmpty()) return Path.Combine(userProfileTarget, targetFileName);
+            if (userProfileTarget.IsNotEmpty()) return System.IO.Path.Combine(userProfileTarget, targetFileName);
             return targetFileName;
         }
 

@@ -1,0 +1,13 @@
+namespace SelraTix.UI.Registry
+{
+    /// <summary>
+    /// Window of AddRegistryRowViewModel: the name, type, value and component of a new registry value. It was missing from the code and is written for its caller.
+    /// </summary>
+    public partial class AddRegistryRowWindow
+    {
+        public AddRegistryRowWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
