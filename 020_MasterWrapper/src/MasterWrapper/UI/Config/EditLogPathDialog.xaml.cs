@@ -13,6 +13,8 @@ public sealed partial class EditLogPathDialog : UserControl
         this.InitializeComponent();
     }
 
+    internal EditLogPathDialogViewModel? ViewModel => DataContext as EditLogPathDialogViewModel;
+
     private void ComboBox_CharacterReceived(UIElement sender, CharacterReceivedRoutedEventArgs args)
     {
         // Clearing the typed text also drops the chosen preset, so an empty box never keeps a

@@ -10,6 +10,8 @@ public sealed partial class PickColorDialog : UserControl
     {
         this.InitializeComponent();
     }
+
+    internal PickColorDialogViewModel? ViewModel => DataContext as PickColorDialogViewModel;
 }
 
 internal partial class PickColorDialogViewModel(Color color) : ObservableObject

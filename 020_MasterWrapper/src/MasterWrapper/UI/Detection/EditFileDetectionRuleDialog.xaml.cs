@@ -11,4 +11,6 @@ public sealed partial class EditFileDetectionRuleDialog : UserControl
     {
         InitializeComponent();
     }
+
+    internal FileDetectionRule? ViewModel => DataContext as FileDetectionRule;
 }

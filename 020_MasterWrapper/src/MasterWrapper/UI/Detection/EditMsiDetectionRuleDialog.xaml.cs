@@ -11,4 +11,6 @@ public sealed partial class EditMsiDetectionRuleDialog : UserControl
     {
         InitializeComponent();
     }
+
+    internal MsiDetectionRule? ViewModel => DataContext as MsiDetectionRule;
 }

@@ -11,4 +11,6 @@ public sealed partial class EditRegistryDetectionRuleDialog : UserControl
     {
         InitializeComponent();
     }
+
+    internal RegistryDetectionRule? ViewModel => DataContext as RegistryDetectionRule;
 }

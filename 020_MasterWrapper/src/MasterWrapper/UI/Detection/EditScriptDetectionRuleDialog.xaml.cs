@@ -11,4 +11,6 @@ public sealed partial class EditScriptDetectionRuleDialog : UserControl
     {
         InitializeComponent();
     }
+
+    internal ScriptDetectionRule? ViewModel => DataContext as ScriptDetectionRule;
 }

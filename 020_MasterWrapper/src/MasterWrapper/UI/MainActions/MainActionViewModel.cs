@@ -142,9 +142,9 @@ internal abstract partial class MainActionViewModel : AbstractAppDeployToolkitVi
             }
 
             callback.SetMessage("Opening database...");
-            _openDatabaseService.OpenDatabase(databaseFiles, callback);
             try
             {
+                _openDatabaseService.OpenDatabase(databaseFiles, callback);
                 callback.SetMessage("Adding installer...");
                 command = BuildCommand(builder, filePath, version);
                 executables = ExecutablesSearch.SearchDatabase(MsiDatabaseManager.GetDatabase());

@@ -18,6 +18,8 @@ public sealed partial class PsadtDocsWindow
     {
         InitializeComponent();
         ViewModel = ViewModelLocator.PsadtDocs;
+        // The search box's {Binding} reads the view model from here (a Window has no DataContext).
+        MainGrid.DataContext = ViewModel;
 
         // One timer per window, so each keystroke restarts the same debounce instead of queuing
         // several updates.

@@ -16,6 +16,11 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
 
     [ObservableProperty] private string? _workspace;
 
+    /// <summary>
+    /// The project's deployment script, the file the editor opens in the workspace.
+    /// </summary>
+    [ObservableProperty] private string? _editedFile;
+
     [ObservableProperty] private IEnumerable<string>? _additionalModules;
 
     [ObservableProperty] private List<string>? _referenceFiles;
@@ -50,6 +55,7 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
         if (args.Action == ProjectAction.Open)
         {
             Workspace = args.Project.Path;
+            EditedFile = Path.Combine(args.Project.Path, args.Project.FilesAndFolders.ADTScriptRelativePath);
             AdditionalModules = GetAdditionalModules(args.Project);
             Settings = GetSettings();
             ReferenceFiles = GetReferenceFiles(args.Project);
@@ -59,6 +65,7 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
             if (!args.Project.Path.Equals(Workspace))
             {
                 Workspace = args.Project.Path;
+                EditedFile = Path.Combine(args.Project.Path, args.Project.FilesAndFolders.ADTScriptRelativePath);
                 AdditionalModules = GetAdditionalModules(args.Project);
                 Settings = GetSettings();
                 ReferenceFiles = GetReferenceFiles(args.Project);
@@ -67,6 +74,7 @@ internal partial class PowerShellEditorWorkspaceViewModel : ObservableRecipient,
         else if (args.Action == ProjectAction.Close || (args.Action == ProjectAction.Saving && args.Project.IsUpgrade))
         {
             Workspace = null;
+            EditedFile = null;
             AdditionalModules = null;
             Settings = null;
             ReferenceFiles = null;
