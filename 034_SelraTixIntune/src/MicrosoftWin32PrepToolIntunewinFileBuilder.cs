@@ -286,7 +286,7 @@ namespace SelraTix.Intune
             return prepToolPath;
         }
 
-        private static Task DownloadFile(string sourceUrl, string outputFile)
+        private static async Task DownloadFile(string sourceUrl, string outputFile)
         {
             try
             {
@@ -295,7 +295,7 @@ namespace SelraTix.Intune
                 ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 using WebClient client = new();
-                return Task.Run(() => client.DownloadFile(sourceUrl, outputFile));
+                await Task.Run(() => client.DownloadFile(sourceUrl, outputFile));
             }
             catch (Exception exception)
             {

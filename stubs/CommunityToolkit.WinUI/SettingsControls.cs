@@ -75,6 +75,8 @@ public partial class SettingsExpander : Control
         DependencyProperty.Register(nameof(Header), typeof(object), typeof(SettingsExpander), null);
     public static readonly DependencyProperty DescriptionProperty =
         DependencyProperty.Register(nameof(Description), typeof(object), typeof(SettingsExpander), null);
+    public static readonly DependencyProperty HeaderIconProperty =
+        DependencyProperty.Register(nameof(HeaderIcon), typeof(IconElement), typeof(SettingsExpander), null);
     public static readonly DependencyProperty ContentProperty =
         DependencyProperty.Register(nameof(Content), typeof(object), typeof(SettingsExpander), null);
     public static readonly DependencyProperty ItemsHeaderProperty =
@@ -104,6 +106,12 @@ public partial class SettingsExpander : Control
     {
         get => GetValue(DescriptionProperty);
         set => SetValue(DescriptionProperty, value);
+    }
+
+    public IconElement HeaderIcon
+    {
+        get => (IconElement)GetValue(HeaderIconProperty);
+        set => SetValue(HeaderIconProperty, value);
     }
 
     public object Content

@@ -62,4 +62,20 @@ public class IntuneSettingsTests
             Assert.Equal("Deploy-Application.exe -DeploymentType Uninstall", new IntuneSettings().DefaultAppTemplate.PSADTv3UninstallCommand);
         });
     }
+
+    [Fact]
+    public void ShippedSettingsGiveANewTenantItsSignIn()
+    {
+        WithAppData(_ =>
+        {
+            // A fresh install has no user file: the intune.config beside the program supplies the sign-in.
+            var settings = new IntuneSettings();
+            var account = new IntuneAccountSettings(settings);
+
+            Assert.False(string.IsNullOrEmpty(account.ApplicationId));
+            Assert.Equal("organizations", account.TenantId);
+            Assert.Contains("DeviceManagementApps.ReadWrite.All", account.Scopes);
+            Assert.Equal(settings.Auth.DefaultScopes, account.Scopes);
+        });
+    }
 }

@@ -31,12 +31,14 @@ namespace SelraTix.Toolbox.UI.Intune
     public partial class EditIntuneUploadSettingsDialog : UserControl
     {
         /// <summary>
-        /// This panel has no code-behind logic and its XAML declares no content, so all upload
-        /// settings come from whatever is placed in it later.
+        /// The XAML edits the upload settings of the view model set as DataContext; an emptied box
+        /// saves the default.
         /// </summary>
         public EditIntuneUploadSettingsDialog()
         {
             InitializeComponent();
         }
+
+        internal IntuneUploadSettingsViewModel ViewModel => DataContext as IntuneUploadSettingsViewModel;
     }
 }
