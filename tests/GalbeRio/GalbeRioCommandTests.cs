@@ -63,7 +63,7 @@ public class GalbeRioCommandTests : IDisposable
         var (exitCode, output, _) = Run("version");
 
         Assert.Equal(0, exitCode);
-        Assert.EndsWith(FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly()!.Location).FileVersion, output.Trim());
+        Assert.EndsWith(FileVersionInfo.GetVersionInfo(typeof(SelraTix.GalbeRio.Exe.Program).Assembly.Location).FileVersion, output.Trim());
     }
 
     /// <summary>

@@ -15,12 +15,12 @@ namespace SelraTix.GalbeRio.Exe
         }
 
         /// <summary>
-        /// Reads the file version of the entry executable, not the assembly version used in
+        /// Reads the file version of galberio's own assembly (the executable), not the assembly version used in
         /// telemetry events.
         /// </summary>
         private static string GetVersion()
         {
-            return FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
+            return FileVersionInfo.GetVersionInfo(typeof(VersionCommand).Assembly.Location).FileVersion;
         }
     }
 }

@@ -200,9 +200,8 @@ namespace SelraTix.Services
         }
 
         /// <summary>
-        /// The root node only makes sure TARGETDIR exists and maps the root to it (on Windows the root is
-        /// already mapped through TARGETDIR's predefined path, so this runs only where it is not). Predefined
-        /// directories reuse an existing row by key and never get a parent chain built from the tree.
+        /// The root node only makes sure TARGETDIR exists. Predefined directories reuse an existing
+        /// row by key and never get a parent chain built from the tree.
         /// </summary>
         private void AddDirectory(DirectoryNode directoryNode, FileImportContext context)
         {
@@ -215,8 +214,14 @@ namespace SelraTix.Services
                     var predefinedDir = PredefinedDirectoryConfig.Default.GetDirectory("TARGETDIR");
                     targetDirRow = AddDirectory(context.DirectoryTable, predefinedDir.Directory, 
                         predefinedDir.Parent, predefinedDir.DefaultDir);
+                    context.RegisterAddedDirectory(directoryNode.Path.PathInPackage, targetDirRow);
                 }
-                context.RegisterAddedDirectory(directoryNode.Path.PathInPackage, targetDirRow);
+                else if (!OperatingSystem.IsWindows())
+                {
+                    // On Windows the root is TARGETDIR's predefined path (%SystemDrive%\), which maps it to the
+                    // existing row; elsewhere the root ("/") is not, so it is mapped here.
+                    context.RegisterAddedDirectory(directoryNode.Path.PathInPackage, targetDirRow);
+                }
             }
             else if(directoryNode.Parent != null)
             {
