@@ -71,7 +71,17 @@ namespace BriroVexCL
             DependencyManager.Register(new CustomActionService());
             DependencyManager.Register(new TemplateService());
             DependencyManager.Register(new LicenseManager("BriroVex", version, "SelraTix.Resources.SelraTix.cer"));
+            ValidateLicense();
             _initialized = true;
+        }
+
+        /// <summary>
+        /// Validates the user's licence file (the one activateLicense writes) with the registered licence manager, as
+        /// the apps do at start; without a valid file mrp runs with no licence.
+        /// </summary>
+        public static void ValidateLicense()
+        {
+            DependencyManager.Find<LicenseManager>().ValidateFromFile(DependencyManager.Find<MrpFilesAndDirectories>().LicenseFilePath);
         }
 
         /// <summary>

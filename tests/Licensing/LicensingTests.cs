@@ -31,7 +31,7 @@ public class LicensingTests : IDisposable
     };
 
     /// <summary>A well-formed key: base64 of the licence XML with an enveloped signature made by the test's own key.</summary>
-    private static string SignWithOwnKey(License license, RSA key, Func<string, string> tamper = null)
+    internal static string SignWithOwnKey(License license, RSA key, Func<string, string> tamper = null)
     {
         var document = new XmlDocument { PreserveWhitespace = true };
         var xml = new StringBuilder();
@@ -50,7 +50,7 @@ public class LicensingTests : IDisposable
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(tamper?.Invoke(text) ?? text));
     }
 
-    private static X509Certificate2 OwnCertificate(RSA key) =>
+    internal static X509Certificate2 OwnCertificate(RSA key) =>
         new CertificateRequest("CN=test", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
             .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
 

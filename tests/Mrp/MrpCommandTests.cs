@@ -1,7 +1,9 @@
 using System.IO.Compression;
 using BriroVexCL;
 using SelraTix.CLBase;
+using SelraTix.Commons;
 using SelraTix.Database;
+using SelraTix.Licensing;
 using SelraTix.Updates;
 using Xunit;
 
@@ -56,6 +58,7 @@ public class MrpCommandTests : MrpTestBase
     [Fact]
     public void CaptureChangeCaptureBuild_GivesAnMsiHoldingExactlyTheChangedFiles()
     {
+        UseLicense(NewLicense(pro: true));
         var root = Path.Combine(Folder, "root");
         WriteFile("root/App/a.txt", "first");
         WriteFile("root/App/same.txt", "unchanged");
@@ -89,6 +92,7 @@ public class MrpCommandTests : MrpTestBase
     [Fact]
     public void BuildMsi_FromSnapshotsWithoutDifferences_IsRefusedAndLeavesNoMsi()
     {
+        UseLicense(NewLicense(pro: true));
         WriteFile("root/a.txt", "a");
         var snapshot = Path.Combine(Folder, "only.snapshot");
         var msi = Path.Combine(Folder, "none.msi");
@@ -97,6 +101,35 @@ public class MrpCommandTests : MrpTestBase
         var refused = Assert.Throws<SelraTix.Commons.AppRuntimeException>(() => Run("buildMsi", "-before", snapshot, "-after", snapshot, "-output", msi));
 
         Assert.Equal("No file system or registry differences were found between both snapshots", refused.Message);
+        Assert.False(File.Exists(msi));
+    }
+
+    [Fact]
+    public void BuildMsi_WithAValidLicenseThatIsNotPro_ExitsWith1AndLeavesNoMsi()
+    {
+        UseLicense(NewLicense(pro: false));
+        WriteFile("root/a.txt", "a");
+        var before = Path.Combine(Folder, "before.snapshot");
+        var after = Path.Combine(Folder, "after.snapshot");
+        var msi = Path.Combine(Folder, "repack.msi");
+        Run("captureSnapshots", "-path", Path.Combine(Folder, "root"), "-output", before);
+        WriteFile("root/b.txt", "b");
+        Run("captureSnapshots", "-path", Path.Combine(Folder, "root"), "-output", after);
+
+        var previous = Console.Error;
+        var errors = new StringWriter();
+        Console.SetError(errors);
+        try
+        {
+            Assert.Equal(1, Program.Main(new[] { "buildMsi", "-before", before, "-after", after, "-output", msi }));
+        }
+        finally
+        {
+            Console.SetError(previous);
+        }
+
+        Assert.True(DependencyManager.Find<LicenseManager>().IsValid());
+        Assert.Equal("Building an MSI needs a Pro license." + Environment.NewLine, errors.ToString());
         Assert.False(File.Exists(msi));
     }
 

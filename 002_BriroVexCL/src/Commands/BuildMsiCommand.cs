@@ -6,6 +6,7 @@ using BriroVex.Exclusions;
 using BriroVex.Snapshots;
 using SelraTix.Commons;
 using SelraTix.Database;
+using SelraTix.Licensing;
 using SelraTix.Services;
 
 namespace BriroVexCL.Commands
@@ -14,6 +15,7 @@ namespace BriroVexCL.Commands
     /// buildMsi -before &lt;snapshot&gt; -after &lt;snapshot&gt; -output &lt;msi&gt; [options]: builds an MSI from the
     /// differences between two snapshots (new and changed files, new folders, new and changed registry values,
     /// less the exclusions) with BriroVex's MsiBuilder, starting from the Default.msi template beside the program.
+    /// Needs a Pro licence.
     /// </summary>
     public class BuildMsiCommand : CLCommand
     {
@@ -53,6 +55,12 @@ namespace BriroVexCL.Commands
 
         public override void Execute(string[] args)
         {
+            // As in the repackager's Build MSI step, building needs a Pro licence.
+            if (!DependencyManager.Find<LicenseManager>().IsProLicense)
+            {
+                throw new ExceptionWithReadKey("Building an MSI needs a Pro license.");
+            }
+
             var before = LoadSnapshot(GetParamValue(args, BeforeParam));
             var after = LoadSnapshot(GetParamValue(args, AfterParam));
             var outputPath = Path.GetFullPath(GetParamValue(args, OutputParam));

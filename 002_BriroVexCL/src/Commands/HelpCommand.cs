@@ -21,7 +21,7 @@ namespace BriroVexCL.Commands
             Console.WriteLine("           [-productVersion <version>] [-manufacturer <name>] [-platform x86|x64]");
             Console.WriteLine("           [-cab internal|external] [-compression None|Min|Normal|Max] [-noCab]");
             Console.WriteLine("      Builds an MSI from the files, folders and registry values that are new or changed in the");
-            Console.WriteLine("      second snapshot.");
+            Console.WriteLine("      second snapshot. Needs a Pro license.");
             Console.WriteLine("  applyTemplate -msi <msi> -template <name>");
             Console.WriteLine("      Applies a template from %AppData%\\SelraTix\\Templates to the MSI.");
             Console.WriteLine("  activateLicense -key <license key> -email <email>");

@@ -14,6 +14,12 @@ namespace SelraTix.Licensing
     /// </summary>
     public class LicenseService
     {
+        /// <summary>
+        /// The certificate keys are checked against instead of the embedded one named by CertPath. Only the tests
+        /// set it, through LicenseValidationManager.UseCertificate (internal); no program can.
+        /// </summary>
+        internal byte[]? Certificate { get; init; }
+
         public bool WriteLicenseFile(LicenseFile licenseFile, string licensePath)
         {
             try
@@ -75,12 +81,13 @@ namespace SelraTix.Licensing
                     using var cardPublickeyStream = new MemoryStream();
                     // CertPath names an embedded resource in this assembly; a missing resource
                     // throws and ends as "Invalid license key".
-                    execAssembly.GetManifestResourceStream(validationParams.CertPath)!.CopyTo(cardPublickeyStream);
+                    if (Certificate is null)
+                        execAssembly.GetManifestResourceStream(validationParams.CertPath)!.CopyTo(cardPublickeyStream);
                     // Spaces and line breaks are stripped so keys pasted across several lines
                     // still verify.
                     var license = MpSingedXml.Verify<License>(
                         validationParams.LicenseKey!.Replace(" ", string.Empty).Replace(Environment.NewLine, string.Empty),
-                        cardPublickeyStream.ToArray());
+                        Certificate ?? cardPublickeyStream.ToArray());
 
                     if (license is not null)
                     {

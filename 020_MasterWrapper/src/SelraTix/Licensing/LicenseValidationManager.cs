@@ -14,7 +14,7 @@ namespace SelraTix.Licensing
         private readonly string _product;
         private readonly Version _version;
         private readonly string _certPath;
-        private readonly LicenseService _licenseService = new LicenseService();
+        private LicenseService _licenseService = new LicenseService();
 
         /// <summary>
         /// Kept apart from the last attempt so a failed re-entry does not revoke a licence that
@@ -133,6 +133,17 @@ namespace SelraTix.Licensing
         public bool IsValid()
         {
             return _lastSuccessfulValidationAttempt is not null;
+        }
+
+        /// <summary>
+        /// For the tests only (internal, visible to SelraTix.Tests): keys are then checked against the certificate
+        /// the test made (null: the embedded one again), and what validated before is forgotten.
+        /// </summary>
+        internal void UseCertificate(byte[]? certificate)
+        {
+            _licenseService = new LicenseService { Certificate = certificate };
+            _lastSuccessfulValidationAttempt = null;
+            _lastValidationAttempt = null;
         }
     }
 }
