@@ -7,8 +7,9 @@ namespace SelraTix.Commons.Config
     /// <summary>
     /// Settings in three layers, each an AppSettingsXml: the user's file (userPath), the
     /// application's file (fileName, beside the program) and the embedded defaults. A value is
-    /// read from the first layer that holds its key; useApp skips the user's file. Without a
-    /// userPath the application's file is also the user's.
+    /// read from the user's file, or with useApp from the application's (the layer Set writes with
+    /// the same flag), else from the embedded defaults. Without a userPath the application's file
+    /// is also the user's.
     /// </summary>
     public abstract class AppSettingsConfig
     {
@@ -33,11 +34,7 @@ namespace SelraTix.Commons.Config
 
         public T Get<T>([CallerMemberName] string key = null, bool useApp = false)
         {
-            if (!useApp && _userSettings.Settings.TryGetValue(key, out var value))
-            {
-                return (T)value;
-            }
-            if (_appSettings.Settings.TryGetValue(key, out value) || _defaults.Settings.TryGetValue(key, out value))
+            if ((useApp ? _appSettings : _userSettings).Settings.TryGetValue(key, out var value) || _defaults.Settings.TryGetValue(key, out value))
             {
                 return (T)value;
             }
@@ -55,7 +52,7 @@ namespace SelraTix.Commons.Config
         }
 
         /// <summary>
-        /// Drops the user's value, so the application's or the default value shows again.
+        /// Drops the user's value, so the default value shows again.
         /// </summary>
         public void Remove(string key)
         {
