@@ -18,7 +18,8 @@ namespace SelraTix.Intune.Config
         public List<IntuneAccountSettings> Accounts
         {
             // The boolean passed to Get and Set picks between the user value (false) and the
-            // default value (true) of the same key.
+            // default value (true) of the same key; ClientId, TenantId and Scopes show the default while the
+            // user has none.
             get { return _intuneSettings.Get<List<IntuneAccountSettings>>("Intune.Auth.Tenants", false); }
             set { _intuneSettings.Set("Intune.Auth.Tenants", value, false); }
         }
@@ -32,7 +33,7 @@ namespace SelraTix.Intune.Config
 
         public string ClientId
         {
-            get { return _intuneSettings.Get<string>("Intune.Auth.ClientId", false); }
+            get { return _intuneSettings.Get<string>("Intune.Auth.ClientId", false) ?? DefaultClientId; }
             set { _intuneSettings.Set("Intune.Auth.ClientId", value, false); }
         }
 
@@ -40,7 +41,7 @@ namespace SelraTix.Intune.Config
 
         public string TenantId
         {
-            get { return _intuneSettings.Get<string>("Intune.Auth.TenantId", false); }
+            get { return _intuneSettings.Get<string>("Intune.Auth.TenantId", false) ?? DefaultTenantId; }
             set { _intuneSettings.Set("Intune.Auth.TenantId", value, false); }
         }
 
@@ -52,7 +53,7 @@ namespace SelraTix.Intune.Config
 
         public string[] Scopes
         {
-            get { return _intuneSettings.Get<string[]>("Intune.Auth.Scopes.v2", false); }
+            get { return _intuneSettings.Get<string[]>("Intune.Auth.Scopes.v2", false) ?? DefaultScopes; }
             set { _intuneSettings.Set("Intune.Auth.Scopes.v2", value, false); }
         }
     }
