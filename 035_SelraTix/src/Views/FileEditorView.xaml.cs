@@ -51,6 +51,15 @@ namespace SelraTix.Views
             textBox.SelectionLength = 0;
         }
 
+        private void fileEditorTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            // The tree's selection is read-only to bindings; the view model's SelectedItem follows it.
+            if (ViewModel != null)
+            {
+                ViewModel.SelectedItem = e.NewValue as DirectoryTreeNode;
+            }
+        }
+
         private void fileEditorTreeView_RequestBringIntoView(object sender, RequestBringIntoViewEventArgs e)
         {
             // Stops the tree from scrolling to an item when it or its text box takes focus.

@@ -43,8 +43,8 @@ namespace SelraTix.UI.AdvancedEditor
             ["GeneralInfoEditor"] = new Editor("General Information", () => DependencyManager.Find<GeneralInformationViewModel>(), null, () => new GeneralInformationView()),
             ["UninstallOrChangeProgramsEditor"] = new Editor("Uninstall or Change Programs", () => DependencyManager.Find<UninstallOrChangeProgramsViewModel>(), null, () => new UninstallOrChangeProgramsView()),
             ["SummaryInformationEditor"] = new Editor("Summary Information", () => DependencyManager.Find<SummaryInformationViewModel>(), null, () => new SummaryInformationView()),
-            ["FileEditor"] = new Editor("Files", () => DependencyManager.Find<FileEditorViewModel>(), null, () => new FileEditorView(), Fly(() => new SelraTix.UI.FileEditor.FileEditorFlyout())),
-            ["RegistryEditor"] = new Editor("Registry", () => DependencyManager.Find<RegistryEditorViewModel>(), null, () => new RegistryEditorView(), Fly(() => new RegistryEditorFlyout())),
+            ["FileEditor"] = new Editor("Files", () => DependencyManager.Find<FileEditorViewModel>(), null, () => new FileEditorView(), Fly(() => new SelraTix.UI.FileEditor.FileEditorFlyout(), "FileFlyoutController.IsFlyoutOpened")),
+            ["RegistryEditor"] = new Editor("Registry", () => DependencyManager.Find<RegistryEditorViewModel>(), null, () => new RegistryEditorView(), Fly(() => new RegistryEditorFlyout(), "RegistryFlyoutController.IsFlyoutOpened")),
             ["FeatureOverviewEditor"] = new Editor("Features", () => DependencyManager.Find<FeatureOverviewViewModel>(), null, () => new FeatureOverviewGroupBox()),
             ["ShortcutEditor"] = new Editor("Shortcuts", () => DependencyManager.Find<ShortcutEditorViewModel>(), () => new ShortcutEditorQuickView(), () => new ShortcutEditorView(), Fly(() => new ShortcutEditorFlyout())),
             ["IniFileEditor"] = new Editor("INI Files", () => DependencyManager.Find<IniFileEditorViewModel>(), () => new IniFileEditorQuickView(), () => new IniFileEditorView(), Fly(() => new IniFileEditorFlyout())),
@@ -104,7 +104,7 @@ namespace SelraTix.UI.AdvancedEditor
             foreach (var (flyout, isOpenPath) in editor.Flyouts)
             {
                 var flyoutControl = flyout();
-                flyoutControl.SetBinding(MahApps.Metro.Controls.Flyout.IsOpenProperty, new Binding(isOpenPath) { Mode = BindingMode.TwoWay });
+                flyoutControl.SetBinding(MahApps.Metro.Controls.Flyout.IsOpenProperty, new Binding(isOpenPath) { Source = ViewModel, Mode = BindingMode.TwoWay });
                 content.Children.Add(flyoutControl);
             }
 

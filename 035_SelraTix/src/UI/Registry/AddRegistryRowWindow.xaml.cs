@@ -1,3 +1,5 @@
+using System.Windows.Data;
+
 namespace SelraTix.UI.Registry
 {
     /// <summary>
@@ -8,6 +10,8 @@ namespace SelraTix.UI.Registry
         public AddRegistryRowWindow()
         {
             InitializeComponent();
+            // Each row edits its value with the column its row model gives.
+            ValueColumn.Delegate = new Binding(nameof(AddRegistryRowModel.DataGridColumn));
         }
     }
 }

@@ -80,6 +80,14 @@ namespace SelraTix.UI.Registry
             textBox.CaretIndex = textBox.GetCharacterIndexFromPoint(Mouse.GetPosition(textBox), true);  // Set the caret position
             textBox.SelectionLength = 0;                                                      // Clear any selection
         }
+        private void registryEditorTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            // The tree's selection is read-only to bindings; the view model's SelectedItem follows it.
+            if (ViewModel != null)
+            {
+                ViewModel.SelectedItem = e.NewValue as RegistryTreeViewNode;
+            }
+        }
         /// <summary>
         /// Marking this handled stops the tree from scrolling to items that request to be shown.
         /// </summary>
