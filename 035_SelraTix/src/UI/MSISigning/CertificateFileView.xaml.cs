@@ -16,5 +16,17 @@ namespace SelraTix.UI.MSISigning
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A PasswordBox's password cannot be bound: the typed password is handed to the view
+        /// model as it changes.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is CertificateFileViewModel viewModel)
+            {
+                viewModel.Password = ((PasswordBox)sender).SecurePassword;
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Windows.Controls;
 using MahApps.Metro.Controls;
 using SelraTix.Commons;
 
@@ -11,6 +13,18 @@ namespace SelraTix.UI.ODBC
         public ODBCDriverEditorFlyout()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// RemoveAttribute deletes the attributes of SelectedEditedModelAttributes: the rows
+        /// selected in the attribute list.
+        /// </summary>
+        private void OnAttributesSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DataContext is ODBCDriverEditorViewModel viewModel)
+            {
+                viewModel.SelectedEditedModelAttributes = ((DataGrid)sender).SelectedItems.OfType<ODBCAttributeEditorModel>().ToList();
+            }
         }
     }
 }

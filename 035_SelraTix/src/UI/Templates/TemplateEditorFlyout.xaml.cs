@@ -9,8 +9,8 @@ namespace SelraTix.UI.Templates;
 public partial class TemplateEditorFlyout: Flyout
 {
     /// <summary>
-    /// Flyout markup declares no content yet, so this panel opens empty until children are added to
-    /// its XAML.
+    /// The selected template's properties, registry entries, custom actions and summary
+    /// information, declared in its XAML.
     /// </summary>
     public TemplateEditorFlyout()
     {

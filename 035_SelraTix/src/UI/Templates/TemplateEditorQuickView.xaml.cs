@@ -7,7 +7,7 @@ namespace SelraTix.UI.Templates;
 public partial class TemplateEditorQuickView: UserControl
 {
     /// <summary>
-    /// Only declares FilterTextBox; nothing here reads it, so filtering must be wired elsewhere.
+    /// The templates with their filter (FilterTextBox, bound to FilterText) and commands.
     /// </summary>
     public TemplateEditorQuickView()
     {
