@@ -126,22 +126,28 @@ namespace SelraTix.ViewModels
         [EventListener(Event = typeof(DatabaseOpenedEvent))]
         public virtual void OnDatabaseOpened(DatabaseOpenedEvent appEvent)
         {
-            appEvent.ProgressCallback?.SetMessage(GetLoadingDisplayValue());
-            Models.Reset(LoadModels());
-            appEvent.ProgressCallback?.AddProcessed();
+            new Action(() =>
+            {
+                appEvent.ProgressCallback?.SetMessage(GetLoadingDisplayValue());
+                Models.Reset(LoadModels());
+                appEvent.ProgressCallback?.AddProcessed();
 
-            InitNewModelForEditing();
+                InitNewModelForEditing();
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(DatabaseClosedEvent))]
         public virtual void OnDatabaseClosed()
         {
-            IsFlyoutOpened = false;
-            SelectedModels.Clear();
-            Models.Clear();
-            _selectedModel = null;
-            OnPropertyChanged(nameof(SelectedModel));
-            EditedModel = null;
+            new Action(() =>
+            {
+                IsFlyoutOpened = false;
+                SelectedModels.Clear();
+                Models.Clear();
+                _selectedModel = null;
+                OnPropertyChanged(nameof(SelectedModel));
+                EditedModel = null;
+            }).RunOnUIThread();
         }
 
         /// <summary>
@@ -157,9 +163,12 @@ namespace SelraTix.ViewModels
         [EventListener(Event = typeof(TemplateAppliedEvent))]
         public virtual void OnDatabaseChanged()
         {
-            Models.Reset(LoadModels());
+            new Action(() =>
+            {
+                Models.Reset(LoadModels());
 
-            InitNewModelForEditing();
+                InitNewModelForEditing();
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(DirectoriesAndFilesModifiedEvent))]
@@ -171,38 +180,50 @@ namespace SelraTix.ViewModels
         [EventListener(Event = typeof(BulkCellUpdateEvent))]
         public virtual void OnBulkCellUpdateEvent(BulkCellUpdateEvent @event)
         {
-            if (@event.ModifiedCells.Select(x => x.TableName).Contains(GetManagedTableName()))
+            new Action(() =>
             {
-                Models.Reset(LoadModels());
-            }
+                if (@event.ModifiedCells.Select(x => x.TableName).Contains(GetManagedTableName()))
+                {
+                    Models.Reset(LoadModels());
+                }
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(TableAddedEvent))]
         public virtual void OnTableAdded(TableAddedEvent appEvent)
         {
-            if (IsManagedTable(appEvent.Table))
+            new Action(() =>
             {
-                Models.Reset(LoadModels());
-            }
+                if (IsManagedTable(appEvent.Table))
+                {
+                    Models.Reset(LoadModels());
+                }
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(TableImportedEvent))]
         public virtual void OnTableImported(TableImportedEvent appEvent)
         {
-            if (IsManagedTable(appEvent.Table))
+            new Action(() =>
             {
-                Models.Reset(LoadModels());
-            }
+                if (IsManagedTable(appEvent.Table))
+                {
+                    Models.Reset(LoadModels());
+                }
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(TableDroppedEvent))]
         public virtual void OnTableDropped(TableDroppedEvent appEvent)
         {
-            if (IsManagedTable(appEvent.Table))
+            new Action(() =>
             {
-                Models.Clear();
-                InitNewModelForEditing();
-            }
+                if (IsManagedTable(appEvent.Table))
+                {
+                    Models.Clear();
+                    InitNewModelForEditing();
+                }
+            }).RunOnUIThread();
         }
 
         /// <summary>
@@ -211,37 +232,43 @@ namespace SelraTix.ViewModels
         [EventListener(Event = typeof(RowsAddedEvent))]
         public virtual void OnRowsAdded(RowsAddedEvent appEvent)
         {
-            var newModels = appEvent.AddedRows
-                .Where(row => IsManagedTable(row.Table) && FindModel(row) == null)
-                .Select(row => EditedModel != null && ReferenceEquals(EditedModel.Row, row) ? EditedModel : InstantiateModel(row))
-                .ToList();
-
-            if (newModels.IsNotEmpty())
+            new Action(() =>
             {
-                Models.AddRange(newModels);
-                OnEditModeChanged();
-            }
+                var newModels = appEvent.AddedRows
+                    .Where(row => IsManagedTable(row.Table) && FindModel(row) == null)
+                    .Select(row => EditedModel != null && ReferenceEquals(EditedModel.Row, row) ? EditedModel : InstantiateModel(row))
+                    .ToList();
+
+                if (newModels.IsNotEmpty())
+                {
+                    Models.AddRange(newModels);
+                    OnEditModeChanged();
+                }
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(RowsDeletedEvent))]
         public virtual void OnRowsDeleted(RowsDeletedEvent appEvent)
         {
-            var deletedModels = appEvent.DeletedRows
-                .Where(row => IsManagedTable(row.Table))
-                .Select(FindModel)
-                .Where(model => model != null)
-                .ToList();
-
-            if (deletedModels.IsNotEmpty())
+            new Action(() =>
             {
-                var selectedIndex = GetSelectedModelIndex();
-                SelectedModels.RemoveRange(deletedModels);
-                Models.RemoveRange(deletedModels);
-                if (SelectedModel != null && deletedModels.Contains(SelectedModel))
+                var deletedModels = appEvent.DeletedRows
+                    .Where(row => IsManagedTable(row.Table))
+                    .Select(FindModel)
+                    .Where(model => model != null)
+                    .ToList();
+
+                if (deletedModels.IsNotEmpty())
                 {
-                    RestoreSelectionWhenSelectedModelDeleted(selectedIndex, Models);
+                    var selectedIndex = GetSelectedModelIndex();
+                    SelectedModels.RemoveRange(deletedModels);
+                    Models.RemoveRange(deletedModels);
+                    if (SelectedModel != null && deletedModels.Contains(SelectedModel))
+                    {
+                        RestoreSelectionWhenSelectedModelDeleted(selectedIndex, Models);
+                    }
                 }
-            }
+            }).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(PrimaryKeyModifiedEvent))]

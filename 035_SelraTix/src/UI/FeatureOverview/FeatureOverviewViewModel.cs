@@ -65,7 +65,7 @@ namespace SelraTix.UI.FeatureOverview
                 root.WalkTreeDownWithAction(node => node.IsExpanded = expandedIds.Contains(node.Id));
             }
 
-            Nodes.Reset(roots);
+            new Action(() => Nodes.Reset(roots)).RunOnUIThread();
         }
 
         [EventListener(Event = typeof(RowsAddedEvent))]
