@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 
 namespace SelraTix.Services
 {
@@ -15,7 +14,7 @@ namespace SelraTix.Services
 		private const string ParamStartEnd = "\"";
 
 		/// <summary>
-		/// Relaunches the executing assembly with the parameters as its command line.
+		/// Starts the program again with the parameters as its command line.
 		/// </summary>
 		public void StartAppWithNewProcess(ProcessParameters parameters)
 		{
@@ -23,7 +22,7 @@ namespace SelraTix.Services
 			{
 				StartInfo =
 				{
-					FileName = Assembly.GetExecutingAssembly().Location,
+					FileName = Environment.ProcessPath,
 					Arguments = ParamToCommandLineString(parameters)
 				}
 			};
