@@ -31,16 +31,8 @@ namespace SelraTix.Views.TableEditor
             InitializeComponent();
 
             // The view takes its view model from the dependency manager rather than from XAML, so
-            // DataContext is set here once.
-            var viewModel = DependencyManager.Find<TableEditorViewModel>();
-            DataContext = viewModel;
-
-            // The view model drives focus and column fitting through these delegates, since it has
-            // no reference to the grids.
-            viewModel.FocusSelectedTable = FocusSelectedTable;
-            viewModel.FocusSelectedRow = FocusSelectedRow;
-            viewModel.FocusSelectedCell = columnName => FocusCell(columnName);
-            viewModel.AutoFitColumns = () => AutoFitColumns(this, EventArgs.Empty);
+            // DataContext is set here once (the compare window sets its own afterwards).
+            DataContext = DependencyManager.Find<TableEditorViewModel>();
 
             // When the rows are replaced and any column still has an automatic width, the columns
             // are fitted again to the new content.
@@ -69,6 +61,14 @@ namespace SelraTix.Views.TableEditor
 
             Loaded += (o, e) =>
             {
+                // This view's own view model (DataContext) drives focus and column fitting through
+                // these delegates, since it has no reference to the grids.
+                var viewModel = (TableEditorViewModel)DataContext;
+                viewModel.FocusSelectedTable = FocusSelectedTable;
+                viewModel.FocusSelectedRow = FocusSelectedRow;
+                viewModel.FocusSelectedCell = columnName => FocusCell(columnName);
+                viewModel.AutoFitColumns = () => AutoFitColumns(this, EventArgs.Empty);
+
                 // Resetting to -1 and back forces a selection change, so the selected row is
                 // applied again after loading.
                 int index = TableEditorDataGrid.SelectedIndex;
@@ -230,18 +230,18 @@ namespace SelraTix.Views.TableEditor
         {
             var table = ((TableEditorViewModel)DataContext).SelectedTable;
 
-            // Each cell binds to its Value for display and to its DatabaseObject for the editing
-            // control.
+            // Each cell (the row's indexer by column name) binds to its Value for display and to its
+            // DatabaseObject for the editing control.
             var dataGridColumn = new DataGridMsiDataObjectEditingColumn
             {
-                Binding = new Binding(e.PropertyName + ".Value") 
+                Binding = new Binding("[" + e.PropertyName + "].Value") 
                 {
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                     Converter = DependencyManager.Find<NullValueConverter>()
                 },
                 Header = e.PropertyName,
-                MsiDataObjectPath = new Binding(e.PropertyName + ".DatabaseObject")
+                MsiDataObjectPath = new Binding("[" + e.PropertyName + "].DatabaseObject")
             };
 
             TableEditorColumn actualColumn = table.GetColumn(e.PropertyName);
