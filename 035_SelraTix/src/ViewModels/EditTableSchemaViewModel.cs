@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SelraTix.Commons;
+using SelraTix.Commons.Events;
 using SelraTix.Database;
 using SelraTix.Models;
 using SelraTix.Presentation;
@@ -9,8 +10,9 @@ using SelraTix.Presentation;
 namespace SelraTix.ViewModels
 {
     /// <summary>
-    /// Edits the columns of an existing table (the edit-schema window); the changes are written to
-    /// the table when confirmed and the table editor shows the table again.
+    /// Edits the columns of an existing table (the edit-schema window) on a copy of it (031 changes
+    /// no schema of a table in the database); when confirmed the copy replaces the table and the
+    /// table editor shows the table again.
     /// </summary>
     public class EditTableSchemaViewModel : AbstractEditTableSchemaViewModel
     {
@@ -20,8 +22,8 @@ namespace SelraTix.ViewModels
         {
             _originalTableName = table.TableName;
             WindowTitle = "Edit Schema of " + table.TableName;
-            MainModel = new EditSchemaModel(table, true);
-            foreach (var column in table.Columns)
+            MainModel = new EditSchemaModel(table.Copy(), true);
+            foreach (var column in MainModel.UnderlyingTable.Columns)
             {
                 MainModel.Columns.Add(new EditSchemaColumnModel(MainModel, column));
             }
@@ -41,6 +43,11 @@ namespace SelraTix.ViewModels
             if (!HasErrors && !MainModel.HasErrors && Columns.Where(x => x.HasErrors).IsEmpty())
             {
                 CommitChanges();
+                var database = MsiDatabaseManager.GetDatabase();
+                var table = database.FindTable(_originalTableName);
+                database.DeleteTable(table);
+                DependencyManager.Find<ApplicationEventManager>().PublishEvent(new Events.TableDroppedEvent(table));
+                database.AddTable(MainModel.UnderlyingTable);
                 DependencyManager.Find<TableEditorViewModel>()?.OnTableSchemaChanged(_originalTableName, MainModel.UnderlyingTable);
                 CloseWindow();
             }

@@ -429,6 +429,8 @@ namespace SelraTix.ViewModels
                     _tableRegistry.Tables.Remove(previous);
                 }
 
+                // A renamed table is already listed under its new name (added to the database).
+                _tableRegistry.Tables.Remove(_tableRegistry.FindTable(databaseTable.TableName));
                 _tableRegistry.OnTableSchemaChanged(databaseTable);
                 _tableRegistry.SortTables();
                 UpdateTableVisibility();
