@@ -528,8 +528,11 @@ public partial class App : Application
             Logger.Error("Internal system error: " + e.Exception.Message, e.Exception);
         }
 
-        // Registered here, when an exception occurs, rather than at start-up.
-        DependencyManager.Register<ExceptionHandler>();
+        // Registered here, when the first exception occurs, rather than at start-up.
+        if (DependencyManager.Find<ExceptionHandler>() == null)
+        {
+            DependencyManager.Register<ExceptionHandler>();
+        }
 
         // Hide all open windows because this pop-up should be modal,
         // because the user can not do anything with the app, when this type of exception is shown.
