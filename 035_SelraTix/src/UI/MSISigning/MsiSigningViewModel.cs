@@ -149,24 +149,20 @@ namespace SelraTix.UI.MSISigning
             // through the progress dialog.
             CloseWindow();
 
+            SaveSettings();
+            // Settings and pending edits are saved first because the package file is signed on
+            // disk, not in memory; the save shows its own progress dialog, from the UI thread.
+            if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
+                await _menuViewModel.MenuCommands.SaveFileCommand.ExecuteAsync(true);
+
+            //The file still has unsaved changes
+            // If the save command can still run, changes remain unsaved and signing is skipped.
+            if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
+                return;
+
             await ActionWithProgressDialog.Create()
                 .WithInitialMessage("Signing...")
-                .InvokeBackground(async awpd  =>
-                {
-                    SaveSettings();
-                    // Settings and pending edits are saved first because the package file is
-                    // signed on disk, not in memory.
-                    if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
-                        await _menuViewModel.MenuCommands.SaveFileCommand.ExecuteAsync(true);
-
-                    //The file still has unsaved changes
-                    if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
-                        return;
-
-                    // If the save command can still run, changes remain unsaved and signing is
-                    // skipped.
-                    DoSign();
-                });
+                .InvokeBackground(awpd => DoSign());
         }
 
         private void DoSign()
