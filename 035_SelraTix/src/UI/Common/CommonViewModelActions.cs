@@ -165,6 +165,7 @@ public class CommonViewModelActions
             .WithInitialMessage("Preparing to add directories and files...").InvokeBackground(awpd =>
             {
                 var registryModified = false;
+                var cabsBuilt = false;
 
                 try
                 {
@@ -251,6 +252,7 @@ public class CommonViewModelActions
                                 new CabBuildRequest(media, compressionLevel, maxArchiveSize));
                             MsiDatabaseManager.GetDatabase()
                                 .BuildCabs(cabBuildRequests, awpd.ProgressCallback);
+                            cabsBuilt = true;
                             var statusBarModel = new StatusBarUpdateModel(DateTime.Now.ToString("HH:mm:ss"),
                                 "CABs built");
                             DependencyManager.Find<GenericStatusBarViewModel>()
@@ -269,6 +271,10 @@ public class CommonViewModelActions
                     DependencyManager.Find<ApplicationEventManager>().UnsuppressEventForThread<ApplicationEvent>();
                     DependencyManager.Find<ApplicationEventManager>()
                         .PublishEvent(new DirectoriesAndFilesModifiedEvent(registryModified));
+                    if (cabsBuilt)
+                    {
+                        DependencyManager.Find<ApplicationEventManager>().PublishEvent(new CabBuildEvent());
+                    }
                 }
             });
     }
