@@ -314,8 +314,11 @@ namespace SelraTix.UI.CustomActions
 
         public override void OnDatabaseOpened(DatabaseOpenedEvent appEvent)
         {
-            base.OnDatabaseOpened(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnDatabaseOpened(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnDatabaseClosed()
@@ -326,62 +329,92 @@ namespace SelraTix.UI.CustomActions
 
         public override void OnDatabaseChanged()
         {
-            base.OnDatabaseChanged();
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnDatabaseChanged();
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnDirectoriesAndFilesModifiedEvent()
         {
-            base.OnDirectoriesAndFilesModifiedEvent();
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnDirectoriesAndFilesModifiedEvent();
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnBulkCellUpdateEvent(BulkCellUpdateEvent @event)
         {
-            base.OnBulkCellUpdateEvent(@event);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnBulkCellUpdateEvent(@event);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnTableAdded(TableAddedEvent appEvent)
         {
-            base.OnTableAdded(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnTableAdded(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnTableImported(TableImportedEvent appEvent)
         {
-            base.OnTableImported(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnTableImported(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnTableDropped(TableDroppedEvent appEvent)
         {
-            base.OnTableDropped(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnTableDropped(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnRowsAdded(RowsAddedEvent appEvent)
         {
-            base.OnRowsAdded(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnRowsAdded(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnRowsDeleted(RowsDeletedEvent appEvent)
         {
-            base.OnRowsDeleted(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnRowsDeleted(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnPrimaryKeyModified(PrimaryKeyModifiedEvent appEvent)
         {
-            base.OnPrimaryKeyModified(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnPrimaryKeyModified(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public override void OnRowModified(RowModifiedEvent appEvent)
         {
-            base.OnRowModified(appEvent);
-            RefreshPredefinedCustomActions();
+            new Action(() =>
+            {
+                base.OnRowModified(appEvent);
+                RefreshPredefinedCustomActions();
+            }).RunOnUIThread();
         }
 
         public bool CanAddPredefinedCustomAction()

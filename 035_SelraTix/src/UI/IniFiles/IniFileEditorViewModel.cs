@@ -54,222 +54,252 @@ public class IniFileEditorViewModel : GenericSmartUIEditorViewModel<IniFileEdito
 
     public override void OnDatabaseOpened(DatabaseOpenedEvent appEvent)
     {
-        appEvent.ProgressCallback?.SetMessage(GetLoadingDisplayValue());
+        new Action(() =>
+        {
+            appEvent.ProgressCallback?.SetMessage(GetLoadingDisplayValue());
 
-        // If the IniFile table is missing, nothing is added, and a blank model is still prepared
-        // for new input.
-        this.Models.AddRange(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
-        appEvent.ProgressCallback?.AddProcessed();
+            // If the IniFile table is missing, nothing is added, and a blank model is still prepared
+            // for new input.
+            this.Models.AddRange(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
+            appEvent.ProgressCallback?.AddProcessed();
 
-        this.InitNewModelForEditing();
+            this.InitNewModelForEditing();
+        }).RunOnUIThread();
     }
 
     public override void OnDatabaseChanged()
     {
-        // Reset falls back to an empty sequence when the table is missing, so existing models are
-        // cleared rather than kept.
-        this.Models.Reset(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())) ?? Enumerable.Empty<IniFileEditorModel>());
+        new Action(() =>
+        {
+            // Reset falls back to an empty sequence when the table is missing, so existing models are
+            // cleared rather than kept.
+            this.Models.Reset(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())) ?? Enumerable.Empty<IniFileEditorModel>());
 
-        this.InitNewModelForEditing();
+            this.InitNewModelForEditing();
+        }).RunOnUIThread();
     }
 
     public override void OnBulkCellUpdateEvent(BulkCellUpdateEvent @event)
     {
-        // Any bulk change touching the IniFile table rebuilds every model, instead of patching the
-        // affected groups.
-        if (@event.ModifiedCells.Select(x => x.TableName).Contains(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            this.Models.Clear();
-            this.Models.AddRange(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
-        }
+            // Any bulk change touching the IniFile table rebuilds every model, instead of patching the
+            // affected groups.
+            if (@event.ModifiedCells.Select(x => x.TableName).Contains(this.GetManagedTableName()) == true)
+            {
+                this.Models.Clear();
+                this.Models.AddRange(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
+            }
+        }).RunOnUIThread();
     }
 
     public override void OnTableAdded(TableAddedEvent appEvent)
     {
-        if (appEvent.Table.TableName.Equals(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            this.Models.AddRange(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
-        }
+            if (appEvent.Table.TableName.Equals(this.GetManagedTableName()) == true)
+            {
+                this.Models.AddRange(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
+            }
+        }).RunOnUIThread();
     }
 
     public override void OnTableImported(TableImportedEvent appEvent)
     {
-        if (appEvent.Table.TableName.Equals(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            this.Models.Reset(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
-        }
+            if (appEvent.Table.TableName.Equals(this.GetManagedTableName()) == true)
+            {
+                this.Models.Reset(MsiDatabaseManager.GetDatabase().FindTable(GetManagedTableName())?.Rows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).Select(x => this.InstantiateModel(x.ToList())));
+            }
+        }).RunOnUIThread();
     }
 
     public override void OnTableDropped(TableDroppedEvent appEvent)
     {
-        if (appEvent.Table.TableName.Equals(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            this.Models.Clear();
-        }
+            if (appEvent.Table.TableName.Equals(this.GetManagedTableName()) == true)
+            {
+                this.Models.Clear();
+            }
+        }).RunOnUIThread();
     }
 
     public override void OnRowsAdded(RowsAddedEvent appEvent)
     {
-        if (appEvent.AddedRows.Select(x => x.Table.TableName).Contains(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            List<IniFileEditorModel> newModels = new List<IniFileEditorModel>();
-            // Added rows are grouped by file, folder and component; each group either extends the
-            // existing model with that key or becomes one new model, so a key never gets two
-            // models.
-            foreach (var group in appEvent.AddedRows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }))
+            if (appEvent.AddedRows.Select(x => x.Table.TableName).Contains(this.GetManagedTableName()) == true)
             {
-                var fileName = DbFileNameUtils.GetTargetName(group.Key.FileName);
-                var dirProperty = group.Key.DirProperty;
-                var componentFk = group.Key.ComponentFk;
+                List<IniFileEditorModel> newModels = new List<IniFileEditorModel>();
+                // Added rows are grouped by file, folder and component; each group either extends the
+                // existing model with that key or becomes one new model, so a key never gets two
+                // models.
+                foreach (var group in appEvent.AddedRows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }))
+                {
+                    var fileName = DbFileNameUtils.GetTargetName(group.Key.FileName);
+                    var dirProperty = group.Key.DirProperty;
+                    var componentFk = group.Key.ComponentFk;
 
-                // The lookup key uses the target name from DbFileNameUtils, so models are matched
-                // by target name while incoming rows are grouped by the raw FileName value.
-                IniFileEditorModel model = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
-                if (model != null)
-                {
-                    model.AddRows(group.ToList());
+                    // The lookup key uses the target name from DbFileNameUtils, so models are matched
+                    // by target name while incoming rows are grouped by the raw FileName value.
+                    IniFileEditorModel model = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
+                    if (model != null)
+                    {
+                        model.AddRows(group.ToList());
+                    }
+                    else
+                    {
+                        model = this.InstantiateModel(group.ToList());
+                        newModels.Add(model);
+                    }
                 }
-                else
+
+                // New models are added in one batch after the loop, so the loop's lookups only see
+                // models that existed before this event.
+                if (newModels.IsNotEmpty() == true)
                 {
-                    model = this.InstantiateModel(group.ToList());
-                    newModels.Add(model);
+                    this.Models.AddRange(newModels);
                 }
             }
-
-            // New models are added in one batch after the loop, so the loop's lookups only see
-            // models that existed before this event.
-            if (newModels.IsNotEmpty() == true)
-            {
-                this.Models.AddRange(newModels);
-            }
-        }
+        }).RunOnUIThread();
     }
 
     public override void OnRowsDeleted(RowsDeletedEvent appEvent)
     {
-        if (appEvent.DeletedRows.Select(x => x.Table.TableName).Distinct().Contains(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            var groupedRows = appEvent.DeletedRows
-                .Where(x => x.Table.TableName.Equals(this.GetManagedTableName()))
-                .GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).ToList();
-
-            List<IniFileEditorModel> emptyModels = new List<IniFileEditorModel>();
-            foreach (var group in groupedRows)
+            if (appEvent.DeletedRows.Select(x => x.Table.TableName).Distinct().Contains(this.GetManagedTableName()) == true)
             {
-                var fileName = DbFileNameUtils.GetTargetName(group.Key.FileName);
-                var dirProperty = group.Key.DirProperty;
-                var componentFk = group.Key.ComponentFk;
+                var groupedRows = appEvent.DeletedRows
+                    .Where(x => x.Table.TableName.Equals(this.GetManagedTableName()))
+                    .GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }).ToList();
 
-                // Only models that still hold rows are searched, so a model emptied earlier but
-                // kept for editing is not matched; Single throws if no non-empty model, or more
-                // than one, has this file, folder and component.
-                IniFileEditorModel model = this.Models.Where(x => x.Rows.IsNotEmpty()).Single(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
-                model.RemoveRows(group.ToList());
-                if (model.Rows.IsEmpty() == true)
+                List<IniFileEditorModel> emptyModels = new List<IniFileEditorModel>();
+                foreach (var group in groupedRows)
                 {
-                    // Selected model is edited, dont mess with it
-                    if (model.InFileContentUpdating == true)
+                    var fileName = DbFileNameUtils.GetTargetName(group.Key.FileName);
+                    var dirProperty = group.Key.DirProperty;
+                    var componentFk = group.Key.ComponentFk;
+
+                    // Only models that still hold rows are searched, so a model emptied earlier but
+                    // kept for editing is not matched; Single throws if no non-empty model, or more
+                    // than one, has this file, folder and component.
+                    IniFileEditorModel model = this.Models.Where(x => x.Rows.IsNotEmpty()).Single(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
+                    model.RemoveRows(group.ToList());
+                    if (model.Rows.IsEmpty() == true)
                     {
-                        // An emptied model whose content is being edited stays in the list so the
-                        // edit in progress keeps its target.
-                        continue;
+                        // Selected model is edited, dont mess with it
+                        if (model.InFileContentUpdating == true)
+                        {
+                            // An emptied model whose content is being edited stays in the list so the
+                            // edit in progress keeps its target.
+                            continue;
+                        }
+
+                        emptyModels.Add(model);
                     }
-
-                    emptyModels.Add(model);
                 }
-            }
 
-            // Emptied models are removed after the loop so the collection is not changed while
-            // groups are still being matched.
-            this.Models.RemoveRange(emptyModels);
-        }
+                // Emptied models are removed after the loop so the collection is not changed while
+                // groups are still being matched.
+                this.Models.RemoveRange(emptyModels);
+            }
+        }).RunOnUIThread();
     }
 
     public override void OnPrimaryKeyModified(PrimaryKeyModifiedEvent appEvent)
     {
-        if (appEvent.DeletedRow.Table.TableName.Equals(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            var fileName = DbFileNameUtils.GetTargetName(appEvent.DeletedRow["FileName"].ValueAsString());
-            var dirProperty = appEvent.DeletedRow["DirProperty"].ValueAsString();
-            var componentFk = appEvent.DeletedRow["Component_"].ValueAsString();
-
-            IniFileEditorModel model = this.Models.Single(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
-
-            // When the new primary key includes any grouping column, the row may now belong to
-            // another group, so it is moved; otherwise it is replaced in place within the same
-            // model.
-            if (appEvent.AddedRow.Table.GetPrimaryKeyColumns().Where(x => ("FileName".Equals(x.ColumnName) == true) || ("DirProperty".Equals(x.ColumnName) == true) || ("Component_".Equals(x.ColumnName) == true)).Any() == true)
+            if (appEvent.DeletedRow.Table.TableName.Equals(this.GetManagedTableName()) == true)
             {
-                model.RemoveRow(appEvent.DeletedRow);
-                // This lookup reuses the key read from the deleted row, not the added row.
-                IniFileEditorModel newModel = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
-                if (newModel != null)
+                var fileName = DbFileNameUtils.GetTargetName(appEvent.DeletedRow["FileName"].ValueAsString());
+                var dirProperty = appEvent.DeletedRow["DirProperty"].ValueAsString();
+                var componentFk = appEvent.DeletedRow["Component_"].ValueAsString();
+
+                IniFileEditorModel model = this.Models.Single(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
+
+                // When the new primary key includes any grouping column, the row may now belong to
+                // another group, so it is moved; otherwise it is replaced in place within the same
+                // model.
+                if (appEvent.AddedRow.Table.GetPrimaryKeyColumns().Where(x => ("FileName".Equals(x.ColumnName) == true) || ("DirProperty".Equals(x.ColumnName) == true) || ("Component_".Equals(x.ColumnName) == true)).Any() == true)
                 {
-                    newModel.AddRow(appEvent.AddedRow);
+                    model.RemoveRow(appEvent.DeletedRow);
+                    // This lookup reuses the key read from the deleted row, not the added row.
+                    IniFileEditorModel newModel = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
+                    if (newModel != null)
+                    {
+                        newModel.AddRow(appEvent.AddedRow);
+                    }
+                    else
+                    {
+                        this.Models.Add(this.InstantiateModel(appEvent.AddedRow));
+                    }
                 }
                 else
                 {
-                    this.Models.Add(this.InstantiateModel(appEvent.AddedRow));
+                    model.ReplaceRow(appEvent.DeletedRow, appEvent.AddedRow);
                 }
             }
-            else
-            {
-                model.ReplaceRow(appEvent.DeletedRow, appEvent.AddedRow);
-            }
-        }
+        }).RunOnUIThread();
     }
 
     public override void OnRowModified(RowModifiedEvent appEvent)
     {
-        if (appEvent.DataObject.Row.Table.TableName.Equals(this.GetManagedTableName()) == true)
+        new Action(() =>
         {
-            // Record can be moved to another group
-            if ("FileName".Equals(appEvent.DataObject.Column.ColumnName) == true || "DirProperty".Equals(appEvent.DataObject.Column.ColumnName) == true || "Component_".Equals(appEvent.DataObject.Column.ColumnName) == true)
+            if (appEvent.DataObject.Row.Table.TableName.Equals(this.GetManagedTableName()) == true)
             {
-                // The row is found by primary key rather than by grouping values, because the
-                // grouping column has already changed and the old key can no longer locate its
-                // model.
-                var oldModel = this.Models.Single(x => x.Rows.FirstOrDefault(y => y.PrimaryKey.Equals(appEvent.DataObject.Row.PrimaryKey)) != null);
-                var updatedRow = oldModel.Rows.FirstOrDefault(y => y.PrimaryKey.Equals(appEvent.DataObject.Row.PrimaryKey));
-
-                oldModel.RemoveRow(updatedRow);
-                // The old position is taken before the old model may be removed, so a newly
-                // created group appears where the old one was in the list.
-                var insertIndex = this.Models.IndexOf(oldModel);
-                if (oldModel.Rows.IsEmpty() == true)
+                // Record can be moved to another group
+                if ("FileName".Equals(appEvent.DataObject.Column.ColumnName) == true || "DirProperty".Equals(appEvent.DataObject.Column.ColumnName) == true || "Component_".Equals(appEvent.DataObject.Column.ColumnName) == true)
                 {
-                    this.Models.Remove(oldModel);
-                }
+                    // The row is found by primary key rather than by grouping values, because the
+                    // grouping column has already changed and the old key can no longer locate its
+                    // model.
+                    var oldModel = this.Models.Single(x => x.Rows.FirstOrDefault(y => y.PrimaryKey.Equals(appEvent.DataObject.Row.PrimaryKey)) != null);
+                    var updatedRow = oldModel.Rows.FirstOrDefault(y => y.PrimaryKey.Equals(appEvent.DataObject.Row.PrimaryKey));
 
-                var fileName = DbFileNameUtils.GetTargetName(appEvent.DataObject.Row["FileName"].ValueAsString());
-                var dirProperty = appEvent.DataObject.Row["DirProperty"].ValueAsString();
-                var componentFk = appEvent.DataObject.Row["Component_"].ValueAsString();
+                    oldModel.RemoveRow(updatedRow);
+                    // The old position is taken before the old model may be removed, so a newly
+                    // created group appears where the old one was in the list.
+                    var insertIndex = this.Models.IndexOf(oldModel);
+                    if (oldModel.Rows.IsEmpty() == true)
+                    {
+                        this.Models.Remove(oldModel);
+                    }
 
-                var newModel = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
-                if (newModel != null)
-                {
-                    newModel.AddRow(updatedRow);
+                    var fileName = DbFileNameUtils.GetTargetName(appEvent.DataObject.Row["FileName"].ValueAsString());
+                    var dirProperty = appEvent.DataObject.Row["DirProperty"].ValueAsString();
+                    var componentFk = appEvent.DataObject.Row["Component_"].ValueAsString();
+
+                    var newModel = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
+                    if (newModel != null)
+                    {
+                        newModel.AddRow(updatedRow);
+                    }
+                    else
+                    {
+                        newModel = this.InstantiateModel(updatedRow);
+                        this.Models.Insert(insertIndex, newModel);
+                    }
+
+                    // When the old group vanished, selection moves to the model that now holds the
+                    // row, so the editor does not keep pointing at a removed model.
+                    if (this.Models.Contains(oldModel) == false)
+                    {
+                        this.SelectedModel = newModel;
+                    }
                 }
                 else
                 {
-                    newModel = this.InstantiateModel(updatedRow);
-                    this.Models.Insert(insertIndex, newModel);
-                }
-
-                // When the old group vanished, selection moves to the model that now holds the
-                // row, so the editor does not keep pointing at a removed model.
-                if (this.Models.Contains(oldModel) == false)
-                {
-                    this.SelectedModel = newModel;
+                    // A change to any other column stays inside its group, so the owning model is only
+                    // refreshed.
+                    this.Models.First(x => x.Rows.SingleOrDefault(y => y.PrimaryKey.Equals(appEvent.DataObject.Row.PrimaryKey)) != null).Refresh();
                 }
             }
-            else
-            {
-                // A change to any other column stays inside its group, so the owning model is only
-                // refreshed.
-                this.Models.First(x => x.Rows.SingleOrDefault(y => y.PrimaryKey.Equals(appEvent.DataObject.Row.PrimaryKey)) != null).Refresh();
-            }
-        }
+        }).RunOnUIThread();
     }
 
     protected override void InsertNew()

@@ -126,10 +126,13 @@ namespace SelraTix.UI.InstallExecuteSequence
         /// </summary>
         public override void OnDatabaseOpened(DatabaseOpenedEvent appEvent)
         {
-            base.OnDatabaseOpened(appEvent);
+            new Action(() =>
+            {
+                base.OnDatabaseOpened(appEvent);
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
-            SortBySequence();
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                SortBySequence();
+            }).RunOnUIThread();
         }
 
         public override void OnDatabaseClosed()
@@ -145,73 +148,88 @@ namespace SelraTix.UI.InstallExecuteSequence
         /// </summary>
         public override void OnDatabaseChanged()
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
+            new Action(() =>
+            {
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            base.OnDatabaseChanged();
-            SortBySequence();
+                base.OnDatabaseChanged();
+                SortBySequence();
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         public override void OnDirectoriesAndFilesModifiedEvent()
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
+            new Action(() =>
+            {
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            base.OnDirectoriesAndFilesModifiedEvent();
-            SortBySequence();
+                base.OnDirectoriesAndFilesModifiedEvent();
+                SortBySequence();
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         public override void OnBulkCellUpdateEvent(BulkCellUpdateEvent @event)
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
-
-            base.OnBulkCellUpdateEvent(@event);
-
-            var updatedTables = @event.ModifiedCells.Select(x => x.TableName);
-            // Action types come from the CustomAction table, so any change to that table refreshes
-            // every row's type.
-            if (updatedTables.Contains("CustomAction"))
+            new Action(() =>
             {
-                Models.ForEach(x => x.RefreshActionType());
-            }
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            SortBySequence();
+                base.OnBulkCellUpdateEvent(@event);
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                var updatedTables = @event.ModifiedCells.Select(x => x.TableName);
+                // Action types come from the CustomAction table, so any change to that table refreshes
+                // every row's type.
+                if (updatedTables.Contains("CustomAction"))
+                {
+                    Models.ForEach(x => x.RefreshActionType());
+                }
+
+                SortBySequence();
+
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         public override void OnTableAdded(TableAddedEvent appEvent)
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
-
-            base.OnTableAdded(appEvent);
-
-            if (appEvent.Table.TableName.Equals("CustomAction"))
+            new Action(() =>
             {
-                Models.ForEach(x => x.RefreshActionType());
-            }
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            SortBySequence();
+                base.OnTableAdded(appEvent);
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                if (appEvent.Table.TableName.Equals("CustomAction"))
+                {
+                    Models.ForEach(x => x.RefreshActionType());
+                }
+
+                SortBySequence();
+
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         public override void OnTableImported(TableImportedEvent appEvent)
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
-
-            base.OnTableImported(appEvent);
-
-            if (appEvent.Table.TableName.Equals("CustomAction"))
+            new Action(() =>
             {
-                Models.ForEach(x => x.RefreshActionType());
-            }
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            SortBySequence();
+                base.OnTableImported(appEvent);
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                if (appEvent.Table.TableName.Equals("CustomAction"))
+                {
+                    Models.ForEach(x => x.RefreshActionType());
+                }
+
+                SortBySequence();
+
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         /// <summary>
@@ -231,20 +249,23 @@ namespace SelraTix.UI.InstallExecuteSequence
 
         public override void OnRowsAdded(RowsAddedEvent appEvent)
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
-
-            base.OnRowsAdded(appEvent);
-
-            var tableNames = appEvent.AddedRows.Select(x => x.Table.TableName).Distinct();
-            if (tableNames.Contains("CustomAction"))
+            new Action(() =>
             {
-                Models.ForEach(x => x.RefreshActionType());
-            }
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            EditedModel?.Refresh();
-            SortBySequence();
+                base.OnRowsAdded(appEvent);
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                var tableNames = appEvent.AddedRows.Select(x => x.Table.TableName).Distinct();
+                if (tableNames.Contains("CustomAction"))
+                {
+                    Models.ForEach(x => x.RefreshActionType());
+                }
+
+                EditedModel?.Refresh();
+                SortBySequence();
+
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         /// <summary>
@@ -252,56 +273,62 @@ namespace SelraTix.UI.InstallExecuteSequence
         /// </summary>
         public override void OnRowsDeleted(RowsDeletedEvent appEvent)
         {
-            List<InstallExecuteSequenceEditorModel> rowsToDelete = new List<InstallExecuteSequenceEditorModel>();
-
-            var tableNames = appEvent.DeletedRows.Select(x => x.Table.TableName).Distinct();
-            if (tableNames.Contains(GetManagedTableName()))
+            new Action(() =>
             {
-                rowsToDelete = appEvent.DeletedRows
-                    .Where(x => x.Table.TableName.Equals(GetManagedTableName()))
-                    .Join(Models, row => row.PrimaryKey, model => model.Row.PrimaryKey, (row, model) => model).ToList();
-            }
+                List<InstallExecuteSequenceEditorModel> rowsToDelete = new List<InstallExecuteSequenceEditorModel>();
 
-            var istableDropped = tableNames.Contains("CustomAction");
-            if (rowsToDelete.IsNotEmpty() || istableDropped)
-            {
-                // The finally block reattaches handlers even if removal or refresh throws.
-                try
+                var tableNames = appEvent.DeletedRows.Select(x => x.Table.TableName).Distinct();
+                if (tableNames.Contains(GetManagedTableName()))
                 {
-                    Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
+                    rowsToDelete = appEvent.DeletedRows
+                        .Where(x => x.Table.TableName.Equals(GetManagedTableName()))
+                        .Join(Models, row => row.PrimaryKey, model => model.Row.PrimaryKey, (row, model) => model).ToList();
+                }
 
-                    if (rowsToDelete.IsNotEmpty())
+                var istableDropped = tableNames.Contains("CustomAction");
+                if (rowsToDelete.IsNotEmpty() || istableDropped)
+                {
+                    // The finally block reattaches handlers even if removal or refresh throws.
+                    try
                     {
-                        Models.RemoveRange(rowsToDelete);
+                        Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
+
+                        if (rowsToDelete.IsNotEmpty())
+                        {
+                            Models.RemoveRange(rowsToDelete);
+                        }
+
+                        if (istableDropped)
+                        {
+                            Models.ForEach(x => x.RefreshActionType());
+                        }
                     }
-
-                    if (istableDropped)
+                    finally
                     {
-                        Models.ForEach(x => x.RefreshActionType());
+                        Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
                     }
                 }
-                finally
-                {
-                    Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
-                }
-            }
+            }).RunOnUIThread();
         }
 
         public override void OnPrimaryKeyModified(PrimaryKeyModifiedEvent appEvent)
         {
-            Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
-
-            base.OnPrimaryKeyModified(appEvent);
-
-            if (appEvent.DeletedRow.Table.TableName.Equals("CustomAction"))
+            new Action(() =>
             {
-                Models.ForEach(x => x.RefreshActionType());
-            }
+                Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-            EditedModel?.Refresh();
-            SortBySequence();
+                base.OnPrimaryKeyModified(appEvent);
 
-            Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+                if (appEvent.DeletedRow.Table.TableName.Equals("CustomAction"))
+                {
+                    Models.ForEach(x => x.RefreshActionType());
+                }
+
+                EditedModel?.Refresh();
+                SortBySequence();
+
+                Models.ForEach(x => x.PropertyChanged += OnPropertyChanged);
+            }).RunOnUIThread();
         }
 
         /// <summary>
@@ -310,15 +337,18 @@ namespace SelraTix.UI.InstallExecuteSequence
         /// </summary>
         public override void OnRowModified(RowModifiedEvent appEvent)
         {
-            base.OnRowModified(appEvent);
-
-            if (appEvent.DataObject.Row.Table.TableName.Equals("CustomAction"))
+            new Action(() =>
             {
-                Models.ForEach(x => x.RefreshActionType());
-            }
+                base.OnRowModified(appEvent);
 
-            EditedModel?.Refresh();
-            SortBySequence();
+                if (appEvent.DataObject.Row.Table.TableName.Equals("CustomAction"))
+                {
+                    Models.ForEach(x => x.RefreshActionType());
+                }
+
+                EditedModel?.Refresh();
+                SortBySequence();
+            }).RunOnUIThread();
         }
 
         protected override string GetManagedTableName()
