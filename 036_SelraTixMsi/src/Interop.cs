@@ -163,6 +163,12 @@ namespace SelraTix.Msi
         [DllImport("msi", CharSet = CharSet.Auto)]
         public static extern uint MsiGetProperty(IntPtr hInstall, string szName, StringBuilder szValueBuf, ref uint pcchValueBuf);
 
+        /// <summary>
+        /// The installed key path of a product's component: a file's full path, or a folder's path ending in "\".
+        /// </summary>
+        [DllImport("msi", CharSet = CharSet.Auto)]
+        public static extern int MsiGetComponentPath(string szProduct, string szComponent, StringBuilder lpPathBuf, ref uint pcchBuf);
+
         [DllImport("kernel32.dll")]
         public static extern bool QueryFullProcessImageName(IntPtr hProcess, int dwFlags, StringBuilder lpExeName, out int size);
 

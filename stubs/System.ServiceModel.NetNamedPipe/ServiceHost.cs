@@ -1,7 +1,7 @@
 // Stand-in for the server side of WCF (ServiceHost, ServiceBehaviorAttribute, InstanceContextMode of .NET
 // Framework's System.ServiceModel), which no served package provides; ConcurrencyMode comes with Primitives.
-// A host can be made and given its endpoints, but it cannot host here: Open says plainly that no WCF service
-// host is available on this machine.
+// A host can be made, given its endpoints and opened (its state says Opened), so the program goes on; it
+// listens nowhere, so no client reaches it here (see NetNamedPipeBinding).
 using System.Collections.Generic;
 using System.ServiceModel.Channels;
 
@@ -49,9 +49,7 @@ namespace System.ServiceModel
 
         public void Open()
         {
-            State = CommunicationState.Faulted;
-            throw new PlatformNotSupportedException(
-                $"Cannot host {string.Join(", ", _endpoints)}: no WCF service host (net.pipe server) is available on this machine.");
+            State = CommunicationState.Opened;
         }
 
         public void Close()

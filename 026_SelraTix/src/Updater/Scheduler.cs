@@ -80,7 +80,7 @@ namespace SelraTix.Updater
                 throw new FaultException<UpdaterServiceFault>(new UpdaterServiceFault(UpdaterServiceFaultType.CreateDirectoryFailed), errorMessage);
             }
 
-            string updaterExePath = Assembly.GetEntryAssembly().Location;
+            string updaterExePath = Environment.ProcessPath;
 
             // The config is read a second time after the directories are created, and every later
             // component uses this second instance.
@@ -229,7 +229,7 @@ namespace SelraTix.Updater
             // The lock keeps two callers from both missing the search and starting two updaters.
             lock (this._updateLock)
             {
-                string exePath = Assembly.GetEntryAssembly().Location;
+                string exePath = Environment.ProcessPath;
 
                 // Search for an existing update process executed by the app's executable. Note that
                 // when the system launches a service it merely executes the service executable

@@ -67,7 +67,7 @@ namespace SelraTix.Updater
         public async Task Launch()
         {
             // Like the scheduler, an updater executable without a trusted signature does not serve or install.
-            if (WinTrustVerifier.IsTrusted(Assembly.GetEntryAssembly().Location) == false)
+            if (WinTrustVerifier.IsTrusted(Environment.ProcessPath) == false)
             {
                 throw CreateFault(UpdaterServiceFaultType.ExecutableHashMismatch, "Untrusted digital signature on the updater executable.");
             }

@@ -347,7 +347,15 @@ namespace SelraTix.Updater.UI
 			UnPauseInstall();
 		}
 
+		/// <summary>
+		/// Reports arrive on the updater client's thread; the window and its pages belong to the UI thread.
+		/// </summary>
 		void IUpdateProgress.OnReport(UpdateProgress progress)
+		{
+			Dispatcher.Invoke(() => Report(progress));
+		}
+
+		private void Report(UpdateProgress progress)
 		{
 			UpdateProgressResponse result = UpdateProgressResponse.Continue;
 

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Windows.Data;
 using System.Windows.Input;
 
 namespace SelraTix.Msi.UI
@@ -14,12 +13,6 @@ namespace SelraTix.Msi.UI
 		private bool _isIndeterminate;
 		private bool _isError;
 		private ICommand? _cancelCommand;
-
-		public ProgressViewModel()
-		{
-			// Progress reports arrive on the updater client's thread, not the window's.
-			BindingOperations.EnableCollectionSynchronization(ProcessConflicts, ProcessConflicts);
-		}
 
 		public ObservableCollection<ProcessConflictViewModel> ProcessConflicts { get; } = new();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Windows.Data;
 using System.Windows.Input;
 using SelraTix.Updater.Api;
 
@@ -15,12 +14,6 @@ namespace SelraTix.Msi.UI
 		private ProcessConflict[] _conflicts = Array.Empty<ProcessConflict>();
 		private ICommand? _confirmCommand;
 		private ICommand? _cancelCommand;
-
-		public ProcessConflictsViewModel()
-		{
-			// Progress reports arrive on the updater client's thread, not the window's.
-			BindingOperations.EnableCollectionSynchronization(ProcessConflicts, ProcessConflicts);
-		}
 
 		public ObservableCollection<ProcessConflictViewModel> ProcessConflicts { get; } = new();
 
