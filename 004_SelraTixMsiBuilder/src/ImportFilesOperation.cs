@@ -568,7 +568,8 @@ namespace SelraTix.Msi.Builder
             {
                 // Files are sorted in natural Explorer order, so "file2" comes before "file10".
                 // This fixes which file is added first and so which file can become the key path.
-                files1.Sort((x, y) => { return PInvoke.StrCmpLogicalW(x.FileName, y.FileName); });
+                // shlwapi is Windows' own; elsewhere the same order comes from AlphanumericComparer.
+                files1.Sort((x, y) => { return OperatingSystem.IsWindows() ? PInvoke.StrCmpLogicalW(x.FileName, y.FileName) : AlphanumericComparer.Default.Compare(x.FileName, y.FileName); });
                 MsiDataRow sharedComponentRow = null;
 
                 if (isSingleComponentAlreadyPresent)

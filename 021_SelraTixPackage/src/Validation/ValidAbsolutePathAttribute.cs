@@ -30,9 +30,9 @@ namespace SelraTix.Package.Validation
                 return validPathResult;
             }
 
-            // A non-empty root means the path is rooted, for example "C:\" or "\\server\share". A
-            // relative path such as "bin\app.exe" has an empty root.
-            if (Path.GetPathRoot(valueStr).IsNotEmpty())
+            // A rooted path, for example "C:\" or "\\server\share", on every platform: the paths are
+            // Windows paths. A relative path such as "bin\app.exe" has no root.
+            if (valueStr.IsPathRooted())
             {
                 return ValidationResult.Success;
             }
