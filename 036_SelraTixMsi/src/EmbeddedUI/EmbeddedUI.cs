@@ -59,6 +59,23 @@ namespace SelraTix.Msi.EmbeddedUI
                 VersionUrl = ToUri(session["MpReleaseNotesUrl"]),
                 TncUrl = ToUri(session["MpTncUrl"])
             };
+            // The logo is the product's icon (ARPPRODUCTICON names its row in the Icon table).
+            if (session["ARPPRODUCTICON"].Length > 0 && session.Database.Tables.Contains("Icon"))
+            {
+                using (View view = session.Database.OpenView("SELECT `Data` FROM `Icon` WHERE `Name` = ?"))
+                using (Record name = new Record(1))
+                {
+                    name.SetString(1, session["ARPPRODUCTICON"]);
+                    view.Execute(name);
+                    using (Record row = view.Fetch())
+                    using (var logo = new MemoryStream())
+                    {
+                        row?.GetStream(1).CopyTo(logo);
+                        _viewModel.Installer.AppInfo.Logo = logo.ToArray();
+                    }
+                }
+            }
+
             _progress.CancelCommand = new RelayCommand(Cancel);
             _viewModel.Installer.Content = _progress;
 
@@ -166,7 +183,7 @@ namespace SelraTix.Msi.EmbeddedUI
                     _viewModel.Installer.Content = new SuccessViewModel
                     {
                         Message = "The installation completed successfully.",
-                        AppsToStart = _appsToStart.Select(app => InInstalledFolder(app.App, app.ComponentId)).OrderBy(app => app.Order).ToList(),
+                        AppsToStart = _appsToStart.Select(app => InInstalledFolder(app.App, app.ComponentId)).Where(app => app != null).OrderBy(app => app.Order).ToList(),
                         StartAppCommand = new RelayCommand<PromptAppAfterInstall>(app => Process.Start(new ProcessStartInfo(app.FilePath, app.Arguments ?? string.Empty) { UseShellExecute = true }))
                     };
                 }
@@ -187,12 +204,18 @@ namespace SelraTix.Msi.EmbeddedUI
 
         /// <summary>
         /// A component's files share its folder, which its installed key path gives (a file in it, or the folder).
+        /// Null when the component was not installed on this machine.
         /// </summary>
         private PromptAppAfterInstall InInstalledFolder(PromptAppAfterInstall app, string componentId)
         {
+            const int InstallStateLocal = 3;
             uint size = 1024;
             var keyPath = new StringBuilder((int)size);
-            Interop.MsiGetComponentPath(_productCode, componentId, keyPath, ref size);
+            if (Interop.MsiGetComponentPath(_productCode, componentId, keyPath, ref size) != InstallStateLocal)
+            {
+                return null;
+            }
+
             app.FilePath = Path.Combine(Path.GetDirectoryName(keyPath.ToString()), app.FilePath);
             return app;
         }
