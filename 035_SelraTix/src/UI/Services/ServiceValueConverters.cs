@@ -93,34 +93,4 @@ namespace SelraTix.Converter
             });
         }
     }
-
-    /// <summary>
-    /// Values the views name with x:Static.
-    /// </summary>
-    public static class ObjectExtensions
-    {
-        /// <summary>
-        /// The data context of a view shown alone in the designer; unset when the application
-        /// runs, so the view keeps the data context it is given.
-        /// </summary>
-        public static object DesignerInstance => DependencyProperty.UnsetValue;
-
-        /// <summary>
-        /// Visible for a value, collapsed for null.
-        /// </summary>
-        public static readonly IValueConverter IsNotNull = new IsNotNullConverter();
-
-        private sealed class IsNotNullConverter : IValueConverter
-        {
-            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            {
-                return value != null ? Visibility.Visible : Visibility.Collapsed;
-            }
-
-            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-            {
-                throw new NotSupportedException("Only allows one way conversion");
-            }
-        }
-    }
 }
