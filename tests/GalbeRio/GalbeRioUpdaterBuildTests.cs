@@ -8,7 +8,8 @@ namespace SelraTix.Tests.GalbeRio;
 
 /// <summary>
 /// Builds packages with an updater and with an install dialog through galberio's Program.Main, which embeds
-/// what its own build put beside it in "Updater\" and "EmbeddedUI\", and reads the MSI back.
+/// what its own build put beside it in "Updater\" and "EmbeddedUI\", and reads the MSI back; and one signed
+/// with a test certificate.
 /// </summary>
 [Collection("MsiDatabase")]
 public class GalbeRioUpdaterBuildTests : IDisposable
@@ -135,6 +136,9 @@ public class GalbeRioUpdaterBuildTests : IDisposable
             HashSet<string> updaterComponents = Rows("Component").Where(row => row["Directory_"].ValueAsString() == "Updater_dir").Select(row => row["Component"].ValueAsString()).ToHashSet();
             List<MsiDataRow> files = Rows("File").Where(row => updaterComponents.Contains(row["Component_"].ValueAsString())).ToList();
             Assert.Equal(updaterFiles, files.Select(row => row["FileName"].ValueAsString().Split('|').Last()).Order());
+            // A plain install takes the updater's feature: its Level is within INSTALLLEVEL.
+            Assert.All(files, file => Assert.Equal("Updater", Rows("FeatureComponents").Single(row => row["Component_"].ValueAsString() == file["Component_"].ValueAsString())["Feature_"].ValueAsString()));
+            Assert.InRange(Rows("Feature").Single(row => row["Feature"].ValueAsString() == "Updater")["Level"].Value.ToInt(), 1, MsiDatabaseUtils.GetProperty("INSTALLLEVEL").ToInt());
             Assert.Contains("SelraTix.Updater.exe", updaterFiles);
             Assert.Contains("SelraTix.Updater.UI.exe", updaterFiles);
 
@@ -160,6 +164,24 @@ public class GalbeRioUpdaterBuildTests : IDisposable
         {
             MsiDatabaseManager.CloseDatabase();
         }
+    }
+
+    /// <summary>
+    /// The certificate is made in the output folder, which the build empties first; signing the app then
+    /// needs signtool (Windows).
+    /// </summary>
+    [Fact]
+    public void TestCertificatePackageMakesItsCertificateAndStopsAtSigntool()
+    {
+        string package = WritePackage("""
+            "digitalSignature": { "signWith": "GenerateTestCertificate" },
+            """, string.Empty);
+
+        var (exitCode, output) = Run("build", package, "--working-dir", _dir);
+
+        Assert.Equal(1, exitCode);
+        Assert.Contains("'signtool.exe'", output);
+        Assert.True(File.Exists(System.IO.Path.Combine(_dir, "out", "Self-signed certificate (for testing only).pfx")), output);
     }
 
     [Fact]

@@ -116,6 +116,8 @@ namespace SelraTix.Signature.Builder
             else if (package.DigitalSignature is TestCertificateSignature)
             {
                 string certPath = Path.Combine(package.OutputDirectory, "Self-signed certificate (for testing only).pfx");
+                // The build empties the output folder before signing, so it is made again here.
+                Directory.CreateDirectory(package.OutputDirectory);
                 // An existing certificate file is reused, so its publisher name and 30-day
                 // validity come from whenever it was first generated.
                 if (!File.Exists(certPath))
