@@ -10,6 +10,7 @@ namespace Microsoft.Deployment.WindowsInstaller
     using System.Globalization;
     using System.Linq;
     using System.Text;
+    using System.Text.RegularExpressions;
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class CustomActionAttribute : Attribute
@@ -98,6 +99,12 @@ namespace Microsoft.Deployment.WindowsInstaller
             Messages.Add(new KeyValuePair<InstallMessage, string[]>(messageType, fields));
             Console.WriteLine(messageType + ": " + string.Join(" | ", fields));
             return MessageResult.None;
+        }
+
+        /// <summary>A formatted string with each [Property] replaced by its value ("" if unset); other [...] forms stay as they are.</summary>
+        public string Format(string format)
+        {
+            return Regex.Replace(format, @"\[([A-Za-z_][A-Za-z0-9_.]*)\]", match => this[match.Groups[1].Value]);
         }
 
         /// <summary>The value in the package's Property table (not the session's), "" if absent.</summary>

@@ -90,7 +90,7 @@ namespace SelraTix.Msi.EmbeddedUI
                     for (Record row = view.Fetch(); row != null; row = view.Fetch())
                     {
                         // FilePath holds the file's name until the install has put the file in its folder.
-                        var app = new PromptAppAfterInstall { DisplayName = row.GetString(1), FilePath = Shared.MsiHelpers.GetTargetName(row.GetString(2)), Arguments = row.GetString(3), Order = (int)row[4] };
+                        var app = new PromptAppAfterInstall { DisplayName = row.GetString(1), FilePath = Shared.MsiHelpers.GetTargetName(row.GetString(2)), Arguments = session.Format(row.GetString(3)), Order = (int)row[4] };
                         _appsToStart.Add((app, row.GetString(5)));
                         row.Dispose();
                     }
