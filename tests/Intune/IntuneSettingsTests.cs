@@ -72,7 +72,7 @@ public class IntuneSettingsTests
             var settings = new IntuneSettings();
             var account = new IntuneAccountSettings(settings);
 
-            Assert.False(string.IsNullOrEmpty(account.ApplicationId));
+            Assert.Equal("14d82eec-204b-4c2f-b7e8-296a70dab67e", account.ApplicationId);
             Assert.Equal("organizations", account.TenantId);
             Assert.Contains("DeviceManagementApps.ReadWrite.All", account.Scopes);
             Assert.Equal(settings.Auth.DefaultScopes, account.Scopes);
