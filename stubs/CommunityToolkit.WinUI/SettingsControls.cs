@@ -1,14 +1,15 @@
 // Stands in for CommunityToolkit.WinUI.Controls.SettingsControls (SettingsCard, SettingsExpander), which NuGet
-// does not serve here. The properties the repo's code and XAML set; no template ships with them (WinUI cannot run here).
+// does not serve here. The properties the repo's code and XAML set; their plain default styles are Themes/Generic.xaml.
 using System.Collections.Generic;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
+using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Markup;
 
 namespace CommunityToolkit.WinUI.Controls;
 
-/// <summary>Where a SettingsCard puts its content.</summary>
+/// <summary>Where a SettingsCard puts its content: Right beside the header, Left and Vertical below it.</summary>
 public enum ContentAlignment
 {
     Right,
@@ -26,10 +27,11 @@ public partial class SettingsCard : ButtonBase
     public static readonly DependencyProperty HeaderIconProperty =
         DependencyProperty.Register(nameof(HeaderIcon), typeof(IconElement), typeof(SettingsCard), null);
     public static readonly DependencyProperty IsClickEnabledProperty =
-        DependencyProperty.Register(nameof(IsClickEnabled), typeof(bool), typeof(SettingsCard), new PropertyMetadata(false));
+        DependencyProperty.Register(nameof(IsClickEnabled), typeof(bool), typeof(SettingsCard),
+            new PropertyMetadata(false, (d, e) => ((SettingsCard)d).IsTabStop = (bool)e.NewValue));
     public static readonly DependencyProperty ContentAlignmentProperty =
         DependencyProperty.Register(nameof(ContentAlignment), typeof(ContentAlignment), typeof(SettingsCard),
-            new PropertyMetadata(ContentAlignment.Right));
+            new PropertyMetadata(ContentAlignment.Right, (d, _) => ((SettingsCard)d).GoToContentAlignmentState()));
 
     public SettingsCard()
     {
@@ -65,6 +67,21 @@ public partial class SettingsCard : ButtonBase
         get => (ContentAlignment)GetValue(ContentAlignmentProperty);
         set => SetValue(ContentAlignmentProperty, value);
     }
+
+    protected override void OnApplyTemplate()
+    {
+        base.OnApplyTemplate();
+        GoToContentAlignmentState();
+    }
+
+    private void GoToContentAlignmentState() =>
+        VisualStateManager.GoToState(this, ContentAlignment == ContentAlignment.Right ? "ContentRight" : "ContentBelow", false);
+
+    // Only a click-enabled card takes pointer and keys as a button does (Click, Command).
+    protected override void OnPointerPressed(PointerRoutedEventArgs e) { if (IsClickEnabled) base.OnPointerPressed(e); }
+    protected override void OnPointerReleased(PointerRoutedEventArgs e) { if (IsClickEnabled) base.OnPointerReleased(e); }
+    protected override void OnKeyDown(KeyRoutedEventArgs e) { if (IsClickEnabled) base.OnKeyDown(e); }
+    protected override void OnKeyUp(KeyRoutedEventArgs e) { if (IsClickEnabled) base.OnKeyUp(e); }
 }
 
 /// <summary>An expandable SettingsCard that lists Items (or ItemsSource through ItemTemplate) below it.</summary>
@@ -86,14 +103,30 @@ public partial class SettingsExpander : Control
     public static readonly DependencyProperty ItemsProperty =
         DependencyProperty.Register(nameof(Items), typeof(IList<object>), typeof(SettingsExpander), null);
     public static readonly DependencyProperty ItemsSourceProperty =
-        DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(SettingsExpander), null);
+        DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(SettingsExpander),
+            new PropertyMetadata(null, (d, _) => ((SettingsExpander)d).ShowItems()));
     public static readonly DependencyProperty ItemTemplateProperty =
         DependencyProperty.Register(nameof(ItemTemplate), typeof(object), typeof(SettingsExpander), null);
+
+    private ItemsRepeater? _itemsRepeater;
 
     public SettingsExpander()
     {
         DefaultStyleKey = typeof(SettingsExpander);
         Items = new List<object>();
+    }
+
+    protected override void OnApplyTemplate()
+    {
+        base.OnApplyTemplate();
+        _itemsRepeater = GetTemplateChild("PART_ItemsRepeater") as ItemsRepeater;
+        ShowItems();
+    }
+
+    // The repeater lists ItemsSource (through ItemTemplate) when it is set, else Items.
+    private void ShowItems()
+    {
+        if (_itemsRepeater != null) _itemsRepeater.ItemsSource = ItemsSource ?? Items;
     }
 
     public object Header
