@@ -1,8 +1,10 @@
 // Stand-in for MahApps.Metro's Flyout (the package is not served here): a HeaderedContentControl
 // that is shown while IsOpen is true and raises IsOpenChanged and ClosingFinished like the real one
-// (without its slide animation: closing finishes at once).
+// (without its slide animation: closing finishes at once). It paints its Background (the window
+// colour unless set) behind its header and content, since it is laid over the view it edits.
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace MahApps.Metro.Controls
 {
@@ -31,6 +33,12 @@ namespace MahApps.Metro.Controls
 
         public static readonly DependencyProperty PositionProperty =
             DependencyProperty.Register(nameof(Position), typeof(Position), typeof(Flyout), new PropertyMetadata(Position.Left));
+
+        static Flyout()
+        {
+            BackgroundProperty.OverrideMetadata(typeof(Flyout),
+                new FrameworkPropertyMetadata(SystemColors.WindowBrush, FrameworkPropertyMetadataOptions.AffectsRender));
+        }
 
         public Flyout()
         {
@@ -65,6 +73,11 @@ namespace MahApps.Metro.Controls
         {
             get => (Position)GetValue(PositionProperty);
             set => SetValue(PositionProperty, value);
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Background, null, new Rect(RenderSize));
         }
 
         private static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -7,13 +7,5 @@ namespace SelraTix.UI.IniFiles {
         public IniFileEditorFlyout() {
             InitializeComponent();
         }
-
-        /// <summary>
-        /// The model writes a field only through its commit command (queued until a new file is
-        /// inserted); the field's Tag holds that command, run when the field is left.
-        /// </summary>
-        private void CommitOnLostFocus(object sender, System.Windows.RoutedEventArgs e) {
-            ((sender as System.Windows.FrameworkElement)?.Tag as System.Windows.Input.ICommand)?.Execute(null);
-        }
     }
 }

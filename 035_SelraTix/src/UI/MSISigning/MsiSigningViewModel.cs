@@ -156,7 +156,6 @@ namespace SelraTix.UI.MSISigning
                 await _menuViewModel.MenuCommands.SaveFileCommand.ExecuteAsync(true);
 
             //The file still has unsaved changes
-            // If the save command can still run, changes remain unsaved and signing is skipped.
             if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
                 return;
 

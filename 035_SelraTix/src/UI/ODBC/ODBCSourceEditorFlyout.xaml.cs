@@ -1,7 +1,5 @@
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using MahApps.Metro.Controls;
 
 namespace SelraTix.UI.ODBC
@@ -10,21 +8,11 @@ namespace SelraTix.UI.ODBC
     {
 
         /// <summary>
-        /// Flyout shell for the ODBC source editor; only loads its XAML.
+        /// Flyout of the ODBC source editor; passes the attribute list's selection to the view model.
         /// </summary>
         public ODBCSourceEditorFlyout()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// The model writes the name and the component only through its commit commands (queued
-        /// until a new data source is inserted); the field's Tag holds that command, run when the
-        /// field is left.
-        /// </summary>
-        private void CommitOnLostFocus(object sender, RoutedEventArgs e)
-        {
-            ((sender as FrameworkElement)?.Tag as ICommand)?.Execute(null);
         }
 
         /// <summary>
