@@ -151,9 +151,8 @@ namespace SelraTix.Msi.Builder
         }
 
         /// <summary>
-        /// The Attributes value is overwritten, not OR-ed into what is already there. Bits add up
-        /// once per ancestor folder found in each list, so two matching ancestors add the same flag
-        /// twice.
+        /// The Attributes value is overwritten, not OR-ed into what is already there. Each flag is
+        /// set once when any ancestor folder is found in its list.
         /// </summary>
         public void UpdateComponentAttributes(MsiDataRow componentRow, string directoryKey)
         {
@@ -163,17 +162,17 @@ namespace SelraTix.Msi.Builder
                 {
                     if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                     {
-                        attrToAdd += (int) MsiComponentAttributes.Permanent;
+                        attrToAdd |= (int) MsiComponentAttributes.Permanent;
                     }
 
                     if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                     {
-                        attrToAdd += (int) MsiComponentAttributes.Is64Bit;
+                        attrToAdd |= (int) MsiComponentAttributes.Is64Bit;
                     }
 
                     if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                     {
-                        attrToAdd += (int) MsiComponentAttributes.SharedDllRefCount;
+                        attrToAdd |= (int) MsiComponentAttributes.SharedDllRefCount;
                     }
                 });
 
@@ -182,8 +181,8 @@ namespace SelraTix.Msi.Builder
 
         /// <summary>
         /// Calls the action on the start key and then on each parent in turn, stopping at the first
-        /// key with no Directory row. A row whose parent is itself, or a cycle, would never end
-        /// this loop.
+        /// key with no Directory row. A row whose parent is itself ends the walk; a longer cycle
+        /// would never end this loop.
         /// </summary>
         public void WalkDirectoryTreeUpWithAction(MsiDataTable directoryTable, string directoryKey, Action<string> action)
         {
@@ -200,7 +199,9 @@ namespace SelraTix.Msi.Builder
                 if (directoryRow != null)
                 {
                     action(directoryKey);
-                    stack.Push(directoryRow[MsiDatabaseConstants.DirectoryColumns.DirectoryParent].ValueAsString());
+                    string parentKey = directoryRow[MsiDatabaseConstants.DirectoryColumns.DirectoryParent].ValueAsString();
+                    if (parentKey != directoryKey)
+                        stack.Push(parentKey);
                 }
             }
         }
