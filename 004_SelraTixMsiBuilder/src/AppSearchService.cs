@@ -64,26 +64,27 @@ namespace SelraTix.Msi.Builder
         public void RemoveRegistryAppSearchForProperty(string propertyName)
         {
             // Removal undoes the create path table by table. Each later lookup reads the row found
-            // in the previous step, so a property with no AppSearch or RegLocator row throws
-            // rather than returning.
+            // in the previous step, so a property with no AppSearch or RegLocator row stops there.
             MsiDataTable appSearchTable = MsiDatabaseManager.GetDatabase().FindTable(AppSearch);
             MsiDataRow appSearchRow = appSearchTable.FindRows()
                 .Where(MsiDatabaseConstants.AppSearchColumns.Property, propertyName)
                 .GetSingleResult();
-            if (appSearchRow != null)
+            if (appSearchRow == null)
             {
-                appSearchTable.DeleteRow(appSearchRow);
+                return;
             }
+            appSearchTable.DeleteRow(appSearchRow);
 
             MsiDataTable regLocatorTable = MsiDatabaseManager.GetDatabase().FindTable(MsiDatabaseConstants.RegLocatorTable);
             MsiDataRow regLocatorRow = regLocatorTable.FindRows()
                 .Where(MsiDatabaseConstants.RegLocatorColumns.Name, propertyName)
                 .Where(MsiDatabaseConstants.RegLocatorColumns.Signature, appSearchRow[MsiDatabaseConstants.AppSearchColumns.Signature].ValueAsString())
                 .GetSingleResult();
-            if (regLocatorRow != null)
+            if (regLocatorRow == null)
             {
-                regLocatorTable.DeleteRow(regLocatorRow);
+                return;
             }
+            regLocatorTable.DeleteRow(regLocatorRow);
 
             MsiDataTable registryTable = MsiDatabaseManager.GetDatabase().FindTable(MsiDatabaseConstants.RegistryTable);
             MsiDataRow registryRow = registryTable.FindRows()
@@ -235,7 +236,7 @@ namespace SelraTix.Msi.Builder
 
             int appSearchSignatureLength = appSearchTable.GetColumn(MsiDatabaseConstants.AppSearchColumns.Signature).Size;
             // A signature is generated even when an AppSearch row already exists. In that case the
-            // new RegLocator row below gets this fresh signature, not the existing row's.
+            // AppSearch row is pointed at the RegLocator row's signature below.
             string generatedSignature = MsiDatabaseUtils.GenerateUniqueKey(appSearchTable, MsiDatabaseConstants.RegLocatorColumns.Signature, DefaultSignatureFkValue);
 
             if (appSearchRow == null)
@@ -301,6 +302,8 @@ namespace SelraTix.Msi.Builder
                 registryLocatorRow[MsiDatabaseConstants.RegLocatorColumns.Type].Value = DefaultRegLocatorType; // 0: directory, 1: file, 2: raw registry value
                 regLocatorTable.AddRow(registryLocatorRow);
             }
+
+            appSearchRow[MsiDatabaseConstants.AppSearchColumns.Signature].Value = registryLocatorRow[MsiDatabaseConstants.RegLocatorColumns.Signature].ValueAsString();
         }
 
         private bool IsFileAppSearch(MsiDataTable drLocatorTable, MsiDataTable signatureTable, string signatureValue)
