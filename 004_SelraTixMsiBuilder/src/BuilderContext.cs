@@ -154,7 +154,7 @@ namespace SelraTix.Msi.Builder
             // The generators are given the tables they check against, so they must be created
             // after PrepareTableForImport has loaded those tables.
             DirectoryShortNameGenerator = new ShortNameGenerator(DirectoryTable, "DefaultDir");
-            FileShortNameGenerator = new ShortNameGenerator(FileTable, "File");
+            FileShortNameGenerator = new ShortNameGenerator(FileTable, "FileName");
             ShortcutShortNameGenerator = new ShortNameGenerator(ShortcutTable, "Name");
             IniFileShortNameGenerator = new ShortNameGenerator(IniFileTable, "FileName");
 
@@ -574,9 +574,15 @@ namespace SelraTix.Msi.Builder
 
         private MsiDataRow FindParentDirectory(MsiDataRow row)
         {
+            var parentKey = row["Directory_Parent"].ValueAsString();
+            if (parentKey == row["Directory"].ValueAsString())
+            {
+                return null;
+            }
+
             return row.Table
                 .FindRows()
-                .Where("Directory", row["Directory_Parent"].ValueAsString())
+                .Where("Directory", parentKey)
                 .GetSingleResult();
         }
 
