@@ -618,10 +618,13 @@ namespace SelraTix.Msi.Builder
 								{
 									CreateRegistryRowsForNode(importContext, progIdNode, componentKey);
 									MatchProgIdUnderCurVer(importContext, key, progIdNode.SubKey, componentKey);
-									// This passes the ProgID name where a classes root is
-									// expected, so lookups in ClassesLocationsToSearchByKey use
-									// that name as the key.
-									MatchCLSIDRegistries(importContext, clsidNode, progIdNode.SubKey, componentKey);
+									// Related keys of the referenced class are matched under
+									// the root where this ProgID was found.
+									var classNode = importContext.FindNode(CombineKey(CombineKey(key, CLSIDSubKey), clsid));
+									if (classNode != null)
+									{
+										MatchCLSIDRegistries(importContext, classNode, key, componentKey);
+									}
 								}
 							}
 						}
