@@ -118,7 +118,9 @@ namespace SelraTix.Msi.Builder
         string FormatVersion(string versionString)
         {
             Version version = new(versionString);
-            if (version.Revision < 0)
+            if (version.Build < 0)
+                return $"{versionString}.0.0";
+            else if (version.Revision < 0)
                 return $"{versionString}.0";
             else
                 return version.ToString();
