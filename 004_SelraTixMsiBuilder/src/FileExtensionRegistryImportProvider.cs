@@ -264,9 +264,10 @@ namespace SelraTix.Msi.Builder
                                 searchResults.Add(result);
                             } else
                             {
-                                // The App Paths result is not added to searchResults, so a verb
-                                // resolved only this way still makes the count check below fail.
+                                // A command not found directly is looked up through App Paths
+                                // before it counts toward the check below.
                                 result = GetFileKeyInfoFromAppPaths(context, cmdDefValue.Value.SafeToString());
+                                if (result != null) searchResults.Add(result);
                             }
                         }
                     }
