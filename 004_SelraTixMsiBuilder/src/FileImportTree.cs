@@ -80,11 +80,10 @@ namespace SelraTix.Msi.Builder
                 {
                     string shortcutFolder = shortcut.Location?.TrimEnd('\\');
 
-                    // This returns from the constructor, not just the loop. An empty shortcut
-                    // location skips the remaining shortcuts, the settings files and the URL
-                    // shortcut folders.
+                    // A shortcut with an empty location is skipped and the loop moves on to the
+                    // next shortcut.
                     if (string.IsNullOrEmpty(shortcutFolder))
-                        return;
+                        continue;
 
                     // The lookup key has its trailing backslash trimmed, which matches how
                     // AddDirectory indexes nodes.
