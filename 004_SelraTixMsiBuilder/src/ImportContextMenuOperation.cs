@@ -19,8 +19,8 @@ namespace SelraTix.Msi.Builder
 
                 if (item.FileType == ContextMenuType.AnyFileType)
                 {
-                    // For AnyFileType the key is the enum name, e.g. "AnyFileType\shell\<name>".
-                    AddContextMenuRegistryRows(context, item, item.FileType.ToString(), componentKey);
+                    // For AnyFileType the key is the all-files class "*", e.g. "*\shell\<name>".
+                    AddContextMenuRegistryRows(context, item, "*", componentKey);
                 }
                 else if (item.FileType == ContextMenuType.Directory)
                 {
