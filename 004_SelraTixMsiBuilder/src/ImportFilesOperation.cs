@@ -849,11 +849,11 @@ namespace SelraTix.Msi.Builder
             shortcut.Name = Path.GetFileNameWithoutExtension(fileItem.Path.TargetPath);
             // The advertised target takes precedence over the native link's target.
             // nativeShortcutLink is null when reading the link failed with an I/O or access error.
-            shortcut.Target = advertisedShortcutTarget.IsNotEmpty() ? advertisedShortcutTarget : nativeShortcutLink.TargetPath;
+            shortcut.Target = advertisedShortcutTarget.IsNotEmpty() ? advertisedShortcutTarget : nativeShortcutLink?.TargetPath;
             shortcut.Location = node.Path.TargetPath;
-            shortcut.Arguments = nativeShortcutLink.Arguments;
-            shortcut.WorkingDirectory = nativeShortcutLink.WorkingDirectory;
-            shortcut.Icon = IconSource.FromPath(nativeShortcutLink.IconLocation, false) ?? IconSource.FromPath(shortcut.Target, false);
+            shortcut.Arguments = nativeShortcutLink?.Arguments ?? string.Empty;
+            shortcut.WorkingDirectory = nativeShortcutLink?.WorkingDirectory ?? string.Empty;
+            shortcut.Icon = (nativeShortcutLink != null ? IconSource.FromPath(nativeShortcutLink.IconLocation, false) : null) ?? IconSource.FromPath(shortcut.Target, false);
             return shortcut;
         }
 
