@@ -29,8 +29,8 @@ namespace SelraTix.Msi.Builder
             {
                 foreach (RegistryImportItem odbcDataSourceRegItem in hkcuODBCDataSourcesNode.Items)
                 {
-                    // Only per-user items are checked for a name; machine items with an empty name
-                    // are still turned into rows.
+                    // Items with an empty name, such as the default value, are skipped here and in
+                    // the machine branches below.
                     if (odbcDataSourceRegItem.Name.IsNotEmpty())
                     {
                         string valueRegKey = odbcDataSourceRegItem.Name;
@@ -56,6 +56,7 @@ namespace SelraTix.Msi.Builder
             {
                 foreach (RegistryImportItem odbcDataSourceRegItem in hklmODBCDataSourcesNode.Items)
                 {
+                    if (!odbcDataSourceRegItem.Name.IsNotEmpty()) continue;
                     string valueRegKey = odbcDataSourceRegItem.Name;
                     string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
                     string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKLMODBCDataSourcesKey);
@@ -77,6 +78,7 @@ namespace SelraTix.Msi.Builder
             {
                 foreach (RegistryImportItem odbcDataSourceRegItem in hklmWOW64ODBCDataSourcesNode.Items)
                 {
+                    if (!odbcDataSourceRegItem.Name.IsNotEmpty()) continue;
                     string valueRegKey = odbcDataSourceRegItem.Name;
                     string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
                     string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKLMWOW64ODBCDataSourcesKey);
