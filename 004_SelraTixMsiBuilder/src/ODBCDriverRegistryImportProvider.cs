@@ -164,8 +164,8 @@ namespace SelraTix.Msi.Builder
 
         /// <summary>
         /// Adds 0x10 for each system folder and 0x8 for each shared DLL count folder found on the
-        /// way up the directory tree, plus 0x100 for 64-bit. Matches are added rather than OR-ed,
-        /// so several matches can carry into other bits.
+        /// way up the directory tree, plus 0x100 for 64-bit. Matches are OR-ed, so several
+        /// matches set each flag only once.
         /// </summary>
         private void UpdateComponentAttributes(MsiDataRow componentRow, string directoryKey, bool is64bit = false)
         {
@@ -174,11 +174,11 @@ namespace SelraTix.Msi.Builder
             {
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd += 0x10;
+                    attrToAdd |= 0x10;
                 }
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd += 0x8;
+                    attrToAdd |= 0x8;
                 }
             });
 
