@@ -187,8 +187,8 @@ namespace SelraTix.Msi.Builder
                     //               61,00,20,00,53,00,65,00,63,00,75,00,72,00,65,00,00,00,00,00
                     type = RegistryType.Binary;
                     var possibleHex = valuePortion.Substring("hex:".Length);
-                    // When the list of bytes is empty, the value stays as the raw text "hex:"
-                    // while the type is still Binary.
+                    // When the list of bytes is empty, the value is an empty byte array.
+                    value = new byte[0];
                     if (possibleHex.IsNotEmpty())
                     {
                         // Line breaks, whitespace and continuation backslashes are stripped before
@@ -203,6 +203,7 @@ namespace SelraTix.Msi.Builder
                     //                           00,6f,00,72,00,65,00,00,00,4e,00,74,00,42,00,61,00,63,00,6b,00,75,
                     //                           00,70,00,00,00,00,00
                     type = RegistryType.MultiString;
+                    value = new string[0];
                     var possibleHex = valuePortion.Substring("hex(7):".Length);
                     if (possibleHex.IsNotEmpty())
                     {
@@ -218,6 +219,7 @@ namespace SelraTix.Msi.Builder
                     //                       00,75,00,6e,00,20,00,73,00,65,00,75,00,6c,00,20,00,6d,00,6f,00,74,00,\
                     //                       20,00,00,00
                     type = RegistryType.ExpandString;
+                    value = string.Empty;
                     var possibleHex = valuePortion.Substring("hex(2):".Length);
                     if (possibleHex.IsNotEmpty())
                     {
