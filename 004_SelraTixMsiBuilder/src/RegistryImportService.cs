@@ -61,9 +61,9 @@ namespace SelraTix.Msi.Builder
                                         if (componentRow != null && !componentKey.Equals("HKCR_NonMapped"))
                                         {
                                             var attributes = componentRow["Attributes"].Value.ToInt();
-                                            // A value below 256 is taken to mean the flag is not
+                                            // The flag is added only when its bit is not already
                                             // set, so the flag is never added twice.
-                                            if (attributes < 256)
+                                            if ((attributes & 256) == 0)
                                             {
                                                 componentRow["Attributes"].Value = attributes + 256;
                                             }
