@@ -99,7 +99,7 @@ namespace SelraTix.Msi.Builder
                     {
                         // The arguments are what remains of ImagePath once the raw executable text
                         // is removed. Example: "\"C:\x\svc.exe\" -run" gives "-run".
-                        var arguments = itemPath.Replace(filePathForServiceCheck.Item2, string.Empty).Trim().TrimStart('"');
+                        var arguments = (itemPath.Contains(filePathForServiceCheck.Item2) ? itemPath : Environment.ExpandEnvironmentVariables(itemPath)).Replace(filePathForServiceCheck.Item2, string.Empty).Trim().TrimStart('"');
                         serviceInstallRow["Arguments"].Value = FormatValue(context, arguments);
                     }
 
