@@ -62,6 +62,7 @@ namespace SelraTix.Msi.Builder {
 
             string key = null;
             BigInteger? lastNumber = null;
+            BigInteger? cutNumber = null;
             var queue = new Stack<string>();
             queue.Push(uniqueKey);
             // Each pass builds one candidate; a candidate that is too long or already taken is
@@ -72,11 +73,12 @@ namespace SelraTix.Msi.Builder {
                 lastNumber = GetLastNumeric(valueWithoutSuffix);
                 key = valueWithoutSuffix.TrimEnd(Digits);
             
-                // A known key always continues from its recorded number, e.g. "Prop" with 3
-                // recorded gives "Prop4".
+                // A known key continues from its recorded number, e.g. "Prop" with 3 recorded
+                // gives "Prop4"; once the number was cut to fit, it continues from the cut one.
                 if (QuickSearchForNumber.ContainsKey(key)) {
-                    lastNumber = QuickSearchForNumber[key];
+                    lastNumber = cutNumber ?? QuickSearchForNumber[key];
                     lastNumber = lastNumber == null ? (BigInteger?) null : lastNumber + 1;
+                    if (cutNumber != null) cutNumber = lastNumber;
                     uniqueKey = key + lastNumber + suffix;
                 }
 
@@ -94,6 +96,7 @@ namespace SelraTix.Msi.Builder {
                         var lastNumberTextVersion = lastNumber.ToString();
                         lastNumberTextVersion = lastNumberTextVersion.ToString().Remove(lastNumberTextVersion.Length - exceedingCharacters);
                         lastNumber = BigInteger.Parse(lastNumberTextVersion);
+                        cutNumber = lastNumber - 1;
                         uniqueKey = key + lastNumber + suffix;
                     }
 
