@@ -477,6 +477,7 @@ namespace SelraTix.Msix.Builder
             extension.Category = ST_ExtensionCategory_Com.interfaceMarshaling;
             var comInterface = (extension.Item ?? new CT_ComInterface()) as CT_ComInterface;
             extension.Item = comInterface;
+            context.Manifest.Extensions = extensions.ToArray();
 
             var interfaces = comInterface.Interface.IsNotEmpty() ? comInterface.Interface.ToList() : new List<CT_Interface1>();
             var proxyStubClsid = MsixFormatHelpers.FormatClsid(inProcServer32Id);
