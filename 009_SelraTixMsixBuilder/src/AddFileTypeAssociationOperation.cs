@@ -44,12 +44,13 @@ namespace SelraTix.Msix.Builder
 
                 CrossAppAssociationProcessor caap = new CrossAppAssociationProcessor();
 
-                // Keys are matched case-insensitively. Two applications whose executables differ
-                // only in case make ToDictionary throw.
+                // Keys are matched case-insensitively. When several applications share an
+                // executable, the first one is used.
                 var allExecutables = (context.Manifest.Applications ?? Enumerable.Empty<CT_ApplicationsApplication>())
                     .Where(app => app.Executable.IsNotEmpty())
+                    .GroupBy(app => app.Executable, StringComparer.OrdinalIgnoreCase)
                     .ToDictionary(
-                        app => app.Executable, app => app, StringComparer.OrdinalIgnoreCase);
+                        group => group.Key, group => group.First(), StringComparer.OrdinalIgnoreCase);
 
                 // Keyed by the dotted file type, for example ".txt". Later writes replace earlier
                 // ones, and the keys are then processed in sorted order.
