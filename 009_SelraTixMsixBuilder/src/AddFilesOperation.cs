@@ -82,7 +82,7 @@ namespace SelraTix.Msix.Builder
                         context.FilesInPackage.Add(file.Value);
                     }
                 })
-                .SafeInvoke();
+                .Invoke();
                 // Deleting the temp file is safe here because AddFile has already run; a failed
                 // delete is ignored.
                 if (useFileInTemp != null)
