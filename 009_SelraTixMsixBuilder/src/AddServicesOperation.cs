@@ -218,9 +218,9 @@ namespace SelraTix.Msix.Builder
             var svcElem = new CT_Service();
             svcElem.Name = service.Name;
             // Unmapped or null startup type defaults to auto.
-            svcElem.StartupType = StartupTypeMapping.TryGetValue(service.StartupType, out var startupType) ? startupType : ST_StartupType.auto;
+            svcElem.StartupType = service.StartupType != null && StartupTypeMapping.TryGetValue(service.StartupType, out var startupType) ? startupType : ST_StartupType.auto;
             // Unmapped or null account defaults to LocalSystem.
-            svcElem.StartAccount = StartAccountMapping.TryGetValue(service.StartAccount, out var startAccount) ? startAccount : ST_StartAccount1.localSystem;
+            svcElem.StartAccount = service.StartAccount != null && StartAccountMapping.TryGetValue(service.StartAccount, out var startAccount) ? startAccount : ST_StartAccount1.localSystem;
             svcElem.Arguments = service.Arguments;
             extension.Item = svcElem;
             existingExtensions.Add(extension);
