@@ -84,8 +84,9 @@ namespace SelraTix.Msix.Builder
                     applications.Add(application);
 
                     // find the visual group name from the shortcut path.
-                    var visualGroupName = GetVisualGroupName(shortcutToCreateApp.Name, ProgramDataStartMenuProgramsPath) ??
-                            GetVisualGroupName(shortcutToCreateApp.Name, AppDataStartMenuProgramsPath);
+                    var shortcutFullPath = Path.Combine(shortcutToCreateApp.Location ?? string.Empty, shortcutToCreateApp.Name);
+                    var visualGroupName = GetVisualGroupName(shortcutFullPath, ProgramDataStartMenuProgramsPath) ??
+                            GetVisualGroupName(shortcutFullPath, AppDataStartMenuProgramsPath);
 
                     var displayName = shortcutToCreateApp.Name;
                     // Falls back to the display name so the description is never empty.
@@ -146,12 +147,12 @@ namespace SelraTix.Msix.Builder
                 }
             }
 
-            // Replaces any existing dependency items rather than appending to them.
+            // Appends to any existing dependency items rather than replacing them.
             if (isVFSUsed)
             {
                 context.Manifest.Dependencies ??= new CT_Dependencies();
 
-                context.Manifest.Dependencies.Items = new object[]
+                context.Manifest.Dependencies.Items = (context.Manifest.Dependencies.Items ?? new object[0]).Concat(new object[]
                 {
                     new CT_DependenciesPackageDependency()
                     {
@@ -159,7 +160,7 @@ namespace SelraTix.Msix.Builder
                         MinVersion = "5001.178.1908.0",
                         Publisher = "CN=Microsoft Corporation, O=Microsoft Corporation, L=Redmond, S=Washington, C=US"
                     }
-                };
+                }).ToArray();
             }
         }
 
@@ -199,10 +200,10 @@ namespace SelraTix.Msix.Builder
                     {
                         Name = Path.GetFileNameWithoutExtension(shortcutSourcePath),
                         Target = targetPath,
-                        Arguments = shortcutDescription.Arguments,
-                        WorkingDirectory = shortcutDescription.WorkingDirectory,
+                        Arguments = shortcutDescription?.Arguments,
+                        WorkingDirectory = shortcutDescription?.WorkingDirectory,
                         Location = Path.GetDirectoryName(shortcutSourcePath),
-                        Icon = IconSource.FromPath(shortcutDescription.IconLocation) 
+                        Icon = (shortcutDescription != null ? IconSource.FromPath(shortcutDescription.IconLocation) : null) 
                             ?? IconSource.FromPath(targetPath)
                     };
 
