@@ -194,7 +194,7 @@ namespace SelraTix.Msix.Builder
             }
         }
 
-        // The registry threading model 'Both|Apartment|MTA|MainSTA|Neutral' is mapped to ST_ThreadingModelCom.
+        // The registry threading model 'Both|Apartment|Free|MTA|MainSTA|Neutral' is mapped to ST_ThreadingModelCom.
         private ST_ThreadingModelCom? MapThreadingModel(string threadingModelAsString)
         {
             ST_ThreadingModelCom? threadingModel = null;
@@ -210,6 +210,7 @@ namespace SelraTix.Msix.Builder
                     threadingModel = ST_ThreadingModelCom.StaThreading;
                     break;
 
+                case "Free":
                 case "MTA":
                     threadingModel = ST_ThreadingModelCom.MtaThreading;
                     break;
