@@ -19,8 +19,8 @@ namespace SelraTix.Msix.Builder
         private const string HKLMClasses = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes";
 
         /// <summary>
-        /// Current-user classes are scanned before machine classes, so the same protocol present in
-        /// both keys is registered twice.
+        /// Current-user classes are scanned before machine classes, so the current-user entry wins
+        /// when the same protocol is present in both keys.
         /// </summary>
         private static readonly ICollection<string> ClassesKeys = new List<string>
         {
@@ -49,6 +49,7 @@ namespace SelraTix.Msix.Builder
         public void Execute(MsixBuildContext context)
         {
             var messageSet = false;
+            var registeredProtocols = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             var urlProtocolClients = CollectUrlProtocolClients(context);
             // The progress message is set once, on the first protocol that actually gets
             // registered, so no message appears when nothing is added.
@@ -82,6 +83,7 @@ namespace SelraTix.Msix.Builder
                         protocols.AddRange(clients.Select(client => new UrlProtocolInfo(client, client)));
                     }
 
+                    protocols.RemoveAll(p => registeredProtocols.Contains(p.Name));
                     if (protocols.IsEmpty())
                     {
                         continue;
@@ -182,6 +184,7 @@ namespace SelraTix.Msix.Builder
                             }
                         };
                         extensionList.Add(extension);
+                        registeredProtocols.Add(protocolInfo.Name);
                     }
 
                     // Items and Applications are arrays, so the edited lists are written back on
