@@ -46,6 +46,7 @@ namespace SelraTix.Msix.Builder
 				}
 				else
 				{
+					iconStream.Seek(0, SeekOrigin.Begin);
 					iconImage = Image.FromStream(iconStream);
 				}
 
@@ -87,6 +88,7 @@ namespace SelraTix.Msix.Builder
 					var hasDefaultSize = imageConfig.Width != 0 && imageConfig.Height != 0;
 					foreach (var qualifiers in imageConfig.Qualifiers)
 					{
+						imageStream.Seek(0, SeekOrigin.Begin);
 						// For example, "StoreLogo" with qualifier "scale-200" and ".png" gives
 						// Assets/StoreLogo.scale-200.png.
 						var imageTargetFile = Path.Combine(MsixFormatHelpers.AssetsDir, assetFileName + "." + qualifiers + extension);
@@ -227,6 +229,7 @@ namespace SelraTix.Msix.Builder
 			// file.
 			var memoryStream = new MemoryStream();
 			newImage.Save(memoryStream, imageFormat);
+			memoryStream.Seek(0, SeekOrigin.Begin);
 			return memoryStream;
 		}
 	}
