@@ -139,7 +139,7 @@ namespace SelraTix.Msix.Builder
             // Try to parse each one by one
             foreach (var path in CommandLineToArg.Convert(text))
             {
-                if (IsPathValid(path))
+                if (IsPathValid(Environment.ExpandEnvironmentVariables(path)))
                 {
                     paths[path] = Environment.ExpandEnvironmentVariables(path);
                 }
