@@ -39,10 +39,18 @@ namespace SelraTix.Msix.Builder
             // Signing
             MsixSigningSettings settings = context.SigningSettings;
 
-            // A certificate is generated only for SelfSigned with a path set and no file there
-            // yet; an existing file is reused as is, so later builds sign with the same
-            // certificate.
-            if (settings.SigningPreference == MsixSigningPreference.SelfSigned && settings.CertificatePath.IsNotEmpty() && File.Exists(settings.CertificatePath) == false)
+            // A certificate is generated only for SelfSigned with a path set and no valid file
+            // there yet; an existing file is reused while it has not expired, so later builds
+            // sign with the same certificate.
+            bool certificateExpired = false;
+            if (settings.SigningPreference == MsixSigningPreference.SelfSigned && settings.CertificatePath.IsNotEmpty() && File.Exists(settings.CertificatePath))
+            {
+                using (X509Certificate2 existing = new X509Certificate2(settings.CertificatePath, settings.CertificatePassword))
+                {
+                    certificateExpired = existing.NotAfter <= System.DateTime.Now;
+                }
+            }
+            if (settings.SigningPreference == MsixSigningPreference.SelfSigned && settings.CertificatePath.IsNotEmpty() && (File.Exists(settings.CertificatePath) == false || certificateExpired))
             {
                 using (ECDsa ecdsa = ECDsa.Create())
                 {
