@@ -26,21 +26,23 @@ namespace BriroVex.AttachedProperties
         private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var grid = (DataGrid)d;
+            grid.SelectionChanged -= OnGridSelectionChanged;
             SetSelectedItemsToGrid(grid);
-            // A new handler is added on every assignment of the list, and none is ever removed, so
-            // handlers accumulate.
-            grid.SelectionChanged += delegate (object sender, SelectionChangedEventArgs e1)
-            {
-                ReSetSelectedItems(grid);
-            };
+            // One handler is kept per grid; it is detached while the grid is loaded from the list.
+            grid.SelectionChanged += OnGridSelectionChanged;
+        }
+
+        private static void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ReSetSelectedItems((DataGrid)sender);
         }
 
         private static void ReSetSelectedItems(DataGrid grid)
         {
             // The list is cleared and refilled in place, so a bound collection keeps its identity;
-            // it must be non-null and writable.
+            // a null list is skipped, and a non-null one must be writable.
             var selectedRows = GetSelectedRows(grid);
-            if (grid.SelectedItems != null)
+            if (selectedRows != null && grid.SelectedItems != null)
             {
                 selectedRows.Clear();
                 foreach (var item in grid.SelectedItems)
