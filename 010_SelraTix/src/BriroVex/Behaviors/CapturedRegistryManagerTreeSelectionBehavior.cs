@@ -91,14 +91,16 @@ namespace BriroVex.Behaviors
                         return;
                     }
 
-                    // Only the target is selected; ancestors are just used as containers for the
-                    // next level.
+                    // Only the target is selected; ancestors are expanded and used as containers
+                    // for the next level.
                     if (node == selectedItem)
                     {
                         container.IsSelected = true;
                         container.BringIntoView();
                         break;
                     }
+                    container.IsExpanded = true;
+                    container.UpdateLayout();
                     currentContainer = container;
                 }
             }
