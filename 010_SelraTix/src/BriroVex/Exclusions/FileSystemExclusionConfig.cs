@@ -30,6 +30,7 @@ namespace BriroVex.Exclusions
         public void Add(FileSystemExclusion exclusion)
         {
             Config.Exclusions.Add(exclusion);
+            Init();
             Save();
         }
 
@@ -149,9 +150,13 @@ namespace BriroVex.Exclusions
             else
             {
                 var prefix = ep;
-                // A plain path excludes itself and everything beneath it by prefix, but the
+                var dirPrefix = ep.TrimEnd('\\', '/');
+                // A plain path excludes itself and everything beneath it, but the
                 // empty-directory test requires an exact match.
-                _pathMatcher = path => path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase);
+                _pathMatcher = path => path.Equals(prefix, StringComparison.OrdinalIgnoreCase)
+                    || (path.Length > dirPrefix.Length
+                        && (path[dirPrefix.Length] == '\\' || path[dirPrefix.Length] == '/')
+                        && path.StartsWith(dirPrefix, StringComparison.OrdinalIgnoreCase));
                 _excludeOnlyIfEmptyMatcher = path => path.Equals(prefix, StringComparison.OrdinalIgnoreCase);
             }
         }
