@@ -37,6 +37,7 @@ namespace BriroVex.Exclusions
         public void Add(RegistryExclusion exclusion)
         {
             Config.Exclusions.Add(exclusion);
+            Init();
             Save();
         }
 
@@ -48,6 +49,7 @@ namespace BriroVex.Exclusions
             if (inList != null)
             {
                 Config.Exclusions.Remove(inList);
+                Init();
                 Save();
             }
         }
