@@ -80,8 +80,8 @@ namespace BriroVex.Models
                 if (first != _isExcluded)
                 {
                     // Raised after SetProperty has stored the value, so handlers read the new
-                    // state; with no subscriber attached this call throws.
-                    ExclusionUpdated(this, new PropertyChangedEventArgs(nameof(IsExcluded)));
+                    // state; with no subscriber attached nothing is raised.
+                    ExclusionUpdated?.Invoke(this, new PropertyChangedEventArgs(nameof(IsExcluded)));
                 }
             }
 
