@@ -68,7 +68,10 @@ namespace BriroVex.Msix
                 if (application == null)
                 {
                     application = new CT_ApplicationsApplication();
-                    application.Id = MsixUtils.FormatApplicationId(Path.GetFileNameWithoutExtension(targetPath));
+                    var applicationIdBase = MsixUtils.FormatApplicationId(Path.GetFileNameWithoutExtension(targetPath));
+                    application.Id = applicationIdBase;
+                    for (var idSuffix = 2; applicationList.Any(app => string.Equals(app.Id, application.Id, StringComparison.OrdinalIgnoreCase)); idSuffix++)
+                        application.Id = applicationIdBase + idSuffix;
                     application.Executable = transformedPath;
                     application.EntryPoint = "Windows.FullTrustApplication";
                     application.Parameters1 = shortcut.Args.IsNotEmpty() ? shortcut.Args : null;
@@ -77,7 +80,7 @@ namespace BriroVex.Msix
 
                     // IconLocation is "file,index". An empty file part falls back to the target
                     // executable, and a missing index defaults to 0.
-                    var iconLocationSplit = shortcut.IconLocation.Split(",".ToCharArray());
+                    var iconLocationSplit = (shortcut.IconLocation ?? string.Empty).Split(",".ToCharArray());
                     var iconFile = iconLocationSplit[0].IsNotEmpty() ? iconLocationSplit[0] : expandedPath;
                     iconFile = Environment.ExpandEnvironmentVariables(iconFile);
                     var iconIndex = iconLocationSplit.Length > 1 ? iconLocationSplit[1] : "0";
