@@ -275,23 +275,24 @@ namespace BriroVex.Msix
             string threadingModelAsString)
         {
             ST_ThreadingModelCom? threadingModel = null;
-            // The match is exact and case-sensitive. Any other value, such as "apartment" or
-            // "Free", returns null, and the caller then skips the CLSID.
-            switch (threadingModelAsString)
+            // The match ignores case. Any other value returns null, and the caller then skips the
+            // CLSID.
+            switch (threadingModelAsString.ToLowerInvariant())
             {
-                case "Both":
+                case "both":
                     threadingModel = ST_ThreadingModelCom.both;
                     break;
-                case "Apartment":
+                case "apartment":
                     threadingModel = ST_ThreadingModelCom.sTA;
                     break;
-                case "MTA":
+                case "mta":
+                case "free":
                     threadingModel = ST_ThreadingModelCom.mTA;
                     break;
-                case "MainSTA":
+                case "mainsta":
                     threadingModel = ST_ThreadingModelCom.mainSTA;
                     break;
-                case "Neutral":
+                case "neutral":
                     threadingModel = ST_ThreadingModelCom.neutral;
                     break;
             }
