@@ -35,8 +35,8 @@ namespace BriroVex.Msix
         }
 
         /// <summary>
-        /// The user hive is listed before the machine hive, so a class present in both is processed
-        /// twice and its extensions are appended twice.
+        /// The user hive is listed before the machine hive, so a class present in both is taken
+        /// from the user hive only.
         /// </summary>
         private const string HKCUClasses = @"HKEY_CURRENT_USER\SOFTWARE\Classes";
         private const string HKLMClasses = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes";
@@ -57,6 +57,7 @@ namespace BriroVex.Msix
             // Built once up front so each class node can look up which URLAssociations entries
             // point at it, without walking the Clients tree again.
             var urlProtocolClients = CollectUrlProtocolClients(context);
+            var processedClasses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var key in ClassesKeys)
             {
                 var classesNode = context.RegistryContext.FindNode(key);
@@ -69,7 +70,7 @@ namespace BriroVex.Msix
                 {
                     // Keys starting with "." are file extension associations, not protocol
                     // classes.
-                    if (!node.SubKey.StartsWith("."))
+                    if (!node.SubKey.StartsWith(".") && processedClasses.Add(node.SubKey))
                     {
                         var urlProtocols = new List<UrlProtocolInfo>();
                         // A class with a "Url Protocol" value is itself the protocol. Otherwise it
@@ -107,10 +108,9 @@ namespace BriroVex.Msix
                                     // the end, so an application created here only lands in the
                                     // manifest if this branch completes.
                                     var applicationList = context.Manifest.Applications != null ? context.Manifest.Applications.ToList() : new List<CT_ApplicationsApplication>();
-                                    // Matching is case-sensitive here, unlike the shortcut step,
-                                    // so a path differing only in case yields a second
-                                    // application.
-                                    var application = applicationList.FirstOrDefault(app => app.Executable.Equals(commandExecutableTransformed));
+                                    // Matching ignores case, so a path differing only in case
+                                    // reuses the existing application.
+                                    var application = applicationList.FirstOrDefault(app => app.Executable.Equals(commandExecutableTransformed, StringComparison.OrdinalIgnoreCase));
                                     if (application == null)
                                     {
                                         var appId = Path.GetFileNameWithoutExtension(commandExecutableTransformed);
