@@ -99,7 +99,7 @@ namespace BriroVex.Msix
                         // The certificate is valid from now for two days only.
                         using (var cert = req.CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddDays(2)))
                         {
-                            File.WriteAllBytes(request.SigningPreference.CertificatePath, cert.Export(X509ContentType.Pfx));
+                            File.WriteAllBytes(request.SigningPreference.CertificatePath, cert.Export(X509ContentType.Pfx, request.SigningPreference.CertificatePassword));
                         }
                     }
                 }
