@@ -57,10 +57,10 @@ namespace BriroVex.Msix
         };
 
         /// <summary>
-        /// Inverted maps for path-to-name lookup. ToDictionary throws if two folders resolve to the
-        /// same path, for example Common Programs and other folders on unusual setups.
+        /// Inverted maps for path-to-name lookup. When two folders in the X86 map resolve to the
+        /// same path, for example SystemX86 and System on a 32-bit system, the first name listed wins.
         /// </summary>
-        private static readonly IDictionary<string, string> ToMsixPathX86 = ToFilePathX86.ToDictionary(val => val.Value, val => val.Key, StringComparer.OrdinalIgnoreCase);
+        private static readonly IDictionary<string, string> ToMsixPathX86 = ToFilePathX86.GroupBy(val => val.Value, StringComparer.OrdinalIgnoreCase).ToDictionary(group => group.Key, group => group.First().Key, StringComparer.OrdinalIgnoreCase);
         private static readonly IDictionary<string, string> ToMsixPathX64 = ToFilePathX64.ToDictionary(val => val.Value, val => val.Key, StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
