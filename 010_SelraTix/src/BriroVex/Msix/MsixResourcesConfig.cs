@@ -67,7 +67,7 @@ namespace BriroVex.Msix
                 @"scale-200",
                 @"scale-400"
             }, true),
-            ["Wide310x150Logo"] = new ImageConfig(150, 150, ImageFormat.Png, new List<string>
+            ["Wide310x150Logo"] = new ImageConfig(310, 150, ImageFormat.Png, new List<string>
             {
                 @"scale-100",
                 @"scale-125",
