@@ -40,7 +40,7 @@ namespace SelraTix.Presentation
 
         public AppCommand(Action executeMethod, Func<bool> canExecuteMethod)
             : base(
-                o => executeMethod(), o => canExecuteMethod())
+                o => executeMethod(), o => canExecuteMethod != null && canExecuteMethod())
         {
         }
     }
