@@ -23,7 +23,7 @@ namespace SelraTix.Presentation
         /// <param name="executeMethod">The execute method.</param>
         /// <param name="canExecuteMethod">The can execute method.</param>
         public AsyncAppCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod)
-            : base(o => executeMethod(), o => canExecuteMethod())
+            : base(o => executeMethod(), canExecuteMethod == null ? null : new Func<object, bool>(o => canExecuteMethod()))
         {
         }
     }
