@@ -52,6 +52,7 @@ namespace SelraTix.Presentation {
             ChangeClipboardChain(hWndSource.Handle, hWndNextViewer);
             hWndNextViewer = IntPtr.Zero;
             hWndSource.RemoveHook(WinProc);
+            hWndSource = null;
         }
 
         IntPtr WinProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) {
