@@ -167,21 +167,21 @@ namespace SelraTix.Services
         {
             var attrToAdd = 0;
 
-            // Flags are summed over the directory and every ancestor, so a flag can be added more
-            // than once if several levels match the same set.
+            // Flags are combined over the directory and every ancestor; a flag matched at several
+            // levels is set only once.
             WalkDirectoryTreeUpWithAction(MsiDatabaseManager.GetDatabase().FindTable("Directory"), directoryKey, nextKey =>
             {
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd += (int)MsiComponentAttributesFlags.msidbComponentAttributesPermanent;
+                    attrToAdd |= (int)MsiComponentAttributesFlags.msidbComponentAttributesPermanent;
                 }
                 if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                 {
-                    attrToAdd += (int)MsiComponentAttributesFlags.msidbComponentAttributes64bit;
+                    attrToAdd |= (int)MsiComponentAttributesFlags.msidbComponentAttributes64bit;
                 }
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd += (int)MsiComponentAttributesFlags.msidbComponentAttributesSharedDllRefCount;
+                    attrToAdd |= (int)MsiComponentAttributesFlags.msidbComponentAttributesSharedDllRefCount;
                 }
             });
 
