@@ -495,7 +495,11 @@ namespace SelraTix.Services
                                 if (registryImportItem != null && clsid.Equals(registryImportItem.Value.SafeToString(), StringComparison.OrdinalIgnoreCase))
                                 {
                                     CreateRegistryRowsForNode(context, progIDNode, componentKey);
-                                    MatchCLSIDRegistries(context, clsidNode, progIDNode.SubKey, componentKey);
+                                    var matchedClsidNode = context.FindNode(CombineKey(CombineKey(ckp, CLSIDSubKey), clsid));
+                                    if (matchedClsidNode != null)
+                                    {
+                                        MatchCLSIDRegistries(context, matchedClsidNode, ckp, componentKey);
+                                    }
                                 }
                             }
                         }
