@@ -237,7 +237,13 @@ namespace SelraTix.Services
                                     // and then bare, so that only the arguments remain. For
                                     // example, "C:\App\a.exe" "%1" leaves "%1". The quoted form is
                                     // removed first so that no stray quotes are left behind.
-                                    string command = cmdActualCommandItem.Value.SafeToString().Replace("\"" + fileKeyInfo.Path + "\"", string.Empty).Replace(fileKeyInfo.Path, string.Empty).Trim();
+                                    string rawCommand = cmdActualCommandItem.Value.SafeToString();
+                                    string command = rawCommand.Replace("\"" + fileKeyInfo.Path + "\"", string.Empty).Replace(fileKeyInfo.Path, string.Empty).Trim();
+                                    string appPathsProgramName = rawCommand.Contains(@"\") ? null : FindAppPathsProgramName(importContext, rawCommand);
+                                    if (appPathsProgramName != null)
+                                    {
+                                        command = rawCommand.Substring(appPathsProgramName.Length).Trim();
+                                    }
                                     verbRow["Argument"].Value = FormatValue(importContext,command);
                                     importContext.MarkImported(cmdActualCommandItem);
                                 }
@@ -329,9 +335,11 @@ namespace SelraTix.Services
                 // TrimEnd removes characters, not a suffix, so for a command like app %1 the word
                 // %1 removes the trailing '%' and '1' characters, which leaves app.
                 List<string> words = commandPath.Split().Reverse().ToList();
+                string remaining = commandPath;
                 foreach (string word in words)
                 {
-                    string fileName = commandPath.TrimEnd(word.ToCharArray()).TrimEnd().Trim('\"');
+                    remaining = remaining.TrimEnd(word.ToCharArray()).TrimEnd();
+                    string fileName = remaining.Trim('\"');
                     RegistryImportTreeNode item = context.FindNode(CombineKey(AppPathKey, fileName));
                     //Try searching with the .exe extension as app paths is always .exe - this should fix lot of issues with VLC but also potentially other apps that don't have .exe in command
                     if (item == null && !fileName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
@@ -424,6 +432,22 @@ namespace SelraTix.Services
                     // no CLSID value. In that case null is returned, without trying the other
                     // locations.
                     return mimeNode.FindRegValueByName(CLSIDName);
+                }
+            }
+            return null;
+        }
+
+        private string FindAppPathsProgramName(RegistryImportContext context, string commandPath)
+        {
+            string remaining = commandPath;
+            foreach (string word in commandPath.Split().Reverse())
+            {
+                remaining = remaining.TrimEnd(word.ToCharArray()).TrimEnd();
+                string fileName = remaining.Trim('\"');
+                RegistryImportTreeNode item = context.FindNode(CombineKey(AppPathKey, fileName)) ?? context.FindNode(CombineKey(AppPathKey, fileName + ".exe"));
+                if (item != null && item.FindRegValueByName(null)?.Value.SafeToString().IsNotEmpty() == true)
+                {
+                    return remaining;
                 }
             }
             return null;
