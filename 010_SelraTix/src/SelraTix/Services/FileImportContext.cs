@@ -46,7 +46,7 @@ namespace SelraTix.Services {
 
             // short name generators
             DirectoryShortNameGenerator = new Shared.ShortNameGenerator(DirectoryTable, MsiColumnNames.DefaultDir);
-            FileShortNameGenerator = new Shared.ShortNameGenerator(FileTable, MsiColumnNames.File);
+            FileShortNameGenerator = new Shared.ShortNameGenerator(FileTable, MsiColumnNames.FileName);
             ShortcutShortNameGenerator = new Shared.ShortNameGenerator(ShortcutTable, MsiColumnNames.Name);
             IniFileShortNameGenerator = new Shared.ShortNameGenerator(IniFileTable, MsiColumnNames.FileName);
 
@@ -408,7 +408,14 @@ namespace SelraTix.Services {
         }
 
         private MsiDataRow FindParentDirectory(MsiDataRow row) {
-            return row.Table.FindRows().Where(MsiColumnNames.Directory, row["Directory_Parent"].ValueAsString()).GetSingleResult();
+            var parentKey = row["Directory_Parent"].ValueAsString();
+
+            // a root may name itself as its parent
+            if (parentKey == row["Directory"].ValueAsString()) {
+                return null;
+            }
+
+            return row.Table.FindRows().Where(MsiColumnNames.Directory, parentKey).GetSingleResult();
         }
 
         private string GetTargetDir(MsiDataRow directoryRow) {
