@@ -146,6 +146,9 @@ namespace SelraTix.Services {
                 AddDirectory(new PathReference(parentPart));
                 parentNode = _indexedNodes[parentPart];
             }
+            if (parentNode == null) {
+                return;
+            }
 
             parentNode.AddItem(addedFile);
             _indexedFiles[path.PathInPackage] = addedFile;
