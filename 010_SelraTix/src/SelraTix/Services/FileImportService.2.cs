@@ -575,16 +575,16 @@ namespace SelraTix.Services
                 shortcutRow["Component_"].Value = componentRow["Component"].Value;
             }
 
-            shortcutRow["Arguments"].Value = ConvertPaths(context, targetFile.Arguments);
+            shortcutRow["Arguments"].Value = targetFile != null ? ConvertPaths(context, targetFile.Arguments) : null;
 
             // Quotes and arguments are stripped from the working directory before it is looked up
             // as a folder key.
-            var shortcutWkDir = context.FindDirectoryKey(GetFullFilePath(targetFile.WorkingDirectory));
+            var shortcutWkDir = targetFile != null ? context.FindDirectoryKey(GetFullFilePath(targetFile.WorkingDirectory)) : null;
             if (shortcutWkDir.IsNotEmpty())
             {
                 shortcutRow["WkDir"].Value = shortcutWkDir;
             }
-            else if (targetFile.WorkingDirectory.IsNotEmpty())
+            else if (targetFile != null && targetFile.WorkingDirectory.IsNotEmpty())
             {
                 var propertyRow = context.PropertyTable.CreateRow();
                 var propertyName = MsiDatabaseUtils.GenerateUniqueKey(context.PropertyTable, "Property", "SHORTCUTWKDIR" + (1).ToString());
@@ -597,7 +597,7 @@ namespace SelraTix.Services
 
             // IconLocation is "path,index". An empty path falls back to the target, and a missing
             // index means 0.
-            var shortcutInconLocation = targetFile.IconLocation.Split(",".ToCharArray());
+            var shortcutInconLocation = (targetFile?.IconLocation ?? string.Empty).Split(",".ToCharArray());
             var shortcutIconPath = shortcutInconLocation[0].IsNotEmpty() ? shortcutInconLocation[0] : shortcutTargetPath;
             // DO NOT ASSUME targe type of exe
             // Targe must exists before extraing the icon.
