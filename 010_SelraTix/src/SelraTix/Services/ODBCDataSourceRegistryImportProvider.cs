@@ -28,8 +28,7 @@ namespace SelraTix.Services
 			{
 				foreach (var odbcDataSource in hkcuOdbcNode.Items)
 				{
-					// Only this per-user branch skips unnamed entries; the two machine branches
-					// pass every item through.
+					// Unnamed entries, such as the key's default value, are no data sources.
 					if (odbcDataSource.Name.IsNotEmpty())
 					{
 						var value = odbcDataSource.Name;
@@ -56,6 +55,8 @@ namespace SelraTix.Services
 			{
 				foreach (var odbcDataSource in hklmOdbcNode.Items)
 				{
+					if (!odbcDataSource.Name.IsNotEmpty())
+						continue;
 					var value = odbcDataSource.Name;
 					var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", value, "_ODBC");
 					var odbcDataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSource, componentKey,
@@ -83,6 +84,8 @@ namespace SelraTix.Services
 			{
 				foreach (var odbcDriver in hklmWOW64OdbcNode.Items)
 				{
+					if (!odbcDriver.Name.IsNotEmpty())
+						continue;
 					var value = odbcDriver.Name;
 					var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", value, "_ODBC");
 					var odbcDataSourceKey = CreateODBCDataSourceRows(importContext, odbcDriver, componentKey,
@@ -134,7 +137,7 @@ namespace SelraTix.Services
 					{
 						odbcSourceAttributeRow["DataSource_"].Value = odbcDataSourceUpdatedKey;
 						odbcSourceAttributeRow["Attribute"].Value = attribute.Name;
-						if (attribute.Value.GetType().FullName.Equals("System.Byte[]"))
+						if (attribute.Value != null && attribute.Value.GetType().FullName.Equals("System.Byte[]"))
 						{
 							// Binary values become the digits of their hex text; for example bytes
 							// 01 00 gives "0100", which parses as 100. Text with A to F fails to
