@@ -46,6 +46,7 @@ namespace SelraTix.Services
                     }
                     currentKey = ExtractKey(line);
                     hasItem = false;
+                    nameValueLines = string.Empty;
                 }
                 else
                 {
