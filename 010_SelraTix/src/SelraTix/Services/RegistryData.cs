@@ -279,10 +279,10 @@ namespace SelraTix.Services {
                                     var componentRow = componentTable.FindRows().Where("Component", componentKey).GetSingleResult();
                                     if (componentRow != null && !componentKey.Equals("HKCR_NonMapped")) {
                                         var attributeValue = componentRow["Attributes"].Value.ToInt();
-                                        // The bit is added only when Attributes is below 256,
+                                        // The bit is added only when it is not already set,
                                         // which keeps the update from adding it twice.
-                                        if (attributeValue < 256) {
-                                            componentRow["Attributes"].Value = attributeValue + 256;
+                                        if ((attributeValue & 256) == 0) {
+                                            componentRow["Attributes"].Value = attributeValue | 256;
                                         }
                                     }
                                 }
