@@ -160,7 +160,6 @@ namespace SelraTix.Services
         {
             if (itemPath.IsNotEmpty())
             {
-                itemPath = Environment.ExpandEnvironmentVariables(itemPath);
                 if (itemPath.StartsWith("\""))
                 {
                     //Generally good for services like
@@ -169,9 +168,10 @@ namespace SelraTix.Services
                     if (matches.Count > 0)
                     {
                         string pathToSearch = matches[0].Value.SafeToString().Trim('\"');
-                        if (pathToSearch.IsPathRooted())
+                        string expandedPath = Environment.ExpandEnvironmentVariables(pathToSearch);
+                        if (expandedPath.IsPathRooted())
                         {
-                            string fileKey = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(pathToSearch);
+                            string fileKey = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(expandedPath);
                             if (fileKey.IsNotEmpty())
                             {
                                 return Tuple.Create(fileKey, pathToSearch);
@@ -186,9 +186,10 @@ namespace SelraTix.Services
                     String[] pathElements = itemPath.Split();
                     foreach (string element in pathElements)
                     {
-                        if (element.IsPathRooted())
+                        string expandedElement = Environment.ExpandEnvironmentVariables(element.SafeToString());
+                        if (expandedElement.IsPathRooted())
                         {
-                            string fileKey = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(element.SafeToString());
+                            string fileKey = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(expandedElement);
                             if (fileKey.IsNotEmpty())
                             {
                                 return Tuple.Create(fileKey, element.SafeToString());
