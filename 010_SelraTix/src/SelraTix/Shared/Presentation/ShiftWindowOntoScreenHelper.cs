@@ -47,10 +47,9 @@ namespace SelraTix.Shared.Presentation {
                     var windowTaskBarIntersection = System.Drawing.Rectangle.Intersect(taskBarLocation, windowLocation);
 
                     // Moves sideways only when the overlap is narrower than the window. A taskbar
-                    // at x 0 pushes the window right and any other pushes it left, so on secondary
-                    // monitors a left taskbar pushes the window left.
+                    // at the left edge of its screen pushes the window right and any other pushes it left.
                     if (windowTaskBarIntersection.Width < window.Width || taskBarLocation.Contains(windowLocation)) {
-                        if (taskBarLocation.Left == 0) {
+                        if (taskBarLocation.Left == System.Windows.Forms.Screen.FromRectangle(taskBarLocation).Bounds.Left) {
                             window.Left = window.Left + windowTaskBarIntersection.Width;
                         }
                         else {
