@@ -111,13 +111,24 @@ namespace SelraTix.Shared {
                     }
                     else {
                         var numberStr = uniqueNumber.ToString();
+                        var maxDigits = numberStr.Length - numberOfCharsToRemove;
                         // Drops digits from the end of the number, so 1234 shortened by two
-                        // becomes 12. That value may collide again and go back through the loop.
-                        numberStr = numberStr.ToString().Remove(numberStr.Length - numberOfCharsToRemove);
+                        // becomes 12. From there the number is raised until a free value of that
+                        // length is found.
+                        numberStr = numberStr.ToString().Remove(maxDigits);
 
                         uniqueNumber = BigInteger.Parse(numberStr);
 
                         baseValue = uniqueValue + uniqueNumber + suffix;
+
+                        while (LoadedAndGenerated.Contains(baseValue)) {
+                            uniqueNumber++;
+                            if (uniqueNumber.ToString().Length > maxDigits) {
+                                throw new InvalidOperationException("No free value fits the column size for " + uniqueValue);
+                            }
+                            baseValue = uniqueValue + uniqueNumber + suffix;
+                        }
+                        continue;
                     }
 
                     generationQueue.Push(baseValue);
