@@ -195,19 +195,17 @@ namespace SelraTix.Templates
                             componentRow["Attributes"].Value = 4;
                         }
 
-                        // The KeyPath uses the key before property replacement, while the Registry
-                        // column stores the value after ReplaceProperty. The two are equal only
-                        // when the key contains no tokens.
-                        componentRow["KeyPath"].Value = newRegistryKey;
+                        // The KeyPath reuses the value stored in the Registry column, after
+                        // ReplaceProperty, so it always names the new registry row.
+                        componentRow["KeyPath"].Value = registryRow["Registry"].Value;
                         componentTable.AddRow(componentRow);
                         MsiDatabaseUtils.ConnectComponentToMainFeature(tempRegistry.Component_);
                     }
                     else
                     {
-                        // The largest listed flag contained in the attributes decides the result.
-                        // Only 256 is tested, so a component with a larger listed flag, such as
-                        // 512, counts as 32-bit even if it also has 256.
-                        int? matchedAttribute = MatchAttribute(ComponentAttributes, componentRow["Attributes"].Value.ToNullableInt());
+                        // Only the 256 flag is matched, so other listed flags, such as 512, do
+                        // not affect the result.
+                        int? matchedAttribute = MatchAttribute(ComponentAttributes.Where(a => (a & 256) == 256), componentRow["Attributes"].Value.ToNullableInt());
                         if (matchedAttribute != null && (matchedAttribute & 256) == 256)
                         {
                             if (!tempRegistry.Is64bit)
@@ -305,15 +303,14 @@ namespace SelraTix.Templates
                         customActionRow["Sequence"].Value = tempCA.SequenceNumber;
                         installExecuteSequenceActionsToAdd.Add(customActionRow);
                         // UpdateSequences gets the intended sequence number and the row involved.
-                        // In the existing-row branch that row is the CustomAction row, not the
-                        // sequence row.
+                        // In both branches that row is the sequence row.
                         MsiDatabaseUtils.UpdateSequences(installExecuteSequenceTable, tempCA.SequenceNumber, customActionRow);
                     }
                     else
                     {
                         installExecuteSequenceRow["Condition"].Value = ReplaceProperty(tempCA.SequenceCondition);
                         installExecuteSequenceRow["Sequence"].Value = tempCA.SequenceNumber;
-                        MsiDatabaseUtils.UpdateSequences(installExecuteSequenceTable, tempCA.SequenceNumber, customActionRow);
+                        MsiDatabaseUtils.UpdateSequences(installExecuteSequenceTable, tempCA.SequenceNumber, installExecuteSequenceRow);
                     }
 
                     // Only base types 1, 2, 5 and 6 embed a binary. For example, type 3073
@@ -334,7 +331,7 @@ namespace SelraTix.Templates
                                     string filePath = Path.Combine(Path.Combine(Path.Combine(DependencyManager.Find<TemplateConfigManager>().TemplatePath, template.TemplateName), "Binaries"), tempCA.Source);
                                 if (File.Exists(filePath))
                                 {
-                                    using (FileStream fs = File.Open(filePath, FileMode.Open))
+                                    using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read))
                                     {
                                         var binaryTable = MsiDatabaseUtils.FindOrInitPredefinedTable("Binary");
                                         var checkBinaryRow = binaryTable.FindRows().Where("Name", tempCA.Source).GetSingleResult();
