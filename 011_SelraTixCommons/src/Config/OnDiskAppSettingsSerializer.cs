@@ -30,16 +30,13 @@ namespace SelraTix.Commons.Config
         {
             string dirPath = System.IO.Path.GetDirectoryName(target);
 
-            // GetDirectoryName is null for a root path, which makes Directory.Exists false and
-            // CreateDirectory throw.
-            if( !Directory.Exists(dirPath) )
+            // GetDirectoryName is null for a root path and empty for a bare file name; neither
+            // needs a directory created.
+            if( !string.IsNullOrEmpty(dirPath) && !Directory.Exists(dirPath) )
                 Directory.CreateDirectory(dirPath);
 
-            // The old file is removed before writing, so a failed write leaves no file at all.
-            if (File.Exists(target))
-                File.Delete(target);
-
-            var fileName = target;
+            // The settings are written to a temporary file first, so a failed write leaves the old file in place.
+            var fileName = target + ".tmp";
 
             // UTF8Encoding(false) writes no byte-order mark, and the XML declaration is omitted.
             var settings = new XmlWriterSettings
@@ -55,6 +52,10 @@ namespace SelraTix.Commons.Config
                 serializer.WriteObject(writer, config);
                 writer.Flush();
             }
+
+            if (File.Exists(target))
+                File.Delete(target);
+            File.Move(fileName, target);
         }
     }
 }
