@@ -11,7 +11,7 @@ namespace SelraTix.Commons.Config
             var serializer = new XmlSerializer(typeof(T));
             // FileMode.Open throws if the file is missing; DTDs are refused and no external
             // resolver is used.
-            using (var stream = File.Open(source, FileMode.Open))
+            using (var stream = File.Open(source, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {
                 return (T)serializer.Deserialize(reader);
