@@ -73,7 +73,7 @@ namespace SelraTix.Updater.Api
                     // giving the updater time to start listening.
                     if (monitorConnectionTimer.Elapsed <= TimeSpan.FromSeconds(10))
                     {
-                        Thread.Sleep(500);
+                        await Task.Delay(500);
                         continue;
                     }
                     
