@@ -68,7 +68,8 @@ namespace SelraTix.WPF.Commons.AttachedProperties
                 return;
             }
 
-            var search = textBox.Text;
+            var search = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength)
+                .Insert(textBox.SelectionStart, e.Text);
 
             if (!comboBox.IsDropDownOpen)
             {
@@ -90,6 +91,7 @@ namespace SelraTix.WPF.Commons.AttachedProperties
                     // restored afterwards.
                     textBox.Text = search;
                     textBox.CaretIndex = search.Length;
+                    e.Handled = true;
 
 
                     break;
