@@ -52,6 +52,7 @@ namespace SelraTix.WPF.Commons
             finally
             {
                 OnPropertyChanged("IsCompleted");
+                OnPropertyChanged("IsFaulted");
                 OnPropertyChanged("Result");
             }
         }
