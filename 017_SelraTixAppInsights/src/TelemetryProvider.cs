@@ -34,7 +34,8 @@ namespace SelraTix.AppInsights
         /// </summary>
         public async Task SendEvent(TelemetryEvent @event)
         {
-            var telemetryClient = new TelemetryClient(CreateTelemetryConfiguration());
+            using var telemetryConfiguration = CreateTelemetryConfiguration();
+            var telemetryClient = new TelemetryClient(telemetryConfiguration);
             telemetryClient.TrackEvent(@event.EventTelemetry);
             await telemetryClient.FlushAsync(CancellationToken.None).ConfigureAwait(false);
         }
