@@ -120,11 +120,14 @@ public class DataCardEditDialog : ContentControl
             if (metadata.IsEditable)
             {
                 // Setting the text binding only after Loaded, and after selecting the first item,
-                // keeps the ItemsSource load from overwriting the bound value. Selecting index 0
-                // on an empty list throws.
+                // keeps the ItemsSource load from overwriting the bound value. An empty list has no
+                // first item to select.
                 editor.Loaded += (object o, RoutedEventArgs e) =>
                 {
-                    editor.SelectedIndex = 0;
+                    if (editor.Items.Count > 0)
+                    {
+                        editor.SelectedIndex = 0;
+                    }
                     SetBinding(editor, ComboBox.TextProperty, propertyName);
                 };
             }
