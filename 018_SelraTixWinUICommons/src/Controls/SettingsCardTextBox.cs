@@ -27,7 +27,7 @@ public partial class SettingsCardTextBox : Microsoft.UI.Xaml.Controls.Control
     /// <summary>
     /// VariableMaxWidth is a fraction of the card width, not a pixel value.
     /// </summary>
-    public static readonly DependencyProperty VariableMaxWidthProperty = DependencyProperty.RegisterAttached("Label", typeof(double), typeof(SettingsCardTextBox), null);
+    public static readonly DependencyProperty VariableMaxWidthProperty = DependencyProperty.RegisterAttached("VariableMaxWidth", typeof(double), typeof(SettingsCardTextBox), null);
     /// <summary>
     /// NaN is passed unchanged to DialogHelper.SetWidth when no width is set.
     /// </summary>
