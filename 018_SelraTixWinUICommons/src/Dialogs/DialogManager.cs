@@ -92,7 +92,7 @@ public class DialogManager<[DynamicallyAccessedMembers(DynamicallyAccessedMember
     {
         var dialog = CreateDialog(progressDialog);
 
-        var semaphore = new SemaphoreSlim(1);
+        var semaphore = new SemaphoreSlim(0);
 
         dialog.Opened += (o, e) => { semaphore.Release(); };
 
@@ -111,13 +111,21 @@ public class DialogManager<[DynamicallyAccessedMembers(DynamicallyAccessedMember
         finally
         {
             // Handlers are detached before Hide so CanUserClose can't cancel this hide and
-            // HandleUserClosed doesn't pop a second time. HandleDialogClosed then pops the top and
-            // reshows the dialog below it.
+            // HandleUserClosed doesn't pop a second time. If this dialog is the top,
+            // HandleDialogClosed pops it and reshows the dialog below it; otherwise it is only
+            // removed from the chain.
             dialog.Closing -= HandleCanUserClose;
             dialog.Closed -= HandleUserClosed;
 
             dialog.Hide();
-            HandleDialogClosed();
+            if (_dialogChain.TryPeek(out var head) && head == dialog)
+            {
+                HandleDialogClosed();
+            }
+            else
+            {
+                RemoveFromChain(dialog);
+            }
         }
     }
 
@@ -353,6 +361,20 @@ public class DialogManager<[DynamicallyAccessedMembers(DynamicallyAccessedMember
     private void HandleUserClosed(ContentDialog sender, ContentDialogClosedEventArgs args)
     {
         HandleDialogClosed();
+    }
+
+    private void RemoveFromChain(ContentDialog dialog)
+    {
+        var remaining = _dialogChain.Where(d => d != dialog).Reverse().ToList();
+        _dialogChain.Clear();
+        foreach (var d in remaining)
+        {
+            _dialogChain.Push(d);
+        }
+
+        dialog.PrimaryButtonClick -= ContentDialog_PrimaryButtonClick;
+        dialog.PrimaryButtonCommand?.
+            CanExecuteChanged -= PrimaryButtonCommand_CanExecuteChanged;
     }
 
     private void HandleDialogClosed()
