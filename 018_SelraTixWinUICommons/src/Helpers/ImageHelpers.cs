@@ -248,9 +248,17 @@ public static class ImageHelpers
                 }
                 else
                 {
-                    // Invalid base64 throws here, synchronously from the property change, outside
-                    // the catch in SetImageSourceAsync.
-                    imageBytes = Convert.FromBase64String(strValue);
+                    // Invalid base64 clears the image here, since this runs synchronously from the
+                    // property change, outside the catch in SetImageSourceAsync.
+                    try
+                    {
+                        imageBytes = Convert.FromBase64String(strValue);
+                    }
+                    catch (FormatException)
+                    {
+                        ApplyImageSource(d, null!);
+                        return;
+                    }
                 }
             }
         }
