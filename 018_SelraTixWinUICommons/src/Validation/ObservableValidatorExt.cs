@@ -165,6 +165,7 @@ public abstract class ObservableValidatorExt : ObservableValidator
     private FieldInfo? FindFieldByPropertyName(string propertyName)
     {
         // Backing field by convention: "ChildItem" looks up "_childItem".
+        if (string.IsNullOrEmpty(propertyName)) return null;
         FieldInfo? field = GetType().GetField("_" + propertyName.First().ToString().ToLower() + propertyName[1..], BindingFlags.NonPublic | BindingFlags.Instance);
         return field?.GetCustomAttribute<ValidAttribute>() != null ? field : null;
     }
