@@ -140,9 +140,8 @@ public static class WindowStartupPositionManager
             settings.WindowTop = y;
             settings.WindowLeft = x;
 
-            // The stored display is the one chosen at startup, not the one the window is on when
-            // it closes.
-            settings.DisplayId = displayArea.DisplayId.Value;
+            // The stored display is the one the window is on when it closes.
+            settings.DisplayId = DisplayArea.GetFromWindowId(appWindow.Id, DisplayAreaFallback.Nearest).DisplayId.Value;
             settings.Save();
         };
     }
