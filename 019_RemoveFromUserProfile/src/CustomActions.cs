@@ -14,7 +14,7 @@ namespace RemoveFromUserProfile
             session.Log(val ?? "");
 
             // Don't allow deletion of entire user profile
-            if (val == string.Empty || val == "\\" || CompareString(val, @"appdata") || CompareString(val, @"appdata\roaming") || CompareString(val, @"appdata\local") || CompareString(val, @"appdata\locallow") || CompareString(val, @"appdata\locallow\Microsoft") || CompareString(val, @"appdata\roaming\Microsoft") || CompareString(val, @"appdata\local\Microsoft"))
+            if (val == string.Empty || val == "\\" || Path.IsPathRooted(val) || HasDotOnlySegment(val) || CompareString(val, @"appdata") || CompareString(val, @"appdata\roaming") || CompareString(val, @"appdata\local") || CompareString(val, @"appdata\locallow") || CompareString(val, @"appdata\locallow\Microsoft") || CompareString(val, @"appdata\roaming\Microsoft") || CompareString(val, @"appdata\local\Microsoft"))
             {
                 session.Log($"It is not allowed to remove {val}.");
                 return ActionResult.Failure;
@@ -75,6 +75,21 @@ namespace RemoveFromUserProfile
             if (originalString.Equals(comparisonString + @"\", StringComparison.OrdinalIgnoreCase))
             {
                 return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True when any path segment consists only of dots and spaces, such as "." or "..".
+        /// </summary>
+        private static bool HasDotOnlySegment(string path)
+        {
+            foreach (string part in path.Split('\\', '/'))
+            {
+                if (part.Length > 0 && part.Trim('.', ' ').Length == 0)
+                {
+                    return true;
+                }
             }
             return false;
         }
