@@ -72,6 +72,7 @@ public static class ExecutablesSearch
             // without folder or extension.
             if (exe.IsNotEmpty()
                 && !exclusionSet.Contains(exe)
+                && !exclusionSet.Contains(Path.GetFileNameWithoutExtension(exe))
                 && !executables.Contains(exe)
                 && !exe.StartsWith("PsfLauncher", StringComparison.OrdinalIgnoreCase)
             )
