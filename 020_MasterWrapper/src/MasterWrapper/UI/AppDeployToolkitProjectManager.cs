@@ -25,8 +25,8 @@ namespace MasterWrapper.UI {
     internal class AppDeployToolkitProjectManager : IAppDeployToolkitProjectManager {
         /// <summary>
         /// Exact entries reject only the folder itself, so a subfolder is still allowed; the others
-        /// reject anything below the folder. Example: "C:\Windows" becomes the pattern
-        /// "C:\\Windows\\.*".
+        /// reject the folder and anything below it. Example: "C:\Windows" becomes the pattern
+        /// "C:\\Windows(?![^\\]).*".
         /// </summary>
         private static readonly ImmutableList<Regex> NotAllowedDirectories = [
             CreateRegexForNotAllowedDirectories(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows))!, true),
@@ -262,7 +262,7 @@ namespace MasterWrapper.UI {
             if (exact) {
                 entry += "$";
             } else {
-                entry += @"\\.*";
+                entry += @"(?![^\\]).*";
             }
             return new (entry, RegexOptions.IgnoreCase);
         }
@@ -353,11 +353,10 @@ namespace MasterWrapper.UI {
                 if (notAllowed.Match(filePath).Success) {
                     string error;
                     var r = notAllowed.ToString();
-                    // Only subfolder patterns end in ".*". Stripping it and unescaping gives the
-                    // folder with a trailing separator, e.g. "C:\\Windows\\.*" gives
-                    // "C:\Windows\".
+                    // Only subfolder patterns end in ".*". Stripping the suffix and unescaping gives
+                    // the folder, e.g. "C:\\Windows(?![^\\]).*" gives "C:\Windows".
                     if (r.EndsWith(".*")) {
-                        var dir = Regex.Unescape(r[..^".*".Length]);
+                        var dir = Regex.Unescape(r[..^@"(?![^\\]).*".Length]);
                         error = $"It is not allowed to save the project under \"{dir}\" or any of its subfolders.";
                     } else {
                         error = $"Please create a subfolder for this project. It is not allowed to save the project directly to \"{filePath}\".";
