@@ -111,11 +111,15 @@ internal class CustomScriptsListViewModel : ObservableObject
                 filePath += ".ps1";
             }
 
+            if (!System.IO.Directory.Exists(_userPSADTActionPath))
+            {
+                System.IO.Directory.CreateDirectory(_userPSADTActionPath);
+            }
             System.IO.File.WriteAllText(filePath, vm.Script);
 
             // A rename writes the new file first and deletes the old one afterwards, so an
             // existing file always remains if the write fails.
-            if(!SelectedModel.Path.Equals(filePath))
+            if(!SelectedModel.Path.Equals(filePath, StringComparison.OrdinalIgnoreCase))
             {
                 // physical delete
                 System.IO.File.Delete(SelectedModel.Path);
