@@ -76,8 +76,8 @@ namespace MasterWrapper.UI.Installation
                 && IsFileAllowedForDrop((string[])data.GetData(DataFormats.FileDrop)))
             {
                 var filePaths = (string[])data.GetData(DataFormats.FileDrop);
-                // Only the first dropped path is loaded; the rest are ignored.
-                LoadInstaller(filePaths.First());
+                // Only the first dropped path with an allowed extension is loaded; the rest are ignored.
+                LoadInstaller(filePaths.First(path => AllowedDropExtensions.Contains(Path.GetExtension(path))));
             }
         }
 
