@@ -352,10 +352,13 @@ namespace MasterWrapper.UI.PowerShell
             if (_hostedInWindow != null)
                 _hostedInWindow.Closed -= HostedInWindow_Closed;
 
-            // Assumes Loaded has run and CoreWebView2 exists; these handlers were attached there.
-            this.CoreWebView2.NavigationCompleted -= CoreWebView2_NavigationCompleted;
-            this.CoreWebView2.PermissionRequested -= CoreWebView2_PermissionRequested;
-            this.CoreWebView2.WebMessageReceived -= CoreWebView2_WebMessageReceived;
+            // These handlers were attached in Loaded; CoreWebView2 is null if Loaded has not run or after a close.
+            if (this.CoreWebView2 != null)
+            {
+                this.CoreWebView2.NavigationCompleted -= CoreWebView2_NavigationCompleted;
+                this.CoreWebView2.PermissionRequested -= CoreWebView2_PermissionRequested;
+                this.CoreWebView2.WebMessageReceived -= CoreWebView2_WebMessageReceived;
+            }
 
             _navigationCompletedAtLeastOnce = false;
 
