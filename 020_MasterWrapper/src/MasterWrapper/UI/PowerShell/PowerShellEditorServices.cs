@@ -80,17 +80,17 @@ internal class PowerShellEditorServices : IDisposable
         // PowerShell process.
         var executable = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.SystemX86),
             "WindowsPowerShell", "v1.0", "powershell.exe");
-        // Paths are wrapped in single quotes inside a double-quoted -Command, so a path containing
-        // a single or double quote breaks this command line.
-        var arguments = $"-NoProfile -ExecutionPolicy Bypass -Command \"& '{psesStartScript}' " +
+        // Paths are wrapped in single quotes inside a double-quoted -Command, with single quotes
+        // doubled; a path containing a double quote breaks this command line.
+        var arguments = $"-NoProfile -ExecutionPolicy Bypass -Command \"& '{psesStartScript.Replace("'", "''")}' " +
                         "-HostName 'Master Wrapper Powershell Editor Services Host' " +
                         "-HostProfileId 'MwPsEditorServicesHost' " +
                         $"-HostVersion '{version}' " +
-                        $"-BundledModulesPath '{PowershellLspServerPath}' " +
+                        $"-BundledModulesPath '{PowershellLspServerPath.Replace("'", "''")}' " +
                         $"-AdditionalModules {CollectAdditionalModules(projectDirectory)} " +
                         "-LogLevel Trace " +
-                        $"-LogPath '{Path.Combine(sessionTempDir, "logs")}' " +
-                        $"-SessionDetailsPath '{psesSessionFile}' " +
+                        $"-LogPath '{Path.Combine(sessionTempDir, "logs").Replace("'", "''")}' " +
+                        $"-SessionDetailsPath '{psesSessionFile.Replace("'", "''")}' " +
                         "-FeatureFlags @() \"";
 
         Process process;
@@ -270,7 +270,7 @@ internal class PowerShellEditorServices : IDisposable
             "LoadScriptMetadata.ps1");
         if (File.Exists(loadMetadataScriptPath))
         {
-            result.Add($"'{loadMetadataScriptPath}'");
+            result.Add($"'{loadMetadataScriptPath.Replace("'", "''")}'");
         }
 
         // Returns a comma-separated list of single-quoted paths, or an empty string when the
