@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Diagnostics;
 
 namespace MasterWrapper.UI.PowerShell;
 
@@ -16,7 +17,7 @@ public class SyncBackgroundTaskScheduler
     {
         _tasks = new BlockingCollection<Func<Task>>();
         _cts = new CancellationTokenSource();
-        _worker = Task.Factory.StartNew(Worker, _cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+        _worker = Task.Factory.StartNew(Worker, _cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
     }
 
     public void Schedule(Func<Task> task)
@@ -38,9 +39,16 @@ public class SyncBackgroundTaskScheduler
     {
         foreach (var task in _tasks.GetConsumingEnumerable())
         {
-            // Each task is awaited before the next starts; an exception ends the worker, and later
-            // tasks never run.
-            await task();
+            // Each task is awaited before the next starts; an exception is traced and the worker
+            // moves on to later tasks.
+            try
+            {
+                await task();
+            }
+            catch (Exception ex)
+            {
+                Trace.TraceError(ex.ToString());
+            }
         }
     }
 }
