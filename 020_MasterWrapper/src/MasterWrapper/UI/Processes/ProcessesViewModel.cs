@@ -101,8 +101,8 @@ internal partial class ProcessesViewModel : AbstractAppDeployToolkitViewModel
     [RelayCommand]
     private async Task Edit(Process process)
     {
-        // The dialog edits a copy so that cancelling leaves the listed entry untouched; only name
-        // and description are copied back on confirmation.
+        // The dialog edits a copy so that cancelling leaves the listed entry untouched; name,
+        // description and short format are copied back on confirmation.
         Process clone = new(process);
         if (await _dialogManager.ShowDialogAsync(clone) == ContentDialogResult.Primary)
         {
@@ -116,6 +116,12 @@ internal partial class ProcessesViewModel : AbstractAppDeployToolkitViewModel
             if (process.Description != clone.Description)
             {
                 process.Description = clone.Description;
+                hasChanged = true;
+            }
+
+            if (process.UseShortFormat != clone.UseShortFormat)
+            {
+                process.UseShortFormat = clone.UseShortFormat;
                 hasChanged = true;
             }
 
