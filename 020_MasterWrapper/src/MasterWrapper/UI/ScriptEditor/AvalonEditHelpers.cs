@@ -35,7 +35,7 @@ namespace MasterWrapper.UI.ScriptEditor
 
         public static void SetClearUndoStackOnTextChange(DependencyObject dp, string value)
         {
-            dp.SetValue(ClearUndoStackOnTextChangeProperty, value);
+            dp.SetValue(ClearUndoStackOnTextChangeProperty, Convert.ToBoolean(value));
         }
 
         public static bool GetClearUndoStackOnTextChange(DependencyObject dp)
