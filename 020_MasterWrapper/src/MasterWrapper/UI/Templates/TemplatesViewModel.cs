@@ -522,11 +522,11 @@ namespace MasterWrapper.UI.Templates
             // Sort order: the "Standard V4 PSADT Template" comes first, then templates whose path
             // starts with the base directory, then everything else in alphanumeric name order. For
             // example, "Pkg 10" sorts after "Pkg 2".
-            templates.Sort((t1, t2) => "Standard V4 PSADT Template".Equals(t1.Name) 
-            ? -1 : "Standard V4 PSADT Template".Equals(t2.Name) 
-            ? 1 : t1.Path.StartsWith(_settings.BaseDirectory) 
-            ? -1 : t2.Path.StartsWith(_settings.BaseDirectory)
-            ? 1 : AlphanumericComparer.Compare(t1.Name, t2.Name));
+            templates.Sort((t1, t2) => "Standard V4 PSADT Template".Equals(t1.Name) != "Standard V4 PSADT Template".Equals(t2.Name)
+            ? ("Standard V4 PSADT Template".Equals(t1.Name) ? -1 : 1)
+            : t1.Path.StartsWith(_settings.BaseDirectory) != t2.Path.StartsWith(_settings.BaseDirectory)
+            ? (t1.Path.StartsWith(_settings.BaseDirectory) ? -1 : 1)
+            : AlphanumericComparer.Compare(t1.Name, t2.Name));
         }
 
 
