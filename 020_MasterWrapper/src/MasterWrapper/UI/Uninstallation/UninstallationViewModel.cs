@@ -84,9 +84,9 @@ namespace MasterWrapper.UI.Uninstallation
                 IsFileAllowedForDrop((string[])dataObject.GetData(DataFormats.FileDrop)))
             {
                 var filePaths = (string[])dataObject.GetData(DataFormats.FileDrop);
-                // Only the first path is loaded, even if several files were dropped and the first
-                // is not one of the allowed types.
-                LoadInstaller(filePaths.First());
+                // Only the first path with an allowed extension is loaded, even if several files
+                // were dropped.
+                LoadInstaller(filePaths.First(path => AllowedDropExtensions.Contains(Path.GetExtension(path))));
             }
         }
 
