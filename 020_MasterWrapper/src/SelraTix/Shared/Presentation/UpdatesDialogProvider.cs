@@ -63,7 +63,7 @@ public class UpdatesDialogProvider
                         // With reminders turned off, an automatic check only shows a version newer
                         // than both the installed one and the last one shown. With no last shown
                         // version, nothing is shown.
-                        show = isManualCheck || (lastShown != null && (versionOnRemote.CompareTo(lastShown) > 0 && versionOnRemote.CompareTo(currentVersion) > 0));
+                        show = (isManualCheck && versionOnRemote.CompareTo(currentVersion) > 0) || (lastShown != null && (versionOnRemote.CompareTo(lastShown) > 0 && versionOnRemote.CompareTo(currentVersion) > 0));
                     }
                     else
                     {
