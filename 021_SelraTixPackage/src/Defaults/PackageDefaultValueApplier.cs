@@ -45,7 +45,7 @@ public class PackageDefaultValueApplier : IPackageDefaultValueApplier
 			}
 
 			// propValue was read before the default was applied, so a freshly defaulted value is
-			// not walked here; provider-created objects are not recursed into.
+			// not walked here; defaulted objects are walked in ApplyDefaultValue.
 			if (propValue == null)
 			{
 				continue;
@@ -82,7 +82,13 @@ public class PackageDefaultValueApplier : IPackageDefaultValueApplier
 				var propertyValueProvider = (IDefaultValueProvider)Activator.CreateInstance(propType);
 
 				// The provider is given the owning object, not the property value.
-				prop.SetValue(currentObject, propertyValueProvider.Provide(package, currentObject));
+				var providedValue = propertyValueProvider.Provide(package, currentObject);
+				prop.SetValue(currentObject, providedValue);
+
+				if (providedValue != null)
+				{
+					ScheduleForDefaulting(package, providedValue);
+				}
 			}
 			else
 			{
