@@ -11,14 +11,22 @@ namespace SelraTix.Package.Defaults;
 public class ShortcutLocationProvider : IDefaultValueProvider<object, string>
 {
 	/// <summary>
-	/// The count is cached per package type and never cleared, so later packages of the same type
-	/// reuse the first count, even if they have a different number of shortcuts.
+	/// The count is cached per package type and cleared when a different package is processed,
+	/// so each package uses its own number of shortcuts.
 	/// </summary>
 	private static readonly IDictionary<System.Type, int> TotalShortcutsWithEmptyLocation = new Dictionary<System.Type, int>();
+
+	private static BasePackage LastPackage;
 
 	public string Provide(BasePackage package, object propertyHolder)
 	{
 		var windowsStartMenuPath = Environment.ExpandEnvironmentVariables("%PROGRAMDATA%\\Microsoft\\Windows\\Start Menu\\Programs\\");
+
+		if (!ReferenceEquals(LastPackage, package))
+		{
+			TotalShortcutsWithEmptyLocation.Clear();
+			LastPackage = package;
+		}
 
 		if (!TotalShortcutsWithEmptyLocation.TryGetValue(package.GetType(), out var totalShortcuts))
 		{
