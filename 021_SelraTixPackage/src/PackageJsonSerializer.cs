@@ -64,7 +64,7 @@ namespace SelraTix.Package
 		{
 			writer.WriteStartObject();
 			writer.WriteString("key", value.Key.ToString());
-			writer.WriteString("name", value.Name.ToString());
+			writer.WriteString("name", value.Name?.ToString());
 			writer.WriteString("type", value.Type.ToString());
 			writer.WriteString("value", value.Value.ToString());
 			writer.WriteEndObject();
