@@ -32,10 +32,10 @@ namespace SelraTix.Package.Serialization
                     .ToArray()
             };
 
-            // ManifestFile must include a directory; a bare file name gives an empty directory,
-            // and CreateDirectory then throws.
+            // A bare ManifestFile name gives an empty directory, meaning the current directory,
+            // so no directory is created for it.
             var directory = Path.GetDirectoryName(digitalSignature.ManifestFile)!;
-            if (!Directory.Exists(directory))
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
