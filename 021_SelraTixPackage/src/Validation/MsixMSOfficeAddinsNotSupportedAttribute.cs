@@ -23,14 +23,14 @@ namespace SelraTix.Package.Validation
         /// Unanchored, so OPEN followed by digits anywhere in the value name matches, e.g. OPEN,
         /// OPEN1, OPEN12.
         /// </summary>
-        private static readonly Regex RegistryNameCheck2 = new Regex(@"OPEN\d+",
+        private static readonly Regex RegistryNameCheck2 = new Regex(@"OPEN\d*",
             RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Office startup folders, both machine-wide and per-user roaming. A path with at least one
         /// segment after the folder is needed to match.
         /// </summary>
-        private static readonly Regex FileCheck1 = new Regex(@"C:\\(Program Files|Program Files\(x86\))\\Microsoft Office(\\root)*\\Office\d+\\(STARTUP|XLSTART)\\[^\\]+|C:\\Users\\[^\\]+\\AppData\\Roaming\\Microsoft\\(Excel\\XLSTART|Word\\STARTUP)\\[^\\]+",
+        private static readonly Regex FileCheck1 = new Regex(@"C:\\(Program Files|Program Files \(x86\))\\Microsoft Office(\\root)*\\Office\d+\\(STARTUP|XLSTART)\\[^\\]+|C:\\Users\\[^\\]+\\AppData\\Roaming\\Microsoft\\(Excel\\XLSTART|Word\\STARTUP)\\[^\\]+",
             RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         private static readonly Regex FileCheck2 = new Regex(@".*\.vsto$",
