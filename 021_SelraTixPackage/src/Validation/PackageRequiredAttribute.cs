@@ -28,7 +28,7 @@ namespace SelraTix.Package.Validation
                 }
 
                 //if we don't have specific packages defined, then return an error indicating validation failed
-                if (package.Msi is null || package.Msix is null)
+                if (package.Msi is null && package.Msix is null)
                 {
                     return new ValidationResult(ErrorMessage ?? "Value is required.",
                         memberNames: validationContext.MemberName.ToSingletonList());
