@@ -340,10 +340,14 @@ public partial class AppDeployToolkitProject
         var defaultTemplateProject = New(_filesAndFolders.DefaultToolkitDirectory);
 
         var targetConfigFile  = System.IO.Path.Combine(_path!, "Config", "config.psd1");
-        var defaultConfigFile = System.IO.Path.Combine(defaultTemplateProject.Path!, "PSAppDeployToolkit", "Config", "config.psd1");
+        var defaultConfigFile = defaultTemplateProject.Version is { Major: >= 4, Minor: >= 2 }
+            ? System.IO.Path.Combine(defaultTemplateProject.Path!, "PSAppDeployToolkit", "PSAppDeployToolkit.psm1")
+            : System.IO.Path.Combine(defaultTemplateProject.Path!, "PSAppDeployToolkit", "Config", "config.psd1");
         // Builds a new config from the project's local file with the template's bundled defaults
         // as the second source, replacing the project's old remote config.
-        var targetConfig      = new V4.AdtMultiSourceConfig(new V4.AdtConfig(targetConfigFile), new V4.AdtConfig(defaultConfigFile));
+        var targetConfig      = defaultTemplateProject.Version is { Major: >= 4, Minor: >= 2 }
+            ? new V4.AdtMultiSourceConfig(new V42.AdtConfig(targetConfigFile), new V42.AdtConfig(defaultConfigFile))
+            : new V4.AdtMultiSourceConfig(new V4.AdtConfig(targetConfigFile), new V4.AdtConfig(defaultConfigFile));
         
         var targetScript  = DeployApplicationPs1File.Text;
         var defaultScript = defaultTemplateProject.DeployApplicationPs1File.Text;
