@@ -100,14 +100,22 @@ public class AppDetectionCommand
                 else
                 {
                     // Otherwise the first non-blank line after the marker is taken to be the old
-                    // call and is replaced in place.
+                    // call and is replaced in place; with only blank lines after it, the call is appended.
+                    Boolean replaced = false;
                     for (Int32 i = lastIndex + 1; i < this.OwnerFragment.Children.Count; ++i)
                     {
                         if (!String.IsNullOrWhiteSpace(this.OwnerFragment.Children[i].Text))
                         {
                             this.OwnerFragment.Children[i] = new TextFragment(line);
+                            replaced = true;
                             break;
                         }
+                    }
+
+                    if (!replaced)
+                    {
+                        this.OwnerFragment.Children.Add(new TextFragment(line));
+                        this.OwnerFragment.Children.Add(TextFragment.NewLine);
                     }
                 }
             }
