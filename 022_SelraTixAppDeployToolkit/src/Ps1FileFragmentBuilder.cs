@@ -38,6 +38,7 @@ public class Ps1FileFragmentBuilder : ITextFragmentBuilder<RootFragment>
             {
                 fragmentStack.Pop();
                 currentComposite = fragmentStack.Peek();
+                previousTextFragment = currentComposite.Children.LastOrDefault();
             }
 
             var offsetCharacters = CalculateOffsetCharacters(token, previousToken);
