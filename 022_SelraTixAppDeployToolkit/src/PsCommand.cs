@@ -265,6 +265,7 @@ public class PsCommand
             return atLine;
         }
 
+        atLine = -1;
         for (var i = 0; i < OwnerFragment.Children.Count; i++)
         {
             var fragment = OwnerFragment.Children[i];
@@ -279,11 +280,11 @@ public class PsCommand
             }
         }
 
-        // The index after the last earlier ordered command is used, except when it is the first or
-        // last child.
-        if (atLine == 0 || atLine == OwnerFragment.Children.Count - 1)
+        // The index after the last earlier ordered command is used, or the top when none is
+        // present.
+        if (atLine == -1)
         {
-            return atLine;
+            return 0;
         }
 
         return ++atLine;
