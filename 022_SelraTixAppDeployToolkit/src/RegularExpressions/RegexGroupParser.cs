@@ -117,9 +117,14 @@ namespace SelraTix.AppDeployToolkit.RegularExpressions
                     oldCapture.Append(g.Value.SafeToString());
                 }
 
-                // string.Replace changes every occurrence of the old captured text in the file,
-                // not only the matched one.
-                deployFileContent = deployFileContent.Replace(oldCapture.ToString(), newCapture.ToString());
+                // Only the occurrence of the old captured text at or after the first captured group
+                // is changed; an empty capture inserts the new text there.
+                int from = searchResult.Groups.Cast<Group>().Skip(1).FirstOrDefault(g => g.Success)?.Index ?? searchResult.Index;
+                int start = deployFileContent.IndexOf(oldCapture.ToString(), from, StringComparison.Ordinal);
+                if (start >= 0)
+                {
+                    deployFileContent = deployFileContent.Remove(start, oldCapture.Length).Insert(start, newCapture.ToString());
+                }
             }
 
             return deployFileContent;
