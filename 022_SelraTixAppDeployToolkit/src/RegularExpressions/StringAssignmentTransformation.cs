@@ -38,8 +38,8 @@ namespace SelraTix.AppDeployToolkit.RegularExpressions
                 return enclosedValue;
             }
 
-            char open = enclosedValue.First();
-            char close = enclosedValue.Last();
+            char open = enclosedValue.FirstOrDefault();
+            char close = enclosedValue.LastOrDefault();
 
             // Only matching outer quotes are stripped and unescaped; mismatched ones such as 'abc"
             // are returned untouched.
