@@ -106,11 +106,14 @@ public class AdtConfig : IAdtConfig
     /// </summary>
     public void Save(string targetDirPath, bool saveAsTemplate)
     {
-        // UTF-8 with indentation; the writer is disposed when the method returns, which flushes
-        // the file.
-        using var writer = new XmlTextWriter(Path.Combine(targetDirPath, ConfigRelativePath), Encoding.UTF8);
-        writer.Formatting = Formatting.Indented;
-        _xmlDocument.Save(writer);
+        // UTF-8 with indentation; the writer is disposed at the end of the block, which flushes
+        // the file. Without a loaded document the target XML is left untouched.
+        if (_xmlDocument != null)
+        {
+            using var writer = new XmlTextWriter(Path.Combine(targetDirPath, ConfigRelativePath), Encoding.UTF8);
+            writer.Formatting = Formatting.Indented;
+            _xmlDocument.Save(writer);
+        }
 
         var targetLogoPath = Path.Combine(targetDirPath, LogoRelativePath);
         IAdtConfig.CopyImage(Assets_Logo, targetLogoPath);
