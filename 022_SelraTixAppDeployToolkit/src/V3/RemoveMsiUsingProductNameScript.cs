@@ -230,7 +230,7 @@ namespace SelraTix.AppDeployToolkit.V3
                 //   @("DisplayVersion", "16.*", "WildCard")
                 // to
                 //   "DisplayVersion", "16.*", "WildCard"
-                string[] evaledFilter = entry.Trim().TrimStart("@(".ToCharArray()).TrimEnd(')').Split(',', StringSplitOptions.RemoveEmptyEntries);
+                string[] evaledFilter = Regex.Matches(entry.Trim().TrimStart("@(".ToCharArray()).TrimEnd(')'), @"(?:""(?:`.|[^""`])*""|[^,""])+").Select(m => m.Value).ToArray();
 
                 filters.Add(new RemoveMsiUsingProductNameFilterScript
                 {
