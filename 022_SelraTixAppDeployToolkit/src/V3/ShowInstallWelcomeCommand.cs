@@ -97,16 +97,17 @@ namespace SelraTix.AppDeployToolkit.V3
             {
                 if (value)
                 {
-                    // The old argument is removed first, but CountdownTime is read after that
-                    // while the force flag is still unchanged. Switching modes can therefore carry
-                    // over 0 instead of the previous countdown.
+                    // CountdownTime is read before the old argument is removed, so switching modes
+                    // carries over the previous countdown.
+                    int countdown = CountdownTime;
                     RemoveCommandArgument("-CloseAppsCountdown");
-                    AddCommandArgument("-ForceCloseAppsCountdown", CountdownTime.ToString());
+                    AddCommandArgument("-ForceCloseAppsCountdown", countdown.ToString());
                 }
                 else
                 {
+                    int countdown = CountdownTime;
                     RemoveCommandArgument("-ForceCloseAppsCountdown");
-                    AddCommandArgument("-CloseAppsCountdown", CountdownTime.ToString());
+                    AddCommandArgument("-CloseAppsCountdown", countdown.ToString());
                 }
             }
         }
