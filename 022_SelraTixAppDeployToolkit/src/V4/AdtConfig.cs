@@ -709,14 +709,16 @@ public partial class AdtConfig : IAdtConfig
             return null;
         
         // Only single quotes are trimmed, so a double-quoted value keeps its quotes.
-        return result.Trim('\'');
+        // A single-quoted literal loses exactly its outer quotes, and its doubled quotes are undone.
+        return result.Length >= 2 && result.StartsWith('\'') && result.EndsWith('\'')
+            ? result[1..^1].Replace("''", "'")
+            : result.Trim('\'');
     }
 
     private void SetStringValue(string? value, [CallerMemberName] string option = null!)
     {
-        // Single quotes inside the value are not escaped, so such a value would end the PowerShell
-        // literal early.
-        var psValue = value is null ? "$null" : $"'{value}'";
+        // Single quotes inside the value are doubled so the PowerShell literal stays intact.
+        var psValue = value is null ? "$null" : $"'{value.Replace("'", "''")}'";
         SetValue(psValue, option);
     }
     
