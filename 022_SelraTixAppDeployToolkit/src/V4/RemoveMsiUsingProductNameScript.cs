@@ -72,7 +72,7 @@ public class RemoveMsiUsingProductNameScript : SelraTix.AppDeployToolkit.RemoveM
         }
 
         // Check if current script contains advanced script block
-        if (UnsupportedOperators.Any(op => _filtersText.Contains($" {op} ")))
+        if (UnsupportedOperators.Any(op => _filtersText.Contains($" {op} ", StringComparison.OrdinalIgnoreCase)))
         {
             // Keep it a global filter script
             _filtersEditMode = RemoveMsiUsingProductNameFiltersEditingMode.Advanced;
@@ -91,9 +91,18 @@ public class RemoveMsiUsingProductNameScript : SelraTix.AppDeployToolkit.RemoveM
                 if (filterFragments.Length != 2)
                     continue;
 
+                var filterProperty = ReadFilterPropertyName(filterFragments);
+                if (filterProperty is null)
+                {
+                    // Unknown property: keep the whole script as raw text
+                    _filters.Clear();
+                    _filtersEditMode = RemoveMsiUsingProductNameFiltersEditingMode.Advanced;
+                    return;
+                }
+
                 _filters.Add(new RemoveMsiUsingProductNameFilterScript()
                 {
-                    Property = ReadFilterPropertyName(filterFragments),
+                    Property = filterProperty,
                     MatchType = filterMatchType,
                     Value = ReadFilterValue(filterFragments),
                 });
