@@ -92,15 +92,16 @@ namespace SelraTix.AppDeployToolkit.V4
             {
                 // The current countdown is read before switching names so the value carries over,
                 // e.g. 60 moves from -CloseProcessesCountdown to -ForceCloseProcessesCountdown.
+                var countdown = CountdownTime;
                 if (value)
                 {
                     RemoveCommandArgument("-CloseProcessesCountdown");
-                    AddCommandArgument("-ForceCloseProcessesCountdown", CountdownTime.ToString());
+                    AddCommandArgument("-ForceCloseProcessesCountdown", countdown.ToString());
                 }
                 else
                 {
                     RemoveCommandArgument("-ForceCloseProcessesCountdown");
-                    AddCommandArgument("-CloseProcessesCountdown", CountdownTime.ToString());
+                    AddCommandArgument("-CloseProcessesCountdown", countdown.ToString());
                 }
             }
         }
