@@ -137,9 +137,16 @@ namespace SelraTix.CustomActions
                                 session.Log($"Stopping process: {processName} | {process.Id}");
                                 // WaitForExit blocks until the killed process has ended, so later
                                 // install steps do not run while it still holds files.
-                                process.Kill();
-                                process.WaitForExit();
-                                session.Log($"Process stopped: {processName} | {process.Id}");
+                                try
+                                {
+                                    process.Kill();
+                                    process.WaitForExit();
+                                    session.Log($"Process stopped: {processName} | {process.Id}");
+                                }
+                                catch (Exception ex)
+                                {
+                                    session.Log($"Could not stop process: {processName} | {process.Id} | {ex.Message}");
+                                }
                                 // Stop at the first matching pattern so each process is killed
                                 // only once.
                                 break;
