@@ -56,7 +56,7 @@ namespace SelraTix.Msix.Builder
 
                     // IconLocation has the form "path,index", e.g. "app.exe,2" gives path app.exe
                     // and index 2; an empty path falls back to the executable.
-                    var iconLocation = bestShortCut.IconLocation.Split(",".ToCharArray());
+                    var iconLocation = (bestShortCut.IconLocation ?? string.Empty).Split(",".ToCharArray());
                     var iconFilePath = iconLocation[0].IsNotEmpty() ? iconLocation[0] : executablePath;
                     iconFilePath = Environment.ExpandEnvironmentVariables(iconFilePath);
                     var iconIndex = iconLocation.Length > 1 ? iconLocation[1] : "0";
