@@ -59,7 +59,7 @@ namespace SelraTix.Msix.Builder
                 .Select(key => context.RegistryContext.FindNode(key))
                 .Where(node => node != null && node.Children.IsNotEmpty()) // only process non empty nodes
                 .SelectMany(node => node.Children) // process children (individual CLSID)
-                .GroupBy(clsid => clsid.SubKey) // <- pick last
+                .GroupBy(clsid => clsid.SubKey, StringComparer.OrdinalIgnoreCase) // <- pick last
                 .Select(clsidLookup => clsidLookup.Last())
                 .ToDictionary(clsid => clsid.SubKey, clsid => clsid, StringComparer.OrdinalIgnoreCase)
                 .ForEach(clsid => HandleSurrogateServer(context, clsid.Value, addedSurrogateServers));
@@ -69,7 +69,7 @@ namespace SelraTix.Msix.Builder
                 .Select(@class => context.RegistryContext.FindNode(@class))
                 .Where(classesNode => classesNode != null && classesNode.Children.IsNotEmpty()) // only process non empty nodes
                 .SelectMany(classNode => classNode.Children) // process children (individual classes)
-                .GroupBy(classNode => classNode.SubKey) // <- pick last
+                .GroupBy(classNode => classNode.SubKey, StringComparer.OrdinalIgnoreCase) // <- pick last
                 .Select(classLookup => classLookup.Last())
                 .ToDictionary(classNode => classNode.SubKey, classNode => classNode, StringComparer.OrdinalIgnoreCase)
                 .ForEach(classNode =>
@@ -205,6 +205,7 @@ namespace SelraTix.Msix.Builder
                     threadingModel = ST_ThreadingModelCom.STA;
                     break;
 
+                case "Free":
                 case "MTA":
                     threadingModel = ST_ThreadingModelCom.MTA;
                     break;
