@@ -33,6 +33,7 @@ namespace SelraTix.Msix.Builder
             // Maps a class name to the protocol names registered for it, from URLAssociations
             // values (protocol name to class name).
             var urlProtocolsAndClients = CollectUrlProtocolClients(context);
+            var addedProtocolNames = new HashSet<string>();
 
             foreach (var classesKey in ClassesKeys)
             {
@@ -58,6 +59,7 @@ namespace SelraTix.Msix.Builder
                         urlProtocolInfos.AddRange(clientProtocols);
                     }
 
+                    urlProtocolInfos.RemoveAll(info => addedProtocolNames.Contains(info.Name.ToLower()));
                     if (urlProtocolInfos.IsEmpty()) continue;
 
                     var commandRegNode = context.RegistryContext.FindNode(Path.Combine(child.Key, CommandSubKey));
@@ -133,6 +135,7 @@ namespace SelraTix.Msix.Builder
                         // Lowercased because the manifest protocol name is compared in lowercase.
                         // Uppercase letters from the registry key are dropped.
                         newExtension2.Name = urlProtocolInfo.Name.ToLower();
+                        addedProtocolNames.Add(newExtension2.Name);
                         newExtension2.Parameters = commandArgs;
                         newExtension2.DisplayName = urlProtocolInfo.DisplayName;
                         newExtension2.Logo = appLogo;
