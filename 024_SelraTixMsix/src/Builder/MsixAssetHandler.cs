@@ -26,6 +26,7 @@ namespace SelraTix.Msix.Builder
         {
             using var pngStream = new MemoryStream();
             icon.Save(pngStream, ImageFormat.Png);
+            pngStream.Position = 0;
             return AddAsset(context, assetName, pngStream, prefix);
         }
 
@@ -47,8 +48,8 @@ namespace SelraTix.Msix.Builder
                 if (imageConfig.IncludeOriginal)
                 {
                     var assetRelativePath1 = Path.Combine(MsixFormatHelpers.AssetsDir, assetInPackageName);
-                    // The same stream is read by several AddFile calls and resizes; this relies on
-                    // the writer and the resize leaving it readable.
+                    // The same stream is read by several AddFile calls and resizes; it is rewound
+                    // before each later use.
                     context.PackageWriter?.AddFile(assetStream, assetRelativePath1);
                     context.FilesInPackage.Add(assetRelativePath1);
                     context.PackageWriter?.IndexResource(assetRelativePath1);
@@ -59,6 +60,8 @@ namespace SelraTix.Msix.Builder
                 foreach (var qualifiers in imageConfig.Qualifiers)
                 {
                     var assetRelativePath2 = Path.Combine(MsixFormatHelpers.AssetsDir, $"{prefixedWithoutExtensionName}.{qualifiers}{assetExtension}");
+                    if (assetStream.CanSeek)
+                        assetStream.Position = 0;
                     if (resize)
                     {
                         using var resizedImage = ResizeImage(assetStream, imageConfig, qualifiers);
@@ -92,7 +95,7 @@ namespace SelraTix.Msix.Builder
             var assetRelativePath = Path.Combine(MsixFormatHelpers.AssetsDir, assetName);
             var key = iconPath + iconLocation;
             if (context.AssetsByTarget.TryGetValue(key, out var assetInPackagePathByTarget))
-                assetRelativePath = assetInPackagePathByTarget;
+                return assetInPackagePathByTarget;
             // If the path is already in the package, it is reused without extracting again.
             if (context.FilesInPackage.Contains(assetRelativePath))
                 return assetRelativePath;
@@ -163,6 +166,7 @@ namespace SelraTix.Msix.Builder
             var encoder = new PngBitmapEncoder();
             encoder.Frames.Add(decoder.Frames[0]);
             encoder.Save(pngStream);
+            pngStream.Position = 0;
             return pngStream;
         }
 
@@ -185,9 +189,10 @@ namespace SelraTix.Msix.Builder
                 wrapMode.SetWrapMode(WrapMode.TileFlipXY);
                 graphics.DrawImage(image, rectangle, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, wrapMode);
             }
-            // Returned at position end after Save; the caller owns it.
+            // Rewound after Save; the caller owns it.
             var memoryStream = new MemoryStream();
             bmp.Save(memoryStream, imageFormat);
+            memoryStream.Position = 0;
             return memoryStream;
         }
     }
