@@ -147,10 +147,10 @@ namespace SelraTix.Msix.Builder
         };
         /// <summary>
         /// Reversed copies of the tables, mapping a local path back to its folder name.
-        /// ToDictionary throws on duplicate keys, so no two entries in a table may resolve to the
-        /// same path, ignoring case.
+        /// Where two x86 entries resolve to the same path, ignoring case, the first listed name is
+        /// kept; no two entries in the x64 table may resolve to the same path.
         /// </summary>
-        private static readonly IDictionary<string, string> ToMsixPathX86 = ToFilePathX86.ToDictionary(val => val.Value, val => val.Key, StringComparer.OrdinalIgnoreCase);
+        private static readonly IDictionary<string, string> ToMsixPathX86 = ToFilePathX86.GroupBy(val => val.Value, StringComparer.OrdinalIgnoreCase).ToDictionary(grp => grp.Key, grp => grp.First().Key, StringComparer.OrdinalIgnoreCase);
         private static readonly IDictionary<string, string> ToMsixPathX64 = ToFilePathX64.ToDictionary(val => val.Value, val => val.Key, StringComparer.OrdinalIgnoreCase);
         private string MatchWithSpecialFolders(string path)
         {
