@@ -103,7 +103,7 @@ namespace SelraTix.Msix.Builder
             },
             {
                 "Wide310x150Logo",
-                new MsixImageConfig(150,
+                new MsixImageConfig(310,
                                     150,
                                     ImageFormat.Png,
                                     new List<string>
