@@ -398,7 +398,7 @@ namespace SelraTix.Updater
                     // An explicit interval wins, then InitialDelay, then a positive Interval. With
                     // none of these the timer stays stopped.
                     interval ??= this._config.Scheduling.InitialDelay ?? (this._config.Scheduling.Interval > 0 ? this._config.Scheduling.Interval.Value : (int?)null);
-                    if (interval != null)
+                    if (interval > 0)
                     {
                         this._scheduler.Interval = interval.Value;
                         this._scheduler.Elapsed += SchedulerTimer_Elapsed;
