@@ -231,6 +231,12 @@ namespace SelraTix.Updater.UI
 			}
 			catch (FaultException<UpdaterServiceFault> fault)
 			{
+				// A failed install that needs a restart keeps the restart screen OnReport showed.
+				if (_installerWindowViewModel.Installer.Content is SuccessRestartViewModel)
+				{
+					return;
+				}
+
 				// Any fault type not listed gets the same generic message as other exceptions.
 				_errorViewModel.Error = fault.Detail.Type switch
 				{
@@ -504,7 +510,7 @@ namespace SelraTix.Updater.UI
 
 						if (installException.ShortMessage == "The computer must be restarted for the configuration changes made to Windows Installer to take effect.")
 						{
-							_installerWindowViewModel.Installer.Content = _successRestartViewModel;
+							content = _successRestartViewModel;
 						}
 					}
 					else
@@ -523,9 +529,9 @@ namespace SelraTix.Updater.UI
 					break;
 			}
 
-			// The cancel flag is taken from every report. It only takes effect while cancelling is
-			// still allowed.
-			_cancel = progress.Data.Cancel;
+			// A cancel flag from any report is added to the user's choice. It only takes effect
+			// while cancelling is still allowed.
+			_cancel = _cancel || progress.Data.Cancel;
 
 			if (_cancel && _canCancel)
 			{
