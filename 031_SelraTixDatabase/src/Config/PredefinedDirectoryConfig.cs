@@ -51,6 +51,7 @@ namespace SelraTix.Database.Config
                     DefaultDir = foundInstance.DefaultDir,
                     Paths = foundInstance.Paths.ToList(),
                     IsX64 = foundInstance.IsX64,
+                    SourcePath = foundInstance.SourcePath,
                 };
             }
 
