@@ -20,9 +20,9 @@ namespace SelraTix.Database.Config
                     MsiDatabaseUtils.GetTargetName(selectedRow["Name"].ValueAsString(), forCreateShortcut: false);
                 var directoryKey = selectedRow["Directory_"].ValueAsString();
 
-                // Contains is an ordinal substring test, and the .lnk suffix is not part of the
+                // Contains is an ordinal substring test, and the .lnk suffix is part of the
                 // pattern.
-                var csNameMatchShortcutRows = referencedTable.Rows.Where(row => row[referencedColumn].ValueAsString().Contains("path=[" + directoryKey + "]" + shortcutName));
+                var csNameMatchShortcutRows = referencedTable.Rows.Where(row => row[referencedColumn].ValueAsString().Contains("path=[" + directoryKey + "]" + shortcutName + ".lnk"));
                 matchingRows.AddRange(csNameMatchShortcutRows);
             }
             else if (referencedTable.TableName.Equals("Shortcut"))
@@ -35,7 +35,7 @@ namespace SelraTix.Database.Config
                     var shortcutPath = selectedRow["Target"].ValueAsString();
                     var shortcutName = MsiDatabaseUtils.GetTargetName(shortcutRow["Name"].ValueAsString(), forCreateShortcut: false);
                     var directoryKey = shortcutRow["Directory_"].ValueAsString();
-                    return shortcutPath.Contains("path=[" + directoryKey + "]" + shortcutName);
+                    return shortcutPath.Contains("path=[" + directoryKey + "]" + shortcutName + ".lnk");
                 }).ToList();
                 matchingRows.AddRange(shortcutForCA);
 
