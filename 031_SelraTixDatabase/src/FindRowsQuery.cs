@@ -94,10 +94,10 @@ namespace SelraTix.Database
 				where x.IsPrimaryKey
 				select x.ColumnName).ToList();
 			// When the criteria name exactly the key columns, the row is fetched by key directly
-			// and IgnoreCase has no effect. Key values are taken in the order Where was called.
+			// and IgnoreCase has no effect. Key values are taken in the table's key column order.
 			if (list.Count == _searchParams.Count && list.Except(_searchParams.Select((MsiDataRowSearchParams x) => x.Column)).Count() == 0)
 			{
-				MsiDataRowPrimaryKey primaryKey = new MsiDataRowPrimaryKey(_searchParams.Select((MsiDataRowSearchParams x) => x.Value).ToArray());
+				MsiDataRowPrimaryKey primaryKey = new MsiDataRowPrimaryKey(list.Select((string c) => _searchParams.First((MsiDataRowSearchParams x) => x.Column == c).Value).ToArray());
 				return _rows[primaryKey].ToSingletonList();
 			}
 			IEnumerable<MsiDataRow> enumerable = _rows.Values.AsEnumerable();
