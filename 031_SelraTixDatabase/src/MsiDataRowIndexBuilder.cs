@@ -44,7 +44,7 @@ namespace SelraTix.Database
         public MsiDataRowIndexBuilder(MsiDataRowPrimaryKey key)
             : this()
         {
-            // The key's text fills both column and value, so key "K" yields "KK".
+            // The key's text fills both column and value.
             this.columns.Add(key.ToString());
             this.values.Add(key.ToString());
 
@@ -61,9 +61,14 @@ namespace SelraTix.Database
 
         public MsiDataRowIndex Build()
         {
-            // Joins every column name, then every value, with no separator: columns A, B with
-            // values 1, 2 give "AB12".
-            return new MsiDataRowIndex(string.Join(String.Empty, columns) + string.Join(String.Empty, values));
+            // Joins every column name, then every value, each prefixed with its length: columns A, B with
+            // values 1, 2 give "1:A1:B1:11:2".
+            return new MsiDataRowIndex(JoinWithLengths(columns) + JoinWithLengths(values));
+        }
+
+        private static String JoinWithLengths(IEnumerable<String> parts)
+        {
+            return string.Concat(parts.Select(p => (p == null ? -1 : p.Length) + ":" + p));
         }
     }
 }
