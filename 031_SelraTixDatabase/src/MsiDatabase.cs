@@ -801,8 +801,7 @@ namespace SelraTix.Database
 
         /// <summary>
         /// This method always throws: Recoverable when refresh and rebuild succeed, Unrecoverable
-        /// when they fail. The throw inside try is caught by the bare catch, so the Recoverable
-        /// exception also turns into Unrecoverable.
+        /// when they fail.
         /// </summary>
         internal void RecoverFromException(string errorMsg, Exception e, Action onSuccessRecover = null)
         {
@@ -812,13 +811,13 @@ namespace SelraTix.Database
                 RebuildTables();
 
                 onSuccessRecover?.Invoke();
-
-                throw new RecoverableDatabaseException(errorMsg, e);
             }
             catch
             {
                 throw new UnrecoverableDatabaseException(errorMsg, e);
             }
+
+            throw new RecoverableDatabaseException(errorMsg, e);
         }
 
         internal Record CreateRecord(MsiDataRow row)
@@ -1061,8 +1060,7 @@ namespace SelraTix.Database
             }
             catch (InstallerException e)
             {
-                // Other installer error codes are swallowed here once the previous transform is
-                // reattached.
+                // The previous transform is reattached before any installer error is reported.
                 _mstFile = new MstFile(originalMstPath);
 
                 // 1619 occurs when the diff has no table changes, since summary changes alone do
@@ -1076,6 +1074,11 @@ namespace SelraTix.Database
                 {
                     throw new IOException("The process cannot access the file '" + mstSavePath + "' because it is being used by another process.", e);
                 }
+
+                RecoverFromException("Failed to save database transform changes.", e, () =>
+                {
+                    SummaryInfo.LastSavedBy = originalLastSavedBy;
+                });
             }
             catch (Exception e)
             {
