@@ -453,11 +453,10 @@ public static class MsiDatabaseConstants
     public const int IniFileActionCreateOrUpdate = 0;
     public const int IniFileActionCreateOnly = 1;
     /// <summary>
-    /// This holds the same value as IniFileActionCreateOnly. The IniFileActions map lists the
-    /// create-or-append meaning under the literal 3 instead, so code that uses this constant ends
-    /// up with the create-only action.
+    /// This holds the create-or-append action, which the IniFileActions map lists under the
+    /// literal 3.
     /// </summary>
-    public const int IniFileActionCreateOrAppend = 1;
+    public const int IniFileActionCreateOrAppend = 3;
     /// <summary>
     /// Stream names for the summary information and signature storages begin with the control
     /// character 0x05, which is part of the name itself. If it is dropped, the lookup will not
