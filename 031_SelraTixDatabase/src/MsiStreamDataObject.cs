@@ -56,10 +56,10 @@ namespace SelraTix.Database
 
                 if (value is Stream)
                 {
-                    // An added row is written straight through. A pending row gets its own copy in
-                    // a new temp file, so the caller may close its stream afterwards. Copying
-                    // starts at the stream's current position.
-                    if (Row.AddedToTable)
+                    // An added row of a table in the database is written straight through. A pending
+                    // row gets its own copy in a new temp file, so the caller may close its stream
+                    // afterwards. Copying starts at the stream's current position.
+                    if (Row.AddedToTable && Table.AddedToDatabase)
                     {
                         SetStream(Table.TableName, (Stream)value);
                         // Only write-through assignments are announced; pending ones raise no
@@ -79,7 +79,7 @@ namespace SelraTix.Database
                 {
                     using (MemoryStream memoryStream = new MemoryStream((byte[])value))
                     {
-                        if (Row.AddedToTable)
+                        if (Row.AddedToTable && Table.AddedToDatabase)
                         {
                             SetStream(Table.TableName, memoryStream);
                             DependencyManager.Find<ApplicationEventManager>()?.PublishEvent(new RowModifiedEvent(this));
@@ -96,7 +96,7 @@ namespace SelraTix.Database
                 }
                 else if (value is string && File.Exists((value).SafeToString()))
                 {
-                    if (Row.AddedToTable)
+                    if (Row.AddedToTable && Table.AddedToDatabase)
                     {
                         using (var fs = File.OpenRead((value).SafeToString()))
                         {
@@ -186,7 +186,7 @@ namespace SelraTix.Database
             var whereValues = new List<string>();
             // Field 1 carries the data, so key parameters start at field 2, in the same order as
             // the ? placeholders.
-            string sql = "UPDATE `" + tableName + "` SET `Data` = ?" + CreateWhereStatement(whereValues);
+            string sql = "UPDATE `" + tableName + "` SET `" + Column.ColumnName + "` = ?" + CreateWhereStatement(whereValues);
             var record = new Record(1 + whereValues.Count);
             record.SetStream(1, stream);
             SetWhereValues(record, 2, whereValues);
