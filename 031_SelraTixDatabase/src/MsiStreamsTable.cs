@@ -47,7 +47,7 @@ namespace SelraTix.Database
                 if (updatedPKColumn.Equals(column.ColumnName))
                 {
                     // An invalid key throws here, before the database is touched.
-                    if (!Regex.IsMatch(incomingValue.SafeToString(), "^[a-zA-Z0-9\\\\_\\\\.]+$"))
+                    if (!Regex.IsMatch(incomingValue.SafeToString(), "^[a-zA-Z0-9\\_\\.]+$"))
                     {
                         throw new UnsupportedValueException("'" + incomingValue + "' contains illegal characters which are not supported in stream identifier column");
                     }
