@@ -224,9 +224,10 @@ internal partial class FileDetectionRule : ObservableValidatorExt, IAppDetection
             rule.Operator = IAppDetectionRule.MapOperator(SelectedOperator);
         }
 
-        if (string.IsNullOrEmpty(Value) is false)
+        string comparisonValue = SelectedDetectionMethod == "DateModified" || SelectedDetectionMethod == "DateCreated" ? (Date.Date + Time).ToString("o") : Value;
+        if (string.IsNullOrEmpty(comparisonValue) is false)
         {
-            rule.ComparisonValue = Value;
+            rule.ComparisonValue = comparisonValue;
         }
 
         return rule;
