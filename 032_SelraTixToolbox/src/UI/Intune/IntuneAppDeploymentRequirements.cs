@@ -162,12 +162,13 @@ internal partial class IntuneAppDeploymentRequirements : ObservableValidatorExt
         {
             // A null value becomes None first, so the OR gives a flag set. For example, X86 then
             // X64 gives X86 | X64.
-            Architecture ??= WindowsArchitecture.None;
-            Architecture |= arch.Architecture;
+            Architecture = (Architecture ?? WindowsArchitecture.None) | arch.Architecture;
         }
         else
         {
             Architecture &= ~arch.Architecture;
+            if (Architectures.All(a => !a.IsSelected))
+                Architecture = null;
         }
     }
 
