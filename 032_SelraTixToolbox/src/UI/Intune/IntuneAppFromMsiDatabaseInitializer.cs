@@ -23,7 +23,7 @@ internal abstract class IntuneAppFromMsiDatabaseInitializer : IIntuneAppInitiali
     private static readonly ImmutableDictionary<string, WindowsArchitecture> ArchitectureMapping =
         new[]
         {
-            new { Key = "Arm", Value = WindowsArchitecture.Arm64 },
+            new { Key = "Arm64", Value = WindowsArchitecture.Arm64 },
             new { Key = "Intel", Value = WindowsArchitecture.X86 | WindowsArchitecture.X64 },
             new { Key = "Intel64", Value = WindowsArchitecture.X86 | WindowsArchitecture.X64 },
             new { Key = "x64", Value = WindowsArchitecture.X64 },
