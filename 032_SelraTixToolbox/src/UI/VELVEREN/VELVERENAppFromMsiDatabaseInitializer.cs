@@ -40,9 +40,7 @@
           app.Deployment.Architecture = GetArchitecture(database.SummaryInfo.Platform);
           app.GeneralInfo.Language = GetLanguage(propertyTable?.FindRows().Where("Property", "ProductLanguage").GetSingleResult()?["Value"].ValueAsString().Trim());
           app.GeneralInfo.Description = database.SummaryInfo.Comments;
-          // Unlike the lines around it, this one and SetLogo use propertyTable without a null
-          // check.
-          app.GeneralInfo.InformationUrl = propertyTable.FindRows().Where("Property", "ARPURLINFOABOUT").GetSingleResult()?["Value"].ValueAsString().Trim();
+          app.GeneralInfo.InformationUrl = propertyTable?.FindRows().Where("Property", "ARPURLINFOABOUT").GetSingleResult()?["Value"].ValueAsString().Trim();
           app.Deployment.InstallContext = InstallationBehavior.System;
           var allUsers = propertyTable?.FindRows().Where("Property", "ALLUSERS").GetSingleResult()?["Value"].ValueAsString().Trim();
           // ALLUSERS values of 1 or 2 keep a system install. Any other value, including absent or
@@ -296,7 +294,7 @@
       
       private static async Task SetLogo(PMPCApp app, MsiDatabase database, MsiDataTable propertyTable)
       {
-          var iconName = propertyTable.FindRows().Where("Property", "ARPPRODUCTICON").GetSingleResult()?["Value"].ValueAsString();
+          var iconName = propertyTable?.FindRows().Where("Property", "ARPPRODUCTICON").GetSingleResult()?["Value"].ValueAsString();
           // Without an ARPPRODUCTICON property there is no logo to extract, so the caller's logo
           // is left unset.
           if (iconName.IsEmpty()) return;
