@@ -68,12 +68,12 @@ namespace SelraTix.Toolbox.UI.WIM
                 count++;
                 combined = Path.Combine(directory, $"{fileName} ({count})");
             }
-            TargetPath = combined;
-            if (!Directory.Exists(TargetPath))
-                Directory.CreateDirectory(TargetPath);
+            await _uiDispatcher.EnqueueAsync(() => TargetPath = combined);
 
             try
             {
+                if (!Directory.Exists(combined))
+                    Directory.CreateDirectory(combined);
                 using (var wim = Wim.OpenWim(SourcePath, OpenFlags.None))
                 {
                     var dispatcher = new ProgressDispatcher(_uiDispatcher, progress => Progress = progress);
