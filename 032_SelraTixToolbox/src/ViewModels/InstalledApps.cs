@@ -1441,6 +1441,11 @@ namespace SelraTix.Toolbox.ViewModels
 		{
 			// Only AppxSignature.p7x in the install folder is verified. A verifier result with no
 			// matching state gives null.
+			if (installLocation.IsEmpty())
+			{
+				return InstalledApp.InstalledAppSignatureState.AppxSignatureNotFound;
+			}
+
 			var signatureFilePath = Path.Combine(installLocation, "AppxSignature.p7x");
 			if (!File.Exists(signatureFilePath))
 			{
