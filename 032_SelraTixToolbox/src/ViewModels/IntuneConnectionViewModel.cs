@@ -148,6 +148,7 @@ internal partial class IntuneConnectionViewModel : ObservableObject
     {
         // The dialog edits a copy, so pressing Cancel leaves the bound settings untouched.
         var intuneConnectionSettings = new IntuneConnectionSettings(IntuneConnectionSettings!);
+        intuneConnectionSettings.TenantId = _appSettings.Intune.Auth.TenantId;
 
         var contentDialogCreateOptions = new SimpleContentDialogCreateOptions
         {
