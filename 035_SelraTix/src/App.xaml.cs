@@ -120,7 +120,18 @@ public partial class App : Application
 
         // Blocks until every initialisation task has finished, so the main window below finds all
         // its dependencies registered.
-        InitAppDependencies();
+        try
+        {
+            InitAppDependencies();
+        }
+        catch (Exception ex)
+        {
+            Logger.Error("Internal system error: " + ex.GetBaseException().Message, ex);
+            Dispatcher.FromThread(splashScreenThread)?.InvokeShutdown();
+            MessageBox.Show(ex.GetBaseException().Message, "SelraTix", MessageBoxButton.OK, MessageBoxImage.Error);
+            Shutdown(1);
+            return;
+        }
 
         var mainWindow = new Views.MainApplicationView();
         mainWindow.Show();
@@ -174,6 +185,8 @@ public partial class App : Application
     /// </summary>
     private void InitAppDependencies()
     {
+        var lookupConfigTask = InitAsync(DependencyManager.Register<Config.CellValueLookupConfig>);
+
         Task.WaitAll(new List<Task>
         {
             InitAsync(() => Environment.SetEnvironmentVariable("MpHome", AppDomain.CurrentDomain.BaseDirectory)),
@@ -186,10 +199,12 @@ public partial class App : Application
                 AppTempDirManager.ClearTempDirs();
             }),
 
-            InitAsync(DependencyManager.Register<Config.CellValueLookupConfig>), // Make sure this is registered before MpAppSettings because its needed in MpAppSettings constructor
+            lookupConfigTask, // Make sure this is registered before MpAppSettings because its needed in MpAppSettings constructor
 
             InitAsync(() =>
             {
+                lookupConfigTask.Wait();
+
                 // The settings are loaded once and shared by the template manager and the signing
                 // migration below.
                 var settings = new MpAppSettingsConfig();
