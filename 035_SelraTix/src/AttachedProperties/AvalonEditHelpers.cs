@@ -7,7 +7,15 @@ namespace SelraTix.AttachedProperties
 	{
 		public static readonly DependencyProperty BindableTextProperty =
 			DependencyProperty.RegisterAttached("BindableText", typeof(string), typeof(AvalonEditHelpers),
-				new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnBindableTextChanged));
+				new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnBindableTextChanged, CoerceBindableText));
+
+		private static object CoerceBindableText(DependencyObject d, object baseValue)
+		{
+			TextEditor textEditor = (TextEditor) d;
+			textEditor.TextChanged -= SetBindableTextOnTextChangeEvent;
+			textEditor.TextChanged += SetBindableTextOnTextChangeEvent;
+			return baseValue;
+		}
 
 		public static string GetBindableText(DependencyObject dp)
 		{
@@ -32,9 +40,9 @@ namespace SelraTix.AttachedProperties
 			textEditor.TextChanged -= SetBindableTextOnTextChangeEvent;
 			// Writing only on a real difference keeps the caret and undo history when the values
 			// already match.
-			if (textEditor.Document.Text != GetBindableText(textEditor))
+			if (textEditor.Document.Text != (GetBindableText(textEditor) ?? string.Empty))
 			{
-				textEditor.Document.Text = GetBindableText(textEditor);
+				textEditor.Document.Text = GetBindableText(textEditor) ?? string.Empty;
 			}
 			textEditor.TextChanged += SetBindableTextOnTextChangeEvent;
 		}
