@@ -24,21 +24,26 @@ namespace SelraTix.AttachedProperties
 		}
 
 		/// <summary>
-		/// Every change of the bound list copies it into the grid and subscribes one more
-		/// SelectionChanged handler, so after several changes the handler runs several times per
-		/// selection change.
+		/// Every change of the bound list copies it into the grid and keeps a single
+		/// SelectionChanged handler subscribed while the bound list is non-null.
 		/// </summary>
 		private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			var grid = (DataGrid)d;
 
+			grid.SelectionChanged -= OnGridSelectionChanged;
 			SetSelectedItemsToGrid(grid);
 
 			// After this, each grid selection change overwrites the bound list's contents.
-			grid.SelectionChanged += (sender, e1) =>
+			if (e.NewValue != null)
 			{
-				ReSetSelectedItems(grid);
-			};
+				grid.SelectionChanged += OnGridSelectionChanged;
+			}
+		}
+
+		private static void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			ReSetSelectedItems((DataGrid)sender);
 		}
 
 		/// <summary>
