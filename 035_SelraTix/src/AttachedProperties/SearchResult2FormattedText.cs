@@ -30,6 +30,8 @@ namespace SelraTix.AttachedProperties
 		{
 			TextBlock textBlock = (TextBlock)obj;
 			textBlock.Inlines.Clear();
+			if (GetTableSearchMatch(obj) == null)
+				return;
 			var text = GetTableSearchMatch(obj).TextContainigMatch;
 			int currentIndex = 0;
 			foreach (var tResult in GetTableSearchMatch(obj).Matches)
