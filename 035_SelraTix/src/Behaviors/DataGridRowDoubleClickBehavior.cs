@@ -35,7 +35,8 @@ namespace SelraTix.Behaviors
         /// </summary>
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loading again stacks one more wrapper style, and each one adds its own handler.
+            // The wrapper style is added once; later Loaded events leave the RowStyle as it is.
+            AssociatedObject.Loaded -= AssociatedObject_Loaded;
             Style rowStyle = new Style(typeof(DataGridRow));
             rowStyle.BasedOn = AssociatedObject.RowStyle;
             rowStyle.Setters.Add(
