@@ -55,7 +55,7 @@ namespace SelraTix.Behaviors
                     }
                 }
             }
-            else if (e.OldValue != null)
+            if (e.OldValue != null)
             {
                 object oldDataContext = e.OldValue;
                 foreach (EventInfo info in oldDataContext.GetType().GetEvents())
