@@ -193,6 +193,9 @@ namespace SelraTix.Commands
                         }
                     });
                 DependencyManager.Find<GenericStatusBarViewModel>().UpdateStatusBar(new StatusBarUpdateModel(DateTime.Now.ToString("HH:mm"), "Registries imported"));
+                DependencyManager.Find<CustomActionService>().AddStandartAction("AllocateRegistrySpace", 1550, "NOT Installed");
+                DependencyManager.Find<CustomActionService>().AddStandartAction("WriteRegistryValues", 5000, null);
+                DependencyManager.Find<CustomActionService>().AddStandartAction("RemoveRegistryValues", 2600, null);
             }
         }
 
@@ -852,7 +855,7 @@ namespace SelraTix.Commands
 
                                 // With no Registry row left, a File row owned by the component
                                 // becomes the key path. If there is none, KeyPath is set to null.
-                                var fileRow = fileTable.FindRows().Where("Component_", comp["Component"].ValueAsString()).GetSingleResult();
+                                var fileRow = fileTable?.FindRows().Where("Component_", comp["Component"].ValueAsString()).GetSingleResult();
                                 string newKeyPath = null;
                                 if (fileRow != null)
                                 {
@@ -942,17 +945,16 @@ namespace SelraTix.Commands
 
         private ICollection<MsiDataRow> GetExistingPermissions(RegistryTreeViewNode node)
         {
-            // Lock objects are the RegistryKey values of the selected node's items. Only the first
-            // lock object that has matching rows is returned, with Table set to Registry.
+            // Lock objects are the RegistryKey values of the selected node's items. The matching
+            // rows of every lock object are returned, with Table set to Registry.
             var lockObjects = viewModel.SelectedItem.Items.Select(item => item.RegistryKey);
             var msiLockPermissionsExTable = MsiDatabaseManager.GetDatabase().FindTable("MsiLockPermissionsEx");
             if (msiLockPermissionsExTable != null)
             {
                 var rowResults = lockObjects
-                    .Select(lockObject => msiLockPermissionsExTable.FindRows().Where("Table", "Registry").Where("LockObject", lockObject).GetResultList())
-                    .Where(resultsPerLock => resultsPerLock.IsNotEmpty())
-                    .FirstOrDefault();
-                if (rowResults != null)
+                    .SelectMany(lockObject => msiLockPermissionsExTable.FindRows().Where("Table", "Registry").Where("LockObject", lockObject).GetResultList())
+                    .ToList();
+                if (rowResults.Count > 0)
                     return rowResults;
             }
             // Returns null, not an empty collection, when nothing is found. The caller checks this
