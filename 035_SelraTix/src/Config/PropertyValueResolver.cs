@@ -11,7 +11,7 @@ namespace SelraTix.Config
     {
         public string Resolve(TableEditorRow inObject)
         {
-            return MsiDatabaseManager.GetDatabase().FindTable("Property")?.FindRows().Where(inObject.PrimaryKey).GetSingleResult()["Value"]?.ValueAsString();
+            return MsiDatabaseManager.GetDatabase().FindTable("Property")?.FindRows().Where(inObject.PrimaryKey).GetSingleResult()?["Value"]?.ValueAsString();
         }
     }
 }
