@@ -112,6 +112,10 @@ public class EditSchemaColumnModel : NotifyDataErrorInfoSupport
 				{
 					IsLocalizable = true;
 				}
+				else if ("String".Equals(value))
+				{
+					IsLocalizable = false;
+				}
 
 				// If changed to something else, try not to keep this value but default to
 				// a sensible default
