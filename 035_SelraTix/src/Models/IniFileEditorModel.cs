@@ -302,10 +302,9 @@ namespace SelraTix.Models
                         if (value.IsNotEmpty())
                         {
                             var fileTable = MsiDatabaseManager.GetDatabase().FindTable("Component");
-                            // The lookup uses the ComponentFk property, which already holds the
-                            // new value by the time the queued action runs. The component is
-                            // therefore created only when the new name is absent.
-                            var parent = fileTable?.FindRows().Where("Component", ComponentFk).GetSingleResult();
+                            // The lookup uses the new value. The component is therefore
+                            // created only when the new name is absent.
+                            var parent = fileTable?.FindRows().Where("Component", value).GetSingleResult();
                             if (parent == null)
                             {
                                 MsiDatabaseUtils.InsertNewComponent(value, 0, null);
@@ -419,9 +418,8 @@ namespace SelraTix.Models
                                 // without error.
                                 if (currentSection != "")
                                 {
-                                    // The key is the text before the first '='. The value is taken
-                                    // by removing every occurrence of "key=", so for "a=b=a=c" the
-                                    // value becomes "b=c".
+                                    // The key is the text before the first '='. The value is the
+                                    // text after it, so for "a=b=a=c" the value becomes "b=a=c".
                                     var keyValue = line.Split(new string[] { "=" }, StringSplitOptions.None);
                                     var currentKey = keyValue[0];
 
@@ -435,7 +433,7 @@ namespace SelraTix.Models
                                     }
 
                                     // For "name=x=y" with key "name", the value is "x=y".
-                                    var currentValue = line.Replace(currentKey + "=", null);
+                                    var currentValue = line.Substring(currentKey.Length + 1);
 
                                     var newRow = table.CreateRow();
                                     // The IniFile column gets the raw file name. The table
