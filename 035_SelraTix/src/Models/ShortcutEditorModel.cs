@@ -422,7 +422,7 @@ namespace SelraTix.Models
         /// Turning advertising on replaces Target with the component's feature key. If no feature
         /// is found, only the flag changes. Turning it off while Target names an existing feature
         /// rewrites Target as "[#fileKey]", the formatted file reference to the component's key
-        /// path file.
+        /// path file, when that file is found.
         /// </summary>
         public bool IsAdvertisedShortcut
         {
@@ -454,9 +454,10 @@ namespace SelraTix.Models
                         ?.Rows.Where(x => x[Constants.PredefinedMsiColumns.Component_Component].ValueAsString() == componentFk)
                     .FirstOrDefault();
 
-                    if (shortcutComponent != null && shortcutProperty != null)
+                    var advertisedFile = GetFileForAdvertisedShortcut(featureKey, componentFk);
+                    if (shortcutComponent != null && shortcutProperty != null && advertisedFile != null)
                     {
-                        var fileKey = GetFileForAdvertisedShortcut(featureKey, componentFk)[Constants.PredefinedMsiColumns.File_File].ValueAsString();
+                        var fileKey = advertisedFile[Constants.PredefinedMsiColumns.File_File].ValueAsString();
 
                         string targetising = $"[#{fileKey}]";
                         target = targetising;
@@ -488,7 +489,7 @@ namespace SelraTix.Models
                         Constants.PredefinedMsiTables.Component,
                         Constants.PredefinedMsiColumns.Component_Attributes
                     );
-                    return ((component?.Rows.Where(x => x[Constants.PredefinedMsiColumns.Component_Component].ValueAsString().Equals(componentFk) && x[Constants.PredefinedMsiColumns.Component_KeyPath].ValueAsString().IsNotEmpty()).Count() > 0 && attr.Value == 0) ||
+                    return ((component?.Rows.Where(x => x[Constants.PredefinedMsiColumns.Component_Component].ValueAsString().Equals(componentFk) && x[Constants.PredefinedMsiColumns.Component_KeyPath].ValueAsString().IsNotEmpty()).Count() > 0 && attr?.Value == 0) ||
                         (existingComponent[Constants.PredefinedMsiColumns.Component_KeyPath].ValueAsString() == Target || IsAdvertisedShortcut));
                 }
                 return false;
