@@ -76,12 +76,15 @@ namespace SelraTix.Models
             // Throws if a CollectionChanged handler tries to change the list during notification.
             CheckReentrancy();
 
-            foreach (var rowToAdd in range)
+            lock (_syncLock)
             {
-                // Writes to Items directly so InsertItem raises no per-row Add events; a single
-                // Reset follows the loop.
-                Items.Add(rowToAdd);
-                _indexes[rowToAdd.PrimaryKey] = rowToAdd;
+                foreach (var rowToAdd in range)
+                {
+                    // Writes to Items directly so InsertItem raises no per-row Add events; a single
+                    // Reset follows the loop.
+                    Items.Add(rowToAdd);
+                    _indexes[rowToAdd.PrimaryKey] = rowToAdd;
+                }
             }
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
@@ -94,12 +97,15 @@ namespace SelraTix.Models
         {
             CheckReentrancy();
 
-            foreach (var rowToRemove in range)
+            lock (_syncLock)
             {
-                // A row not in the list leaves Items unchanged, but its key is still removed from
-                // the index.
-                Items.Remove(rowToRemove);
-                _indexes.Remove(rowToRemove.PrimaryKey);
+                foreach (var rowToRemove in range)
+                {
+                    // A row not in the list leaves Items unchanged, but its key is still removed from
+                    // the index.
+                    Items.Remove(rowToRemove);
+                    _indexes.Remove(rowToRemove.PrimaryKey);
+                }
             }
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
@@ -111,13 +117,16 @@ namespace SelraTix.Models
         {
             CheckReentrancy();
 
-            Items.Clear();
-            _indexes.Clear();
-
-            foreach (var rowToAdd in range)
+            lock (_syncLock)
             {
-                Items.Add(rowToAdd);
-                _indexes[rowToAdd.PrimaryKey] = rowToAdd;
+                Items.Clear();
+                _indexes.Clear();
+
+                foreach (var rowToAdd in range)
+                {
+                    Items.Add(rowToAdd);
+                    _indexes[rowToAdd.PrimaryKey] = rowToAdd;
+                }
             }
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
@@ -138,6 +147,7 @@ namespace SelraTix.Models
         /// </summary>
         public void SortAsc(TableEditorColumn sortByColumn)
         {
+            lock (_syncLock)
             ((List<TableEditorRow>)Items).Sort(
                 (a, b) => NativeMethods.StrCmpLogicalW(
                     a[sortByColumn.ColumnName].ValueAsString(),
@@ -152,6 +162,7 @@ namespace SelraTix.Models
 
         public void SortDesc(TableEditorColumn sortByColumn)
         {
+            lock (_syncLock)
             ((List<TableEditorRow>)Items).Sort(
                 (a, b) => -1 * NativeMethods.StrCmpLogicalW(
                     a[sortByColumn.ColumnName].ValueAsString(),
@@ -166,6 +177,7 @@ namespace SelraTix.Models
 
         public void SortChangesFirst()
         {
+            lock (_syncLock)
             ((List<TableEditorRow>)Items).Sort((a ,b) =>
             {
                 var compareResult = SortByChangesOrder[a.SessionState].CompareTo(SortByChangesOrder[b.SessionState]);
@@ -187,6 +199,7 @@ namespace SelraTix.Models
 
         public void SortBy(IComparer<TableEditorRow> comparer)
         {
+            lock (_syncLock)
             ((List<TableEditorRow>)Items).Sort((a, b) =>
             {
                 // Falls back to the primary key for the same reason as SortChangesFirst, so a
@@ -221,8 +234,11 @@ namespace SelraTix.Models
         {
             CheckReentrancy();
 
-            Items.Clear();
-            _indexes.Clear();
+            lock (_syncLock)
+            {
+                Items.Clear();
+                _indexes.Clear();
+            }
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
             OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
@@ -237,8 +253,11 @@ namespace SelraTix.Models
             // old index.
             var removedItem = Items.ElementAt(index);
 
-            Items.Remove(removedItem);
-            _indexes.Remove(removedItem.PrimaryKey);
+            lock (_syncLock)
+            {
+                Items.Remove(removedItem);
+                _indexes.Remove(removedItem.PrimaryKey);
+            }
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
             OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
@@ -249,8 +268,11 @@ namespace SelraTix.Models
         {
             CheckReentrancy();
 
-            Items.Insert(index, item);
-            _indexes[item.PrimaryKey] = item;
+            lock (_syncLock)
+            {
+                Items.Insert(index, item);
+                _indexes[item.PrimaryKey] = item;
+            }
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
             OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
@@ -263,8 +285,11 @@ namespace SelraTix.Models
 
             var removedItem = Items.ElementAt(oldIndex);
 
-            Items.Remove(removedItem);
-            Items.Insert(newIndex, removedItem);
+            lock (_syncLock)
+            {
+                Items.Remove(removedItem);
+                Items.Insert(newIndex, removedItem);
+            }
 
             // A move keeps Count unchanged, so only the indexer is reported.
             OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
@@ -282,11 +307,14 @@ namespace SelraTix.Models
 
             var removedItem = Items.ElementAt(index);
 
-            Items.Remove(removedItem);
-            _indexes.Remove(removedItem.PrimaryKey);
+            lock (_syncLock)
+            {
+                Items.Remove(removedItem);
+                _indexes.Remove(removedItem.PrimaryKey);
 
-            Items.Insert(index, newItem);
-            _indexes[newItem.PrimaryKey] = newItem;
+                Items.Insert(index, newItem);
+                _indexes[newItem.PrimaryKey] = newItem;
+            }
 
             // Replacing keeps Count unchanged. The old key leaves the index before the new row's
             // key enters, so a replacement with the same key stays indexed.
