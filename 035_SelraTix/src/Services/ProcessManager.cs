@@ -68,7 +68,7 @@ namespace SelraTix.Services
 			string paramsString = string.Empty;
 			foreach (var parameterItem in parameters)
 			{
-				paramsString += parameterItem.Key + ParamNameValueDelimiter;
+				paramsString += ParamStartEnd + parameterItem.Key + ParamNameValueDelimiter;
 				foreach (string paramItemValue in parameterItem.Value)
 				{
 					paramsString += paramItemValue;
@@ -78,13 +78,12 @@ namespace SelraTix.Services
 					}
 				}
 
+				// Each name=value pair is wrapped in its own quotes.
+				paramsString += ParamStartEnd;
 				if (!parameterItem.Equals(parameters.Last()))
 				{
 					paramsString += ParamDelimiter;
 				}
-				// The quotes are added around everything built so far on every pass, so with
-				// several parameters the earlier pairs end up nested inside more quotes.
-				paramsString = ParamStartEnd + paramsString + ParamStartEnd;
 			}
 
 			return paramsString;
