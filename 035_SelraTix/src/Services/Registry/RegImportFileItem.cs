@@ -46,7 +46,10 @@ namespace SelraTix.Services.Registry
 			if (_isHex7)
 			{
 				// Drops the trailing separator that ends the decoded multi-string.
-				value = value.RemoveLast();
+				if (!string.IsNullOrEmpty(_value) && _value != "[~]")
+				{
+					value = value.RemoveLast();
+				}
 				//replace NULL escape in hex(7) found in reg files as 00,00,00,00 to [~] in wix
 				value = value.Replace("\0", "[~]");
 			}
@@ -202,9 +205,9 @@ namespace SelraTix.Services.Registry
 
 		private string GetTextWith32BitPath(string path)
 		{
-			// The lookahead is case-sensitive, so a path that already contains WOW6432NODE in
-			// other casing is prefixed again.
-			return Regex.Replace(path, @"HKEY_LOCAL_MACHINE\\SOFTWARE\\(?!WOW6432Node)(.*)",
+			// The lookahead ignores case, so a path that already contains WOW6432NODE in
+			// any casing is left as it is.
+			return Regex.Replace(path, @"HKEY_LOCAL_MACHINE\\SOFTWARE\\(?!(?i:WOW6432Node))(.*)",
 				@"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\$1");
 		}
 	}
