@@ -10,6 +10,10 @@ namespace SelraTix.Services.Search
 			var searchMatches = new List<SearchMatch>();
 			// An empty textToFind would match at the same index forever, since the search never
 			// advances.
+			if (textToFind == string.Empty)
+			{
+				return searchMatches;
+			}
 			int index = text.IndexOf(textToFind, GetSearchOptions());
 			while (index != -1)
 			{
