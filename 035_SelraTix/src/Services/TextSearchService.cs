@@ -100,16 +100,17 @@ namespace SelraTix.Services
             var endOfList = new List<RegistryTreeViewNode>();
 
             bool selectedReach = false;
+            var hiddenNodes = new HashSet<object>();
 
             foreach (var rootNode in roots)
             {
                 rootNode.WalkTreeDownWithAction(node =>
                 {
-                    // Children of collapsed nodes are skipped because they are not on screen. This
-                    // check looks only at the direct parent. A deeper descendant whose parent is
-                    // expanded is not skipped by it.
-                    if (node.Parent is { IsExpanded: false })
+                    // Nodes below a collapsed node are skipped because they are not on screen. A
+                    // node whose parent was skipped is skipped as well.
+                    if (node.Parent is { IsExpanded: false } || hiddenNodes.Contains(node.Parent))
                     {
+                        hiddenNodes.Add(node);
                         return;
                     }
 
@@ -152,13 +153,15 @@ namespace SelraTix.Services
             var endOfList = new List<DirectoryTreeNode>();
 
             bool selectedReach = false;
+            var hiddenNodes = new HashSet<object>();
 
             foreach (var rootNode in roots)
             {
                 rootNode.WalkTreeDownWithAction(node =>
                 {
-                    if (node.Parent is { IsExpanded: false })
+                    if (node.Parent is { IsExpanded: false } || hiddenNodes.Contains(node.Parent))
                     {
+                        hiddenNodes.Add(node);
                         return;
                     }
 
@@ -196,13 +199,15 @@ namespace SelraTix.Services
             var endOfList = new List<FeatureOverviewNode>();
 
             bool selectedReach = false;
+            var hiddenNodes = new HashSet<object>();
 
             foreach (var rootNode in roots)
             {
                 rootNode.WalkTreeDownWithAction(node =>
                 {
-                    if (node.Parent is { IsExpanded: false })
+                    if (node.Parent is { IsExpanded: false } || hiddenNodes.Contains(node.Parent))
                     {
+                        hiddenNodes.Add(node);
                         return;
                     }
 
