@@ -629,6 +629,8 @@ namespace SelraTix.UI.AppSearch
                 var regLocatorTable = AddPredefinedTableIfRequired(EditedModel.RegLocatorRow.Table);
                 var signatureTable  = AddPredefinedTableIfRequired(EditedModel.SignatureRow.Table);
                 
+                EditedModel.CommitChanges();
+
                 // When the AppSearch row is already in its table, the entry is being edited. The
                 // supporting row takes the model's current Signature instead of a new key, and the
                 // existing model stays selected.
@@ -794,8 +796,8 @@ namespace SelraTix.UI.AppSearch
         }
 
         /// <summary>
-        /// The file name is set before CancelChanges and the folder after it. Cancelling reverts
-        /// pending edits, and only the folder set afterwards is sure to remain.
+        /// Pending edits are cancelled first, and then the file name and folder are set, so both
+        /// chosen values remain.
         /// </summary>
         private void SelectFile()
         {
@@ -803,8 +805,8 @@ namespace SelraTix.UI.AppSearch
 
             if (path.IsNotEmpty())
             {
-                EditedModel.FileName = System.IO.Path.GetFileName(path);
                 EditedModel.CancelChanges();
+                EditedModel.FileName = System.IO.Path.GetFileName(path);
                 EditedModel.Path = System.IO.Path.GetDirectoryName(path);
             }
         }
