@@ -873,9 +873,13 @@ namespace SelraTix.UI.CustomActions
 
         private void SelectFileFromMsiToStringFileKey()
         {
-            // The result is always wrapped in quotes, even on cancel. On cancel the old value is
-            // returned and quoted again, so each cancel adds another pair of quotes.
-            EditedModel.Target = "\"" + SelectFileFromMsiToStringFileKeyValue(EditedModel.Target) + "\"";
+            // The result is wrapped in quotes only when a file was chosen. On cancel the old value
+            // is returned and kept as it is.
+            var selectedValue = SelectFileFromMsiToStringFileKeyValue(EditedModel.Target);
+            if (!ReferenceEquals(selectedValue, EditedModel.Target))
+            {
+                EditedModel.Target = "\"" + selectedValue + "\"";
+            }
         }
 
         private string SelectFileFromMsiToStringFileKeyValue(string existingValue)
@@ -1082,9 +1086,11 @@ namespace SelraTix.UI.CustomActions
             }
             
             var vm = DependencyManager.Find<InstallExecuteSequenceEditorViewModel>();
-            // This runs even when SelectedModel is null, which happens when the insert branch was
-            // skipped.
-            vm.SelectedModel = vm.Models.Where(m => string.Equals(m.ActionName, SelectedModel.Action)).FirstOrDefault();
+            // The sequence entry is preselected only when a model is selected.
+            if (SelectedModel != null)
+            {
+                vm.SelectedModel = vm.Models.Where(m => string.Equals(m.ActionName, SelectedModel.Action)).FirstOrDefault();
+            }
             InstallExecuteSequenceFlyoutController.OpenFlyoutCommand.Execute(null);
         }
 
