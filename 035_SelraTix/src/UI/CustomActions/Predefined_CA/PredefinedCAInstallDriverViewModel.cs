@@ -237,8 +237,8 @@ namespace SelraTix.UI.CustomActions.Predefined_CA {
             var customActionTable = MsiDatabaseUtils.FindOrInitPredefinedTable(CustomActionsEditorViewModel.CustomActionTableName);
             var binaryTable = MsiDatabaseUtils.FindOrInitPredefinedTable(BinaryManager.TableName);
             PredefinedActions.AddBinary("MP_InstallDriver.dll", binaryTable);
-            // Shares the install binary and calls its Uninstall entry point; condition UNINSTALL.
-            PredefinedActions.AddPredefinedCustomAction(customActionTable, "MP_UninstallDriver", Id, "MP_InstallDriver.dll", "Uninstall", string.Empty, "UNINSTALL", 2010);
+            // Shares the install binary and calls its Uninstall entry point; runs when REMOVE is ALL.
+            PredefinedActions.AddPredefinedCustomAction(customActionTable, "MP_UninstallDriver", Id, "MP_InstallDriver.dll", "Uninstall", string.Empty, "REMOVE~=\"ALL\"", 2010);
         }
 
         public override string GetId() => Id;
