@@ -24,7 +24,11 @@ namespace SelraTix.UI.FeatureOverview
             // A "Files" target is resolved to its parent component, whose directory and name
             // receive the added files.
             var node = GetComponentNodeFromTarget(target);
-            var paths = (string[])dataObject.GetData(DataFormats.FileDrop);
+            var paths = dataObject.GetData(DataFormats.FileDrop) as string[];
+            if (paths == null)
+            {
+                return;
+            }
             await DependencyManager.Find<CommonViewModelActions>().AddDirectoriesAndFiles(paths, node.DirectoryFk, node.ComponentName);
         }
 
