@@ -435,11 +435,11 @@ namespace SelraTix.UI.FileEditor
                             return;   
                         }
                         var lastSelectedIndex = parent.Children.ToList().IndexOf(lastSelected);
-                        // The removed node may have been the last child, so the index is moved
-                        // back by one. This covers only a single removed child.
-                        if (lastSelectedIndex == sameDirectory.Children.Count)
+                        // The removed nodes may have included the last children, so the index is
+                        // clamped to the last remaining child.
+                        if (lastSelectedIndex >= sameDirectory.Children.Count)
                         {
-                            lastSelectedIndex--;
+                            lastSelectedIndex = sameDirectory.Children.Count - 1;
                         }
                         sameDirectory.Children.ElementAt(lastSelectedIndex).IsSelected = true;
                     }
