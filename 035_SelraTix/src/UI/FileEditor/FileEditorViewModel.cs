@@ -757,10 +757,9 @@ namespace SelraTix.UI.FileEditor
                     // only when it is PUBLIC and has neither children nor files; in that case the
                     // public-folder custom action is added at the end.
                     bool wasPublicCreated = fileMoveInfo.TargetDir.Directory == "PUBLIC" && fileMoveInfo.TargetDir.Children.IsEmpty() && fileMoveInfo.TargetDir.Items.IsEmpty();
-                    // The old component key is taken from the first moved file only. After the
-                    // move, just that component is re-evaluated, so files coming from several
-                    // components leave the others unchecked.
-                    var oldComponentKey = fileMoveInfo.Files.FirstOrDefault()["Component_"].ValueAsString();
+                    // The old component keys are taken from every moved file. After the move,
+                    // each of those components is re-evaluated.
+                    var oldComponentKeys = fileMoveInfo.Files.Select(x => x["Component_"].ValueAsString()).Distinct().ToList();
 
                     // Suppression here is per thread and covers only the worker thread, because
                     // this lambda runs in the progress dialog's background action. The finally
@@ -833,7 +832,7 @@ namespace SelraTix.UI.FileEditor
                         }
                     }
 
-                    ComponentUtils.EvaluateKeyPathOrCleanup(new List<string>() { oldComponentKey });
+                    ComponentUtils.EvaluateKeyPathOrCleanup(oldComponentKeys);
 
                     if (wasPublicCreated)
                     {
@@ -911,25 +910,25 @@ namespace SelraTix.UI.FileEditor
             row["Attributes"].Value = 0;
             int attrToAdd = 0;
             // Attributes accumulate over the directory and every ancestor that has a row. 0x10 is
-            // added per system folder, 0x100 per x64 folder and 0x8 per shared-DLL-count folder.
+            // set for a system folder, 0x100 for an x64 folder and 0x8 for a shared-DLL-count folder.
             // The value 0 set above is overwritten here.
             WalkDirectoryTreeUpWithAction(directoryKey, (nextKey) =>
             {
-                // Each matching ancestor adds its flag again, so two nested folders in the same
-                // set add the value twice rather than setting one bit.
+                // Each matching ancestor sets its flag, so nested folders in the same set leave
+                // a single bit set.
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd += 0x10;
+                    attrToAdd |= 0x10;
                 }
 
                 if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                 {
-                    attrToAdd += 0x100;
+                    attrToAdd |= 0x100;
                 }
 
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd += 0x8;
+                    attrToAdd |= 0x8;
                 }
             });
 
@@ -945,7 +944,8 @@ namespace SelraTix.UI.FileEditor
                 Stack<string> dirKeysToProcess = new Stack<string>();
                 dirKeysToProcess.Push(directoryKey);
                 // The stack never holds more than one key, so this walks the parent chain upward.
-                // It ends when a key has no row, for example the empty parent of a root.
+                // It ends when a key has no row, for example the empty parent of a root, or when
+                // a root lists itself as its parent.
                 while (dirKeysToProcess.Any())
                 {
                     directoryKey = dirKeysToProcess.Pop();
@@ -953,7 +953,11 @@ namespace SelraTix.UI.FileEditor
                     if (directoryRow != null)
                     {
                         action(directoryKey);
-                        dirKeysToProcess.Push(directoryRow["Directory_Parent"].ValueAsString());
+                        string parentKey = directoryRow["Directory_Parent"].ValueAsString();
+                        if (!string.Equals(parentKey, directoryKey))
+                        {
+                            dirKeysToProcess.Push(parentKey);
+                        }
                     }
                 }
             }
@@ -1076,11 +1080,11 @@ namespace SelraTix.UI.FileEditor
                 {
                     MsiDataTable componentTable = MsiDatabaseManager.GetDatabase().FindTable("Component");
                     MsiDataRow newComponent = componentTable.FindRows().Where("Component", appEvent.DataObject.Value).GetSingleResult();
-                    MsiDataRow oldComponent = componentTable.FindRows().Where("Component", appEvent.OldValue).GetSingleResult();
+                    MsiDataRow oldComponent = appEvent.OldValue.SafeToString().IsNotEmpty() ? componentTable.FindRows().Where("Component", appEvent.OldValue).GetSingleResult() : null;
                     // A component row is created only when the key typed into File.Component_ does
                     // not exist yet. It takes the selected directory and the selected file as
-                    // KeyPath, and derives its Attributes from the old component, which is assumed
-                    // to exist.
+                    // KeyPath, and derives its Attributes from the old component when that one
+                    // exists, else from 0.
                     if (newComponent is null)
                     {
                         MsiDataRow row = componentTable.CreateRow();
@@ -1088,7 +1092,7 @@ namespace SelraTix.UI.FileEditor
                         row["ComponentId"].Value = MsiDatabaseUtils.GenerateGuid();
                         row["Component"].Value = componentKey;
                         row["Directory_"].Value = SelectedItem.Directory;
-                        row["Attributes"].Value = ComponentUtils.SetFileKeyPathAttribute(oldComponent["Attributes"].Value.ToNullableInt());
+                        row["Attributes"].Value = ComponentUtils.SetFileKeyPathAttribute(oldComponent?["Attributes"].Value.ToNullableInt() ?? 0);
                         row["KeyPath"].Value = SelectedFile.FileKey;
                         componentTable.AddRow(row, null);
                         MsiDatabaseUtils.ConnectComponentToMainFeature(componentKey);
