@@ -71,7 +71,7 @@ namespace SelraTix.UI.FileExtensions
                             // ProgIdFk already returns the value just written, so the lookup uses
                             // the new ProgId.
                             iconName = progTable.FindRows().Where("ProgId", ProgIdFk.SafeToString())
-                                .GetSingleResult()["Icon_"].ValueAsString();
+                                .GetSingleResult()?["Icon_"].ValueAsString();
                         }
 
                         if (iconTable != null && iconName != null)
@@ -238,6 +238,8 @@ namespace SelraTix.UI.FileExtensions
                 if (progIdTable.IsNotEmpty() && progIdTable.HasColumn("Icon_") && progIdTable.HasColumn("IconIndex"))
                 {
                     var row = progIdTable.FindRows().Where("ProgId", ProgIdFk.SafeToString()).GetSingleResult();
+                    if (row == null)
+                        return;
                     row["Icon_"].Value = keyVal;
                     // The index is always 0 because only a single icon image is stored.
                     row["IconIndex"].Value = 0;
