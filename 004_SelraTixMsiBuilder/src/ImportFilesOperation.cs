@@ -1103,8 +1103,8 @@ namespace SelraTix.Msi.Builder
             int attrToAdd = 0;
 
             // The bits are gathered from the directory and every ancestor, so a file deep under a
-            // 64-bit folder still gets 0x100. A folder matching several lists adds each bit.
-            // Example: 16 + 256 = 272.
+            // 64-bit folder still gets 0x100. A folder matching several lists sets each bit once.
+            // Example: 16 | 256 = 272.
             WalkDirectoryTreeUpWithAction(
                 context.DirectoryTable,
                 directoryKey,
@@ -1112,17 +1112,17 @@ namespace SelraTix.Msi.Builder
                 {
                     if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                     {
-                        attrToAdd += 0x0010; // 16
+                        attrToAdd |= 0x0010; // 16
                     }
 
                     if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                     {
-                        attrToAdd += 0x0100; // 256
+                        attrToAdd |= 0x0100; // 256
                     }
 
                     if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                     {
-                        attrToAdd += 0x0008; // 8
+                        attrToAdd |= 0x0008; // 8
                     }
                 });
 
@@ -1273,7 +1273,8 @@ namespace SelraTix.Msi.Builder
             directoryKeys.Push(directoryKey);
 
             // Each step pushes the parent key, and the walk ends when a key has no row, which
-            // includes an empty parent key. A cycle in Directory_Parent would never end.
+            // includes an empty parent key, or at a row whose parent is itself. A longer cycle in
+            // Directory_Parent would never end.
             while (directoryKeys.Any())
             {
                 directoryKey = directoryKeys.Pop();
@@ -1284,7 +1285,9 @@ namespace SelraTix.Msi.Builder
                 if (directoryRow != null)
                 {
                     action(directoryKey);
-                    directoryKeys.Push(directoryRow["Directory_Parent"].ValueAsString());
+                    string parentKey = directoryRow["Directory_Parent"].ValueAsString();
+                    if (parentKey != directoryKey)
+                        directoryKeys.Push(parentKey);
                 }
             }
         }
@@ -1379,7 +1382,8 @@ namespace SelraTix.Msi.Builder
                 {
                     pathSegments = Path.Combine(sourceName, pathSegments);
                 }
-                directoryRow = context.DirectoryTable.FindRows().Where("Directory", (object)directoryRow["Directory_Parent"].ValueAsString()).GetSingleResult();
+                var parentKey = directoryRow["Directory_Parent"].ValueAsString();
+                directoryRow = parentKey == directoryId ? null : context.DirectoryTable.FindRows().Where("Directory", (object)parentKey).GetSingleResult();
             }
 
             return file != null ? Path.Combine(pathSegments, file.FileName) : pathSegments;
