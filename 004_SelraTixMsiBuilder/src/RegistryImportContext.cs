@@ -249,7 +249,13 @@ namespace SelraTix.Msi.Builder
 
         private MsiDataRow FindParentDirectory(MsiDataRow row)
         {
-            return row.Table.FindRows().Where("Directory", row["Directory_Parent"].ValueAsString()).GetSingleResult();
+            var parentKey = row["Directory_Parent"].ValueAsString();
+            if (parentKey == row["Directory"].ValueAsString())
+            {
+                return null;
+            }
+
+            return row.Table.FindRows().Where("Directory", parentKey).GetSingleResult();
         }
 
         /// <summary>
