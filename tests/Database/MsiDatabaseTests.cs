@@ -19,6 +19,18 @@ public class MsiDatabaseTests
     }
 
     [Fact]
+    public void RowIsFoundByAllItsKeyColumnsInAnyOrder()
+    {
+        using var db = new TemplateDatabase();
+
+        MsiDataRow row = db.Database.FindTable("_Validation").FindRows().Where("Column", "Value").Where("Table", "Property").GetSingleResult();
+
+        Assert.NotNull(row);
+        Assert.Equal("Property", row["Table"].ValueAsString());
+        Assert.Equal("Value", row["Column"].ValueAsString());
+    }
+
+    [Fact]
     public void NewDatabaseGetsItsOwnProductAndUpgradeCode()
     {
         using var db = new TemplateDatabase();
@@ -64,6 +76,25 @@ public class MsiDatabaseTests
         data.CopyTo(copy);
         Assert.Equal(new byte[] { 0, 0, 1, 0, 42 }, copy.ToArray());
         Assert.NotNull(reopened.FindTable("_Streams").FindRows().Where("Name", "Icon.App.ico").GetSingleResult());
+    }
+
+    [Fact]
+    public void StreamCellOfAColumnNotNamedDataIsReplaced()
+    {
+        using var db = new TemplateDatabase();
+        MsiDataTable certificates = MsiDatabaseUtils.FindOrInitPredefinedTable("MsiDigitalCertificate");
+        MsiDataRow row = certificates.CreateRow();
+        row["DigitalCertificate"].Value = "Signer";
+        row["CertData"].Value = new byte[] { 1, 2, 3 };
+        certificates.AddRow(row);
+
+        row["CertData"].Value = new byte[] { 4, 5 };
+
+        MsiDatabase reopened = db.SaveAndReopen();
+        using var data = (Stream)reopened.FindTable("MsiDigitalCertificate").FindRows().Where("DigitalCertificate", "Signer").GetSingleResult()["CertData"].Value;
+        using var copy = new MemoryStream();
+        data.CopyTo(copy);
+        Assert.Equal(new byte[] { 4, 5 }, copy.ToArray());
     }
 
     [Fact]
