@@ -26,9 +26,9 @@ public class PackageBuilderTests : IDisposable
 
     /// <summary>
     /// Two files, a registry value, a shortcut and (for the MSI) a property; extraMsi is put into
-    /// the "msi" section, extraEntries in front of the files.
+    /// the "msi" section, extraEntries in front of the files, extraRegistries in front of the value.
     /// </summary>
-    private string WritePackage(string outputTypes, string readmeSource = null, string extraMsi = "", string extraEntries = "")
+    private string WritePackage(string outputTypes, string readmeSource = null, string extraMsi = "", string extraEntries = "", string extraRegistries = "")
     {
         string app = System.IO.Path.Combine(_dir, "app.exe");
         string readme = System.IO.Path.Combine(_dir, "readme.txt");
@@ -48,6 +48,7 @@ public class PackageBuilderTests : IDisposable
                 { "sourcePath": {{Json(readmeSource ?? readme)}}, "targetPath": "C:\\Program Files\\Sample App\\readme.txt" }
               ],
               "registries": [
+                {{extraRegistries}}
                 { "key": "HKEY_LOCAL_MACHINE\\SOFTWARE\\Sample", "name": "Home", "value": "C:\\Sample" }
               ],
               "shortcuts": [
@@ -122,6 +123,29 @@ public class PackageBuilderTests : IDisposable
             MsiDatabaseManager.GetDatabase().ExtractCab("#Disk1.cab");
             Assert.Equal("MZ app", File.ReadAllText(System.IO.Path.Combine(layout, "Sample App", "app.exe")));
             Assert.Equal("Read me", File.ReadAllText(System.IO.Path.Combine(layout, "Sample App", "readme.txt")));
+        }
+        finally
+        {
+            MsiDatabaseManager.CloseDatabase();
+        }
+
+        Assert.Empty(_errors);
+    }
+
+    [Fact]
+    public void DefaultValueOfTheDataSourcesKeyIsNoDataSource()
+    {
+        Build(WritePackage("\"msi\"", extraRegistries: """
+            { "key": "HKEY_LOCAL_MACHINE\\SOFTWARE\\ODBC\\ODBC.INI\\ODBC Data Sources", "value": "" },
+            { "key": "HKEY_LOCAL_MACHINE\\SOFTWARE\\ODBC\\ODBC.INI\\ODBC Data Sources", "name": "SampleDSN", "value": "SQL Server" },
+            """));
+
+        MsiDatabaseManager.OpenDatabase(System.IO.Path.Combine(OutputDirectory, "Sample App 1.2.3.msi"));
+        try
+        {
+            MsiDataRow dataSource = Assert.Single(Rows("ODBCDataSource"));
+            Assert.Equal("SampleDSN", dataSource["Description"].ValueAsString());
+            Assert.Equal("SQL Server", dataSource["DriverDescription"].ValueAsString());
         }
         finally
         {
