@@ -616,7 +616,7 @@ namespace SelraTix.Msix.Builder
                     return null;
                 })
                 .Where(inProcServer32 => inProcServer32 != null)
-                .GroupBy(inProcServer32 => inProcServer32.Id)
+                .GroupBy(inProcServer32 => inProcServer32.Id, StringComparer.OrdinalIgnoreCase)
                 .Select(inProcServer32Lookup => inProcServer32Lookup.Last())
                 .ToDictionary(inProcServer32 => inProcServer32.Id, inProcServer32 => inProcServer32, StringComparer.OrdinalIgnoreCase);
         }
@@ -648,7 +648,7 @@ namespace SelraTix.Msix.Builder
                     return null;
                 })
                 .Where(localServer => localServer != null)
-                .GroupBy(localServer => localServer.Id)
+                .GroupBy(localServer => localServer.Id, StringComparer.OrdinalIgnoreCase)
                 .Select(localServerLookup => localServerLookup.Last())
                 .ToDictionary(localServer => localServer.Id, localServer => localServer, StringComparer.OrdinalIgnoreCase);
         }
