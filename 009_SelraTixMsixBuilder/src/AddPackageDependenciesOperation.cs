@@ -6,8 +6,8 @@ using SelraTix.Msix.Package;
 namespace SelraTix.Msix.Builder
 {
     /// <summary>
-    /// Replaces the manifest's dependency list with the requested packages rather than merging with
-    /// existing items.
+    /// Adds the requested packages to the manifest's dependency list; an existing item with the same
+    /// name gives way to the requested one.
     /// </summary>
     internal class AddPackageDependenciesOperation : IMsixBuildOperation
     {
@@ -33,8 +33,9 @@ namespace SelraTix.Msix.Builder
             }
 
             context.Manifest.Dependencies ??= new CT_Dependencies();
-            // Any dependency items already on the manifest are overwritten here.
-            context.Manifest.Dependencies.Items = packageDependencies.Cast<object>().ToArray();
+            context.Manifest.Dependencies.Items = (context.Manifest.Dependencies.Items ?? new object[0])
+                .Where(item => !(item is CT_DependenciesPackageDependency existing) || !packageDependencies.Any(dep => string.Equals(dep.Name, existing.Name, System.StringComparison.OrdinalIgnoreCase)))
+                .Concat(packageDependencies.Cast<object>()).ToArray();
         }
     }
 }
