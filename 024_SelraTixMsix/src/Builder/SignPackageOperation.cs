@@ -14,14 +14,23 @@ namespace SelraTix.Msix.Builder
     {
         /// <summary>
         /// Creates a certificate only when self-signing is chosen, a path is given, and no file
-        /// exists there yet. An existing file is reused as it is.
+        /// exists there yet or it has expired. An existing file is otherwise reused as it is.
         /// </summary>
         public void Execute(MsixBuildContext context)
         {
             var request = context.Request;
+            var certificateExpired = false;
+            if (request.SigningPreference == SelfSigned && request.CertificatePath.IsNotEmpty() && File.Exists(request.CertificatePath))
+            {
+                using (var existing = new X509Certificate2(request.CertificatePath, request.CertificatePassword))
+                {
+                    certificateExpired = existing.NotAfter <= DateTime.Now;
+                }
+            }
+
             if (request.SigningPreference == SelfSigned &&
                 request.CertificatePath.IsNotEmpty() &&
-                !File.Exists(request.CertificatePath))
+                (!File.Exists(request.CertificatePath) || certificateExpired))
             {
                 using (var rsa = ECDsa.Create())
                 {
