@@ -275,4 +275,37 @@ public class PackageBuilderTests : IDisposable
 
         Assert.Empty(_errors);
     }
+
+    /// <summary>
+    /// A context for single MSIX build steps: no package writer, the given files, no registry.
+    /// </summary>
+    private static SelraTix.Msix.Builder.MsixBuildContext MsixContext(params SelraTix.Package.FileSystemEntry[] entries) =>
+        new(new SelraTix.Package.MsixPackage { FileSystemEntries = entries.ToList(), Registries = new List<SelraTix.Package.Registry>() },
+            null, new SelraTix.Msix.Package.Package(), ProgressCallback.Empty);
+
+    [Fact]
+    public void MsixFilesStepFailsOnASourceItCannotRead()
+    {
+        string missing = System.IO.Path.Combine(_dir, "gone.txt");
+        var context = MsixContext(new SelraTix.Package.FileSystemEntry { SourcePath = missing, TargetPath = @"C:\Program Files\Sample App\gone.txt" });
+
+        Assert.ThrowsAny<IOException>(() => new SelraTix.Msix.Builder.AddFilesOperation().Execute(context));
+    }
+
+    [Fact]
+    public void MsixPackageDependenciesKeepTheRuntimeDependencyOfDesktopShortcuts()
+    {
+        var context = MsixContext();
+        context.Request.PackageDependencies = new() { new() { Name = "Contoso.Framework", Publisher = "CN=Contoso", MinVersion = "1.0.0.0" } };
+        // As the shortcuts step leaves it when it writes a desktop shortcut.
+        context.Manifest.Dependencies = new SelraTix.Msix.Package.CT_Dependencies
+        {
+            Items = new object[] { new SelraTix.Msix.Package.CT_DependenciesPackageDependency { Name = "Microsoft.WindowsAppRuntime.1.5", MinVersion = "5001.178.1908.0", Publisher = "CN=Microsoft Corporation, O=Microsoft Corporation, L=Redmond, S=Washington, C=US" } }
+        };
+
+        new SelraTix.Msix.Builder.AddPackageDependenciesOperation().Execute(context);
+
+        Assert.Equal(new[] { "Microsoft.WindowsAppRuntime.1.5", "Contoso.Framework" },
+            context.Manifest.Dependencies.Items.Cast<SelraTix.Msix.Package.CT_DependenciesPackageDependency>().Select(dependency => dependency.Name));
+    }
 }
