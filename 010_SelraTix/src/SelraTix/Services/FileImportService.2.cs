@@ -843,7 +843,7 @@ namespace SelraTix.Services
         }
 
         /// <summary>
-        /// Walks from the folder up to the root and adds a flag for every matching ancestor.
+        /// Walks from the folder up to the root and sets a flag for every matching ancestor.
         /// Example: an x64 folder inside a system folder gives 16 + 256 = 272.
         /// </summary>
         private void UpdateComponentAttributes(FileImportContext context, MsiDataRow componentRow, string directoryKey)
@@ -854,17 +854,17 @@ namespace SelraTix.Services
             {
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd += 16; // systemFolder attribute
+                    attrToAdd |= 16; // systemFolder attribute
                 }
 
                 if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                 {
-                    attrToAdd += 256; // 64bit component attribute
+                    attrToAdd |= 256; // 64bit component attribute
                 }
 
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd += 8;
+                    attrToAdd |= 8;
                 }
             });
 
