@@ -116,6 +116,8 @@ namespace BriroVex.Msix
                                         var appId = Path.GetFileNameWithoutExtension(commandExecutableTransformed);
                                         application = new CT_ApplicationsApplication();
                                         application.Id = MsixUtils.FormatApplicationId(appId);
+                                        for (var idSuffix = 2; applicationList.Any(app => string.Equals(app.Id, application.Id, StringComparison.OrdinalIgnoreCase)); idSuffix++)
+                                            application.Id = MsixUtils.FormatApplicationId(appId) + idSuffix;
                                         application.Executable = commandExecutableTransformed;
                                         application.EntryPoint = "Windows.FullTrustApplication";
 
