@@ -42,6 +42,7 @@ namespace BriroVex.Exclusions
             if (inList != null)
             {
                 Config.Exclusions.Remove(inList);
+                Init();
                 Save();
             }
         }
