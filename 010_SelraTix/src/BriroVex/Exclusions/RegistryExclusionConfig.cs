@@ -158,7 +158,8 @@ namespace BriroVex.Exclusions
             else
             {
                 var prefix = ep;
-                _pathMatcher = path => path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase);
+                var keyPrefix = ep.TrimEnd('\\') + "\\";
+                _pathMatcher = path => path.Equals(prefix, StringComparison.OrdinalIgnoreCase) || path.StartsWith(keyPrefix, StringComparison.OrdinalIgnoreCase);
             }
         }
 
