@@ -59,6 +59,46 @@ public class SnapshotRulesTests : MrpTestBase
         Assert.Equal(new[] { "App", "App/app.txt" }, differences.Files.Select(file => Path.GetRelativePath(root, file.PathOnDisk)).Order());
     }
 
+    [Fact]
+    public void Exclusions_APlainPathKeepsASiblingThatSharesItsNamePrefix()
+    {
+        var root = Path.Combine(Folder, "root");
+        WriteFile("root/Cache/entry.bin", "cache");
+        WriteFile("root/CacheData/data.bin", "data");
+        WriteFile("appdata/SelraTix/Exclusions/FileSystemExclusions.xml",
+            $"<Exclusions><Exclusion Path=\"{root}/Cache\" ExcludeAtCapture=\"true\" /></Exclusions>");
+        WriteFile("appdata/SelraTix/Exclusions/RegistryExclusions.xml",
+            @"<Exclusions><Exclusion Path=""HKEY_CURRENT_USER\Software\App"" /></Exclusions>");
+
+        var differences = new SnapshotService(new FileSystemExclusionConfig(), new RegistryExclusionConfig()).Compare(new Snapshot(), new Snapshot
+        {
+            Files = { FileEntry(root + "/Cache/entry.bin", 1, 1), FileEntry(root + "/CacheData/data.bin", 1, 1) },
+            RegistryKeys = { Key(@"HKEY_CURRENT_USER\Software\App\Sub", ("Old", RegistryValueKind.String, "x")),
+                Key(@"HKEY_CURRENT_USER\Software\AppData", ("New", RegistryValueKind.String, "y")) }
+        });
+
+        Assert.Equal(new[] { "CacheData/data.bin" }, differences.Files.Select(file => Path.GetRelativePath(root, file.PathOnDisk)));
+        Assert.Equal(new[] { "New" }, differences.Registries.Select(item => item.Name));
+    }
+
+    [Fact]
+    public void Exclusions_ARuleAddedOrRemovedAtRunTimeTakesEffectAtOnce()
+    {
+        WriteFile("appdata/SelraTix/Exclusions/FileSystemExclusions.xml", "<Exclusions />");
+        WriteFile("appdata/SelraTix/Exclusions/RegistryExclusions.xml", "<Exclusions />");
+        var files = new FileSystemExclusionConfig();
+        files.Add(new FileSystemExclusion { Path = Path.Combine(Folder, "Cache"), ExcludeAtCapture = true });
+        var registry = new RegistryExclusionConfig();
+        var rule = new RegistryExclusion { Path = @"HKEY_CURRENT_USER\Software\App", ExcludeAtCapture = true };
+        registry.Add(rule);
+        var excludedWhileListed = registry.IsExcluded(@"HKEY_CURRENT_USER\Software\App", null, false);
+        registry.Remove(rule);
+
+        Assert.True(files.IsExcludedAtCapture(Path.Combine(Folder, "Cache", "entry.bin"), false));
+        Assert.True(excludedWhileListed);
+        Assert.False(registry.IsExcludedAtCapture(@"HKEY_CURRENT_USER\Software\App", null, false));
+    }
+
     private Snapshot SaveAndLoad(Snapshot snapshot, string name)
     {
         var path = Path.Combine(Folder, name + ".snapshot");
