@@ -162,6 +162,31 @@ public class MrpCommandTests : MrpTestBase
     }
 
     [Fact]
+    public void ApplyTemplate_AgainOnTheSameMsi_KeepsItsCustomActionAtTheTemplatesSequence()
+    {
+        var msi = Path.Combine(Folder, "app.msi");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Default.msi"), msi);
+        WriteFile("appdata/SelraTix/Templates/Corporate/CustomActions.xml",
+            "<TemplateCustomActions><TemplateCustomAction Action=\"SetCorporate\" Type=\"51\" Source=\"CORPORATE\" Target=\"1\" SequenceNumber=\"1400\" SequenceCondition=\"NOT Installed\" /></TemplateCustomActions>");
+        WriteFile("appdata/SelraTix/Templates/Corporate/SummaryInformation.xml", "<TemplateSummaryInformation ApplyOn=\"MSI\" />");
+
+        Run("applyTemplate", "-msi", msi, "-template", "Corporate");
+        Run("applyTemplate", "-msi", msi, "-template", "Corporate");
+
+        MsiDatabaseManager.OpenDatabase(msi);
+        try
+        {
+            var sequence = MsiDatabaseManager.GetDatabase().FindTable("InstallExecuteSequence");
+            Assert.Equal(1400, sequence.FindRows().Where("Action", "SetCorporate").GetSingleResult()["Sequence"].Value.ToInt());
+            Assert.Equal(1401, sequence.FindRows().Where("Action", "InstallValidate").GetSingleResult()["Sequence"].Value.ToInt());
+        }
+        finally
+        {
+            MsiDatabaseManager.CloseDatabase();
+        }
+    }
+
+    [Fact]
     public void ActivateLicense_RefusesTheKey_AndWritesNoLicenseFile()
     {
         var refused = Assert.Throws<ExceptionWithReadKey>(() => Run("activateLicense", "-key", "PGxpY2Vuc2Uv", "-email", "user@example.com"));
