@@ -1,5 +1,7 @@
 using System.IO.Compression;
+using BriroVex.Snapshots;
 using BriroVexCL;
+using Microsoft.Win32;
 using SelraTix.CLBase;
 using SelraTix.Commons;
 using SelraTix.Database;
@@ -102,6 +104,33 @@ public class MrpCommandTests : MrpTestBase
 
         Assert.Equal("No file system or registry differences were found between both snapshots", refused.Message);
         Assert.False(File.Exists(msi));
+    }
+
+    [Fact]
+    public void BuildMsi_TakesNoDataSourceFromTheDefaultValueOfTheDataSourcesKey()
+    {
+        UseLicense(NewLicense(pro: true));
+        var before = Path.Combine(Folder, "before.snapshot");
+        var after = Path.Combine(Folder, "after.snapshot");
+        var msi = Path.Combine(Folder, "repack.msi");
+        new Snapshot().Save(before);
+        var dataSources = new SnapshotRegistryKey { Path = @"HKEY_LOCAL_MACHINE\SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources" };
+        dataSources.Values.Add(RegistryValue.Create("", RegistryValueKind.String, ""));
+        dataSources.Values.Add(RegistryValue.Create("Sales", RegistryValueKind.String, "SQL Server"));
+        new Snapshot { RegistryKeys = { dataSources } }.Save(after);
+
+        Run("buildMsi", "-before", before, "-after", after, "-output", msi, "-productName", "Repack");
+
+        MsiDatabaseManager.OpenDatabase(msi);
+        try
+        {
+            var dataSource = Assert.Single(MsiDatabaseManager.GetDatabase().FindTable("ODBCDataSource").Rows);
+            Assert.Equal("Sales", dataSource["Description"].ValueAsString());
+        }
+        finally
+        {
+            MsiDatabaseManager.CloseDatabase();
+        }
     }
 
     [Fact]
