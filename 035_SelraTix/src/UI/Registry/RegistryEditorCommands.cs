@@ -188,6 +188,9 @@ namespace SelraTix.UI.Registry
 
                 var statusBarModel = new StatusBarUpdateModel($"{ DateTime.Now.ToString("HH:mm:ss")}", "Registries imported");
                 DependencyManager.Find<GenericStatusBarViewModel>().UpdateStatusBar(statusBarModel);
+                DependencyManager.Find<CustomActionService>().AddStandartAction("AllocateRegistrySpace", 1550, "NOT Installed");
+                DependencyManager.Find<CustomActionService>().AddStandartAction("WriteRegistryValues", 5000, null);
+                DependencyManager.Find<CustomActionService>().AddStandartAction("RemoveRegistryValues", 2600, null);
             }
         }
 
@@ -793,13 +796,13 @@ namespace SelraTix.UI.Registry
             var msiLockPermissionsExTable = MsiDatabaseManager.GetDatabase().FindTable("MsiLockPermissionsEx");
             if (msiLockPermissionsExTable != null)
             {
-                // Returns the permission rows of the first value key that has any, not the rows of
-                // all keys. Returns null when the table is missing or no key has any rows.
-                ICollection<MsiDataRow> existingPermissions = lockObjects.Select(lockObject =>
+                // Returns the permission rows of every value key. Returns null when the table is
+                // missing or no key has any rows.
+                ICollection<MsiDataRow> existingPermissions = lockObjects.SelectMany(lockObject =>
                     msiLockPermissionsExTable.FindRows().Where("Table", "Registry").Where("LockObject", lockObject).GetResultList()
-                ).Where(resultsPerLock => resultsPerLock.IsNotEmpty()).FirstOrDefault();
+                ).ToList();
 
-                if (existingPermissions != null)
+                if (existingPermissions.Count > 0)
                 {
                     return existingPermissions;
                 }
