@@ -473,10 +473,10 @@ public class IniFileEditorModel : GenericSmartUIEditorModel
 
                 totalRows++;
 
-                // The key is the text before the first '='. Replace removes every "key=" in the
-                // line, so "a=a=1" gives the value "1".
+                // The key is the text before the first '='. The value is the text after it, so
+                // "a=a=1" gives the value "a=1".
                 string? key = line.Split(new[] { "=" }, StringSplitOptions.None)[0];
-                string value = line.Replace(key + "=", null);
+                string value = line.Substring(key.Length + 1);
 
                 // Existing rows are matched by exact, case-sensitive section and key. Matched rows
                 // are updated in place.
