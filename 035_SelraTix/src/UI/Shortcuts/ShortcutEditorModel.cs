@@ -285,7 +285,7 @@ public class ShortcutEditorModel : GenericSmartUIEditorModel
                 // attribute value is 0; otherwise a KeyPath equal to Target or an already
                 // advertised shortcut still allows it.
                 return (table != null && table.Rows.Where(x => x[MsiTables.Component].ValueAsString().Equals(_componentFk) 
-                                                                && x["KeyPath"].ValueAsString().IsNotEmpty()).Count() > 0 && keyPath.Value == 0)
+                                                                && x["KeyPath"].ValueAsString().IsNotEmpty()).Count() > 0 && keyPath?.Value == 0)
                        || component["KeyPath"].ValueAsString() == Target || IsAdvertisedShortcut;
             }
             return false;
