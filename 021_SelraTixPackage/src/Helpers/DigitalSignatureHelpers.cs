@@ -137,7 +137,7 @@ public static class DigitalSignatureHelpers
 			result = (X509Certificate2)method.Invoke(request, [DateTimeOffset.Now, DateTimeOffset.Now.AddDays(30)]);
 
 			string testCertificateDirectoryPath = Path.GetDirectoryName(withTestCertificate.Path);
-			if (!Directory.Exists(testCertificateDirectoryPath))
+			if (!string.IsNullOrEmpty(testCertificateDirectoryPath) && !Directory.Exists(testCertificateDirectoryPath))
 			{
 				Directory.CreateDirectory(testCertificateDirectoryPath);
 			}
