@@ -40,6 +40,80 @@ public class AppDeployToolkitProjectTests : IDisposable
         Assert.True(reopened.DeployApplicationPs1File.PostInstall!.IsMatch);
     }
 
+    [Theory]
+    [InlineData(typeof(AdtV3FilesAndFolders))]
+    [InlineData(typeof(AdtV4FilesAndFolders))]
+    public void SwitchingTheForcedCountdownKeepsTheCountdown(Type filesAndFoldersType)
+    {
+        var project = AppDeployToolkitProject.Open(NewProject((IAdtFilesAndFolders)Activator.CreateInstance(filesAndFoldersType)!));
+        var welcome = project.DeployApplicationPs1File.PreInstall!.ShowInstallWelcomeCommand;
+        welcome.ShowInstallationWelcome = true;
+        welcome.CountdownTime = 60;
+
+        welcome.IsForceCountdownTime = true;
+        Assert.Equal(60, welcome.CountdownTime);
+        welcome.IsForceCountdownTime = false;
+        Assert.Equal(60, welcome.CountdownTime);
+    }
+
+    [Fact]
+    public void ConfigValueWithApostrophesIsSavedAndReopened()
+    {
+        var path = NewProject(new AdtV4FilesAndFolders());
+        var project = AppDeployToolkitProject.Open(path);
+        ((SelraTix.AppDeployToolkit.V4.IAdtConfig)project.Config).Toolkit_CompanyName = "O'Brien's";
+        project.Save();
+
+        Assert.Equal("O'Brien's", ((SelraTix.AppDeployToolkit.V4.IAdtConfig)AppDeployToolkitProject.Open(path).Config).Toolkit_CompanyName);
+    }
+
+    [Fact]
+    public void DetectionKeyIsWrittenAfterAMarkerFollowedOnlyByBlankLines()
+    {
+        var path = NewProject(new AdtV4FilesAndFolders());
+        var scriptFile = Path.Combine(path, "Invoke-AppDeployToolkit.ps1");
+        var postInstall = "$adtSession.InstallPhase = \"Post-$($adtSession.DeploymentType)\"";
+        var script = File.ReadAllText(scriptFile);
+        var at = script.IndexOf(postInstall) + postInstall.Length;
+        File.WriteAllText(scriptFile, script.Insert(at, Environment.NewLine + Environment.NewLine + "    ## Master Wrapper detection" + Environment.NewLine));
+
+        var project = AppDeployToolkitProject.Open(path);
+        project.DeployApplicationPs1File.PostInstall!.AppDetectionCommand!.DetectionKey = "SampleApp";
+        project.Save();
+
+        Assert.Equal("SampleApp", AppDeployToolkitProject.Open(path).DeployApplicationPs1File.PostInstall!.AppDetectionCommand!.DetectionKey);
+    }
+
+    [Fact]
+    public void RemovingACommandKeepsTheBraceThatClosesItsBlock()
+    {
+        var path = NewProject(new AdtV4FilesAndFolders());
+        var scriptFile = Path.Combine(path, "Invoke-AppDeployToolkit.ps1");
+        var script = File.ReadAllText(scriptFile);
+        var at = script.IndexOf("Show-ADTInstallationProgress");
+        File.WriteAllText(scriptFile, script.Remove(at, "Show-ADTInstallationProgress".Length).Insert(at, "if ($true) { Show-ADTInstallationProgress }"));
+
+        var project = AppDeployToolkitProject.Open(path);
+        project.DeployApplicationPs1File.PreInstall!.ShowInstallProgressCommand.ShowInstallationProgress = false;
+        project.Save();
+
+        Assert.Contains("if ($true) { }", File.ReadAllText(scriptFile));
+    }
+
+    [Fact]
+    public void V3FilterValueWithACommaIsReadWhole()
+    {
+        var root = Ps1FileFragmentBuilder.Default.Build(string.Join(Environment.NewLine,
+            "#region Remove Sample",
+            "$filterApplication = @(, @(\"Publisher\", \"Sample, Inc.\", \"Contains\"))",
+            "Remove-MSIApplications -Name 'Sample*' -FilterApplication $filterApplication",
+            "#endregion"));
+
+        var filter = Assert.Single(new SelraTix.AppDeployToolkit.V3.RemoveMsiUsingProductNameScript(Assert.IsType<RegionFragment>(root.Children[0])).IncludedApplications);
+        Assert.Equal("Sample, Inc.", filter.Value);
+        Assert.Equal(SelraTix.AppDeployToolkit.V3.RemoveMsiUsingProductNameFilterScript.RemoveMsiUsingProductNameFilterMatchType.Contains, filter.MatchType);
+    }
+
     [Fact]
     public void ScriptWithSyntaxErrorsIsNotSaved()
     {
