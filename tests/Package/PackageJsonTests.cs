@@ -58,6 +58,28 @@ public class PackageJsonTests : IDisposable
     }
 
     [Fact]
+    public void NameSetOnlyInTheSelectedOutputsSectionIsEnough()
+    {
+        var package = _serializer.Deserialize<SelraTix.Package.Package>(PackageJson().Replace("\"packageName\": \"Sample App\",", "\"msi\": { \"packageName\": \"Sample App\", \"upgradeCode\": \"{6F2C1B7A-0A3E-4C55-9C11-2B9D1E0F4A77}\" },"));
+
+        Assert.Empty(Errors(package));
+    }
+
+    [Fact]
+    public void EachPackageGetsTheStartMenuFolderForItsOwnShortcuts()
+    {
+        const string shortcut = "{ \"target\": \"[INSTALLDIR]readme.txt\" }";
+        var two = _serializer.Deserialize<SelraTix.Package.Package>(PackageJson($"\"shortcuts\": [ {shortcut}, {shortcut} ],"));
+        var one = _serializer.Deserialize<SelraTix.Package.Package>(PackageJson($"\"shortcuts\": [ {shortcut} ],"));
+        new PackageDefaultValueApplier().Apply(two);
+        new PackageDefaultValueApplier().Apply(one);
+
+        var startMenu = Environment.ExpandEnvironmentVariables("%PROGRAMDATA%\\Microsoft\\Windows\\Start Menu\\Programs\\");
+        Assert.Equal(Path.Combine(startMenu, "Sample App"), two.Shortcuts![1].Location);
+        Assert.Equal(startMenu, one.Shortcuts![0].Location);
+    }
+
+    [Fact]
     public void EmptyPackageNameGetsTheRequiredError()
     {
         var package = _serializer.Deserialize<SelraTix.Package.Package>(PackageJson().Replace("\"Sample App\"", "\"\""));
