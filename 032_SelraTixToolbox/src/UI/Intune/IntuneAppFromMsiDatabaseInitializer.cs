@@ -147,12 +147,10 @@ internal abstract class IntuneAppFromMsiDatabaseInitializer : IIntuneAppInitiali
             app.GeneralInfo.Owner =
                 IIntuneAppInitializer.ConvertDeveloperOrOwnerValue(_intunePackageTemplateSettings.OwnerValue,
                     app.GeneralInfo.Publisher, packagerUsername);
-            // propertyTable is dereferenced here without the null check used above, so this
-            // assumes a Property table exists.
-            app.GeneralInfo.InformationUrl = propertyTable.FindRows().Where("Property", "ARPURLINFOABOUT")
+            app.GeneralInfo.InformationUrl = propertyTable?.FindRows().Where("Property", "ARPURLINFOABOUT")
                 .GetSingleResult()?["Value"].ValueAsString().Trim();
 
-            string logoName = propertyTable.FindRows().Where("Property", "ARPPRODUCTICON")
+            string logoName = propertyTable?.FindRows().Where("Property", "ARPPRODUCTICON")
                 .GetSingleResult()?["Value"].ValueAsString();
             if (logoName.IsNotEmpty())
             {
