@@ -8,6 +8,7 @@ public class UserProfileAndPowerShellTests
     [Theory]
     [InlineData("")]
     [InlineData("\\")]
+    [InlineData(".")]
     [InlineData("AppData")]
     [InlineData("appdata\\ROAMING\\")]
     [InlineData("AppData\\Local\\Microsoft")]
