@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using SelraTix.Commons;
+using SelraTix.Commons.Config;
 using SelraTix.Commons.Events;
 using SelraTix.Updates;
 using Xunit;
@@ -113,5 +114,23 @@ public class CommonsTests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previous);
         }
+    }
+
+    [Fact]
+    public void AFailedSettingsSaveKeepsTheSavedFile()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var path = Path.Combine(folder, "settings.config");
+        var serializer = new OnDiskAppSettingsSerializer();
+        var settings = new AppSettingsXml();
+        settings.Settings["Theme"] = "Dark";
+        serializer.Write(path, settings);
+
+        // A value whose type is not registered as known cannot be serialized.
+        settings.Settings["LastVersion"] = new Version(2, 1);
+        Assert.ThrowsAny<System.Runtime.Serialization.SerializationException>(() => serializer.Write(path, settings));
+
+        Assert.Equal("Dark", serializer.Read(path).Settings["Theme"]);
+        Directory.Delete(folder, true);
     }
 }
