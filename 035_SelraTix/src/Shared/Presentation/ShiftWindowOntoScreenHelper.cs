@@ -53,9 +53,9 @@ public static class ShiftWindowOntoScreenHelper
                 // window, or when the window lies entirely inside the taskbar.
                 if (rectIntersection.Width < window.Width || taskBarSpace.Contains(rectWindow))
                 {
-                    // A taskbar starting at x = 0 is on the left, so the window moves right;
+                    // A taskbar at the left edge of its screen moves the window right;
                     // otherwise it moves left. Top works the same way vertically.
-                    if (taskBarSpace.Left == 0)
+                    if (taskBarSpace.Left == Screen.FromRectangle(taskBarSpace).Bounds.Left)
                     {
                         window.Left += rectIntersection.Width;
                     }

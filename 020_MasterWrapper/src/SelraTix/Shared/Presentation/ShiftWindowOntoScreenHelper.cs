@@ -48,9 +48,9 @@ namespace SelraTix.Shared.Presentation
                     // the window would push it sideways by its full width.
                     if (intersection.Width < window.Width || taskBarRect.Contains(windowBounds))
                     {
-                        // A taskbar at x = 0 is taken to be on the left, so the window moves
-                        // right; any other taskbar moves it left.
-                        if (taskBarRect.Left == 0)
+                        // A taskbar at the left edge of its screen moves the window right; any
+                        // other taskbar moves it left.
+                        if (taskBarRect.Left == Screen.FromRectangle(taskBarRect).Bounds.Left)
                             window.Left += intersection.Width;
                         else
                             window.Left -= intersection.Width;
