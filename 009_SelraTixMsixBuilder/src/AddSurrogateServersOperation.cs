@@ -198,28 +198,27 @@ namespace SelraTix.Msix.Builder
         private ST_ThreadingModelCom? MapThreadingModel(string threadingModelAsString)
         {
             ST_ThreadingModelCom? threadingModel = null;
-            // Matching is case-sensitive. Any other spelling or value returns null, and the caller
-            // skips the class.
-            switch (threadingModelAsString)
+            // Matching ignores case. Any other value returns null, and the caller skips the class.
+            switch (threadingModelAsString.ToLowerInvariant())
             {
-                case "Both":
+                case "both":
                     threadingModel = ST_ThreadingModelCom.Both;
                     break;
 
-                case "Apartment":
+                case "apartment":
                     threadingModel = ST_ThreadingModelCom.StaThreading;
                     break;
 
-                case "Free":
-                case "MTA":
+                case "free":
+                case "mta":
                     threadingModel = ST_ThreadingModelCom.MtaThreading;
                     break;
 
-                case "MainSTA":
+                case "mainsta":
                     threadingModel = ST_ThreadingModelCom.MainStaThreading;
                     break;
 
-                case "Neutral":
+                case "neutral":
                     threadingModel = ST_ThreadingModelCom.NeutralThreading;
                     break;
             }

@@ -195,26 +195,26 @@ namespace SelraTix.Msix.Builder
         private ST_ThreadingModelCom? MapThreadingModel(string threadingModelAsString)
         {
             ST_ThreadingModelCom? threadingModel = null;
-            switch (threadingModelAsString)
+            switch (threadingModelAsString.ToLowerInvariant())
             {
-                case "Both":
+                case "both":
                     threadingModel = ST_ThreadingModelCom.Both;
                     break;
 
-                case "Apartment":
+                case "apartment":
                     threadingModel = ST_ThreadingModelCom.STA;
                     break;
 
-                case "Free":
-                case "MTA":
+                case "free":
+                case "mta":
                     threadingModel = ST_ThreadingModelCom.MTA;
                     break;
 
-                case "MainSTA":
+                case "mainsta":
                     threadingModel = ST_ThreadingModelCom.MainSTA;
                     break;
 
-                case "Neutral":
+                case "neutral":
                     threadingModel = ST_ThreadingModelCom.Neutral;
                     break;
             }
