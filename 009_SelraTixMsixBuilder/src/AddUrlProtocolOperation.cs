@@ -130,7 +130,7 @@ namespace SelraTix.Msix.Builder
                     // Matching is on the transformed (package-relative) path, the same form stored
                     // in Executable, so an existing entry is reused instead of added twice.
                     var application = applicationList.FirstOrDefault(
-                        app => app.Executable.Equals(commandExecutableTransformed));
+                        app => app.Executable.Equals(commandExecutableTransformed, StringComparison.OrdinalIgnoreCase));
 
                     if (application == null)
                     {

@@ -81,10 +81,10 @@ namespace SelraTix.Msix.Builder
                     // which gets created later on while processing custom extensions
                     // <https://learn.microsoft.com/en-us/uwp/schemas/appxpackage/uapmanifestschema/element-application>
                     var applications = context.Manifest.Applications is not null ? context.Manifest.Applications.ToList() : [];
-                    // Reuses an application with exactly this executable (case-sensitive match).
+                    // Reuses an application with this executable, whatever its letter case.
                     // Otherwise it creates a full-trust application, because each protocol needs
                     // an application that launches its command.
-                    var application = applications.FirstOrDefault(app => app.Executable.Equals(commandExecutableTransformed));
+                    var application = applications.FirstOrDefault(app => app.Executable.Equals(commandExecutableTransformed, StringComparison.OrdinalIgnoreCase));
                     if (application == null)
                     {
                         var executableWithoutExt = Path.GetFileNameWithoutExtension(commandExecutableTransformed);
