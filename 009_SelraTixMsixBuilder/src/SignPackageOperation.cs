@@ -59,9 +59,7 @@ namespace SelraTix.Msix.Builder
                     // the build.
                     using (X509Certificate2 cert = req.CreateSelfSigned(System.DateTimeOffset.Now, System.DateTimeOffset.Now.AddDays(2)))
                     {
-                        // The PFX export is written without a password, while CertificatePassword
-                        // is still passed when signing.
-                        File.WriteAllBytes(settings.CertificatePath, cert.Export(X509ContentType.Pfx));
+                        File.WriteAllBytes(settings.CertificatePath, cert.Export(X509ContentType.Pfx, settings.CertificatePassword));
                     }
                 }
             }

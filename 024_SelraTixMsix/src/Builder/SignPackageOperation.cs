@@ -38,7 +38,7 @@ namespace SelraTix.Msix.Builder
                     // The self-made certificate is valid for two days, starting now.
                     using (var certificate = certificateRequest.CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddDays(2)))
                     {
-                        File.WriteAllBytes(request.CertificatePath, certificate.Export(X509ContentType.Pfx));
+                        File.WriteAllBytes(request.CertificatePath, certificate.Export(X509ContentType.Pfx, request.CertificatePassword));
                     }
                 }
             }
