@@ -248,7 +248,12 @@ namespace SelraTix.UI.GeneralInfo
                 dialog.SetMessage("Updating INSTALLDIR");
                 await dialog.ExecuteAction(() =>
                 {
-                    var directories = MsiDatabaseManager.GetDatabase().FindTable("Directory") ?? MsiDatabaseManager.GetDatabase().CreatePredefinedTable("Directory");
+                    var directories = MsiDatabaseManager.GetDatabase().FindTable("Directory");
+                    if (directories == null)
+                    {
+                        directories = MsiDatabaseManager.GetDatabase().CreatePredefinedTable("Directory");
+                        MsiDatabaseManager.GetDatabase().AddTable(directories);
+                    }
                     var targetDirRow = directories.FindRows().Where("Directory", "TARGETDIR").GetSingleResult();
                     var installDirRow = directories.FindRows().Where("Directory", "INSTALLDIR").GetSingleResult();
                     var selectedDirRow = directories.FindRows().Where("Directory", selectDirVM.SelectedDirectory.MainEntry.Directory).GetSingleResult();
