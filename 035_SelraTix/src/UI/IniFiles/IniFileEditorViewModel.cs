@@ -136,7 +136,7 @@ public class IniFileEditorViewModel : GenericSmartUIEditorViewModel<IniFileEdito
                 // Added rows are grouped by file, folder and component; each group either extends the
                 // existing model with that key or becomes one new model, so a key never gets two
                 // models.
-                foreach (var group in appEvent.AddedRows.GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }))
+                foreach (var group in appEvent.AddedRows.Where(x => x.Table.TableName.Equals(this.GetManagedTableName())).GroupBy(x => new { FileName = x["FileName"].ValueAsString(), DirProperty = x["DirProperty"].ValueAsString(), ComponentFk = x["Component_"].ValueAsString() }))
                 {
                     var fileName = DbFileNameUtils.GetTargetName(group.Key.FileName);
                     var dirProperty = group.Key.DirProperty;
@@ -227,7 +227,10 @@ public class IniFileEditorViewModel : GenericSmartUIEditorViewModel<IniFileEdito
                 if (appEvent.AddedRow.Table.GetPrimaryKeyColumns().Where(x => ("FileName".Equals(x.ColumnName) == true) || ("DirProperty".Equals(x.ColumnName) == true) || ("Component_".Equals(x.ColumnName) == true)).Any() == true)
                 {
                     model.RemoveRow(appEvent.DeletedRow);
-                    // This lookup reuses the key read from the deleted row, not the added row.
+                    // This lookup uses the key read from the added row.
+                    fileName = DbFileNameUtils.GetTargetName(appEvent.AddedRow["FileName"].ValueAsString());
+                    dirProperty = appEvent.AddedRow["DirProperty"].ValueAsString();
+                    componentFk = appEvent.AddedRow["Component_"].ValueAsString();
                     IniFileEditorModel newModel = this.Models.SingleOrDefault(x => x.FileName.Equals(fileName) && x.DirProperty.Equals(dirProperty) && x.ComponentFk.Equals(componentFk));
                     if (newModel != null)
                     {
@@ -236,6 +239,11 @@ public class IniFileEditorViewModel : GenericSmartUIEditorViewModel<IniFileEdito
                     else
                     {
                         this.Models.Add(this.InstantiateModel(appEvent.AddedRow));
+                    }
+
+                    if (model.Rows.IsEmpty() == true)
+                    {
+                        this.Models.Remove(model);
                     }
                 }
                 else
