@@ -90,7 +90,7 @@ namespace SelraTix.UI.InstallExecuteSequence
                 if (insertIndex >= 0 && oldIndex != insertIndex)
                 {
                     int sequence;
-                    if (insertIndex == 0)
+                    if (dropInfo.InsertIndex == 0)
                     {
                         // At the top of the list, the sequence goes one below the first row; for
                         // example, a first sequence of 100 gives 99.
