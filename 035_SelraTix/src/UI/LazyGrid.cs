@@ -26,7 +26,7 @@ namespace SelraTix.UI
             var parent = (LazyGrid)d;
             // The DisplayedControl value is used as a resource key. If no resource is found, or it
             // is not a UserControl, the change is ignored and the current page stays visible.
-            var source = parent.TryFindResource(parent.GetValue(DisplayedControlProperty));
+            var source = parent.GetValue(DisplayedControlProperty) == null ? null : parent.TryFindResource(parent.GetValue(DisplayedControlProperty));
             var newControl = source as UserControl;
             if (newControl == null) return;
 
