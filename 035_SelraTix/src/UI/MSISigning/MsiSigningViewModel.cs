@@ -210,19 +210,32 @@ namespace SelraTix.UI.MSISigning
             CloseWindow();
 
             if (SignOnSaveSettings)
+            {
+                // As in Sign: pending edits are saved first, from the UI thread.
+                if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
+                    await _menuViewModel.MenuCommands.SaveFileCommand.ExecuteAsync(true);
+
+                //The file still has unsaved changes
+                if (_menuViewModel.MenuCommands.SaveFileCommand.CanExecute(true))
+                    return;
+
                 await ActionWithProgressDialog.Create().WithInitialMessage("Signing...")
                     .InvokeBackground(awpd =>
                     {
                         DoSign();
                     });
+            }
         }
 
         private void SaveSettings()
         {
             _signingSettingsConfig.EnableSigning = EnableSigning;
             // Stored as the type name so the constructor can restore the selection by name.
-            _signingSettingsConfig.SelectedSigningMethod = _selectedSigningMethod.GetType().Name;
-            _selectedSigningMethod.Save();
+            if (_selectedSigningMethod != null)
+            {
+                _signingSettingsConfig.SelectedSigningMethod = _selectedSigningMethod.GetType().Name;
+                _selectedSigningMethod.Save();
+            }
 
             ((AppSettingsConfig)_signingSettingsConfig).Save(true, false);
         }
