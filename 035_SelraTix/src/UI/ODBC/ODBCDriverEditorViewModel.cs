@@ -211,7 +211,7 @@ namespace SelraTix.UI.ODBC
             if (EditedModel != null)
             {
                 MsiDataTable attributeTable = MsiDatabaseManager.GetDatabase().FindTable("ODBCAttribute");
-                // When the attribute table is missing or empty the list is left unchanged.
+                // When the attribute table is missing or empty the list is cleared.
                 if (attributeTable.IsNotEmpty())
                 {
                     ICollection<MsiDataRow> filteredRows = attributeTable.FindRows().Where("Driver_", EditedModel.Driver).GetResultList();
@@ -224,6 +224,10 @@ namespace SelraTix.UI.ODBC
                     {
                         EditedModelAttributes.Clear();
                     }
+                }
+                else
+                {
+                    EditedModelAttributes.Clear();
                 }
             }
             else
