@@ -177,14 +177,14 @@ namespace SelraTix.UI.Permissions
 
                 var accessMask = (int)this.FileSystemRights;
 
-                // Every enum value fully contained in the mask is subtracted, including composite
-                // values such as Read or Modify, whose bits overlap bits already taken off;
-                // whatever is left non-zero sets SpecialPermissions.
-                foreach (var entry in Enum.GetValues(typeof(FileSystemRights)))
+                // Every checkbox combination fully contained in the mask is cleared from it, and
+                // Synchronize, which every allow rule carries; whatever is left non-zero sets
+                // SpecialPermissions.
+                foreach (var entry in new[] { FileSystemRights.FullControl, FileSystemRights.Modify, FileSystemRights.ReadAndExecute, FileSystemRights.Read, FileSystemRights.Write, FileSystemRights.Synchronize })
                 {
-                    if ((accessMask & (int)entry) == (int)entry)
+                    if (((int)this.FileSystemRights & (int)entry) == (int)entry)
                     {
-                        accessMask -= (int)entry;
+                        accessMask &= ~(int)entry;
                     }
                 }
 
@@ -273,9 +273,8 @@ namespace SelraTix.UI.Permissions
                 }
                 else
                 {
-                    // This is Modify without Delete and without Synchronize, so after unticking
-                    // Modify the Read, ReadAndExecute and Write checks no longer match, since each
-                    // needs Synchronize.
+                    // This is Modify without Delete, so after unticking Modify the Read,
+                    // ReadAndExecute and Write checks still match.
                     this.FileSystemRights = FileSystemRights.ReadData | FileSystemRights.WriteData | FileSystemRights.AppendData | FileSystemRights.ReadExtendedAttributes | FileSystemRights.WriteExtendedAttributes | FileSystemRights.ExecuteFile | FileSystemRights.ReadAttributes | FileSystemRights.WriteAttributes | FileSystemRights.ReadPermissions;
                 }
 
