@@ -62,9 +62,13 @@ namespace SelraTix.UI.Property
         {
             if (appEvent.DeletedRow.Table.TableName.Equals(GetManagedTableName()))
             {
-                // Expects exactly one model with the old key; SingleOrDefault throws on
+                // Expects at most one model with the old key; SingleOrDefault throws on
                 // duplicates.
-                Models.SingleOrDefault(x => x.Row.PrimaryKey.Equals(appEvent.DeletedRow.PrimaryKey)).Replace(appEvent.AddedRow);
+                var model = Models.SingleOrDefault(x => x.Row.PrimaryKey.Equals(appEvent.DeletedRow.PrimaryKey));
+                if (model != null)
+                {
+                    model.Replace(appEvent.AddedRow);
+                }
             }
         }
         protected override string GetLoadingDisplayValue()
