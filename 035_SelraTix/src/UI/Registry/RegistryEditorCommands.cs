@@ -626,7 +626,7 @@ namespace SelraTix.UI.Registry
             table.AddRow(row, new AddRowSettings()
             {
                 PkColumnToAppend = "RemoveRegistry",
-                KeyGenerationMode = KeyGenerationMode.OnlyAppendIfPkHasMultipleColumns
+                KeyGenerationMode = KeyGenerationMode.OnlyAppendIfExists
             });
 
             MsiDatabaseUtils.InsertNewComponentIfNotExists(componentName);
