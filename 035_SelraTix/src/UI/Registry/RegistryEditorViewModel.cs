@@ -444,9 +444,9 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
           // index 2 equals the count, so it becomes 1, the last child.
           var previousIndex = parentPreviousSelection.Children.ToList().IndexOf(previousSelection);
 
-          if (previousIndex == parentNewSelection.Children.Count)
+          if (previousIndex >= parentNewSelection.Children.Count)
           {
-            previousIndex--;
+            previousIndex = parentNewSelection.Children.Count - 1;
           }
 
           return parentNewSelection.Children.ElementAt(previousIndex) as RegistryTreeViewNode;
@@ -658,9 +658,9 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
         newComponentRow["ComponentId"].Value = MsiDatabaseUtils.GenerateGuid();
         newComponentRow["Component"].Value = key;
         newComponentRow["Directory_"].Value = BuiltInDirectories.TARGETDIR;
-        // Attributes start from the old component's value with the registry key path flag set, so
-        // other attribute bits carry over.
-        newComponentRow["Attributes"].Value = ComponentUtils.SetRegistryKeyPathAttribute(oldValueComponentRow["Attributes"].Value.ToNullableInt());
+        // Attributes start from the old component's value (0 when there is none) with the registry
+        // key path flag set, so other attribute bits carry over.
+        newComponentRow["Attributes"].Value = ComponentUtils.SetRegistryKeyPathAttribute(oldValueComponentRow?["Attributes"].Value.ToNullableInt() ?? 0);
         newComponentRow["KeyPath"].Value = registryKey;
         component.AddRow(newComponentRow, null);
 
