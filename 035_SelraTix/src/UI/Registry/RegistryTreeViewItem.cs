@@ -105,17 +105,19 @@ namespace SelraTix.UI.Registry
 
             set
             {
+                // The multi-string marker is kept only when the new type is multi-string.
+                string plainValue = REG_MULTI_SZ.Equals(value) ? ValueWithoutPrefix : ValueWithoutPrefix?.Replace(REG_MULTI_SZ_IND, string.Empty);
                 if (REG_BINARY.Equals(value))
                 {
-                    Value = REG_BINARY_PREFIX + ValueWithoutPrefix;
+                    Value = REG_BINARY_PREFIX + plainValue;
                 }
                 else if (REG_EXPAND_SZ.Equals(value))
                 {
-                    Value = REG_EXPAND_SZ_PREFIX + ValueWithoutPrefix;
+                    Value = REG_EXPAND_SZ_PREFIX + plainValue;
                 }
                 else if (REG_DWORD.Equals(value))
                 {
-                    Value = REG_DWORD_PREFIX + ValueWithoutPrefix;
+                    Value = REG_DWORD_PREFIX + plainValue;
                 }
                 else if (REG_MULTI_SZ.Equals(value) && ValueWithoutPrefix.Contains(REG_MULTI_SZ_IND) == false)
                 {
@@ -123,7 +125,7 @@ namespace SelraTix.UI.Registry
                 }
                 else
                 {
-                    Value = ValueWithoutPrefix;
+                    Value = plainValue;
                 }
             }
         }
