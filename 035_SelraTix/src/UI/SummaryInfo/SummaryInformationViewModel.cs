@@ -593,12 +593,13 @@ namespace SelraTix.UI.SummaryInfo
             {
                 if (!string.IsNullOrEmpty(currentLanguage))
                 {
-                    // Each stored code must exist in the LanguageCodes lookup and its display
-                    // value must match a list item, since the FirstOrDefault results are used
-                    // without a null check.
-                    string languageCodeDisplayValue = AvailableLanguages.Where(x => x.Code == currentLanguage).FirstOrDefault().DisplayValue;
+                    // Stored codes missing from the LanguageCodes lookup are skipped; a found
+                    // display value must match a list item, since that FirstOrDefault result is
+                    // used without a null check.
+                    string languageCodeDisplayValue = AvailableLanguages.Where(x => x.Code == currentLanguage).FirstOrDefault()?.DisplayValue;
 
-                    items.Where(x => x.Title == languageCodeDisplayValue).FirstOrDefault().Selected = true;
+                    if (languageCodeDisplayValue != null)
+                        items.Where(x => x.Title == languageCodeDisplayValue).FirstOrDefault().Selected = true;
 
                 }
             }
