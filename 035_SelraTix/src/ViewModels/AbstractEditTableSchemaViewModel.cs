@@ -197,7 +197,7 @@ namespace SelraTix.ViewModels {
             // the column above is not a key, the selected one cannot be a key either.
             var previousModel = _mainModel.Columns.ElementAt(selectedColumnIndex - 1);
 
-            if (previousModel.IsPrimaryKey) {
+            if (previousModel.IsPrimaryKey && !_selectedColumn.IsPrimaryKey) {
                 previousModel.IsPrimaryKey = false;
                 _selectedColumn.IsPrimaryKey = true;
             }
@@ -216,7 +216,7 @@ namespace SelraTix.ViewModels {
 
             // Moving a key column down passes its flag to the column that comes up. This keeps the
             // key block contiguous.
-            if (_selectedColumn.IsPrimaryKey) {
+            if (_selectedColumn.IsPrimaryKey && !nextModel.IsPrimaryKey) {
                 nextModel.IsPrimaryKey = true;
                 _selectedColumn.IsPrimaryKey = false;
             }
