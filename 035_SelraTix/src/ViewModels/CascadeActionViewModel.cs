@@ -268,10 +268,10 @@ namespace SelraTix.ViewModels
                     string oldValueAsString = oldValue.SafeToString();
                     string newValueAsString = updatedDataObject.ValueAsString();
                     string updatedValue = originalValue;
-                    // The old value goes into the pattern unescaped, so regex characters in it
-                    // change the match. With old "A" and new "B", "[#A]" becomes "[#B]", keeping
-                    // the prefix inside the brackets.
-                    foreach (Match match in Regex.Matches(originalValue, "\\[(.*?)(" + oldValueAsString + ")\\]").Cast<Match>())
+                    // The old value is matched literally, and the prefix holds no name characters.
+                    // With old "A" and new "B", "[#A]" becomes "[#B]", keeping the prefix inside
+                    // the brackets.
+                    foreach (Match match in Regex.Matches(originalValue, "\\[([^\\w.\\[\\]]*?)(" + Regex.Escape(oldValueAsString) + ")\\]").Cast<Match>())
                     {
                         if (match.Groups.Count >= 3)
                         {
