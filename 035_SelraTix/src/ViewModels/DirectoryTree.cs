@@ -286,7 +286,7 @@ namespace SelraTix.ViewModels
         /// <summary>
         /// Restores the selection. If the old node is gone, the selection moves to the nearest
         /// ancestor that still exists and there picks the child at the old position, or the last
-        /// child when the old position is one past the end.
+        /// child when the old position is past the end.
         /// </summary>
         private void ReselectTreeViewItemsAfterRebuild(IDictionary<string, DirectoryTreeNode> newBuild, IDictionary<string, DirectoryTreeNode> previousBuild)
         {
@@ -325,11 +325,11 @@ namespace SelraTix.ViewModels
                     }
 
                     // The index comes from the old parent's children, while it is applied to the
-                    // new parent's children, whose count may differ.
+                    // new parent's children, whose count may differ, hence the clamp.
                     var index = parentNode.Children.ToList().IndexOf(formerlySelected);
-                    if (index == parentNodeNew.Children.Count)
+                    if (index >= parentNodeNew.Children.Count)
                     {
-                        --index;
+                        index = parentNodeNew.Children.Count - 1;
                     }
                     parentNodeNew.Children.ElementAt(index).IsSelected = true;
                 }
