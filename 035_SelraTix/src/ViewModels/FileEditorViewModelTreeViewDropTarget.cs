@@ -47,7 +47,8 @@ namespace SelraTix.ViewModels
                 }
                 else if (dropInfo.Data is DirectoryTreeNode sourceDirectory && !sourceDirectory.IsWindowsFolder &&
                         !ReferenceEquals(sourceDirectory, dropInfo.TargetItem) &&
-                        !ReferenceEquals(sourceDirectory.Parent, dropInfo.TargetItem) && !(sourceDirectory is ErrorRootNode))
+                        !ReferenceEquals(sourceDirectory.Parent, dropInfo.TargetItem) && !(sourceDirectory is ErrorRootNode) &&
+                        !IsWithinDirectory(dropInfo.TargetItem as DirectoryTreeNode, sourceDirectory))
                 {
                     // dropping directories to directories within tree structure
                     dropInfo.Effects = System.Windows.DragDropEffects.Move;
@@ -157,6 +158,13 @@ namespace SelraTix.ViewModels
                     }
                 }
             }
+        }
+
+        private static bool IsWithinDirectory(DirectoryTreeNode target, DirectoryTreeNode source)
+        {
+            var found = false;
+            target?.WalkTreeUpWithAction(next => { if (ReferenceEquals(next, source)) found = true; });
+            return found;
         }
 
         private void CloseFileEditingWindowsOnDrop()
