@@ -217,7 +217,7 @@ namespace SelraTix.ViewModels
                 ExecuteAndManageSelections(() =>
                 {
                     var addedModels = new List<IniFileEditorModel>();
-                    var groupingByDirectory = appEvent.AddedRows.GroupBy(
+                    var groupingByDirectory = appEvent.AddedRows.Where(x => x.Table.TableName.Equals(GetManagedTableName())).GroupBy(
                         x => new
                         {
                             FileName = x["FileName"].ValueAsString(),
@@ -328,11 +328,13 @@ namespace SelraTix.ViewModels
                 {
                     // Primary key columns are value which are crucial for grouping. We have to switch referenced parent directory here or file name
                     deletedRowModel.RemoveRow(appEvent.DeletedRow);
-                    // The lookup for the target group reuses the deleted row's key values, not the
-                    // added row's values.
-                    IniFileEditorModel addedRowModel = Models.SingleOrDefault(x => x.FileName.Equals(deletedRowFileName) &&
-                                                                                   x.DirProperty.Equals(deletedRowDirProperty) &&
-                                                                                   x.ComponentFk.Equals(deletedRowComponentFk));
+                    // The lookup for the target group uses the added row's key values.
+                    string addedRowFileName = DbFileNameUtils.GetTargetName(appEvent.AddedRow["FileName"].ValueAsString(), false);
+                    string addedRowDirProperty = appEvent.AddedRow["DirProperty"].ValueAsString();
+                    string addedRowComponentFk = appEvent.AddedRow["Component_"].ValueAsString();
+                    IniFileEditorModel addedRowModel = Models.SingleOrDefault(x => x.FileName.Equals(addedRowFileName) &&
+                                                                                   x.DirProperty.Equals(addedRowDirProperty) &&
+                                                                                   x.ComponentFk.Equals(addedRowComponentFk));
                     if (addedRowModel != null)
                     {
                         addedRowModel.AddRow(appEvent.AddedRow);
@@ -340,6 +342,11 @@ namespace SelraTix.ViewModels
                     else
                     {
                         Models.Add(InstantiateModel(appEvent.AddedRow.ToSingletonList()));
+                    }
+
+                    if (deletedRowModel.Rows.IsEmpty())
+                    {
+                        Models.Remove(deletedRowModel);
                     }
                 }
                 else
