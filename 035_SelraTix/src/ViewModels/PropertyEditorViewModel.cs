@@ -41,8 +41,7 @@ namespace SelraTix.ViewModels
 
 		/// <summary>
 		/// An empty filter shows every row. Rows with a Property name match on that name alone.
-		/// Rows without one are checked against Value only when currently hidden, so a visible row
-		/// stays visible.
+		/// Rows without one match on Value.
 		/// </summary>
 		private void OnFilterTextChanged( string filterText )
 		{
@@ -58,7 +57,7 @@ namespace SelraTix.ViewModels
 					model.IsVisible = model.Property.IndexOf( filterText,StringComparison.OrdinalIgnoreCase ) >= 0;
 				}
 				else
-				if( model.Value.IsNotEmpty() && !model.IsVisible )
+				if( model.Value.IsNotEmpty() )
 				{
 					model.IsVisible = model.Value.IndexOf( filterText,StringComparison.OrdinalIgnoreCase ) >= 0;
 				}
