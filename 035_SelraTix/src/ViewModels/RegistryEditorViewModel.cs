@@ -19,7 +19,7 @@ namespace SelraTix.ViewModels {
 
         private RegistryTreeViewNode selectedItem;
         private RegistryTreeViewItem selectedRegistry;
-        private readonly SafeKeyAccessDictionary<string, RegistryTreeViewNode> nodeMap = new SafeKeyAccessDictionary<string, RegistryTreeViewNode>(StringComparer.OrdinalIgnoreCase);
+        private SafeKeyAccessDictionary<string, RegistryTreeViewNode> nodeMap = new SafeKeyAccessDictionary<string, RegistryTreeViewNode>(StringComparer.OrdinalIgnoreCase);
         private ObservableList<RegistryTreeViewItem> selectedRegistries;
         private bool suppressTreeRebuild = false;
 
@@ -57,19 +57,20 @@ namespace SelraTix.ViewModels {
         }
 
         /// <summary>
-        /// Rebuilds the map in place, then carries expansion, visibility and selection over from
-        /// the previous completed build. On cancellation the previous snapshot is kept, so the next
+        /// Builds a new map and swaps it in, after carrying expansion, visibility and selection over
+        /// from the previous completed build. On cancellation the previous snapshot is kept, so the next
         /// build still restores from the last complete tree.
         /// </summary>
         private void BuildRegistryTree(CancellationToken cancellationToken) {
-            nodeMap.Clear();
-            InitRoots(nodeMap);
-            BuildTree(nodeMap, cancellationToken);
+            SafeKeyAccessDictionary<string, RegistryTreeViewNode> newNodeMap = new SafeKeyAccessDictionary<string, RegistryTreeViewNode>(StringComparer.OrdinalIgnoreCase);
+            InitRoots(newNodeMap);
+            BuildTree(newNodeMap, cancellationToken);
             if (cancellationToken.IsCancellationRequested) {
                 return;
             }
-            ExpandFromPreviousBuild(nodeMap, lastSuccessfulBuild);
-            SelectFromPreviousBuild(nodeMap, lastSuccessfulBuild);
+            ExpandFromPreviousBuild(newNodeMap, lastSuccessfulBuild);
+            SelectFromPreviousBuild(newNodeMap, lastSuccessfulBuild);
+            nodeMap = newNodeMap;
             lastSuccessfulBuild.Clear();
             // Snapshot is a copy of the map so later clears of nodeMap do not empty it.
             lastSuccessfulBuild = new SafeKeyAccessDictionary<string, RegistryTreeViewNode>(nodeMap);
@@ -126,9 +127,8 @@ namespace SelraTix.ViewModels {
                     lastNode.AddItem(new RegistryTreeViewItem(registryRow));
                 }
             }
-            // This iterates the nodeMap field rather than the map passed in; both are the same
-            // instance only because BuildRegistryTree passes nodeMap.
-            foreach (RegistryTreeViewNode treeViewNode in nodeMap.Values) {
+            // This iterates the map passed in.
+            foreach (RegistryTreeViewNode treeViewNode in nodeMapToBuild.Values) {
                 if (cancellationToken.IsCancellationRequested) {
                     return;
                 }
@@ -209,11 +209,11 @@ namespace SelraTix.ViewModels {
             }
 
             // Example: the old parent had children [A, B, C] with C selected and C was removed;
-            // index 2 equals the new count 2, so it drops to 1 and B is selected. Only a shift by
-            // exactly one removal is clamped.
+            // index 2 equals the new count 2, so it drops to 1 and B is selected. Any index past
+            // the end is clamped to the last child.
             int indexOfSelected = lastNode.Children.ToList().IndexOf(nodeToSelect);
-            if (indexOfSelected == newBuildNode.Children.Count) {
-                indexOfSelected--;
+            if (indexOfSelected >= newBuildNode.Children.Count) {
+                indexOfSelected = newBuildNode.Children.Count - 1;
             }
             TreeViewNode<RegistryTreeViewItem> newNodeToSelect = newBuildNode.Children.ElementAt(indexOfSelected);
             newNodeToSelect.IsSelected = true;
@@ -284,12 +284,12 @@ namespace SelraTix.ViewModels {
         [EventListener(Event = typeof(DatabaseOpenedEvent))]
         private void OnDatabaseOpened(DatabaseOpenedEvent appEvent) {
             appEvent.ProgressCallback?.SetMessage("Loading Registry Editor");
-            // Builds synchronously with a token that is never cancelled, so the tree is complete
-            // before progress is reported; any queued background rebuild is then awaited.
-            BuildRegistryTree(new CancellationToken());
+            // Any queued background rebuild is awaited first; then builds synchronously with a token
+            // that is never cancelled, so the tree is complete before progress is reported.
             if (registryTreeRebuilder.IsBusy) {
                 registryTreeRebuilder.Wait();
             }
+            BuildRegistryTree(new CancellationToken());
             OnPropertyChanged(nameof(RegistryTree));
             appEvent.ProgressCallback?.AddProcessed();
         }
@@ -342,7 +342,7 @@ namespace SelraTix.ViewModels {
         [EventListener(Event = typeof(BulkCellUpdateEvent))]
         public void OnBulkCellUpdateEvent(BulkCellUpdateEvent @event) {
             // Registry, RemoveRegistry or permission cell changes rebuild at once; Property
-            // changes rebuild only when ALLUSERS is set to "1", since that changes how root "-1"
+            // changes rebuild only when ALLUSERS is modified, since that changes how root "-1"
             // is resolved.
             if (@event.ModifiedCells.Any(x => "Registry".Equals(x.TableName) || "RemoveRegistry".Equals(x.TableName) || "MsiLockPermissionsEx".Equals(x.TableName))) {
                 RebuildRegistryTree();
@@ -353,7 +353,7 @@ namespace SelraTix.ViewModels {
                 MsiDataTable propTable = MsiDatabaseManager.GetDatabase().FindTable("Property");
                 foreach (CellModifiedInfo prop in propModified) {
                     MsiDataRow row = propTable.FindRows().Where(prop.PrimaryKey).GetSingleResult();
-                    if ("ALLUSERS".Equals(row["Property"].ValueAsString()) && "1".Equals(row["Value"].ValueAsString())) {
+                    if ("ALLUSERS".Equals(row["Property"].ValueAsString())) {
                         RebuildRegistryTree();
                         return;
                     }
@@ -379,7 +379,7 @@ namespace SelraTix.ViewModels {
             }
             if (tableNames.ContainsAtLeastOne("Property")) {
                 foreach (MsiDataRow propertyRow in rows) {
-                    if ("ALLUSERS".Equals(propertyRow["Property"].ValueAsString()) && "1".Equals(propertyRow["Value"].ValueAsString())) {
+                    if ("ALLUSERS".Equals(propertyRow["Property"].ValueAsString())) {
                         RebuildRegistryTree();
                         return;
                     }
@@ -401,7 +401,7 @@ namespace SelraTix.ViewModels {
             if (!suppressTreeRebuild) {
                 registryTreeRebuilder.Execute(tok => {
                         BuildRegistryTree(tok);
-                        // A cancelled build leaves nodeMap partly filled and does not notify the
+                        // A cancelled build keeps the previous nodeMap and does not notify the
                         // view.
                         if (!tok.IsCancellationRequested) {
                             RefreshView();
