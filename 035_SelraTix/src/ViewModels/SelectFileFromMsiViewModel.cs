@@ -12,6 +12,7 @@ public class SelectFileFromMsiViewModel : WindowViewModel
 {
     private readonly string? _initialFile;
     private readonly bool _isInitialFileAFilePath;
+    private bool _initialSelectionApplied;
 
     private readonly FileEditorViewModel _currentFileEditorViewModel;
     private readonly FileEditorViewModel _updatedFileEditorViewModel;
@@ -59,8 +60,9 @@ public class SelectFileFromMsiViewModel : WindowViewModel
 
     public override void OnWindowActivated()
     {
-        if (_initialFile.IsNotEmpty())
+        if (!_initialSelectionApplied && _initialFile.IsNotEmpty())
         {
+            _initialSelectionApplied = true;
             if (_isInitialFileAFilePath)
             {
                 FileEditorViewModel.SelectFileByTargetPath(_initialFile);
