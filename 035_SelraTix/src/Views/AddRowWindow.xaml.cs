@@ -128,8 +128,9 @@ namespace SelraTix.Views
         
         private void AddRowDataGrid_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // All typed text is consumed here and replayed through BeginEdit(e), so the first
-            // keystroke lands in the second column's editor rather than the cell that had focus.
+            // Typed text is consumed here, unless the editor is already open, and replayed through
+            // BeginEdit(e), so the first keystroke lands in the second column's editor rather than
+            // the cell that had focus.
             e.Handled = true;
             var item = AddRowDataGrid.SelectedItem;
             var dataGridRow = (DataGridRow)AddRowDataGrid.ItemContainerGenerator.ContainerFromItem(item);
@@ -145,6 +146,12 @@ namespace SelraTix.Views
             if (dataGridCellsPresenter != null)
             {
                 var cellContent = (DataGridCell)dataGridCellsPresenter.ItemContainerGenerator.ContainerFromIndex(1);
+                if (cellContent != null && cellContent.IsEditing)
+                {
+                    // The editor is already open, so the text goes straight to it.
+                    e.Handled = false;
+                    return;
+                }
                 cellContent.Focus();
                 AddRowDataGrid.BeginEdit(e);
             }
