@@ -164,7 +164,7 @@ namespace SelraTix.Views
             Closed += (o, e2) => {
                 PresentationExtensions.RunOnUIThreadAsync(() =>
                 {
-                    parent.Activate();
+                    parent?.Activate();
                 }, DispatcherPriority.Send);
             };
             FinishEditing();
