@@ -40,9 +40,9 @@ namespace SelraTix.Views
                 // Resolved from the cell's DataContext rather than a data item, since this
                 // override receives only the editing element.
                 DataGridColumn delegatedColumn = (DataGridColumn) cell.DataContext.GetType().GetProperty(Delegate.Path.Path).GetValue(cell.DataContext);
-                // The delegate's result is cast to FrameworkElement, so a delegated column whose
-                // PrepareCellForEdit returns another type fails with an invalid cast.
-                return (FrameworkElement)delegatedColumn.GetType().GetMethod("PrepareCellForEdit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, Type.DefaultBinder, new Type[] { typeof(FrameworkElement), typeof(RoutedEventArgs) }, null).Invoke(delegatedColumn, new object[] { editingElement, editingEventArgs });
+                // The delegate's result is returned as is, since a delegated column's
+                // PrepareCellForEdit may return the unedited value rather than an element.
+                return delegatedColumn.GetType().GetMethod("PrepareCellForEdit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, Type.DefaultBinder, new Type[] { typeof(FrameworkElement), typeof(RoutedEventArgs) }, null).Invoke(delegatedColumn, new object[] { editingElement, editingEventArgs });
             }
             throw new NotImplementedException("Delegating DataGridColumn is not bound");
         }
