@@ -43,7 +43,7 @@ namespace SelraTix.Views
         {
             HitTestResult Hit = VisualTreeHelper.HitTest(this, e.GetPosition(this));
 
-            TextBox box = VisualTreeHelpers.FindAncestor<TextBox>(Hit.VisualHit);
+            TextBox box = Hit == null ? null : VisualTreeHelpers.FindAncestor<TextBox>(Hit.VisualHit);
 
             // A press inside any text box leaves the edit running; a press elsewhere finishes it
             // and is marked handled so it goes no further.
