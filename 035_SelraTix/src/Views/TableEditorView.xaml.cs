@@ -480,7 +480,7 @@ namespace SelraTix.Views
 				&& IsEditableTable(viewModelTableEditorCell.Column.Table.DatabaseTable))
 			{
 				// Rows named in ReadOnlyStreamsTableRows cannot be edited.
-				if (viewModelTableEditorCell.Column.Table.TableName == "_Streams" && ReadOnlyStreamsTableRows.Contains(viewModelTableEditorCell.Value.SafeToString()))
+				if (viewModelTableEditorCell.Column.Table.TableName == "_Streams" && ReadOnlyStreamsTableRows.Contains(((TableEditorRow)dataGridCell.DataContext)["Name"]?.Value.SafeToString()))
 				{
 					return;
 				}
