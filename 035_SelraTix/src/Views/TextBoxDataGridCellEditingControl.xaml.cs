@@ -66,9 +66,9 @@ namespace SelraTix.Views
                     var caretIndex = EditingTextBox.CaretIndex;
                     // The caret is read before Text is replaced, because setting Text resets it.
                     EditingTextBox.Text = EditingTextBox.Text.Insert(EditingTextBox.CaretIndex, Environment.NewLine);
-                    // Only one is added, so with the two-character Environment.NewLine the caret
-                    // lands between its carriage return and line feed.
-                    EditingTextBox.CaretIndex = caretIndex + 1;
+                    // The caret moves past the whole two-character Environment.NewLine, so it
+                    // lands after its carriage return and line feed.
+                    EditingTextBox.CaretIndex = caretIndex + Environment.NewLine.Length;
                     return;
                 }
             }
