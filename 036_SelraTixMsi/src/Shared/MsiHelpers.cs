@@ -33,27 +33,6 @@ namespace SelraTix.Msi.Shared
             // Split the resources, which are separated by ':', into at most three parts
             string[] resourceInfo = fileName.Split(new char[] { ':' }, 3);
 
-            // The split limit of 3 is only used to detect that two or more ':' separators exist.
-            if (resourceInfo.Length == 3)
-            {
-                // With three or more parts, split by both ':' and '|' and pair the pieces up again
-                resourceInfo = fileName.Split(new char[] { ':', '|' }, 4);
-
-                // Four pieces means the input was "short:short2|long..." style packing. The short
-                // parts are at indexes 0 and 1 and the long parts at 2 and 3, so they are paired
-                // back up as short|long.
-                if (resourceInfo.Length == 4)
-                {
-                    resourceInfo = new[] { $"{resourceInfo[0]}|{resourceInfo[2]}", $"{resourceInfo[1]}|{resourceInfo[3]}" };
-                }
-                else
-                {
-                    // Fewer than four pieces reuses piece 1 in both pairs. Only the first pair is
-                    // read below.
-                    resourceInfo = new[] { $"{resourceInfo[0]}|{resourceInfo[1]}", $"{resourceInfo[1]}|{resourceInfo[2]}" };
-                }
-            }
-
             // Get the first resource { [ShortName]|[LongName].[Language] }
             string resource = resourceInfo[0];
 
