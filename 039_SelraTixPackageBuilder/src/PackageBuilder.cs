@@ -631,7 +631,7 @@ public partial class PackageBuilder : IPackageBuilder
             _packageDefaultValueApplier.Apply(packageForBuild);
 
             // In case the user did not use the extension for the output name, make sure to add one.
-            if (!packageForBuild.OutputFileName.EndsWith($".{outputType}"))
+            if (!packageForBuild.OutputFileName.EndsWith($".{outputType}", StringComparison.OrdinalIgnoreCase))
             {
                 packageForBuild.OutputFileName += $".{outputType}";
             }
