@@ -60,7 +60,12 @@ namespace SelraTix.UI.GeneralInfo
                 {
                     // The table is created here if the package has none yet, so every later step
                     // can assume it exists.
-                    var dirTable = MsiDatabaseManager.GetDatabase().FindTable("Directory") ?? MsiDatabaseManager.GetDatabase().CreatePredefinedTable("Directory");
+                    var dirTable = MsiDatabaseManager.GetDatabase().FindTable("Directory");
+                    if (dirTable is null)
+                    {
+                        dirTable = MsiDatabaseManager.GetDatabase().CreatePredefinedTable("Directory");
+                        MsiDatabaseManager.GetDatabase().AddTable(dirTable);
+                    }
 
                     var targetDirRow = dirTable.FindRows().Where("Directory", "TARGETDIR").GetSingleResult();
                     var installDirRow = dirTable.FindRows().Where("Directory", "INSTALLDIR").GetSingleResult();
