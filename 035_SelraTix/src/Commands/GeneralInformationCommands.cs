@@ -64,6 +64,7 @@ namespace SelraTix.Commands
                     if (table == null)
                     {
                         table = MsiDatabaseManager.GetDatabase().CreatePredefinedTable("Directory");
+                        MsiDatabaseManager.GetDatabase().AddTable(table);
                     }
 
                     MsiDataRow targetDir = table.FindRows().Where("Directory", "TARGETDIR").GetSingleResult();
