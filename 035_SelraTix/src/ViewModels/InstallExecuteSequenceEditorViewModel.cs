@@ -79,7 +79,7 @@ namespace SelraTix.ViewModels
             int newSequence;
             // At the top the step takes one less than the first step's number; otherwise one more
             // than the item it follows. A missing number counts as 0.
-            if (targetIndex == 0)
+            if (dropInfo.InsertIndex == 0)
             {
                 newSequence = Models.First().Sequence.GetValueOrDefault() - 1;
             }
