@@ -23,7 +23,7 @@ namespace SelraTix.UI.Registry;
 public class RegistryEditorViewModel : NotifyPropertyChangedSupport
 {
   private readonly QueueableWorker _registryTreeRebuilder;
-  private readonly SafeKeyAccessDictionary<string, RegistryTreeViewNode> _nodeMap;
+  private SafeKeyAccessDictionary<string, RegistryTreeViewNode> _nodeMap;
   private readonly ObservableList<RegistryTreeViewNode> _registryTree;
   private RegistryTreeViewNode _selectedItem;
   private RegistryTreeViewItem _selectedRegistry;
@@ -254,15 +254,16 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
 
   private void BuildRegistryTree(CancellationToken cancellationToken)
   {
-    // The map is cleared before the build, so during a cancelled build the map holds a partial
-    // tree; the snapshot of the last full build is only replaced when the build finishes
-    // uncancelled.
-    _nodeMap.Clear();
-    InitRoots();
-    BuildTree(cancellationToken);
+    // The tree is built in a new map that replaces the current one only when the build finishes
+    // uncancelled, so readers never see a partial tree; the snapshot of the last full build is
+    // replaced then too.
+    var nodeMap = new SafeKeyAccessDictionary<string, RegistryTreeViewNode>(StringComparer.OrdinalIgnoreCase);
+    InitRoots(nodeMap);
+    BuildTree(nodeMap, cancellationToken);
 
     if (!cancellationToken.IsCancellationRequested)
     {
+      _nodeMap = nodeMap;
       // The previous snapshot is held before being replaced, since it is needed for both restores
       // below.
       var previousBuild = _lastSuccessfulBuild;
@@ -280,7 +281,7 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
     }
   }
 
-  private void InitRoots()
+  private void InitRoots(IDictionary<string, RegistryTreeViewNode> nodeMap)
   {
     foreach (var root in MsiDatabaseConstants.MsiRegRootToRegRoot.Values)
     {
@@ -288,11 +289,11 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
       node.IsRoot = true;
       node.DisplayValue = root;
 
-      _nodeMap[root] = node;
+      nodeMap[root] = node;
     }
   }
 
-  private void BuildTree(CancellationToken cancellationToken)
+  private void BuildTree(IDictionary<string, RegistryTreeViewNode> nodeMap, CancellationToken cancellationToken)
   {
     // A Root of -1 resolves differently for per-machine installs, so this is read once per build
     // before any row is placed.
@@ -322,7 +323,7 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
 
       var matches = Regex.Matches(row["Key"].ValueAsString(), @"[^\\]*(\[\\\[\].*\[\\]\])|[^\\]+").Cast<Match>();
       var absoluteKey = TranslateRoot(row["Root"].ValueAsString(), isPreMachineInstallation);
-      var node = _nodeMap[absoluteKey];
+      var node = nodeMap[absoluteKey];
 
       if (node != null)
       {
@@ -330,14 +331,14 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
         {
           absoluteKey += @"\" + match;
 
-          var nextNode = _nodeMap[absoluteKey];
+          var nextNode = nodeMap[absoluteKey];
 
           if (nextNode == null)
           {
             nextNode = new RegistryTreeViewNode();
             nextNode.DisplayValue = match.SafeToString();
             node.AddChildNode(nextNode);
-            _nodeMap[absoluteKey] = nextNode;
+            nodeMap[absoluteKey] = nextNode;
           }
 
           node = nextNode;
@@ -349,7 +350,7 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
 
     // Ordering and permission flags are applied only after every row is placed, since a node's
     // children and items are complete only then.
-    foreach (RegistryTreeViewNode node in _nodeMap.Values)
+    foreach (RegistryTreeViewNode node in nodeMap.Values)
     {
       if (cancellationToken.IsCancellationRequested)
       {
@@ -493,14 +494,14 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
   private void OnDatabaseOpened(DatabaseOpenedEvent appEvent)
   {
     appEvent.ProgressCallback?.SetMessage("Loading Registry Editor");
-    // Builds synchronously on the calling thread with an uncancellable token, then also waits for
-    // any queued rebuild so the progress step completes only when the tree is ready.
-    BuildRegistryTree(default);
-
+    // Waits for any queued rebuild first, then builds synchronously on the calling thread with an
+    // uncancellable token, so the progress step completes only when the tree is ready.
     if (_registryTreeRebuilder.IsBusy)
     {
       _registryTreeRebuilder.Wait();
     }
+
+    BuildRegistryTree(default);
 
     appEvent.ProgressCallback?.AddProcessed();
   }
@@ -569,7 +570,7 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
       return;
     }
 
-    // A Property change matters only when it sets ALLUSERS to 1, which can change how a Root of -1
+    // A Property change matters only when it modifies ALLUSERS, which can change how a Root of -1
     // resolves.
     if (@event.ModifiedCells.Any(x => "Property".Equals(x.TableName)))
     {
@@ -579,7 +580,7 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
       {
         MsiDataRow row = propertyTable.FindRows().Where(property.NewPrimaryKey).GetSingleResult();
 
-        if ("ALLUSERS".Equals(row["Property"].ValueAsString()) && "1".Equals(row["Value"].ValueAsString()))
+        if ("ALLUSERS".Equals(row["Property"].ValueAsString()))
         {
           RebuildRegistryTree();
           return;
@@ -610,13 +611,13 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
       return;
     }
 
-    // As with bulk updates, only a row setting ALLUSERS to 1 triggers a rebuild; the first such
-    // row stops the loop.
+    // As with bulk updates, only an ALLUSERS row triggers a rebuild; the first such row stops the
+    // loop.
     if (tableNames.ContainsAtLeastOne("Property"))
     {
       foreach (MsiDataRow row in rows)
       {
-        if ("ALLUSERS".Equals(row["Property"].ValueAsString()) && "1".Equals(row["Value"].ValueAsString()))
+        if ("ALLUSERS".Equals(row["Property"].ValueAsString()))
         {
           RebuildRegistryTree();
           return;
