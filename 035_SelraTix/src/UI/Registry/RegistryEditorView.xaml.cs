@@ -36,7 +36,7 @@ namespace SelraTix.UI.Registry
             // Hit-tests the click point, then walks up from the hit visual to find an enclosing
             // TextBox.
             var result = VisualTreeHelper.HitTest(this, e.GetPosition(this));
-            var TextBoxUnderMouse = VisualTreeHelpers.FindAncestor<TextBox>(result.VisualHit);
+            var TextBoxUnderMouse = result == null ? null : VisualTreeHelpers.FindAncestor<TextBox>(result.VisualHit);
             // Clicks inside a text box keep the edit open; any other click commits it and is
             // swallowed.
             if (TextBoxUnderMouse == null)
