@@ -219,8 +219,7 @@ namespace SelraTix.ViewModels
 		}
 
 		/// <summary>
-		/// With a model set but no ODBCAttribute table, or an empty one, the list is left as it was
-		/// instead of being cleared.
+		/// With a model set but no ODBCAttribute table, or an empty one, the list is cleared.
 		/// </summary>
 		private void RefreshEditedModelAttributes()
 		{
@@ -239,9 +238,9 @@ namespace SelraTix.ViewModels
 
 						return;
 					}
-
-					EditedModelAttributes.Clear();
 				}
+
+				EditedModelAttributes.Clear();
 			}
 			else
 			{
