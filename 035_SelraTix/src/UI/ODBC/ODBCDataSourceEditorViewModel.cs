@@ -579,8 +579,7 @@ namespace SelraTix.UI.ODBC
 			if(EditedModel != null)
 			{
 				var odbcSourceAttributeTable = MsiDatabaseManager.GetDatabase().FindTable("ODBCSourceAttribute");
-				// If the ODBCSourceAttribute table does not exist, the attribute list is left
-				// unchanged rather than cleared.
+				// If the ODBCSourceAttribute table does not exist, the attribute list is cleared.
 				if(odbcSourceAttributeTable.IsNotEmpty())
 				{
 					var foundAttributes = odbcSourceAttributeTable.FindRows().Where("DataSource_", EditedModel.DataSource).GetResultList();
@@ -596,6 +595,10 @@ namespace SelraTix.UI.ODBC
 					{
 						this.EditedModelAttributes.Clear();
 					}
+				}
+				else
+				{
+					this.EditedModelAttributes.Clear();
 				}
 			}
 			else
