@@ -9,6 +9,7 @@ public class SelectDirectoryFromMsiViewModel : WindowViewModel
 {
     private readonly string? _initialDirectory;
     private readonly bool _isInitialDirectoryAFilePath;
+    private bool _initialSelectionApplied;
 
     private readonly FileEditorViewModel _currentFileEditorViewModel;
     private readonly FileEditorViewModel _updatedFileEditorViewModel;
@@ -58,8 +59,9 @@ public class SelectDirectoryFromMsiViewModel : WindowViewModel
 
     public override void OnWindowActivated()
     {
-        if (_initialDirectory.IsNotEmpty())
+        if (!_initialSelectionApplied && _initialDirectory.IsNotEmpty())
         {
+            _initialSelectionApplied = true;
             if (_isInitialDirectoryAFilePath)
             {
                 FileEditorViewModel.SelectDirectoryByTargetPath(_initialDirectory);
