@@ -216,7 +216,7 @@ namespace SelraTix.Views.TableEditor
         }
 
         /// <summary>
-        /// Names of the system streams in the _Streams table; cells with these values never open an
+        /// Names of the system streams in the _Streams table; rows with these names never open an
         /// editor.
         /// </summary>
         private static readonly HashSet<string> ReadOnlyStreamsTableRows = new HashSet<string>
@@ -494,7 +494,7 @@ namespace SelraTix.Views.TableEditor
                 return;
             }
 
-            if (cell.Column.Table.TableName == "_Streams" && ReadOnlyStreamsTableRows.Contains(cell.Value.SafeToString()))
+            if (cell.Column.Table.TableName == "_Streams" && ReadOnlyStreamsTableRows.Contains(((TableEditorRow)dataGridCell.DataContext)["Name"]?.Value.SafeToString()))
             {
                 return;
             }
