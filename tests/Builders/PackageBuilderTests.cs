@@ -155,6 +155,15 @@ public class PackageBuilderTests : IDisposable
         Assert.Empty(_errors);
     }
 
+    [Fact]
+    public void OutputFileNameWithTheExtensionInCapitalsGetsNoSecondExtension()
+    {
+        Build(WritePackage("\"msi\"", extraMsi: "\"outputFileName\": \"Sample App.MSI\","));
+
+        Assert.Empty(_errors);
+        Assert.Equal("Sample App.MSI", System.IO.Path.GetFileName(Assert.Single(Directory.GetFiles(OutputDirectory))));
+    }
+
     [Fact(Skip = "MSIX builds fail on this machine inside 009: asset images go through System.Drawing (GDI+), registry values through shell32 CommandLineToArgvW, and Windows target paths are taken apart by System.IO.Path, so both files land on one entry.")]
     public void MsixIsAZipWithManifestAndBlockMap()
     {
