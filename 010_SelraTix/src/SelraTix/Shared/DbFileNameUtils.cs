@@ -26,16 +26,6 @@ namespace SelraTix.Shared {
 
             
             var splitNames = fileName.Split(new[] { ':' }, 3);
-            if (splitNames.Length == 3) {  // has also component id
-                // Example: "a:b|c:d" splits into four parts and is regrouped to { "a|c", "b|d" }.
-                // These pairs are not re-split, so only the first pair is used.
-                splitNames = fileName.Split(new[] { ':', '|' }, 4);
-                if(splitNames.Length == 4) {
-                    splitNames = new[] { splitNames[0] + '|' + splitNames[2], splitNames[1] + '|' + splitNames[3] };
-                } else {
-                    splitNames = new[] { splitNames[0] + '|' + splitNames[1], splitNames[1] + '|' + splitNames[2] }; 
-                }
-            }
             //:{shortFileName}|{longFileName}| or {shortFileName}|{longFileName}|
             var targetName = splitNames[0];
 
