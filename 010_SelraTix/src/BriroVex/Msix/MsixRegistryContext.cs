@@ -71,7 +71,7 @@ namespace BriroVex.Msix
         internal MsixRegistryTreeNode RootNode => rootNode;
     }
 
-    public class MsixRegistryTreeNode : TreeNode3<MsixRegistryTreeNode, MsixRegistryItem>
+    public class MsixRegistryTreeNode : BaseTreeNode<MsixRegistryTreeNode, MsixRegistryItem>
     {
         public MsixRegistryTreeNode(string key)
         {
