@@ -118,7 +118,7 @@ namespace SelraTix.Msi.Builder {
 
         private string FormatKey(string key) {
             var formattedValue = key.Replace(" ", "_");
-            formattedValue = formattedValue.RemoveWhitespace2();
+            formattedValue = formattedValue.RemoveWhitespace();
             // Encoding to UTF-16 and decoding as ASCII splits each character into its two bytes,
             // and the filter below then keeps only letters, digits, '.' and '_'.
             formattedValue = System.Text.Encoding.ASCII.GetString(System.Text.Encoding.Unicode.GetBytes(formattedValue));

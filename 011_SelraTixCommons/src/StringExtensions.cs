@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -46,14 +45,6 @@ public static class StringExtensions
     public static string RemoveWhitespace(this string str)
     {
         return str == null ? null : Regex.Replace(str, @"\s+", string.Empty);
-    }
-
-    /// <summary>
-    /// Character-by-character variant of RemoveWhitespace, using char.IsWhiteSpace.
-    /// </summary>
-    public static string RemoveWhitespace2(this string str)
-    {
-        return str == null ? null : new string(str.Where(c => !char.IsWhiteSpace(c)).ToArray());
     }
 
     /// <summary>

@@ -151,7 +151,7 @@ namespace SelraTix.Shared {
         private string FormatKey(string key) {
 
             var newKey = key.Replace(" ", "_");
-            newKey = newKey.RemoveWhitespace2();
+            newKey = newKey.RemoveWhitespace();
 
             // Each UTF-16 code unit becomes two bytes, and decoding them as ASCII yields separate
             // characters, some of them NUL. The filter below removes those.
