@@ -9,15 +9,9 @@ namespace SelraTix.Commons;
 
 public static class CertificateHelpers
 {
-    /// <summary>
-    /// The initial values are overwritten by the out overload and then discarded.
-    /// </summary>
     public static X509Certificate2 FindCertificateByThumbprint(this string thumbprint)
     {
-        var storeName = StoreName.My;
-        var storeLocation = StoreLocation.CurrentUser;
-
-        return FindCertificateByThumbprint(thumbprint, out storeName, out storeLocation);
+        return FindCertificateByThumbprint(thumbprint, out _, out _);
     }
 
     /// <summary>
