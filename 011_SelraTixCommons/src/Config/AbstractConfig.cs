@@ -2,10 +2,10 @@ using SelraTix.Commons.Serializers;
 
 namespace SelraTix.Commons.Config
 {
-    public abstract class AbstractConfig<T1, T2> : IConfig<T1> where T1 : IConfigRoot
+    public abstract class AbstractConfig<T, TSource> : IConfig<T> where T : IConfigRoot
     {
 
-        public AbstractConfig(T2 source, IConfigSerializer<T1, T2> serializer)
+        public AbstractConfig(TSource source, IConfigSerializer<T, TSource> serializer)
         {
             Source = source;
             Serializer = serializer;
@@ -17,7 +17,7 @@ namespace SelraTix.Commons.Config
         /// If reading the main source throws, the default source is read and becomes Source, so a
         /// later Save writes to the default.
         /// </summary>
-        public AbstractConfig(T2 source, T2 defaultSource, IConfigSerializer<T1, T2> serializer)
+        public AbstractConfig(TSource source, TSource defaultSource, IConfigSerializer<T, TSource> serializer)
         {
             Serializer = serializer;
             try
@@ -33,19 +33,19 @@ namespace SelraTix.Commons.Config
             }
         }
 
-        protected T2 Source { get; private set; }
+        protected TSource Source { get; private set; }
 
-        protected IConfigSerializer<T1, T2> Serializer { get; }
+        protected IConfigSerializer<T, TSource> Serializer { get; }
 
 
-        protected T1 Config { get; private set; }
+        protected T Config { get; private set; }
 
         public virtual void Save()
         {
             Serializer.Write(Source, Config);
         }
 
-        public virtual void Save(T2 source)
+        public virtual void Save(TSource source)
         {
             // Source is replaced before writing, so later saves and reloads use the new source.
             Source = source;
@@ -57,7 +57,7 @@ namespace SelraTix.Commons.Config
             this.Config = Serializer.Read(Source);
         }
 
-        public virtual void ReloadFromSource(T2 source)
+        public virtual void ReloadFromSource(TSource source)
         {
             Source = source;
             ReloadFromSource();
