@@ -44,7 +44,7 @@ namespace SelraTix.Updater.Api.Config
         protected int? ReadAsInt(string key)
         {
             // Missing or non-numeric values give null rather than 0.
-            return int.TryParse(ReadAsString(key), out var result) ? result : (int?) null;
+            return int.TryParse(ReadAsString(key), out var result) ? result : null;
         }
 
         protected bool ReadAsBool(string key)
