@@ -9,7 +9,7 @@ namespace SelraTix.Database.Events
         /// through Table.
         /// </summary>
         internal TableImportedEvent(MsiDataTable table)
-            : base((object)string.Empty)
+            : base(string.Empty)
         {
             Table = table;
         }
