@@ -90,39 +90,39 @@ namespace SelraTix.Database
 			{
 				return _rows[_primaryKey].ToSingletonList();
 			}
-			List<string> list = (from x in _rows.Table.Columns
+			List<string> primaryKeyColumnNames = (from x in _rows.Table.Columns
 				where x.IsPrimaryKey
 				select x.ColumnName).ToList();
 			// When the criteria name exactly the key columns, the row is fetched by key directly
 			// and IgnoreCase has no effect. Key values are taken in the table's key column order.
-			if (list.Count == _searchParams.Count && list.Except(_searchParams.Select((MsiDataRowSearchParams x) => x.Column)).Count() == 0)
+			if (primaryKeyColumnNames.Count == _searchParams.Count && primaryKeyColumnNames.Except(_searchParams.Select((MsiDataRowSearchParams x) => x.Column)).Count() == 0)
 			{
-				MsiDataRowPrimaryKey primaryKey = new MsiDataRowPrimaryKey(list.Select((string c) => _searchParams.First((MsiDataRowSearchParams x) => x.Column == c).Value).ToArray());
+				MsiDataRowPrimaryKey primaryKey = new MsiDataRowPrimaryKey(primaryKeyColumnNames.Select((string c) => _searchParams.First((MsiDataRowSearchParams x) => x.Column == c).Value).ToArray());
 				return _rows[primaryKey].ToSingletonList();
 			}
-			IEnumerable<MsiDataRow> enumerable = _rows.Values.AsEnumerable();
+			IEnumerable<MsiDataRow> scannedRows = _rows.Values.AsEnumerable();
 			MsiDataRowIndex.MsiDataRowIndexBuilder msiDataRowIndexBuilder = MsiDataRowIndex.Create();
 			foreach (MsiDataRowSearchParams searchParam in _searchParams)
 			{
 				if (_ignoreCase)
 				{
 					// These filters are lazy and only serve as the fallback below.
-					enumerable = enumerable.Where((MsiDataRow row) => row[searchParam.Column].ValueAsString().Equals(searchParam.Value, StringComparison.OrdinalIgnoreCase));
+					scannedRows = scannedRows.Where((MsiDataRow row) => row[searchParam.Column].ValueAsString().Equals(searchParam.Value, StringComparison.OrdinalIgnoreCase));
 				}
 				else
 				{
-					enumerable = enumerable.Where((MsiDataRow row) => row[searchParam.Column].ValueAsString().Equals(searchParam.Value));
+					scannedRows = scannedRows.Where((MsiDataRow row) => row[searchParam.Column].ValueAsString().Equals(searchParam.Value));
 				}
 				msiDataRowIndexBuilder.Add(searchParam.Column, searchParam.Value);
 			}
-			IEnumerable<MsiDataRow> enumerable2 = _rows.FindRowsByIndex(msiDataRowIndexBuilder.Build()).AsEnumerable();
+			IEnumerable<MsiDataRow> foundRows = _rows.FindRowsByIndex(msiDataRowIndexBuilder.Build()).AsEnumerable();
 			// A full scan is used only when the index finds nothing and OnlyIndexedSearch was not
 			// requested.
-			if (enumerable2.IsEmpty() && !_onlyIndexedSearch)
+			if (foundRows.IsEmpty() && !_onlyIndexedSearch)
 			{
-				enumerable2 = enumerable;
+				foundRows = scannedRows;
 			}
-			return enumerable2;
+			return foundRows;
 		}
 	}
 }
