@@ -30,8 +30,7 @@ namespace SelraTix.Database
 		{
 			get
 			{
-				InstallPackage originalDatabase = OriginalDatabase;
-				return (originalDatabase != null) ? originalDatabase.FilePath : null;
+				return OriginalDatabase?.FilePath;
 			}
 		}
 
@@ -39,8 +38,7 @@ namespace SelraTix.Database
 		{
 			get
 			{
-				InstallPackage tempDatabase = TempDatabase;
-				return (tempDatabase != null) ? tempDatabase.FilePath : null;
+				return TempDatabase?.FilePath;
 			}
 		}
 
@@ -85,32 +83,31 @@ namespace SelraTix.Database
 			TempDatabase.SummaryInfo.LastSavedBy = _msiDatabase.LastSavedByOnSave;
 			TempDatabase.SummaryInfo.LastSaveTime = DateTime.Now;
 			// Both paths are taken before the packages are closed and replaced below.
-			string filePath = OriginalDatabase.FilePath;
-			string filePath2 = TempDatabase.FilePath;
+			string originalFilePath = OriginalDatabase.FilePath;
+			string tempFilePath = TempDatabase.FilePath;
 			// Open table views must be closed before the temp database is committed and closed.
 			CloseTableViews();
 			TempDatabase.Commit();
 			TempDatabase.Close();
 			// The original is closed as well, so the copy below can overwrite its file.
 			OriginalDatabase.Close();
-			string sourceFileName = filePath2;
 			if (target == null)
 			{
-				target = filePath;
+				target = originalFilePath;
 			}
 			try
 			{
-				File.Copy(sourceFileName, target, overwrite: true);
+				File.Copy(tempFilePath, target, overwrite: true);
 			}
 			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
 			{
 				// On a failed copy, the connection is reopened on the old paths so it stays
 				// usable, and then the error is thrown.
-				RestoreConnectionAfterCommit(filePath, filePath2);
+				RestoreConnectionAfterCommit(originalFilePath, tempFilePath);
 				throw new RecoveredDatabaseCommitException("Database commit failed due to exception on temp database copy over original.", ex);
 			}
 			// After a copy to another target, that target becomes the original from here on.
-			RestoreConnectionAfterCommit(target, sourceFileName);
+			RestoreConnectionAfterCommit(target, tempFilePath);
 		}
 
 		internal void Refresh()
