@@ -104,9 +104,7 @@ namespace SelraTix.Database.Services
 
         private ICollection<MsiDataColumn>[] ConvertMappedKeysAsArrayOfLists(MultiMap<MsiDataColumn, MsiDataColumn> mappedKeys)
         {
-            ICollection<MsiDataColumn>[] levels;
-            var result = new List<MsiDataColumn>[mappedKeys.Keys.Count];
-            levels = result;
+            ICollection<MsiDataColumn>[] levels = new List<MsiDataColumn>[mappedKeys.Keys.Count];
             for (int i = 0; i < mappedKeys.Keys.Count; i++)
             {
                 MsiDataColumn key = mappedKeys.Keys.ElementAt(i);
