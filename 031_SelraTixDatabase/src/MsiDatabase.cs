@@ -827,14 +827,14 @@ namespace SelraTix.Database
 
             for (int i = 0; i < count; i++)
             {
-                object obj = row[i].Value;
+                object value = row[i].Value;
 
                 // Record fields take integers as int, so short values are widened.
-                if (obj is short)
+                if (value is short)
                 {
-                    record[i + 1] = Convert.ToInt32(obj);
+                    record[i + 1] = Convert.ToInt32(value);
                 }
-                else if (obj is Stream streamObj)
+                else if (value is Stream streamObj)
                 {
                     record[i + 1] = streamObj;
                     // The stream is closed right after being assigned, so the record must have
@@ -843,7 +843,7 @@ namespace SelraTix.Database
                 }
                 else
                 {
-                    record[i + 1] = obj;
+                    record[i + 1] = value;
                 }
             }
 

@@ -278,10 +278,10 @@ namespace SelraTix.Database
                         stgmFlags = NativeMethods.STGM.READWRITE | NativeMethods.STGM.SHARE_EXCLUSIVE | NativeMethods.STGM.CREATE;
 
                         IStorage targetStorage;
-                        var uih = NativeMethods.StgCreateDocfile(storagePath, (uint)stgmFlags, 0, out targetStorage);
-                        if (uih != 0)
+                        var hr = NativeMethods.StgCreateDocfile(storagePath, (uint)stgmFlags, 0, out targetStorage);
+                        if (hr != 0)
                         {
-                            Marshal.ThrowExceptionForHR(uih);
+                            Marshal.ThrowExceptionForHR(hr);
                         }
 
                         try

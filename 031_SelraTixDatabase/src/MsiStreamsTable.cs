@@ -55,15 +55,15 @@ namespace SelraTix.Database
                     continue;
                 }
 
-                var obj = rowToDelete[column.ColumnName].Value;
+                var value = rowToDelete[column.ColumnName].Value;
 
-                newRow[column.ColumnName].Value = obj;
+                newRow[column.ColumnName].Value = value;
 
                 // Once assigned to the new row, the value read from the old row is no longer
                 // needed; closing it releases what the getter opened.
-                if (obj is Stream)
+                if (value is Stream)
                 {
-                    ((Stream)obj).Close();
+                    ((Stream)value).Close();
                 }
             }
 
@@ -133,10 +133,10 @@ namespace SelraTix.Database
             {
                 foreach (var column in row.Table.Columns)
                 {
-                    var obj = row[column.ColumnName];
-                    if (obj is MsiStreamDataObject)
+                    var cell = row[column.ColumnName];
+                    if (cell is MsiStreamDataObject)
                     {
-                        ((MsiStreamDataObject)obj).ClearTempStream();
+                        ((MsiStreamDataObject)cell).ClearTempStream();
                     }
                 }
             }
