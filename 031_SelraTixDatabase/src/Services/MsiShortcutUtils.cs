@@ -64,15 +64,15 @@ namespace SelraTix.Database.Services
                         .TrimStart('[', '!')
                         .TrimEnd(']');
 
-                    MsiDataRow directoryRow = 
+                    MsiDataRow referencedFileRow = 
                         database.FindTable("File")?
                             .FindRows()
                             .Where("File", itemKey)
                             .GetSingleResult();
 
-                    if (directoryRow == null) return null;
+                    if (referencedFileRow == null) return null;
 
-                    string path = directoryRow?["FileName"].ValueAsString();
+                    string path = referencedFileRow?["FileName"].ValueAsString();
                     if (path == null) return null;
 
                     return path.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
