@@ -38,13 +38,13 @@ namespace SelraTix.Database.Config
         #region IReferencePredicate Members
 
         /// <summary>
-        /// True only when all bits of 51 are set in Type. Other set bits do not matter.
+        /// True only when all bits of SetProperty (51) are set in Type. Other set bits do not matter.
         /// </summary>
         public bool Test(MsiDataRow parent, MsiDataRow child)
         {
             return child.Table.TableName.Equals("CustomAction") 
                    && child.Table.HasColumn("Type")
-                   && (child["Type"].Value.ToInt() & 51) == 51;
+                   && (child["Type"].Value.ToInt() & CustomActionTypes.SetProperty) == CustomActionTypes.SetProperty;
         }
 
         #endregion
