@@ -642,27 +642,27 @@ namespace SelraTix.Updater.UI
 		/// </summary>
 		private void MainWindow_SizeChanged(object? sender, SizeChangedEventArgs e)
 		{
-			double screenLeftX = SystemParameters.PrimaryScreenWidth - SystemParameters.WorkArea.Width;
-			double screenTopY = SystemParameters.PrimaryScreenHeight - SystemParameters.WorkArea.Height;
+			double taskbarWidthOnX = SystemParameters.PrimaryScreenWidth - SystemParameters.WorkArea.Width;
+			double taskbarHeightOnY = SystemParameters.PrimaryScreenHeight - SystemParameters.WorkArea.Height;
 
-			double earlyLeftEl = SystemParameters.PrimaryScreenWidth - screenLeftX - MainWindow.ActualWidth - 10;
-			double earlyTopEl = SystemParameters.PrimaryScreenHeight - screenTopY - MainWindow.ActualHeight - 10;
+			double windowBoundaryX = SystemParameters.PrimaryScreenWidth - taskbarWidthOnX - MainWindow.ActualWidth - 10;
+			double windowBoundaryY = SystemParameters.PrimaryScreenHeight - taskbarHeightOnY - MainWindow.ActualHeight - 10;
 			if (_wasMovedByUser)
 			{
-				if (MainWindow.Left >= earlyLeftEl)
+				if (MainWindow.Left >= windowBoundaryX)
 				{
-					MainWindow.Left = earlyLeftEl;
+					MainWindow.Left = windowBoundaryX;
 				}
 
-				if (MainWindow.Top >= earlyTopEl)
+				if (MainWindow.Top >= windowBoundaryY)
 				{
-					MainWindow.Top = earlyTopEl;
+					MainWindow.Top = windowBoundaryY;
 				}
 			}
 			else
 			{
-				MainWindow.Left = earlyLeftEl;
-				MainWindow.Top = earlyTopEl;
+				MainWindow.Left = windowBoundaryX;
+				MainWindow.Top = windowBoundaryY;
 			}
 		}
 
