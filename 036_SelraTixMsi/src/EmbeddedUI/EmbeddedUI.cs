@@ -208,10 +208,9 @@ namespace SelraTix.Msi.EmbeddedUI
         /// </summary>
         private PromptAppAfterInstall InInstalledFolder(PromptAppAfterInstall app, string componentId)
         {
-            const int InstallStateLocal = 3;
             uint size = 1024;
             var keyPath = new StringBuilder((int)size);
-            if (Interop.MsiGetComponentPath(_productCode, componentId, keyPath, ref size) != InstallStateLocal)
+            if (Interop.MsiGetComponentPath(_productCode, componentId, keyPath, ref size) != (int)InstallState.Local)
             {
                 return null;
             }
