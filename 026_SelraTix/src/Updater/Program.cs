@@ -55,16 +55,16 @@ namespace SelraTix.Updater
                 {
                     // Only the first two dot-separated parts are used, so a value containing a dot
                     // is cut off at that dot.
-                    string[] keyValue = keyValuePair.Split('.');
-                    if (keyValue.Length < 2)
+                    string[] sectionAndKey = keyValuePair.Split('.');
+                    if (sectionAndKey.Length < 2)
                     {
                         throw new ArgumentException("Invalid value.");
                     }
 
-                    string sectionName = keyValue[0];
-                    string[] keyIndex = keyValue[1].Split('=');
-                    string keyName = keyIndex[0];
-                    string value = keyIndex.Length > 1 ? keyIndex[1] : null;
+                    string sectionName = sectionAndKey[0];
+                    string[] keyAndValue = sectionAndKey[1].Split('=');
+                    string keyName = keyAndValue[0];
+                    string value = keyAndValue.Length > 1 ? keyAndValue[1] : null;
 
                     // A fresh config is loaded for each pair, so every assignment starts from the
                     // file.
