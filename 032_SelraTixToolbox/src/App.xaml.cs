@@ -16,7 +16,7 @@ using SelraTix.Toolbox.UI;
 using SelraTix.WinUI.Commons.Dialogs;
 using SelraTix.Toolbox.UI.Intune;
 using SelraTix.Toolbox.UI.Settings;
-using SelraTix.Toolbox.UI.VELVEREN;
+using SelraTix.Toolbox.UI.PMPC;
 using Microsoft.UI.Dispatching;
 using System.Threading;
 using SelraTix.WinUI.Commons.Commands;
@@ -96,7 +96,7 @@ public partial class App : Application
             { typeof(IntuneAppGeneralInfo), new TypeDescriptor(typeof(EditIntuneAppGeneralInfoDialog)) },
             { typeof(PMPCAppGeneralInfo), new TypeDescriptor(typeof(EditPMPCAppGeneralInfoDialog)) },
             { typeof(PMPCAppDeployment), new TypeDescriptor(typeof(EditPMPCAppDeploymentDialog)) },
-            { typeof(VELVERENAppDetection), new TypeDescriptor(typeof(EditPMPCAppDetectionDialog)) },
+            { typeof(PMPCAppDetection), new TypeDescriptor(typeof(EditPMPCAppDetectionDialog)) },
             { typeof(PMPCAppAdditionalInformation), new TypeDescriptor(typeof(EditPMPCAppAdditionalInformationDialog)) },
             { typeof(IntuneAppDeploymentCommandLines), new TypeDescriptor(typeof(EditIntuneAppDeploymentCommandLinesDialog)) },
             { typeof(IntuneAppDeploymentRequirements), new TypeDescriptor(typeof(EditIntuneAppDeploymentRequirementsDialog)) },

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SelraTix.Commons.Config;
-using SelraTix.Toolbox.UI.VELVEREN;
+using SelraTix.Toolbox.UI.PMPC;
 
 namespace SelraTix.Toolbox.Config
 {

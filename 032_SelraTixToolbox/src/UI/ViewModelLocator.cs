@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using SelraTix.Toolbox.UI.InstalledApps;
 using SelraTix.Toolbox.UI.Intune;
-using SelraTix.Toolbox.UI.VELVEREN;
+using SelraTix.Toolbox.UI.PMPC;
 using SelraTix.Toolbox.UI.Settings;
 using SelraTix.Toolbox.UI.WIM;
 

@@ -7,7 +7,7 @@ using Microsoft.UI.Xaml.Media.Animation;
 using Microsoft.UI.Xaml.Navigation;
 using SelraTix.Toolbox.UI.InstalledApps;
 using SelraTix.Toolbox.UI.Intune;
-using SelraTix.Toolbox.UI.VELVEREN;
+using SelraTix.Toolbox.UI.PMPC;
 using SelraTix.Toolbox.UI.Settings;
 using SelraTix.Toolbox.UI.WIM;
 using SelraTix.Toolbox.Views.Pages;
@@ -214,9 +214,9 @@ public partial class MainMenuPage : Page
             { typeof(SelraTix.Toolbox.UI.Intune.IntuneTenant), typeof(SelraTix.Toolbox.UI.Intune.IntuneTenantPage) },
             { typeof(SelraTix.Toolbox.UI.Intune.IntuneApps), typeof(SelraTix.Toolbox.UI.Intune.IntuneAppsPage) },
             { typeof(SelraTix.Toolbox.UI.Intune.IntuneApp), typeof(SelraTix.Toolbox.UI.Intune.IntuneAppPage) },
-            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCPageViewModel), typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCPage) },
-            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCCompany), typeof(SelraTix.Toolbox.UI.VELVEREN.VELVERENCompanyPage) },
-            { typeof(SelraTix.Toolbox.UI.VELVEREN.PMPCApp), typeof(SelraTix.Toolbox.UI.VELVEREN.VELVERENAppPage) },
+            { typeof(SelraTix.Toolbox.UI.PMPC.PMPCPageViewModel), typeof(SelraTix.Toolbox.UI.PMPC.PMPCPage) },
+            { typeof(SelraTix.Toolbox.UI.PMPC.PMPCCompany), typeof(SelraTix.Toolbox.UI.PMPC.PMPCCompanyPage) },
+            { typeof(SelraTix.Toolbox.UI.PMPC.PMPCApp), typeof(SelraTix.Toolbox.UI.PMPC.PMPCAppPage) },
             { typeof(IntuneWinFileConverterPageViewModel), typeof(IntuneWinFileConverterPage) },
             { typeof(WimFileConverterPageViewModel), typeof(WimFileConverterPage) },
             { typeof(SettingsPageViewModel), typeof(SettingsPage) }

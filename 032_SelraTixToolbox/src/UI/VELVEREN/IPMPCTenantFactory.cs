@@ -1,9 +1,0 @@
-namespace SelraTix.Toolbox.UI.VELVEREN;
-
-/// <summary>
-/// Builds the tenant view model of a saved or new Patch My PC account.
-/// </summary>
-internal interface IPMPCTenantFactory
-{
-    PMPCTenant Create(PMPCAccountSettings settings);
-}
