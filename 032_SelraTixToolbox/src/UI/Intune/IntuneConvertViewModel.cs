@@ -64,12 +64,10 @@ internal partial class IntuneConvertViewModel : ObservableRecipient
 			{
 				try
 				{
-					IUIDispatcher uiDispatcher = _uiDispatcher;
-					await uiDispatcher.EnqueueAsync(delegate
+					await _uiDispatcher.EnqueueAsync(delegate
 					{
 						app.State = IntuneConvertItem.IntuneConvertItemState.Converting;
 					});
-					IIntunewinFileBuilder intunewinFileBuilder = _intunewinFileBuilder;
 					IntuneProgressCallback progressCallback = new IntuneProgressCallback(delegate(IntuneProgressCallback pc)
 					{
 						double progressCapture = pc.Progress;
@@ -80,30 +78,28 @@ internal partial class IntuneConvertViewModel : ObservableRecipient
 							app.Progress = progressCapture;
 						});
 					});
-					string outputFile = intunewinFileBuilder.Build(result.Path, progressCallback);
+					string outputFile = _intunewinFileBuilder.Build(result.Path, progressCallback);
 					app.OutputFile = outputFile;
-					uiDispatcher = _uiDispatcher;
 					// OutputFile is set before this, so Converted always comes with a path.
-					await uiDispatcher.EnqueueAsync(delegate
+					await _uiDispatcher.EnqueueAsync(delegate
 					{
 						app.State = IntuneConvertItem.IntuneConvertItemState.Converted;
 					});
 				}
 				catch (Exception ex)
 				{
-					Exception e = ex;
-					Logger.Error("Failed to convert source file to intunewin file.", e);
+					Logger.Error("Failed to convert source file to intunewin file.", ex);
 					await _uiDispatcher.EnqueueAsync(delegate
 					{
-						app.Error = "Failed to convert source file to intunewin file. " + e.Message;
+						app.Error = "Failed to convert source file to intunewin file. " + ex.Message;
 						app.State = IntuneConvertItem.IntuneConvertItemState.Error;
 					});
 				}
 			});
-			var (num, num2) = await Task.Run(() => FileSystemHelpers.GetDirectorySizeAndFileCount(result.Path));
+			var (fileSize, fileCount) = await Task.Run(() => FileSystemHelpers.GetDirectorySizeAndFileCount(result.Path));
 			// Prepended above the existing description; N0 adds group separators, e.g. 1,234
 			// files.
-			app.Description = $"{num2:N0} files  |  {FileSystemHelpers.FormatFileSize(num)}\n" + app.Description;
+			app.Description = $"{fileCount:N0} files  |  {FileSystemHelpers.FormatFileSize(fileSize)}\n" + app.Description;
 			// Failures are caught inside the task, so this await only waits for the conversion to
 			// end.
 			await convertTask;
