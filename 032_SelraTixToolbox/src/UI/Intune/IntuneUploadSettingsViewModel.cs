@@ -1,4 +1,3 @@
-using SelraTix.Commons.Config;
 using SelraTix.Toolbox.Config;
 using SelraTix.WinUI.Commons.Dialogs;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -139,7 +138,7 @@ internal partial class IntuneUploadSettingsViewModel : ObservableObject
             _mptAppSettings.Intune.Upload.InitialTransferSize = initialTransferSize;
             _mptAppSettings.Intune.Upload.MaximumTransferSize = maximumTransferSize;
 
-            ((AppSettingsConfig)_mptAppSettings.Intune).Save(true, false);
+            _mptAppSettings.Intune.Save(true, false);
 
             // Updating the displayed properties after saving keeps the page in step with what the
             // next Edit copy will start from.
