@@ -29,20 +29,20 @@ internal class PMPCAuthenticationProvider : ITenantAuthenticationProvider
         // which then fails with a null reference.
         Type type = Assembly.GetAssembly(typeof(IAppCatBroker)).GetType("pmpc.appcatbroker.sdk.Providers.AadTokenProvider", throwOnError: true);
         object service = Ioc.Default.GetService(type);
-        IPublicClientApplication obj = (IPublicClientApplication)type.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
-        _applicationId = obj.AppConfig.ClientId;
+        IPublicClientApplication publicClientApp = (IPublicClientApplication)type.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+        _applicationId = publicClientApp.AppConfig.ClientId;
         _graphApiScopes = new string[1] { "Organization.Read.All" };
         _pmpcApiScopes = (string[])type.GetField("_scopes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
 
         // The "organizations" tenant accepts only work or school accounts. The native-client
         // redirect is the one used for desktop sign-in.
-        obj = MicrosoftIdentity.DesktopExtensions.WithWindowsEmbeddedBrowserSupport(PublicClientApplicationBuilder.Create(_applicationId).WithTenantId("organizations").WithRedirectUri("https://login.microsoftonline.com/common/oauth2/nativeclient")).Build();
+        publicClientApp = MicrosoftIdentity.DesktopExtensions.WithWindowsEmbeddedBrowserSupport(PublicClientApplicationBuilder.Create(_applicationId).WithTenantId("organizations").WithRedirectUri("https://login.microsoftonline.com/common/oauth2/nativeclient")).Build();
 
         // The SDK's token provider gets the same client instance as this provider, so both share
         // sign-in state.
-        type.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, obj);
+        type.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, publicClientApp);
         // Tokens are cached under the app data folder in the "msal-cache-pmpc" cache.
-        _authenticationProvider = new MsalAuthenticationProvider(obj, accountIdentifier, _graphApiScopes, _pmpcApiScopes, MptAppSettings.AppDataDir, "msal-cache-pmpc");
+        _authenticationProvider = new MsalAuthenticationProvider(publicClientApp, accountIdentifier, _graphApiScopes, _pmpcApiScopes, MptAppSettings.AppDataDir, "msal-cache-pmpc");
     }
 
     public string ApplicationId => _applicationId;
