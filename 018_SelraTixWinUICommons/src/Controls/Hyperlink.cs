@@ -30,7 +30,7 @@ public class Hyperlink : Microsoft.UI.Xaml.Controls.TextBox
 
     public object Url
     {
-        get => (object)GetValue(UrlProperty);
+        get => GetValue(UrlProperty);
         set => SetValue(UrlProperty, value);
     }
 
@@ -91,8 +91,8 @@ public class Hyperlink : Microsoft.UI.Xaml.Controls.TextBox
         {
             // ProtectedCursor is non-public, so reflection sets the hand cursor on every
             // descendant as well, not only on the control itself.
-            var propertyInfo = ((object)child).GetType().GetProperty("ProtectedCursor", BindingFlags.Instance | BindingFlags.NonPublic);
-            propertyInfo.SetValue((object)child, handCursor);
+            var propertyInfo = child.GetType().GetProperty("ProtectedCursor", BindingFlags.Instance | BindingFlags.NonPublic);
+            propertyInfo.SetValue(child, handCursor);
         }
 
         this.ProtectedCursor = handCursor;
