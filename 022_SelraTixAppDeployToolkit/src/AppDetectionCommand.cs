@@ -55,13 +55,13 @@ public class AppDetectionCommand
                         // Double-quoted keys are unquoted and unescaped; single-quoted ones get
                         // the same treatment with their own quote. Anything else is returned as
                         // written.
-                        key = ((String)key[1..^1]).UnEscapeString("\"");
+                        key = key[1..^1].UnEscapeString("\"");
                         break;
                     }
 
                     if (key.StartsWith('\'') && key.EndsWith('\''))
                     {
-                        key = ((String)key[1..^1]).UnEscapeString("'");
+                        key = key[1..^1].UnEscapeString("'");
                         break;
                     }
 

@@ -73,11 +73,11 @@ public abstract class BaseUpgradeAction
         {
             if (value.StartsWith('"') && value.EndsWith('"'))
             {
-                return ((string)value[1..^1]).UnEscapeString("\"");
+                return value[1..^1].UnEscapeString("\"");
             }
             else if (value.StartsWith('\'') && value.EndsWith('\''))
             {
-                return ((string)value[1..^1]).UnEscapeString("'");
+                return value[1..^1].UnEscapeString("'");
             }
         }
 
