@@ -22,8 +22,8 @@ namespace MasterWrapper.UI.Blueprints
             SetTitleBar(TitleBar);
 
             var appWindow = AppWindow;
-            var appWindowPackager = Ioc.Default.GetService<WindowProvider<MainWindow>>()!.Provide().AppWindow;
-            appWindow.MoveAndResizeRelativeTo(appWindowPackager, DefaultWindowSize);
+            var mainAppWindow = Ioc.Default.GetService<WindowProvider<MainWindow>>()!.Provide().AppWindow;
+            appWindow.MoveAndResizeRelativeTo(mainAppWindow, DefaultWindowSize);
             this.SetWidowTitleAndIcon(WindowTitle, WindowIcon);
             appWindow.SetIcon(@"Assets/Blueprints.ico");
             appWindow.ApplyTitleBarActionButtonBackgroundCorrection();
