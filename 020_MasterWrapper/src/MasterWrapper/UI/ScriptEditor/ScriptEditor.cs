@@ -119,11 +119,11 @@ public class ScriptEditor : WebView2
             
             var inputInjector = InputInjector.TryCreate();
             
-            // Virtual key 0x53 is S. Only this key is injected, so any modifier such as Ctrl must
-            // already be held down for the app to see a save shortcut.
+            // Only the S key is injected, so any modifier such as Ctrl must already be held down
+            // for the app to see a save shortcut.
             var info0 = new InjectedInputKeyboardInfo
             {
-                VirtualKey = 0x53,
+                VirtualKey = (ushort)Windows.System.VirtualKey.S,
                 KeyOptions = InjectedInputKeyOptions.None
             };
 
