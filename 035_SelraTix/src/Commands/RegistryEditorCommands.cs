@@ -361,8 +361,8 @@ namespace SelraTix.Commands
         {
             string root = viewModel.SelectedItem.RegistryRoot;
             string regKey = ((RegistryTreeViewNode)viewModel.SelectedItem.Parent).RegistryKey + "\\" + viewModel.SelectedItem.TempEditedValue;
-            string str = regKey.Substring(root.Length + 1);
-            this.CreateRegistryRow(root, str, "+");
+            string key = regKey.Substring(root.Length + 1);
+            this.CreateRegistryRow(root, key, "+");
             this.viewModel.SelectRegistryTreeViewItem(regKey);
         }
 
@@ -613,19 +613,19 @@ namespace SelraTix.Commands
         private void CreateRegistryRow(string root, string key, string name)
         {
             MsiDataTable msiDataTable = MsiDatabaseUtils.FindOrInitPredefinedTable("Registry");
-            string str1 = MsiDatabaseConstants.RegComponentNames[root] + "_C";
+            string componentName = MsiDatabaseConstants.RegComponentNames[root] + "_C";
             MsiDataRow row = msiDataTable.CreateRow();
             row["Registry"].Value = "Reg_1";
             row["Root"].Value = MsiDatabaseConstants.RegRootToMsiRegRoot[root];
             row["Key"].Value = key;
             row["Name"].Value = name;
-            row["Component_"].Value = str1;
+            row["Component_"].Value = componentName;
             msiDataTable.AddRow(row, new AddRowSettings
             {
                 PkColumnToAppend = "Registry",
                 KeyGenerationMode = KeyGenerationMode.BinaryBits
             });
-            MsiDatabaseUtils.InsertNewComponentIfNotExists(str1);
+            MsiDatabaseUtils.InsertNewComponentIfNotExists(componentName);
         }
 
         /// <summary>
@@ -635,19 +635,19 @@ namespace SelraTix.Commands
         private void CreateRemoveRegistryRow(string root, string key, string name)
         {
             MsiDataTable msiDataTable = MsiDatabaseUtils.FindOrInitPredefinedTable("RemoveRegistry");
-            string str1 = "RemoveRegistry" + MsiDatabaseConstants.RegComponentNames[root] + "_C";
+            string componentName = "RemoveRegistry" + MsiDatabaseConstants.RegComponentNames[root] + "_C";
             MsiDataRow row = msiDataTable.CreateRow();
             row["RemoveRegistry"].Value = "RemoveRegistry_1";
             row["Root"].Value = MsiDatabaseConstants.RegRootToMsiRegRoot[root];
             row["Key"].Value = key;
             row["Name"].Value = name;
-            row["Component_"].Value = str1;
+            row["Component_"].Value = componentName;
             msiDataTable.AddRow(row, new AddRowSettings
             {
                 PkColumnToAppend = "RemoveRegistry",
                 KeyGenerationMode = KeyGenerationMode.Increment
             });
-            MsiDatabaseUtils.InsertNewComponentIfNotExists(str1);
+            MsiDatabaseUtils.InsertNewComponentIfNotExists(componentName);
         }
 
             private bool CanRemoveSelectedRegistryOnInstall()

@@ -275,8 +275,8 @@ namespace SelraTix.ViewModels
                     {
                         if (match.Groups.Count >= 3)
                         {
-                            string str = match.Groups[1].Value;
-                            updatedValue = updatedValue.Replace("[" + str + oldValueAsString + "]", "[" + str + newValueAsString + "]");
+                            string prefix = match.Groups[1].Value;
+                            updatedValue = updatedValue.Replace("[" + prefix + oldValueAsString + "]", "[" + prefix + newValueAsString + "]");
                             dataObject.Value = updatedValue;
                         }
                     }
