@@ -126,15 +126,15 @@ namespace SelraTix.Commands
             await readFileWorker.ExecuteAction(() =>
                 {
                     readFileWorker.SetMessage("Reading *.reg files ...");
-                    importFiles = (IEnumerable<RegImportFile>) DependencyManager
-                        .Find<RegistryImportExportService>().ReadRegFiles((IEnumerable<string>) filePaths, (ProgressCallback) null);
+                    importFiles = DependencyManager
+                        .Find<RegistryImportExportService>().ReadRegFiles(filePaths, (ProgressCallback) null);
                 });
 
             if (importFiles.IsNotEmpty())
             {
                 // Items from all files are checked together, so a single prompt covers the whole
                 // import.
-                var itemsWithBrackets = importFiles.SelectMany((RegImportFile x) => (IEnumerable<RegImportFileItem>) x.Items).Where((RegImportFileItem x) =>
+                var itemsWithBrackets = importFiles.SelectMany((RegImportFile x) => x.Items).Where((RegImportFileItem x) =>
                     {
                         // An item is flagged when its key, name or value contains a bare [ or ].
                         // Already-escaped "[~]" sequences are masked with "\0" first so that they
@@ -156,7 +156,7 @@ namespace SelraTix.Commands
                     // the whole import before anything is written.
                     var result = await WindowManager.ShowMessageAsync(string.Empty, "*.reg file contains registry keys, names and values with square brackets - [ or ]. Do you want to replace them to escaped format - [\\[] or [\\]]", MessageDialogStyle.AffirmativeAndNegativeAndSingleAuxiliary, metroDialogSettings);
                     if (result == MessageDialogResult.Affirmative)
-                        itemsWithBrackets.ForEach((Action<RegImportFileItem>)(x => x.EscapeBrackets()));
+                        itemsWithBrackets.ForEach(x => x.EscapeBrackets());
                     else if (result == MessageDialogResult.FirstAuxiliary)
                         return;
                 }
@@ -176,11 +176,11 @@ namespace SelraTix.Commands
                             DependencyManager.Find<ApplicationEventManager>()
                                 .SuppressForAllThreads<ApplicationEvent>();
                             DependencyManager.Find<RegistryImportExportService>()
-                                .Import((IEnumerable<RegImportFile>)importFiles, callback);
+                                .Import(importFiles, callback);
                             DependencyManager.Find<ApplicationEventManager>()
                                 .UnsuppressForAllThreads<ApplicationEvent>();
                             DependencyManager.Find<ApplicationEventManager>()
-                                .PublishEvent((ApplicationEvent)new RegistryImportedEvent());
+                                .PublishEvent(new RegistryImportedEvent());
                             viewModel.RebuildRegistryTree();
                             viewModel.WaitForBuildToComplete();
                         }
@@ -290,15 +290,15 @@ namespace SelraTix.Commands
                             compUpdateResult =
                                 this.UpdateComponentKeyPaths(
                                     Enumerable.ToList<string>(Enumerable.Select<MsiDataRow, string>(
-                                        Enumerable.Where<MsiDataRow>(result, (Func<MsiDataRow, bool>) (row => row.Table.TableName == "Registry")),
-                                        (Func<MsiDataRow, string>) (r => r["Registry"].ValueAsString()))));
+                                        Enumerable.Where<MsiDataRow>(result, row => row.Table.TableName == "Registry"),
+                                        r => r["Registry"].ValueAsString())));
                         },
                     CompletedAfterEvent = (worker, result) =>
                         {
                             DependencyManager.Find<ApplicationEventManager>().PublishEvent(
-                                (ApplicationEvent) new RowsDeletedEvent((IEnumerable<MsiDataRow>) compUpdateResult.Item1));
+                                new RowsDeletedEvent(compUpdateResult.Item1));
                             DependencyManager.Find<ApplicationEventManager>().PublishEvent(
-                                (ApplicationEvent) new BulkCellUpdateEvent((IEnumerable<CellModifiedInfo>) compUpdateResult.Item2));
+                                new BulkCellUpdateEvent(compUpdateResult.Item2));
                             this.viewModel.WaitForBuildToComplete();
                         }
                 };
@@ -708,17 +708,17 @@ namespace SelraTix.Commands
                             compUpdateResult =
                                 this.UpdateComponentKeyPaths(
                                     Enumerable.ToList<string>(Enumerable.Select<MsiDataRow, string>(
-                                        Enumerable.Where<MsiDataRow>(result, (Func<MsiDataRow, bool>)(row => row.Table.TableName == "Registry")),
-                                        (Func<MsiDataRow, string>)(r => r["Registry"].ValueAsString()))));
+                                        Enumerable.Where<MsiDataRow>(result, row => row.Table.TableName == "Registry"),
+                                        r => r["Registry"].ValueAsString())));
                         },
                     CompletedAfterEvent = (worker, result) =>
                         {
                             DependencyManager.Find<ApplicationEventManager>()
                                 .PublishEvent(
-                                    (ApplicationEvent)new RowsDeletedEvent((IEnumerable<MsiDataRow>)compUpdateResult.Item1));
+                                    new RowsDeletedEvent(compUpdateResult.Item1));
                             DependencyManager.Find<ApplicationEventManager>()
                                 .PublishEvent(
-                                    (ApplicationEvent)new BulkCellUpdateEvent((IEnumerable<CellModifiedInfo>)compUpdateResult.Item2));
+                                    new BulkCellUpdateEvent(compUpdateResult.Item2));
                             this.viewModel.WaitForBuildToComplete();
                         }
                 };
