@@ -881,7 +881,7 @@ namespace SelraTix.Commands
                                 var attrValue = DependencyManager.Find<CellValueLookupConfig>().FindSingleAttributeForGroupAndValue("ComponentKeyPathGroup", oldAttr, "Component", "Attributes");
                                 if (attrValue != null && attrValue.Value != 0)
                                 {
-                                    compAttr = comp["Attributes"].Value.ToNullableInt() - 4;
+                                    compAttr = comp["Attributes"].Value.ToNullableInt() - CellValueLookupConfig.ComponentRegistryKeyPathValue;
                                 }
                                 // The Attributes cell is always written back, even when it is
                                 // unchanged, and both the KeyPath and Attributes edits are

@@ -143,7 +143,7 @@ namespace SelraTix.ViewModels
                     {
                         // For these attribute values the Binary row whose Name equals Source is
                         // read fully into memory and stored with the template.
-                        if (keyValueType.Value == 6 || keyValueType.Value == 5 || keyValueType.Value == 1 || keyValueType.Value == 2)
+                        if (keyValueType.Value == CustomActionTypeConstants.VbScriptInBinaryTable || keyValueType.Value == CustomActionTypeConstants.JScriptInBinaryTable || keyValueType.Value == CustomActionTypeConstants.DllInBinaryTable || keyValueType.Value == CustomActionTypeConstants.ExeInBinaryTable)
                         {
                             // Exactly one matching Binary row is expected; both streams are
                             // disposed after the bytes are copied.
