@@ -146,10 +146,10 @@ public partial class App : Application
 
         // Queued at Background priority so pending rendering on the splash thread runs before the
         // window closes.
-        splashScreenThreadDispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
+        splashScreenThreadDispatcher.BeginInvoke(DispatcherPriority.Background, () =>
         {
             splashScreen.Close();
-        }));
+        });
 
         // Queued after the close request at the same priority, so the window is closed before the
         // message loop ends and Dispatcher.Run returns.

@@ -15,12 +15,12 @@ namespace SelraTix.Views
         protected static DependencyProperty LoadStreamCommandProperty =
             DependencyProperty.RegisterAttached("LoadStreamCommand", typeof(ICommand),
                 typeof(StreamDataGridCellEditingControl),
-                    new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                    new FrameworkPropertyMetadata(null));
 
         protected static DependencyProperty SaveStreamCommandProperty =
             DependencyProperty.RegisterAttached("SaveStreamCommand", typeof(ICommand),
                 typeof(StreamDataGridCellEditingControl),
-                    new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                    new FrameworkPropertyMetadata(null));
 
         public StreamDataGridCellEditingControl()
         {
