@@ -21,7 +21,7 @@ namespace SelraTix.Views
             Left = location.X / presentationSource.CompositionTarget.TransformToDevice.M11;
             Top = (location.Y - 2) / presentationSource.CompositionTarget.TransformToDevice.M22;
 
-            var height = Math.Ceiling(cell.ActualHeight) + 4;
+            var height = Math.Ceiling(cell.ActualHeight) + HeightIncrement;
 
             EditingTextBox.MinHeight = 0;
             EditingTextBox.Height = height;

@@ -34,7 +34,7 @@ namespace SelraTix.Views
 
             // The box is 4 units taller than the cell and sits 2 units higher, so it covers the
             // cell's border; a 20.3 high cell gets a 25 high box.
-            var height = Math.Ceiling(cell.ActualHeight) + 4;
+            var height = Math.Ceiling(cell.ActualHeight) + HeightIncrement;
 
             EditingTextBox.MinHeight = 0;
             EditingTextBox.Height = height;
