@@ -691,7 +691,7 @@ namespace SelraTix.Msi.Builder
             if (targetFileKey.IsNotEmpty() && targetComponentKey.IsNotEmpty())
             {
                 MsiDataRow shortcutTargetFileComponent = context.ComponentTable.FindRows().
-                    Where("Component", (object)targetComponentKey).GetSingleResult();
+                    Where("Component", targetComponentKey).GetSingleResult();
 
                 // The check for non-per-user targets uses the same per-user test as elsewhere.
                 if (shortcutTargetFileComponent["KeyPath"].ValueAsString() != targetFileKey)
@@ -1383,7 +1383,7 @@ namespace SelraTix.Msi.Builder
                     pathSegments = Path.Combine(sourceName, pathSegments);
                 }
                 var parentKey = directoryRow["Directory_Parent"].ValueAsString();
-                directoryRow = parentKey == directoryId ? null : context.DirectoryTable.FindRows().Where("Directory", (object)parentKey).GetSingleResult();
+                directoryRow = parentKey == directoryId ? null : context.DirectoryTable.FindRows().Where("Directory", parentKey).GetSingleResult();
             }
 
             return file != null ? Path.Combine(pathSegments, file.FileName) : pathSegments;
