@@ -38,7 +38,7 @@ namespace SelraTix.Msi.Builder
 			    // Type 51 sets a property. Source is the property name and Target is the formatted
 			    // value, so "[%PUBLIC]" is the PUBLIC environment variable as it is on the target
 			    // machine.
-			    custActionRow[WellknownDbFields.Type].Value = 51;
+			    custActionRow[WellknownDbFields.Type].Value = CustomActionTypes.SetProperty;
 			    custActionRow[WellknownDbFields.Source].Value = "PUBLIC";
 			    custActionRow[WellknownDbFields.Target].Value = "[%PUBLIC]";
 			    customActionTable.AddRow(custActionRow);

@@ -187,11 +187,11 @@ namespace SelraTix.Msi.Builder
 
                 // Attribute 4 marks a registry key path. Adding 256 flags a 64-bit component, so 4
                 // + 256 = 260.
-                var compAttributes = 4;
+                var compAttributes = MsiDatabaseConstants.RegistryKeyPathAttribute;
 
                 if (is64BitOnly)
                 {
-                    compAttributes += 256;
+                    compAttributes += MsiDatabaseConstants.RegistryX64Attribute;
                 }
 
                 componentRow[WellknownDbFields.Attributes].Value = compAttributes; 

@@ -65,9 +65,9 @@ namespace SelraTix.Msi.Builder
 
                 // In the Windows Installer Component table, 4 marks a component whose key path is
                 // a registry value. Adding 256 marks it as 64-bit.
-                var attributes = 4;
+                var attributes = MsiDatabaseConstants.RegistryKeyPathAttribute;
                 if (isForeignX64)
-                    attributes += 256;
+                    attributes += MsiDatabaseConstants.RegistryX64Attribute;
 
                 component["Attributes"].Value = attributes;
             }

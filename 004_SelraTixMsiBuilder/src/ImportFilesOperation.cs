@@ -1112,17 +1112,17 @@ namespace SelraTix.Msi.Builder
                 {
                     if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                     {
-                        attrToAdd |= 0x0010; // 16
+                        attrToAdd |= (int)MsiComponentAttributes.Permanent;
                     }
 
                     if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                     {
-                        attrToAdd |= 0x0100; // 256
+                        attrToAdd |= (int)MsiComponentAttributes.Is64Bit;
                     }
 
                     if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                     {
-                        attrToAdd |= 0x0008; // 8
+                        attrToAdd |= (int)MsiComponentAttributes.SharedDllRefCount;
                     }
                 });
 

@@ -39,7 +39,7 @@ namespace SelraTix.Msi.Builder
                         var componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0);
                         // Attribute 32 is set on every data source component; the machine-wide
                         // 64-bit case below replaces it with 288, which adds 0x100.
-                        componentRow["Attributes"].Value = 32;
+                        componentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
                         componentRow["KeyPath"].Value = dataSourceKey;
                         importContext.MarkImported(odbcDataSourceRegItem);
                     }
@@ -61,7 +61,7 @@ namespace SelraTix.Msi.Builder
                     string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
                     string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKLMODBCDataSourcesKey);
                     var componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0);
-                    componentRow["Attributes"].Value = 32;
+                    componentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
                     if (Environment.Is64BitOperatingSystem)
                     {
                         componentRow["Attributes"].Value = 288;
@@ -83,7 +83,7 @@ namespace SelraTix.Msi.Builder
                     string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
                     string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKLMWOW64ODBCDataSourcesKey);
                     var componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0);
-                    componentRow["Attributes"].Value = 32;
+                    componentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
                     componentRow["KeyPath"].Value = dataSourceKey;
                     importContext.MarkImported(odbcDataSourceRegItem);
                 }

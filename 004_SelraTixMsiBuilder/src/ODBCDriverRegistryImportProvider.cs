@@ -174,17 +174,17 @@ namespace SelraTix.Msi.Builder
             {
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd |= 0x10;
+                    attrToAdd |= (int)MsiComponentAttributes.Permanent;
                 }
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd |= 0x8;
+                    attrToAdd |= (int)MsiComponentAttributes.SharedDllRefCount;
                 }
             });
 
             if (is64bit)
             {
-                attrToAdd += 0x100;
+                attrToAdd += (int)MsiComponentAttributes.Is64Bit;
             }
 
             componentRow["Attributes"].Value = attrToAdd;

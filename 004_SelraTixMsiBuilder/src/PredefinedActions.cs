@@ -54,7 +54,7 @@ namespace SelraTix.Msi.Builder
             var setcaRow = customActionTable.CreateRow();
             var setCustActionName = MsiDatabaseUtils.GenerateUniqueKey(customActionTable, "Action", setCustomAction);
             setcaRow["Action"].Value = setCustActionName;
-            setcaRow["Type"].Value = 51;
+            setcaRow["Type"].Value = CustomActionTypes.SetProperty;
             //copy over the value from the caRow["Action"] to the set value
             setcaRow["Source"].Value = custActionName;
             setcaRow["Target"].Value = setTarget;

@@ -63,9 +63,9 @@ namespace SelraTix.Msi.Builder
                                             var attributes = componentRow["Attributes"].Value.ToInt();
                                             // The flag is added only when its bit is not already
                                             // set, so the flag is never added twice.
-                                            if ((attributes & 256) == 0)
+                                            if ((attributes & MsiDatabaseConstants.RegistryX64Attribute) == 0)
                                             {
-                                                componentRow["Attributes"].Value = attributes + 256;
+                                                componentRow["Attributes"].Value = attributes + MsiDatabaseConstants.RegistryX64Attribute;
                                             }
                                         }
                                     }

@@ -39,7 +39,7 @@ namespace SelraTix.Msi.Builder {
             var upgradeRow = context.UpgradeTable.CreateRow();
             upgradeRow["UpgradeCode"].Value = upgradeCode;
             upgradeRow["VersionMin"].Value = context.Package.Version;
-            upgradeRow["Attributes"].Value = 2;
+            upgradeRow["Attributes"].Value = (int)MsiDatabaseConstants.UpgradeAttributes.UpgradeAttributeDetectOnlyValue;
             upgradeRow["ActionProperty"].Value = "NEWERPRODUCTFOUND";
             context.UpgradeTable.AddRow(upgradeRow);
 
@@ -55,7 +55,7 @@ namespace SelraTix.Msi.Builder {
             var customActionNewerIsFound = context.CustomActionTable.CreateRow();
             customActionNewerIsFound["Action"].Value = "CA_NEWERPRODUCTFOUND";
             // Type 19 with this target shows the text and stops the installer.
-            customActionNewerIsFound["Type"].Value = 19;
+            customActionNewerIsFound["Type"].Value = CustomActionTypes.DisplayErrorMessage;
             customActionNewerIsFound["Target"].Value = "A higher version is already installed.";
             context.CustomActionTable.AddRow(customActionNewerIsFound);
 
