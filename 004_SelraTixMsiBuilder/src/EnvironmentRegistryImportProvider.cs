@@ -148,10 +148,10 @@ namespace SelraTix.Msi.Builder
         /// </summary>
         private List<string> GetEnvVarDiff(string beforeValue, string afterValue)
         {
-            var env1 = beforeValue.Split(new[] { EnvVarSeperator }, StringSplitOptions.RemoveEmptyEntries);
-            var env2 = afterValue.Split(new[] { EnvVarSeperator }, StringSplitOptions.RemoveEmptyEntries);
+            var beforeEntries = beforeValue.Split(new[] { EnvVarSeperator }, StringSplitOptions.RemoveEmptyEntries);
+            var afterEntries = afterValue.Split(new[] { EnvVarSeperator }, StringSplitOptions.RemoveEmptyEntries);
 
-            return env2.Except(env1).ToList();
+            return afterEntries.Except(beforeEntries).ToList();
         }
     }
 }

@@ -72,28 +72,28 @@ namespace SelraTix.Msi.Builder
                             // growing prefixes are tried. The longest matching path wins.
                             var searchTextResults = new List<PathToKeySearchResult>();
 
-                            var result1 = SearchDirKeyBySeperator(searchable, searchDirectoryKey);
-                            if (result1 != null)
+                            var prefixDirResult = SearchDirKeyBySeperator(searchable, searchDirectoryKey);
+                            if (prefixDirResult != null)
                             {
-                                searchTextResults.Add(result1);
+                                searchTextResults.Add(prefixDirResult);
                             }
 
                             // Every separator is tried, because paths may be cut by spaces,
                             // quotes, commas and so on. The longest file path found across all of
                             // them is kept.
-                            var result2 = FilePathSeperators.Select(sep => SearchFileKeyBySeperator(searchable, sep, searchFileKey))
+                            var prefixFileResult = FilePathSeperators.Select(sep => SearchFileKeyBySeperator(searchable, sep, searchFileKey))
                                 .Where(result => result != null)
                                 .OrderByDescending(result => result.Path.Length)
                                 .FirstOrDefault();
-                            if (result2 != null)
+                            if (prefixFileResult != null)
                             {
-                                searchTextResults.Add(result2);
+                                searchTextResults.Add(prefixFileResult);
                             }
 
-                            var result3 = searchTextResults.OrderByDescending(result => result.Path.Length).FirstOrDefault();
-                            if (result3 != null)
+                            var longestResult = searchTextResults.OrderByDescending(result => result.Path.Length).FirstOrDefault();
+                            if (longestResult != null)
                             {
-                                result.Add(result3);
+                                result.Add(longestResult);
                             }
                         }
 
