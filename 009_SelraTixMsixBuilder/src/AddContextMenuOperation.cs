@@ -191,8 +191,8 @@ internal class AddContextMenuOperation : IMsixBuildOperation
         {
             context.PackageWriter?.AddFile(contextMenuIni, "ContextMenu.ini");
             // The context-menu DLL is expected beside the entry assembly of the running builder.
-            string ziSourcePath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "SelraTix.Windows.ContextMenu.dll");
-            context.PackageWriter?.AddFile(ziSourcePath, "SelraTix.Windows.ContextMenu.dll");
+            string contextMenuDllPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "SelraTix.Windows.ContextMenu.dll");
+            context.PackageWriter?.AddFile(contextMenuDllPath, "SelraTix.Windows.ContextMenu.dll");
         }
     }
 }

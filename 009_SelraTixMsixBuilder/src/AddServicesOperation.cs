@@ -109,16 +109,16 @@ namespace SelraTix.Msix.Builder
             // appended without checking for existing entries.
             if (added)
             {
-                var cust = context.Manifest.Capabilities ?? new CT_Capabilities();
-                context.Manifest.Capabilities = cust;
+                var capabilities = context.Manifest.Capabilities ?? new CT_Capabilities();
+                context.Manifest.Capabilities = capabilities;
 
-                var caps = (cust.CustomCapabilityChoice is not null)
-                    ? cust.CustomCapabilityChoice.ToList()
+                var caps = (capabilities.CustomCapabilityChoice is not null)
+                    ? capabilities.CustomCapabilityChoice.ToList()
                     : new List<object>();
 
                 caps.Add(new Capability2() { Name = MsixFormatHelpers.LocalSystemServicesCapability });
                 caps.Add(new Capability2() { Name = MsixFormatHelpers.PackagedServicesCapability });
-                cust.CustomCapabilityChoice = caps.ToArray();
+                capabilities.CustomCapabilityChoice = caps.ToArray();
             }
         }
 

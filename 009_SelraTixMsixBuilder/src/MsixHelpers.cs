@@ -72,14 +72,14 @@ namespace SelraTix.Msix.Builder
             var args = CommandLineToArg.Convert(command);
             if (args.IsNotEmpty())
             {
-                var test = args[0];
-                var test1 = Environment.ExpandEnvironmentVariables(test);
-                if (context.FilesInRequest.TryGetValue(test1, out var item) && context.FilesInPackage.Contains(item))
+                var executable = args[0];
+                var executableExpanded = Environment.ExpandEnvironmentVariables(executable);
+                if (context.FilesInRequest.TryGetValue(executableExpanded, out var item) && context.FilesInPackage.Contains(item))
                 {
                     // Arguments are rejoined with single spaces, so original quoting and spacing
                     // inside arguments are not preserved.
                     var arguments = string.Join(" ", args.Skip(1));
-                    return new CommandExecutableAndArgs(test, test1, item, string.Join(" ", arguments));
+                    return new CommandExecutableAndArgs(executable, executableExpanded, item, string.Join(" ", arguments));
                 }
             }
 

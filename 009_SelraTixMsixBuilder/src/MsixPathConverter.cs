@@ -127,12 +127,12 @@ namespace SelraTix.Msix.Builder
         private IDictionary<string, string> ExtractPathsFromText(string text)
         {
             var paths = new Dictionary<string, string>();
-            var path1 = Environment.ExpandEnvironmentVariables(text);
-            if (IsPathValid(path1))
+            var expandedText = Environment.ExpandEnvironmentVariables(text);
+            if (IsPathValid(expandedText))
             {
                 // The whole text is a valid path (would contains '/' which are not valid for path and then
                 // would fail to be considered as a whole path)
-                paths[text] = path1;
+                paths[text] = expandedText;
                 return paths;
             }
 
