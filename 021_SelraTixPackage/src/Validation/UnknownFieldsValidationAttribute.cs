@@ -14,15 +14,15 @@ namespace SelraTix.Package.Validation
         /// </summary>
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
-            var stuff = value as Dictionary<string, object>;
-            if (stuff == null || stuff.Count == 0)
+            var unknownFields = value as Dictionary<string, object>;
+            if (unknownFields == null || unknownFields.Count == 0)
             {
                 return ValidationResult.Success;
             }
 
             // Flattened, so every unknown key is reported at its own path, not under this member.
             var composite = new CompositeValidationResult(validationContext.MemberName, flatten: true);
-            foreach (var key in stuff.Keys)
+            foreach (var key in unknownFields.Keys)
             {
                 if ("$schema".Equals(key, StringComparison.OrdinalIgnoreCase) && validationContext.ObjectInstance is Package)
                 {

@@ -36,12 +36,12 @@ namespace SelraTix.Package.Validation
             }
 
             // Falls back to the current object when no parent BasePackage is found.
-            var ds = validationContext.GetParentInstance<BasePackage>() ?? validationContext.ObjectInstance as BasePackage;
+            var package = validationContext.GetParentInstance<BasePackage>() ?? validationContext.ObjectInstance as BasePackage;
             try
             {
                 // Builds the certificate only to prove that the signing service can be reached and
                 // the settings work; the result is disposed at once.
-                using (DigitalSignatureHelpers.ToX509Certificate2(ds.DigitalSignature))
+                using (DigitalSignatureHelpers.ToX509Certificate2(package.DigitalSignature))
                 {
                 }
             }
