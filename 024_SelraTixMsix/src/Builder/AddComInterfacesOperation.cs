@@ -296,18 +296,18 @@ namespace SelraTix.Msix.Builder
 			extension.Category = ST_ExtensionCategory_Com.windowscomInterface;
 			var comInterface = (extension.Item ?? (extension.Item = new CT_ComInterface())) as CT_ComInterface;
 
-			var interface1 = new CT_Interface1();
-			interface1.Id = MsixFormatHelpers.FormatClsid(interfaceNode.SubKey);
+			var interfaceEntry = new CT_Interface1();
+			interfaceEntry.Id = MsixFormatHelpers.FormatClsid(interfaceNode.SubKey);
 
 			var typeLibRef = new CT_TypeLibRef();
 			typeLibRef.Id = MsixFormatHelpers.FormatClsid(typeLibId);
 			typeLibRef.VersionNumber = typeLibVersion;
 			
-			interface1.UseUniversalMarshaler = true;
-			interface1.UseUniversalMarshalerSpecified = true;
-			interface1.TypeLib = typeLibRef;
+			interfaceEntry.UseUniversalMarshaler = true;
+			interfaceEntry.UseUniversalMarshalerSpecified = true;
+			interfaceEntry.TypeLib = typeLibRef;
 			var interfaces = comInterface.Interface.IsNotEmpty() ? comInterface.Interface.ToList() : new List<CT_Interface1>();
-			interfaces.Add(interface1);
+			interfaces.Add(interfaceEntry);
 			comInterface.Interface = interfaces.ToArray();
 		}
 
@@ -363,10 +363,10 @@ namespace SelraTix.Msix.Builder
 			var comInterfaces = comInterface.Interface.IsNotEmpty() ? comInterface.Interface.ToList() : new List<CT_Interface1>();
 			var formattedProxyStubId = MsixFormatHelpers.FormatClsid(proxyStubId);
 
-			var interface1 = new CT_Interface1();
-			interface1.Id = MsixFormatHelpers.FormatClsid(interfaceNode.SubKey);
-			interface1.ProxyStubClsid = formattedProxyStubId;
-			comInterfaces.Add(interface1);
+			var interfaceEntry = new CT_Interface1();
+			interfaceEntry.Id = MsixFormatHelpers.FormatClsid(interfaceNode.SubKey);
+			interfaceEntry.ProxyStubClsid = formattedProxyStubId;
+			comInterfaces.Add(interfaceEntry);
 			comInterface.Interface = comInterfaces.ToArray();
 
 			if (!addedInProcServers.Contains(inProcServer.Id))
@@ -470,9 +470,9 @@ namespace SelraTix.Msix.Builder
 
 				// Each CLSID served by this executable is appended as a Class entry.
 				var classes = exeServer.Class.IsNotEmpty() ? exeServer.Class.ToList() : new List<CT_ExeServerClass>();
-				var class1 = new CT_ExeServerClass();
-				class1.Id = MsixFormatHelpers.FormatClsid(localServer.Id);
-				classes.Add(class1);
+				var exeServerClass = new CT_ExeServerClass();
+				exeServerClass.Id = MsixFormatHelpers.FormatClsid(localServer.Id);
+				classes.Add(exeServerClass);
 				exeServer.Class = classes.ToArray();
 			}
 		}

@@ -131,16 +131,16 @@ namespace SelraTix.Msix.Builder
                         newExtension.Category = ST_ApplicationExtensionCategory_Uap3.windowsprotocol;
                         newExtension.ItemElementName = ItemChoiceType1.Protocol;
 
-                        var newExtension2 = new CT_Protocol1();
+                        var protocol = new CT_Protocol1();
                         // Lowercased because the manifest protocol name is compared in lowercase.
                         // Uppercase letters from the registry key are dropped.
-                        newExtension2.Name = urlProtocolInfo.Name.ToLower();
-                        addedProtocolNames.Add(newExtension2.Name);
-                        newExtension2.Parameters = commandArgs;
-                        newExtension2.DisplayName = urlProtocolInfo.DisplayName;
-                        newExtension2.Logo = appLogo;
+                        protocol.Name = urlProtocolInfo.Name.ToLower();
+                        addedProtocolNames.Add(protocol.Name);
+                        protocol.Parameters = commandArgs;
+                        protocol.DisplayName = urlProtocolInfo.DisplayName;
+                        protocol.Logo = appLogo;
 
-                        newExtension.Item = newExtension2;
+                        newExtension.Item = protocol;
 
                         existingApplicationExtensions.Add(newExtension);
                     }
