@@ -670,7 +670,7 @@ namespace SelraTix.Services
 
                     // Every "key=" in the line is removed, not only the first. For "a=b" the value
                     // is "b".
-                    var value = item.Replace(currentKey + "=", (string)null);
+                    var value = item.Replace(currentKey + "=", null);
 
                     var newRow = context.IniFileTable.CreateRow();
                     var iniKeyName = context.IniFileUCVG.GenerateUniqueFor(iniFile.FileName);
