@@ -32,7 +32,7 @@ namespace SelraTix.Services
 				customActionRow["Action"].Value = "CA_Set_PUBLIC_Folder";
 				// Type 51 sets the property named in Source to the formatted Target, here the
 				// PUBLIC environment variable.
-				customActionRow["Type"].Value = 51;
+				customActionRow["Type"].Value = CustomActionTypeConstants.SetProperty;
 				customActionRow["Source"].Value = "PUBLIC";
 				customActionRow["Target"].Value = "[%PUBLIC]";
 				customActionTable.AddRow(customActionRow);

@@ -789,7 +789,7 @@ namespace SelraTix.Services
 
                 componentRow["KeyPath"].Value = regKeyName;
                 // Attribute 4 marks the key path as a registry value.
-                componentRow["Attributes"].Value = 0x0004; // registry key path
+                componentRow["Attributes"].Value = (int)MsiComponentAttributesFlags.msidbComponentAttributesRegistryKeyPath;
 
                 return componentRow;
             }
@@ -854,17 +854,17 @@ namespace SelraTix.Services
             {
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd |= 16; // systemFolder attribute
+                    attrToAdd |= (int)MsiComponentAttributesFlags.msidbComponentAttributesPermanent; // systemFolder attribute
                 }
 
                 if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                 {
-                    attrToAdd |= 256; // 64bit component attribute
+                    attrToAdd |= (int)MsiComponentAttributesFlags.msidbComponentAttributes64bit;
                 }
 
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd |= 8;
+                    attrToAdd |= (int)MsiComponentAttributesFlags.msidbComponentAttributesSharedDllRefCount;
                 }
             });
 
