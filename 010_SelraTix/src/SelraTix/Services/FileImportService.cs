@@ -523,7 +523,7 @@ namespace SelraTix.Services
                             targetFileKey, currentKeyPathComponentLocation);
                         componentRow["KeyPath"].Value = targetFileKey;
 
-                        // ID:7175503 use the now updated shortcut target file component key since it's referenced already in other files
+                        // use the now updated shortcut target file component key since it's referenced already in other files
                         context.FindFileRows(shortcutTargetPath).First()["Component_"].Value = componentRow["Component"].Value;
                     }
                 }
@@ -554,7 +554,6 @@ namespace SelraTix.Services
             }
             else if (shortcutTargetPath.IsPathRooted())
             {
-                // ID:5524485
                 shortcutRow["Target"].Value = ConvertPaths(context, shortcutTargetPath);
                 var componentRow = AddComponent(context, "Shortcut", "TARGETDIR");
                 shortcutRow["Component_"].Value = componentRow["Component"].Value;
@@ -1108,9 +1107,8 @@ namespace SelraTix.Services
 
             while (directoryRow != null)
             {
-                // ID:6735168  if source[1:1] and target[2:2] as 2 contexts exists then use source as .DEFAULT then target scenriao
-                // merignal rows can't be determined with a regex match such as in the above ID.
-                //  ID:2859904 2885464
+                // if source[1:1] and target[2:2] as 2 contexts exists then use source as .DEFAULT then target scenriao
+                // merignal rows can't be determined with a regex match such as in the above scenario.
                 var sourceDir = DbFileNameUtils.GetSourceName(directoryRow["DefaultDir"].ValueAsString(), false);
                 var directoryKey = directoryRow["Directory"].ValueAsString();
 
