@@ -116,11 +116,11 @@ namespace BriroVex.Builders {
 
                 // A Media row for this cabinet means file import added files to it; without one
                 // there is nothing to pack.
-                var row2 = MsiDatabaseUtils.FindOrInitPredefinedTable("Media").FindRows().Where("Cabinet", cabName).GetSingleResult();
+                var mediaRow = MsiDatabaseUtils.FindOrInitPredefinedTable("Media").FindRows().Where("Cabinet", cabName).GetSingleResult();
 
-                if (row2 != null) {
+                if (mediaRow != null) {
 
-                    MsiDatabaseManager.GetDatabase().BuildCab(new CabBuildRequest(row2, buildRequest.CompressionLevel, buildRequest.CabSizeInBytes), progressCallback);
+                    MsiDatabaseManager.GetDatabase().BuildCab(new CabBuildRequest(mediaRow, buildRequest.CompressionLevel, buildRequest.CabSizeInBytes), progressCallback);
                     MsiDatabaseManager.GetDatabase().Save();
                     MsiDatabaseManager.CloseDatabase();
                     return BuildResult.Successful;

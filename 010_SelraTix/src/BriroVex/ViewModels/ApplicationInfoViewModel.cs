@@ -119,8 +119,8 @@ namespace BriroVex.ViewModels
                         string installerGuid = GetInstallerGUID(productCode);
                         // The ProductIcon value was captured by the filter in Init, so the lookup
                         // runs over the same registryEntries rather than the live registry.
-                        string appIcon1 = registryEntries.Where(x => ("HKEY_LOCAL_MACHINE\\SOFTWARE\\Classes\\Installer\\Products\\" + installerGuid).Equals(x.Key, StringComparison.OrdinalIgnoreCase)).Where(x => "ProductIcon".Equals(x.Name, StringComparison.OrdinalIgnoreCase)).Select(x => x.Value).FirstOrDefault().SafeToString();
-                        icon = GetUninstallIcon(appIcon1);
+                        string productIcon = registryEntries.Where(x => ("HKEY_LOCAL_MACHINE\\SOFTWARE\\Classes\\Installer\\Products\\" + installerGuid).Equals(x.Key, StringComparison.OrdinalIgnoreCase)).Where(x => "ProductIcon".Equals(x.Name, StringComparison.OrdinalIgnoreCase)).Select(x => x.Value).FirstOrDefault().SafeToString();
+                        icon = GetUninstallIcon(productIcon);
                     }
                 }
                 if (icon == null)
