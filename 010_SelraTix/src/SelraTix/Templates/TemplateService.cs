@@ -321,10 +321,10 @@ namespace SelraTix.Templates
                     {
                         switch (typeAttribute)
                         {
-                            case 6:
-                            case 5:
-                            case 2:
-                            case 1:
+                            case CustomActionTypeConstants.VbScriptInBinaryTable:
+                            case CustomActionTypeConstants.JScriptInBinaryTable:
+                            case CustomActionTypeConstants.ExeInBinaryTable:
+                            case CustomActionTypeConstants.DllInBinaryTable:
                                     // The path is TemplatePath\TemplateName\Binaries\Source.
                                     // Source is used without property replacement, both here and
                                     // as the Binary Name.
