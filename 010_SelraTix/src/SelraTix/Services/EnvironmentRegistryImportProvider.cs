@@ -75,8 +75,8 @@ namespace SelraTix.Services {
                     // checkString grows by one new entry per pass, so the test below only holds
                     // while the new entries form an unbroken run at the start of the after value.
                     string checkString = string.Empty;
-                    List<string> tempList1 = new List<string>();
-                    List<string> tempList2 = new List<string>();
+                    List<string> prependValues = new List<string>();
+                    List<string> appendValues = new List<string>();
 
                     foreach (string s in lastEnvVars) {
                         checkString = checkString + s + ";";
@@ -85,19 +85,19 @@ namespace SelraTix.Services {
                         // become append rows ("[~];value"). For before "C:\a" and after
                         // "C:\x;C:\y;C:\a;C:\z", C:\x and C:\y are prepends and C:\z is an append.
                         if (beforeValue.IsNotEmpty() && afterValue.StartsWith(checkString.TrimEnd(EnvVarSeperator))) {
-                            tempList1.Add(TransformValue(importContext, item.Key, item.Type, s).SafeToString().Trim(EnvVarSeperator) + ";" + AppendEnvVarSymbol);
+                            prependValues.Add(TransformValue(importContext, item.Key, item.Type, s).SafeToString().Trim(EnvVarSeperator) + ";" + AppendEnvVarSymbol);
                         } else {
-                            tempList2.Add(AppendEnvVarSymbol + ";" + TransformValue(importContext, item.Key, item.Type, s).SafeToString());
+                            appendValues.Add(AppendEnvVarSymbol + ";" + TransformValue(importContext, item.Key, item.Type, s).SafeToString());
                         }
                     }
 
                     // Reversing the prepend list puts the entry that should end up first at the
                     // end of the list.
-                    tempList1.Reverse();
+                    prependValues.Reverse();
 
                     // Union also drops duplicate fragment strings, so identical fragments produce
                     // only one row.
-                    foreach (string s in tempList1.Union(tempList2)) {
+                    foreach (string s in prependValues.Union(appendValues)) {
                         MsiDataRow envRow = envTable.CreateRow();
                         // Each fragment gets its own unique key, so one variable can own several
                         // rows.
