@@ -1191,8 +1191,8 @@ namespace SelraTix.Services
         /// </summary>
         private bool IsTrueIniFile(FileItem item)
         {
-            var fileExtension = item.FileName;
-            if (!fileExtension.EndsWith(".ini", StringComparison.OrdinalIgnoreCase))
+            var itemFileName = item.FileName;
+            if (!itemFileName.EndsWith(".ini", StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
