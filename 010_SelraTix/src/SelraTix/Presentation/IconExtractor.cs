@@ -240,7 +240,7 @@ namespace SelraTix.Presentation
                             // The last 2 bytes of a group entry are the RT_ICON resource id, where
                             // a file entry would hold a 4-byte offset instead.
                             ushort id = BitConverter.ToUInt16(groupData, 6 + (14 * i) + 12);
-                            byte[] iconData = GetDataFromResource(hModule, RT_ICON, (IntPtr)id);
+                            byte[] iconData = GetDataFromResource(hModule, RT_ICON, id);
                             iconStream.Seek(6 + (16 * i), SeekOrigin.Begin);
                             // The first 8 bytes of a group entry match the file entry layout and
                             // are copied as is; size and offset follow as two 4-byte ints, making

@@ -36,7 +36,7 @@ namespace SelraTix.Templates
             get => ExtendedType?.ToString();
             // Empty or missing attribute means null; e.g. "42" gives 42. Non-numeric text throws
             // FormatException during deserialization.
-            set => ExtendedType = string.IsNullOrEmpty(value) ? (long?)null : long.Parse(value);
+            set => ExtendedType = string.IsNullOrEmpty(value) ? null : long.Parse(value);
         }
 
         [XmlAttribute("SequenceNumber")]

@@ -663,7 +663,7 @@ namespace SelraTix.Templates
         public string SecurityAsText
         {
             get { return Security == null ? null : this.Security.ToString(); }
-            set { this.Security = string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value); }
+            set { this.Security = string.IsNullOrEmpty(value) ? null : int.Parse(value); }
         }
 
         [XmlIgnore]
@@ -673,7 +673,7 @@ namespace SelraTix.Templates
         public string ImageTypeAsText
         {
             get { return ImageType == null ? null : this.ImageType.ToString(); }
-            set { this.ImageType = string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value); }
+            set { this.ImageType = string.IsNullOrEmpty(value) ? null : int.Parse(value); }
         }
 
         [XmlAttribute("Language")]
@@ -686,7 +686,7 @@ namespace SelraTix.Templates
         public string CodePageAsText
         {
             get { return CodePage == null ? null : this.CodePage.ToString(); }
-            set { this.CodePage = string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value); }
+            set { this.CodePage = string.IsNullOrEmpty(value) ? null : int.Parse(value); }
         }
 
         [XmlIgnore]
@@ -696,7 +696,7 @@ namespace SelraTix.Templates
         public string SchemaAsText
         {
             get { return Schema == null ? null : this.Schema.ToString(); }
-            set { this.Schema = string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value); }
+            set { this.Schema = string.IsNullOrEmpty(value) ? null : int.Parse(value); }
         }
 
         [XmlAttribute("RequiresElevatedPrivileges")]
