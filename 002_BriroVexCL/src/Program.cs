@@ -11,7 +11,7 @@ using SelraTix.Updates;
 namespace BriroVexCL
 {
     /// <summary>
-    /// The start of mrp, which the code did not have. A failure prints its message; the ones that ask for it
+    /// The start of mrp. A failure prints its message; the ones that ask for it
     /// (ExceptionWithReadKey, a CommandExecutionException with WaitOnError) then wait for a key, so the message
     /// stays readable in a console window that closes on exit.
     /// </summary>

@@ -4,7 +4,7 @@ using System.IO;
 namespace BriroVex
 {
     /// <summary>
-    /// Where the repackager keeps its per-user files. It was missing from the code; written for its callers: the
+    /// Where the repackager keeps its per-user files, for the
     /// exclusion configs (the same paths as their DefaultUserPath) and mrp's templates and licence commands (the
     /// templates folder is the MSI editor's user template folder). %AppData% is resolved through the special
     /// folder, so the paths also hold where the variable is not defined.

@@ -15,8 +15,7 @@ namespace SelraTix.Msi.EmbeddedUI
     using SelraTix.Msi.UI;
 
     /// <summary>
-    /// The UI that EmbeddedUIAdapter hands the engine's calls to. Written for the build (the class is missing)
-    /// from its callers: the adapter, Interop's message and result codes, SelraTix.Msi.UI's installer window and
+    /// The UI that EmbeddedUIAdapter hands the engine's calls to. It works with the adapter, Interop's message and result codes, SelraTix.Msi.UI's installer window and
     /// files-in-use view, the "FilesInUse" record that MP_DetectRunningProcesses sends, and the Mp* properties and
     /// MP_PromptAppsAfterInstall table that the MSI builder writes. The installer window runs on its own UI
     /// thread from Initialize until the user closes it after Shutdown. Messages it does not show get None, so

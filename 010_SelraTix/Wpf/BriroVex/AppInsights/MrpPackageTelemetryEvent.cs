@@ -3,8 +3,7 @@ using SelraTix.Suite.Telemetry;
 namespace BriroVex.AppInsights
 {
     /// <summary>
-    /// The package event the repackager sends after a build, with the kind of package it wrote. Written
-    /// for its caller (the build step); it was missing from the code.
+    /// The package event the repackager sends after a build, with the kind of package it wrote.
     /// </summary>
     public class MrpPackageTelemetryEvent : PackageTelemetryEvent
     {

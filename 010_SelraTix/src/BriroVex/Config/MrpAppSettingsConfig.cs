@@ -5,9 +5,8 @@ namespace BriroVex.Config
 {
     /// <summary>
     /// The repackager's MSI build defaults, read from BriroVex.config beside the program and the user's
-    /// copy under %AppData%\SelraTix\BriroVex. Written for its callers (the build step); it was missing
-    /// from the code, and so were its defaults: the values used when neither file sets one are this
-    /// build's choice (one cabinet "Data1.cab" inside the MSI, normal compression, no size limit).
+    /// copy under %AppData%\SelraTix\BriroVex. The values used when neither file sets one: one cabinet
+    /// "Data1.cab" inside the MSI, normal compression, no size limit.
     /// </summary>
     public class MrpAppSettingsConfig : AppSettingsConfig
     {

@@ -7,7 +7,7 @@ namespace BriroVex.Models
     /// One application found among the captured changes, as the build step shows and edits it: the
     /// values the package is built with beside the ones captured (Captured*), which telemetry reports.
     /// Name, Version and Vendor become the product name, version and manufacturer, so they are
-    /// required. Written for its callers; it was missing from the code.
+    /// required.
     /// </summary>
     public class ApplicationInfoModel : NotifyDataErrorInfoSupport
     {

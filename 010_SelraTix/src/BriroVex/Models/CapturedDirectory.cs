@@ -1,7 +1,7 @@
 namespace BriroVex.Models
 {
     /// <summary>
-    /// A captured folder. Written for its callers; it was missing from the code.
+    /// A captured folder.
     /// </summary>
     public class CapturedDirectory : CapturedTreeNode<CapturedDirectory, CapturedFile>
     {

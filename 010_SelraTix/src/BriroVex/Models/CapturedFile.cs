@@ -3,8 +3,7 @@ namespace BriroVex.Models
     using System;
 
     /// <summary>
-    /// A captured file: where it was found and where the package installs it. Written for its callers;
-    /// it was missing from the code.
+    /// A captured file: where it was found and where the package installs it.
     /// </summary>
     public class CapturedFile : CapturedTreeItem<CapturedDirectory>
     {

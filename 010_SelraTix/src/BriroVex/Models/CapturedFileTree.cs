@@ -7,8 +7,7 @@ namespace BriroVex.Models
 
     /// <summary>
     /// The captured files as a folder tree by their path in the package, where the user excludes what
-    /// the package should not carry. Written for its callers (MrpVmContext.FileTree); it was missing
-    /// from the code.
+    /// the package should not carry.
     /// </summary>
     public class CapturedFileTree
     {

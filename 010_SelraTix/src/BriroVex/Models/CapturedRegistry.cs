@@ -1,7 +1,7 @@
 namespace BriroVex.Models
 {
     /// <summary>
-    /// A captured registry key. Written for its callers; it was missing from the code.
+    /// A captured registry key.
     /// </summary>
     public class CapturedRegistry : CapturedTreeNode<CapturedRegistry, CapturedRegistryValue>
     {

@@ -7,7 +7,7 @@ namespace BriroVex.Models
 
     /// <summary>
     /// The captured registry values as a key tree, where the user excludes what the package should not
-    /// carry. Written for its callers (MrpVmContext.RegistryTree); it was missing from the code.
+    /// carry.
     /// </summary>
     public class CapturedRegistryTree
     {

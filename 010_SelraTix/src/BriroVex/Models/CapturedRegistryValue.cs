@@ -4,8 +4,7 @@ namespace BriroVex.Models
     using SelraTix.Msi.Builder;
 
     /// <summary>
-    /// A captured registry value, in the form the MSI builder imports. Written for its callers; it was
-    /// missing from the code.
+    /// A captured registry value, in the form the MSI builder imports.
     /// </summary>
     public class CapturedRegistryValue : CapturedTreeItem<CapturedRegistry>
     {

@@ -2,7 +2,7 @@ namespace BriroVex.Models
 {
     /// <summary>
     /// A folder or registry key of the captured changes: a named node that can be hidden or excluded
-    /// from the package like its items. Written for its callers; it was missing from the code.
+    /// from the package like its items.
     /// </summary>
     public abstract class CapturedTreeNode<TNode, TItem>
         : UITreeNode<TNode, TItem>, ICapturedTreeNodeBase

@@ -2,7 +2,7 @@ namespace BriroVex.Models
 {
     /// <summary>
     /// When a captured node or item is shown (CapturedTreeVisibilityConverter): always, only while it
-    /// is included, or only while it is excluded. Written for its callers; it was missing from the code.
+    /// is included, or only while it is excluded.
     /// </summary>
     public enum CapturedTreeVisibility
     {

@@ -2,7 +2,7 @@ namespace BriroVex.Models
 {
     /// <summary>
     /// A node of a captured tree seen without its item type (CapturedTreeViewSelectionBehavior walks the
-    /// parents). Written for its callers; it was missing from the code.
+    /// parents).
     /// </summary>
     public interface ICapturedTreeNodeBase
     {

@@ -8,8 +8,7 @@ namespace BriroVex.Snapshots
 {
     /// <summary>
     /// One capture of the file system and the registry, stored with protobuf-net. The capture and compare engine
-    /// (SnapshotService) was missing from the code; this model around the existing RegistryValue&lt;T&gt; is what it
-    /// needs: every path under the captured folders with its size and last write time, and every registry key
+    /// (SnapshotService) keeps, around RegistryValue&lt;T&gt;, every path under the captured folders with its size and last write time, and every registry key
     /// under the captured keys with its values.
     /// </summary>
     [ProtoContract]

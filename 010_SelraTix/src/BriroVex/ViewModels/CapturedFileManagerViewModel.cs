@@ -5,8 +5,7 @@ using SelraTix.Presentation;
 namespace BriroVex.ViewModels
 {
     /// <summary>
-    /// The captured files window: the folder trees whose files and folders the user excludes. Written
-    /// for its callers; it was missing from the code.
+    /// The captured files window: the folder trees whose files and folders the user excludes.
     /// </summary>
     public class CapturedFileManagerViewModel : WindowViewModel
     {

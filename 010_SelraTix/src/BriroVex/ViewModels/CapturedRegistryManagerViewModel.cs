@@ -5,8 +5,7 @@ using SelraTix.Presentation;
 namespace BriroVex.ViewModels
 {
     /// <summary>
-    /// The captured registry window: the key trees whose keys and values the user excludes. Written for
-    /// its callers; it was missing from the code.
+    /// The captured registry window: the key trees whose keys and values the user excludes.
     /// </summary>
     public class CapturedRegistryManagerViewModel : WindowViewModel
     {

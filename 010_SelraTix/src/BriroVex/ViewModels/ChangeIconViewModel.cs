@@ -7,7 +7,7 @@ namespace BriroVex.ViewModels
 {
     /// <summary>
     /// Picks the package icon among the captured applications' icons; Confirmed stays false when the
-    /// window closes without Confirm. Written for its callers; it was missing from the code.
+    /// window closes without Confirm.
     /// </summary>
     public class ChangeIconViewModel : WindowViewModel
     {

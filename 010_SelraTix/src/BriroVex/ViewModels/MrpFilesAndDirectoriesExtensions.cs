@@ -7,8 +7,7 @@ namespace BriroVex.ViewModels
     /// <summary>
     /// The build step's default MSI path (MrpFilesAndDirectories.GenerateRepackMsiPath, which the plain
     /// class lacks): Documents\SelraTix\BriroVex\&lt;name&gt;\&lt;name&gt;.msi, the name stripped of
-    /// characters a file name cannot hold ("Repack" without one). Written for its callers; it was missing
-    /// from the code.
+    /// characters a file name cannot hold ("Repack" without one).
     /// </summary>
     public static class MrpFilesAndDirectoriesExtensions
     {

@@ -6,8 +6,7 @@ namespace BriroVex.ViewModels
 {
     /// <summary>
     /// Base of the repackager's steps (tabs): each step prepares itself when its tab is selected.
-    /// Properties are validated as they are set (NotifyDataErrorInfoSupport2). Written for its callers;
-    /// it was missing from the code.
+    /// Properties are validated as they are set (NotifyDataErrorInfoSupport2).
     /// </summary>
     public abstract class MrpNavigableViewModel : NotifyDataErrorInfoSupport2
     {

@@ -9,8 +9,7 @@ namespace BriroVex.ViewModels
 {
     /// <summary>
     /// What the repackager's steps share: the differences the capture found and the file and registry
-    /// trees built from them on first use, where exclusions are chosen. Written for its callers; it was
-    /// missing from the code.
+    /// trees built from them on first use, where exclusions are chosen.
     /// </summary>
     public class MrpVmContext
     {

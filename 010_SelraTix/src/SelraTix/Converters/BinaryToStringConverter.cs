@@ -7,8 +7,7 @@ namespace SelraTix.Converters
 {
     /// <summary>
     /// Shows binary data (a stream or a byte array) as the text it holds, read from its start (the
-    /// encoding is taken from a byte order mark, else UTF-8). One way only. Written for its callers; it
-    /// was missing from the code.
+    /// encoding is taken from a byte order mark, else UTF-8). One way only.
     /// </summary>
     public class BinaryToStringConverter : IValueConverter
     {

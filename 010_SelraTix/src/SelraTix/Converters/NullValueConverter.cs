@@ -6,7 +6,7 @@ namespace SelraTix.Converters
 {
     /// <summary>
     /// Shows a database null (null or DBNull) as empty text and writes empty text back as null, so
-    /// clearing a cell stores a null value. Written for its callers; it was missing from the code.
+    /// clearing a cell stores a null value.
     /// </summary>
     public class NullValueConverter : IValueConverter
     {

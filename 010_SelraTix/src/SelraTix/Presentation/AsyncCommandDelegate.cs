@@ -7,8 +7,7 @@ namespace SelraTix.Presentation
     /// <summary>
     /// The asynchronous counterpart of CommandDelegate&lt;T&gt; (the base of AsyncCommandDelegate and
     /// AsyncAppCommand). Bound as an ICommand, Execute starts ExecuteAsync without waiting, so an
-    /// exception reaches the dispatcher; callers that await use ExecuteAsync. Written for its callers;
-    /// it was missing from the code.
+    /// exception reaches the dispatcher; callers that await use ExecuteAsync.
     /// </summary>
     public class AsyncCommandDelegate<T> : ICommand, IAsyncCommand<T>
     {

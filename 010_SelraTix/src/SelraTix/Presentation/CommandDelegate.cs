@@ -7,7 +7,7 @@ namespace SelraTix.Presentation
     /// ICommand over delegates with a typed parameter (the base of CommandDelegate and AppCommand). A
     /// missing canExecuteMethod means always executable; WPF re-queries CanExecute on
     /// CommandManager.RequerySuggested and on RaiseCanExecuteChanged. A parameter that is not a T is
-    /// passed as default(T). Written for its callers; it was missing from the code.
+    /// passed as default(T).
     /// </summary>
     public class CommandDelegate<T> : ICommand, IRaiseCanExecuteChanged
     {

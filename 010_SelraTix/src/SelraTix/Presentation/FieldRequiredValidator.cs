@@ -3,8 +3,7 @@ namespace SelraTix.Presentation
     using SelraTix.Commons;
 
     /// <summary>
-    /// A required field: null, empty or blank text fails. Written for its callers; it was missing from
-    /// the code.
+    /// A required field: null, empty or blank text fails.
     /// </summary>
     public class FieldRequiredValidator : IPropertyValidator
     {

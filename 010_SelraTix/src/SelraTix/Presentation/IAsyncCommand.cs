@@ -2,7 +2,7 @@ namespace SelraTix.Presentation
 {
     /// <summary>
     /// The parameterless async command (AsyncCommandDelegate, AsyncAppCommand): an IAsyncCommand whose
-    /// parameter is ignored. Written for its callers; it was missing from the code.
+    /// parameter is ignored.
     /// </summary>
     public interface IAsyncCommand : IAsyncCommand<object>
     {

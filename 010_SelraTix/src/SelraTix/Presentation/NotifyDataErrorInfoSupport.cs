@@ -10,9 +10,7 @@ namespace SelraTix.Presentation
 
     /// <summary>
     /// Base of models and view models that validate: per-property error lists (INotifyDataErrorInfo)
-    /// filled by the class's PropertyValidator attributes, keyed by each attribute's Property. It was
-    /// missing from the code and is written for its callers (SetPropertyWithValidaton, ValidateProperty,
-    /// Validate, HasErrors, GetErrors, AddError, RemoveError, ClearErrors). The types it is built on
+    /// filled by the class's PropertyValidator attributes, keyed by each attribute's Property. The types it is built on
     /// follow it in this file (the plain project compiles this file alone from Presentation/, and
     /// MsixValidationModel there derives from it): IPropertyValidator, NotifyPropertyChangedSupport,
     /// PropertyValidatorAttribute and PropertyChangedExtensionEventArgs.
@@ -168,8 +166,7 @@ namespace SelraTix.Presentation
     }
 
     /// <summary>
-    /// Base of bindable models: raises PropertyChanged by property name. It was missing from the code
-    /// and is written for its callers (SetProperty, OnPropertyChanged). SetProperty stores the value and
+    /// Base of bindable models: raises PropertyChanged by property name. SetProperty stores the value and
     /// notifies on every call, as NotifyDataErrorInfoSupport2's override does.
     /// </summary>
     public abstract class NotifyPropertyChangedSupport : INotifyPropertyChanged
@@ -197,8 +194,7 @@ namespace SelraTix.Presentation
     /// Declares a validator for a property of a NotifyDataErrorInfoSupport. Property names the property
     /// whose value is checked; without it, the property the attribute sits on. Validator is an
     /// IPropertyValidator type with a parameterless constructor; Error is the message recorded when it
-    /// fails; with UpdateSourceOnError the value is stored even though it failed. Written for its
-    /// callers; it was missing from the code.
+    /// fails; with UpdateSourceOnError the value is stored even though it failed.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true, Inherited = true)]
     public class PropertyValidatorAttribute : Attribute
@@ -219,8 +215,7 @@ namespace SelraTix.Presentation
 
     /// <summary>
     /// PropertyChanged arguments that also carry the value before and after the change
-    /// (NotifyDataErrorInfoSupport.SetPropertyWithValidaton with a previous value raises them). Written
-    /// for its callers; it was missing from the code.
+    /// (NotifyDataErrorInfoSupport.SetPropertyWithValidaton with a previous value raises them).
     /// </summary>
     public class PropertyChangedExtensionEventArgs<T> : PropertyChangedEventArgs
     {

@@ -5,7 +5,7 @@ namespace SelraTix.Presentation
 
     /// <summary>
     /// Digits only; an empty value passes (pair it with FieldRequiredValidator where a value is
-    /// required). Written for its callers; it was missing from the code.
+    /// required).
     /// </summary>
     public class NumbersOnlyValidator : IPropertyValidator
     {

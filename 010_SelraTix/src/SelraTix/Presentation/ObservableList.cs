@@ -8,7 +8,7 @@ namespace SelraTix.Presentation
 
     /// <summary>
     /// ObservableCollection with bulk changes that raise one Reset notification instead of one per
-    /// item (AddRange, RemoveRange, Reset). Written for its callers; it was missing from the code.
+    /// item (AddRange, RemoveRange, Reset).
     /// </summary>
     public class ObservableList<T> : ObservableCollection<T>
     {

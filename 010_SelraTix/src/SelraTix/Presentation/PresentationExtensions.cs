@@ -8,7 +8,7 @@ namespace SelraTix.Presentation
     /// <summary>
     /// Runs code on the application's UI thread: RunOnUIThread waits for it (directly when already on
     /// that thread), RunOnUIThreadAsync queues it. Without a WPF application the code runs on the
-    /// calling thread. Written for its callers; it was missing from the code.
+    /// calling thread.
     /// </summary>
     public static class PresentationExtensions
     {

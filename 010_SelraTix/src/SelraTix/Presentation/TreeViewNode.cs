@@ -9,8 +9,8 @@ namespace SelraTix.UI.Common
     /// A node of a bound TreeView holding items of type T and child nodes (the MSI editor's directory,
     /// registry and cascade trees derive from it). Children and Items are re-read when their property
     /// change is raised; they keep the order they were added in until ApplyChildrenOrder (by
-    /// DisplayValue) or ApplyItemOrder (by OrderItemsBy, when IsItemsSorted) sorts them. It was missing
-    /// from the code and is written for its callers, in the namespace they import (SelraTix.UI.Common).
+    /// DisplayValue) or ApplyItemOrder (by OrderItemsBy, when IsItemsSorted) sorts them. It lies in the
+    /// namespace its callers import (SelraTix.UI.Common).
     /// </summary>
     public class TreeViewNode<T> : NotifyPropertyChangedSupport
     {

@@ -4,8 +4,7 @@ namespace SelraTix.Presentation
 
     /// <summary>
     /// Thrown by NotifyDataErrorInfoSupport2.SetProperty when a value fails a validator that does not
-    /// allow the source to be updated; the message is the validator's error. Written for its caller; it
-    /// was missing from the code.
+    /// allow the source to be updated; the message is the validator's error.
     /// </summary>
     public class ValidationException : Exception
     {

@@ -11,7 +11,7 @@ namespace SelraTix.Presentation
 
     /// <summary>
     /// Finds the application's windows, opens a window for a view model and shows the MahApps dialogs
-    /// and the file dialogs. It was missing from the code and is written for its callers.
+    /// and the file dialogs.
     /// CreateWindow makes the window the view model drives: the view model's requests show, show
     /// modally, hide, close and activate it, and the window reports activation and closing back.
     /// </summary>

@@ -6,7 +6,7 @@ namespace SelraTix.Services
 {
     /// <summary>
     /// shlwapi's natural string order, which FileImportService sorts file names with ("file2" before "file10").
-    /// It was missing from the code; outside Windows there is no shlwapi, and 011's AlphanumericComparer gives the
+    /// Outside Windows there is no shlwapi, and 011's AlphanumericComparer gives the
     /// same digit-aware order.
     /// </summary>
     internal static class NativeMethods
