@@ -510,9 +510,9 @@ namespace SelraTix.UI.FileEditor
                                 .Contains(x.Directory)).ToList();
                         while (dotDirectories.IsNotEmpty())
                         {
-                            foreach (var node1 in dotDirectories)
+                            foreach (var dotDirectory in dotDirectories)
                             {
-                                node.MergeWith(node1);
+                                node.MergeWith(dotDirectory);
                             }
 
                             dotDirectories = node.Children.Cast<DirectoryTreeNode>().Where(x =>

@@ -60,10 +60,10 @@ namespace SelraTix.UI.MSISigning
                 if (string.IsNullOrEmpty(value))
                     return true;
 
-                if (!Uri.TryCreate(value, UriKind.Absolute, out var z))
+                if (!Uri.TryCreate(value, UriKind.Absolute, out var uri))
                     return false;
 
-                if (z.Scheme != Uri.UriSchemeHttps && z.Scheme != Uri.UriSchemeHttp)
+                if (uri.Scheme != Uri.UriSchemeHttps && uri.Scheme != Uri.UriSchemeHttp)
                     return false;
 
                 return true;

@@ -367,8 +367,8 @@ namespace SelraTix.UI.ODBC
 			// Reads machine-wide sources through the 64-bit registry view. Every source found here
 			// is marked Is64Bit, and that flag later picks the component Attributes value in
 			// ImportODBC.
-			var localRegistryKey32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-			RegistryKey systemODBCSourceRegistryKey = localRegistryKey32.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources");
+			var localRegistryKey64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+			RegistryKey systemODBCSourceRegistryKey = localRegistryKey64.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources");
 			if(systemODBCSourceRegistryKey.IsNotEmpty())
 			{
 				foreach(var odbcSource in systemODBCSourceRegistryKey.GetValueNames())
@@ -378,7 +378,7 @@ namespace SelraTix.UI.ODBC
 					importModel.Driver = systemODBCSourceRegistryKey.GetValue(odbcSource).SafeToString();
 					importModel.Is64Bit = true;
 
-					RegistryKey odbcSourceRegistryKeys = localRegistryKey32.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + odbcSource);
+					RegistryKey odbcSourceRegistryKeys = localRegistryKey64.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + odbcSource);
 					// A source that appears in the "ODBC Data Sources" list but has no key of its
 					// own is left out of the import list entirely.
 					if(odbcSourceRegistryKeys.IsNotEmpty())
@@ -421,8 +421,8 @@ namespace SelraTix.UI.ODBC
 
 			// Reads the same key again through the 32-bit view. A source that exists in both views
 			// is listed twice in SystemODBC, once with each bitness.
-			var localRegistryKey64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-			RegistryKey systemODBCSourceRegistryKey32 = localRegistryKey64.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources");
+			var localRegistryKey32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+			RegistryKey systemODBCSourceRegistryKey32 = localRegistryKey32.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources");
 			if(systemODBCSourceRegistryKey32.IsNotEmpty())
 			{
 				foreach(var odbcSource in systemODBCSourceRegistryKey32.GetValueNames())
@@ -432,7 +432,7 @@ namespace SelraTix.UI.ODBC
 					importModel.Driver = systemODBCSourceRegistryKey32.GetValue(odbcSource).SafeToString();
 					importModel.Is64Bit = false;
 
-					RegistryKey odbcSourceRegistryKeys = localRegistryKey64.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + odbcSource);
+					RegistryKey odbcSourceRegistryKeys = localRegistryKey32.OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\" + odbcSource);
 					if(odbcSourceRegistryKeys.IsNotEmpty())
 					{
 						foreach(var valueName in odbcSourceRegistryKeys.GetValueNames())

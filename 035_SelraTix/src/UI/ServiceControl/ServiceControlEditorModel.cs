@@ -309,9 +309,9 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
     {
         public bool Validate(NotifyDataErrorInfoSupport sender, object objectToValidate)
         {
-            var myClass = (ServiceControlEditorModel)sender;
-            if ((!myClass.IsStartOnIntsall) && (!myClass.IsStopOnIntsall) && (!myClass.IsDeleteOnIntsall) &&
-                (!myClass.IsStartOnUnintsall) && (!myClass.IsStopOnUnintsall) && (!myClass.IsDeleteOnUnintsall))
+            var model = (ServiceControlEditorModel)sender;
+            if ((!model.IsStartOnIntsall) && (!model.IsStopOnIntsall) && (!model.IsDeleteOnIntsall) &&
+                (!model.IsStartOnUnintsall) && (!model.IsStopOnUnintsall) && (!model.IsDeleteOnUnintsall))
             {
                 return false;
             }

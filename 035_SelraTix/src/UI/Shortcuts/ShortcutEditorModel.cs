@@ -529,14 +529,14 @@ public class ShortcutEditorModel : GenericSmartUIEditorModel
             
             // The join repeats each feature's rows once per matching key, so group sizes are the
             // true counts multiplied by that repeat count.
-            var features2 = featureComponents.Rows
+            var featureGroups = featureComponents.Rows
                 .Join(featureKeys, x => x[MsiTables.FeatureComponents_Feature].ValueAsString(), y => y, (x, y) => x)
                 .GroupBy(x => x[MsiTables.FeatureComponents_Feature].ValueAsString())
                 .OrderByDescending(x => x.Count());
 
-            if (features2.Count() > 0)
+            if (featureGroups.Count() > 0)
             {
-                return features2.First().First()[MsiTables.FeatureComponents_Feature].ValueAsString();
+                return featureGroups.First().First()[MsiTables.FeatureComponents_Feature].ValueAsString();
             }
 
             return featureKeys.FirstOrDefault();

@@ -362,11 +362,11 @@ namespace SelraTix.UI.SummaryInfo
             {
                 if (MsiDatabaseManager.IsDatabaseOpened())
                 {
-                    foreach (int num in (from x in ImageTypeSummaryInfo select x.Key).OrderByDescending(x => x).Select(x => x).ToList())
+                    foreach (int imageType in (from x in ImageTypeSummaryInfo select x.Key).OrderByDescending(x => x).Select(x => x).ToList())
                     {
-                        if ((MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount & num) == num)
+                        if ((MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount & imageType) == imageType)
                         {
-                            return num;
+                            return imageType;
                         }
                     }
                     return 0;
@@ -383,12 +383,12 @@ namespace SelraTix.UI.SummaryInfo
                     // Subtracts the current image type and adds the new one instead of masking
                     // bits; the floor at 0 keeps WordCount from going negative. For example,
                     // WordCount 10 with image type 2 set to 4 gives 10 - 2 + 4 = 12.
-                    int num = MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount;
-                    num -= ImageType;
-                    num = num >= 0 ? num : 0;
+                    int wordCount = MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount;
+                    wordCount -= ImageType;
+                    wordCount = wordCount >= 0 ? wordCount : 0;
 
-                    num += value;
-                    MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount = num;
+                    wordCount += value;
+                    MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount = wordCount;
 
                     // Unlike the plain setters, this raises no PropertyChanged for ImageType or
                     // WordCount itself; only the published event signals the change.
@@ -482,11 +482,11 @@ namespace SelraTix.UI.SummaryInfo
                     // WordCount by the flag value each time.
                     if (value)
                     {
-                        int num = MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount;
-                        num -= (int)SecuritySummaryInfoOptions.ApplicationRequiresUserAdminPrivileges;
-                        num = num >= 0 ? num : 0;
+                        int wordCount = MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount;
+                        wordCount -= (int)SecuritySummaryInfoOptions.ApplicationRequiresUserAdminPrivileges;
+                        wordCount = wordCount >= 0 ? wordCount : 0;
 
-                        MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount = num;
+                        MsiDatabaseManager.GetDatabase().SummaryInfo.WordCount = wordCount;
                     }
                     else
                     {

@@ -99,12 +99,12 @@ namespace SelraTix.UI.Upgrade
         if (securedProperty != null && securedProperty["Value"].ValueAsString().Contains(actionProperty))
         {
           var value = string.Empty;
-          var listStr = securedProperty["Value"].ValueAsString().Split(';');
-          foreach (var a in listStr)
+          var propertyNames = securedProperty["Value"].ValueAsString().Split(';');
+          foreach (var propertyName in propertyNames)
           {
-            if (a != actionProperty)
+            if (propertyName != actionProperty)
             {
-              value += ";" + a;
+              value += ";" + propertyName;
             }
           }
 
