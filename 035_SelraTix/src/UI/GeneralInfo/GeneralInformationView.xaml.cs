@@ -35,7 +35,7 @@ namespace SelraTix.UI.GeneralInfo
                     RoutedEvent = MouseWheelEvent,
                     Source = sender
                 };
-                var parent = ((UserControl)this).FindAncestor<Grid>();
+                var parent = this.FindAncestor<Grid>();
                 parent.RaiseEvent(eventArg);
             }
         }

@@ -237,7 +237,7 @@ namespace SelraTix.UI.MSISigning
                 _selectedSigningMethod.Save();
             }
 
-            ((AppSettingsConfig)_signingSettingsConfig).Save(true, false);
+            _signingSettingsConfig.Save(true, false);
         }
 
         private void Cancel()
