@@ -918,17 +918,17 @@ namespace SelraTix.UI.FileEditor
                 // a single bit set.
                 if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
                 {
-                    attrToAdd |= 0x10;
+                    attrToAdd |= (int)MsiComponentAttributes.Permanent;
                 }
 
                 if (MsiDatabaseConstants.X64Folders.Contains(nextKey))
                 {
-                    attrToAdd |= 0x100;
+                    attrToAdd |= (int)MsiComponentAttributes.Is64Bit;
                 }
 
                 if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
                 {
-                    attrToAdd |= 0x8;
+                    attrToAdd |= (int)MsiComponentAttributes.SharedDllRefCount;
                 }
             });
 

@@ -315,11 +315,11 @@ namespace SelraTix.UI.ODBC
 						MsiDataRow componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0, null);
 						if(importModel.Is64Bit)
 						{
-							componentRow[ "Attributes" ].Value = 288;
+							componentRow[ "Attributes" ].Value = (int)(MsiComponentAttributes.ODBCDataSource | MsiComponentAttributes.Is64Bit);
 						}
 						else
 						{
-							componentRow[ "Attributes" ].Value = 32;
+							componentRow[ "Attributes" ].Value = (int)MsiComponentAttributes.ODBCDataSource;
 						}
 						// The new data source key becomes the component's key path. This is why
 						// removing data sources runs ComponentUtils.EvaluateKeyPathOrCleanup

@@ -157,14 +157,14 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
         {
             // StartType is 2 for automatic, 3 for manual and 4 for disabled. Any other value
             // leaves all three flags false.
-            if (Row["StartType"].Value.ToInt() == 2) return true;
+            if (Row["StartType"].Value.ToInt() == (int)MsiDatabaseConstants.ServiceStartType.Automatic) return true;
             return false;
         }
         set
         {
             // The value passed in is ignored, so any assignment picks this option. Every setter
             // refreshes all three flags so the radio group stays in step.
-            Row["StartType"].Value = 2;
+            Row["StartType"].Value = (int)MsiDatabaseConstants.ServiceStartType.Automatic;
             RefreshStartType();
         }
     }
@@ -173,12 +173,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            if (Row["StartType"].Value.ToInt() == 3) return true;
+            if (Row["StartType"].Value.ToInt() == (int)MsiDatabaseConstants.ServiceStartType.Manual) return true;
             return false;
         }
         set
         {
-            Row["StartType"].Value = 3;
+            Row["StartType"].Value = (int)MsiDatabaseConstants.ServiceStartType.Manual;
             RefreshStartType();
         }
     }
@@ -187,12 +187,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            if (Row["StartType"].Value.ToInt() == 4) return true;
+            if (Row["StartType"].Value.ToInt() == (int)MsiDatabaseConstants.ServiceStartType.Disabled) return true;
             return false;
         }
         set
         {
-            Row["StartType"].Value = 4;
+            Row["StartType"].Value = (int)MsiDatabaseConstants.ServiceStartType.Disabled;
             RefreshStartType();
         }
     }
@@ -203,12 +203,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
         {
             // ErrorControl is 0 for ignore, 1 for normal and 3 for critical. Setting one option
             // refreshes all three.
-            if (Row["ErrorControl"].Value.ToInt() == 0) return true;
+            if (Row["ErrorControl"].Value.ToInt() == (int)MsiDatabaseConstants.ServiceErrorControl.Ignore) return true;
             return false;
         }
         set
         {
-            Row["ErrorControl"].Value = 0;
+            Row["ErrorControl"].Value = (int)MsiDatabaseConstants.ServiceErrorControl.Ignore;
             RefreshErrorControl();
         }
     }
@@ -217,12 +217,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            if (Row["ErrorControl"].Value.ToInt() == 1) return true;
+            if (Row["ErrorControl"].Value.ToInt() == (int)MsiDatabaseConstants.ServiceErrorControl.Normal) return true;
             return false;
         }
         set
         {
-            Row["ErrorControl"].Value = 1;
+            Row["ErrorControl"].Value = (int)MsiDatabaseConstants.ServiceErrorControl.Normal;
             RefreshErrorControl();
         }
     }
@@ -231,12 +231,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            if (Row["ErrorControl"].Value.ToInt() == 3) return true;
+            if (Row["ErrorControl"].Value.ToInt() == (int)MsiDatabaseConstants.ServiceErrorControl.Critical) return true;
             return false;
         }
         set
         {
-            Row["ErrorControl"].Value = 3;
+            Row["ErrorControl"].Value = (int)MsiDatabaseConstants.ServiceErrorControl.Critical;
             RefreshErrorControl();
         }
     }

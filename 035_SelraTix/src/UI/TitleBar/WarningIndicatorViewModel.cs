@@ -191,10 +191,10 @@ namespace SelraTix.UI.TitleBar
                             // contain 6; any type with both bits 2 and 4 set matches, whatever
                             // else is set. A non-numeric Type never matches.
                             return
-                                (type & 6) == 6 ||
-                                (type & 22) == 22 ||
-                                (type & 38) == 38 ||
-                                (type & 54) == 54;
+                                (type & CustomActionTypes.VbScriptInBinaryTable) == CustomActionTypes.VbScriptInBinaryTable ||
+                                (type & CustomActionTypes.VBScriptinFileTable) == CustomActionTypes.VBScriptinFileTable ||
+                                (type & CustomActionTypes.VbScriptInCustomActionTable) == CustomActionTypes.VbScriptInCustomActionTable ||
+                                (type & CustomActionTypes.VBScriptinpathofProperty) == CustomActionTypes.VBScriptinpathofProperty;
                         }
 
                         return false;

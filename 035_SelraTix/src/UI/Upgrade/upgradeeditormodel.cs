@@ -83,12 +83,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + 2;
+          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - 2;
+          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
         }
         OnPropertyChanged("IsDetectOnly");
       }
@@ -106,12 +106,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + 4;
+          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesIgnoreRemoveFailure;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - 4;
+          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesIgnoreRemoveFailure;
         }
         OnPropertyChanged("IsIgnoreRemoveFailure");
       }
@@ -129,12 +129,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + 256;
+          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMinInclusive;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - 256;
+          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMinInclusive;
         }
         OnPropertyChanged("IsVersionMinInclusive");
       }
@@ -151,12 +151,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + 512;
+          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMaxInclusive;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - 512;
+          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMaxInclusive;
         }
         OnPropertyChanged("IsVersionMaxInclusive");
       }
@@ -173,12 +173,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + 1024;
+          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesLanguagesExclusive;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - 1024;
+          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesLanguagesExclusive;
         }
         OnPropertyChanged("IsLanguagesExclusive");
       }

@@ -394,7 +394,7 @@ namespace SelraTix.UI.Upgrade
       upgradeRow["UpgradeCode"].Value = upgradeCode;
       upgradeRow["VersionMin"].Value = version;
       // Attributes 2 is the OnlyDetect bit, so this row finds a newer product without removing it.
-      upgradeRow["Attributes"].Value = 2;
+      upgradeRow["Attributes"].Value = (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
       upgradeRow["ActionProperty"].Value = "NEWERPRODUCTFOUND";
       upgrade.AddRow(upgradeRow);
 
@@ -418,7 +418,7 @@ namespace SelraTix.UI.Upgrade
       customActionRow["Action"].Value = "CA_NEWERPRODUCTFOUND";
       // Type 19 shows Target as an error message and ends the install. It is sequenced right after
       // FindRelatedProducts and runs only when NEWERPRODUCTFOUND is set.
-      customActionRow["Type"].Value = 19;
+      customActionRow["Type"].Value = CustomActionTypes.DisplayErrorMessage;
       customActionRow["Target"].Value = "A higher version is already installed.";
 
       customActionTable.AddRow(customActionRow);
