@@ -33,8 +33,7 @@ namespace SelraTix.UI.AdvancedEditor
     /// One editor of the advanced editor, chosen by its Name (the name of its menu entry): the
     /// editor's compact view is shown while the advanced editor shows all editors (Grid) and its
     /// full view while it shows one (Single), with the editor's flyouts beside them; the data
-    /// context is the editor's view model. It was missing from the code (only XAML named it) and
-    /// is written for AdvancedEditorGridView.
+    /// context is the editor's view model.
     /// </summary>
     public class AdvancedEditorGroupBox : GroupBox
     {

@@ -4,8 +4,7 @@ using System.Windows;
 namespace SelraTix.UI.AdvancedEditor;
 
 /// <summary>
-/// The grid item (an editor group box, named like its menu entry) that was clicked or focused. It
-/// was missing from the code and is written for its callers.
+/// The grid item (an editor group box, named like its menu entry) that was clicked or focused.
 /// </summary>
 public class GridItemGotFocusEventArgs : EventArgs
 {

@@ -14,8 +14,7 @@ namespace SelraTix.UI.Common;
 /// <summary>
 /// Asks how files being added are packed: into which cabinet (one of the Media table's or a new
 /// one), with which compression and cabinet size, whether existing files are updated, and whether
-/// the cabinets are built now or later; closing the window cancels the import. It was missing from
-/// the code and is written for its caller (CommonViewModelActions.AddDirectoriesAndFiles).
+/// the cabinets are built now or later; closing the window cancels the import.
 /// </summary>
 public class CabBuildOptionsViewModel : WindowViewModel
 {

@@ -1,7 +1,7 @@
 namespace SelraTix.UI.Common
 {
     /// <summary>
-    /// Window of CabBuildOptionsViewModel: cabinet, compression, size and when to build. It was missing from the code and is written for its caller.
+    /// Window of CabBuildOptionsViewModel: cabinet, compression, size and when to build.
     /// </summary>
     public partial class CabBuildOptionsWindow
     {

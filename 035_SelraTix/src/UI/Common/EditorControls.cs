@@ -2,8 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-// The editor views name these in the XAML namespace SelraTix.Controls. They were missing from the
-// code (only XAML named them) and are written for those views.
+// The editor views name these in the XAML namespace SelraTix.Controls.
 namespace SelraTix.Controls
 {
     /// <summary>

@@ -8,8 +8,7 @@ namespace SelraTix.Models
     /// <summary>
     /// Base of the Smart UI editor models: one model edits one table row (Row; models over several
     /// rows pass null). Writes that must wait until the row is in its table are queued per key by
-    /// ScheduleCommit and run by CommitChanges. It was missing from the code and is written for its
-    /// callers (the models and view models under UI/).
+    /// ScheduleCommit and run by CommitChanges.
     /// </summary>
     public abstract class GenericSmartUIEditorModel : NotifyDataErrorInfoSupport
     {

@@ -19,7 +19,6 @@ namespace SelraTix.ViewModels
     /// Base of the Smart UI editor view models: one model per row of the managed table (Models),
     /// kept in step with the open database through the application events; the selected model is
     /// the one edited (a blank new model when nothing is selected), in the view or in the flyout.
-    /// It was missing from the code and is written for its callers (the editors under UI/).
     /// </summary>
     public abstract class GenericSmartUIEditorViewModel<TModel> : NotifyPropertyChangedSupport
         where TModel : GenericSmartUIEditorModel

@@ -1,7 +1,7 @@
 namespace SelraTix.Views
 {
     /// <summary>
-    /// Window of SelectIconFromMsiViewModel: picks an icon of the package or of a file on disk. It was missing from the code and is written for its caller.
+    /// Window of SelectIconFromMsiViewModel: picks an icon of the package or of a file on disk.
     /// </summary>
     public partial class SelectIconFromMsiWindow
     {

@@ -12,9 +12,7 @@ namespace SelraTix.UI.CustomActions
     /// <summary>
     /// Edits one CustomAction row. Type is split into its base type (the lowest six bits, the
     /// Group1 lookup) and the option bits; the predefined "MP_Set…" setter rows keep their settings
-    /// in Target as "name=value" parts separated by '|'. It was missing from the code and is
-    /// written for its callers (the custom action editor, the predefined actions and their
-    /// validator).
+    /// in Target as "name=value" parts separated by '|'.
     /// </summary>
     public class CustomActionsEditorModel : GenericSmartUIEditorModel
     {

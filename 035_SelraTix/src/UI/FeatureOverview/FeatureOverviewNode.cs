@@ -9,9 +9,7 @@ namespace SelraTix.UI.FeatureOverview
     /// <summary>
     /// A node of the feature overview tree (feature, component, component item group, file,
     /// registry, shortcut, INI file, environment variable or error), over one table row (none for
-    /// groups and errors). Children are kept in the order of OrderChildrenComparerFactory. It was
-    /// missing from the code and is written for its callers (the nodes, drop providers, editors and
-    /// the text search).
+    /// groups and errors). Children are kept in the order of OrderChildrenComparerFactory.
     /// </summary>
     public abstract class FeatureOverviewNode : NotifyPropertyChangedSupport
     {

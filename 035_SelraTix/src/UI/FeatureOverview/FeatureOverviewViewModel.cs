@@ -16,8 +16,7 @@ namespace SelraTix.UI.FeatureOverview
     /// and, grouped under each component, its files, registry entries, shortcuts, INI files and
     /// environment variables. The tree is built again from the open database on every change of
     /// those tables; dropping a node moves rows between features and components through the registered
-    /// drop providers. It was missing from the code and is written for its callers (the group box, the
-    /// locator and the nodes, editors and drop providers of this folder).
+    /// drop providers.
     /// </summary>
     public class FeatureOverviewViewModel : NotifyPropertyChangedSupport, IDropTarget
     {

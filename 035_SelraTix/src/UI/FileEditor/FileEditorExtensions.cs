@@ -1,8 +1,7 @@
 namespace SelraTix.UI.FileEditor
 {
     /// <summary>
-    /// IsNull, used by the file editor's command conditions; it was missing from the code and is
-    /// written for them.
+    /// IsNull, used by the file editor's command conditions.
     /// </summary>
     internal static class FileEditorExtensions
     {

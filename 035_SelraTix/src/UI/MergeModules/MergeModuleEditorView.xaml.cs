@@ -3,8 +3,7 @@ using System.Windows.Controls;
 namespace SelraTix.UI.MergeModules
 {
     /// <summary>
-    /// The merge module editor's view. It was missing from the code (only XAML named it) and is
-    /// written for the advanced editor, which shows it.
+    /// The merge module editor's view.
     /// </summary>
     public partial class MergeModuleEditorView : UserControl
     {

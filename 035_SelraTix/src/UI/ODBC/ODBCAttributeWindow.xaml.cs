@@ -1,7 +1,7 @@
 namespace SelraTix.UI.ODBC
 {
     /// <summary>
-    /// Window of ODBCAttributeWindowViewModel: adds or edits one attribute of an ODBC driver or data source. It was missing from the code and is written for its caller.
+    /// Window of ODBCAttributeWindowViewModel: adds or edits one attribute of an ODBC driver or data source.
     /// </summary>
     public partial class ODBCAttributeWindow
     {

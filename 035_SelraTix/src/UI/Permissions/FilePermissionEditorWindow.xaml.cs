@@ -1,8 +1,7 @@
 namespace SelraTix.UI.Permissions
 {
     /// <summary>
-    /// Window of the file permission editor (FilePermissionEditorViewModel). It was missing from the
-    /// code and is written for its caller (the file editor).
+    /// Window of the file permission editor (FilePermissionEditorViewModel).
     /// </summary>
     public partial class FilePermissionEditorWindow
     {

@@ -8,7 +8,7 @@ namespace SelraTix.UI.Permissions
 {
     /// <summary>
     /// Base of the folder and file permission editors: their rules are FileSystemAccessRules shown
-    /// as FileSystemAccessRuleModels. It was missing from the code and is written for its callers.
+    /// as FileSystemAccessRuleModels.
     /// </summary>
     internal abstract class FileSystemPermissionEditorViewModel<T> : BasePermissionEditorViewModel<T, FileSystemAccessRule>
         where T : FileSystemSecurity
@@ -29,9 +29,7 @@ namespace SelraTix.UI.Permissions
     }
 
     /// <summary>
-    /// Permissions of one installed file (MsiLockPermissionsEx rows on the File table). It was
-    /// missing from the code and is written for its caller (the file editor), after the folder
-    /// editor (DirectoryPermissionEditorViewModel).
+    /// Permissions of one installed file (MsiLockPermissionsEx rows on the File table).
     /// </summary>
     internal class FilePermissionEditorViewModel : FileSystemPermissionEditorViewModel<FileSecurity>
     {

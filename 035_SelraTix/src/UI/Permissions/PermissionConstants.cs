@@ -5,7 +5,7 @@ namespace SelraTix.UI.Permissions
 {
     /// <summary>
     /// Choices of the permission editors: the rule types and the well-known principals (SID to
-    /// name). It was missing from the code and is written for its callers.
+    /// name).
     /// </summary>
     internal static class PermissionConstants
     {
@@ -29,7 +29,6 @@ namespace SelraTix.UI.Permissions
     /// <summary>
     /// Translates between the "applies to" choices and the inheritance and propagation flags of an
     /// access rule (folders: Windows' own choices; registry keys: key, key and subkeys, subkeys).
-    /// It was missing from the code and is written for its callers.
     /// </summary>
     internal static class PermissionAppliesToRules
     {
@@ -125,8 +124,7 @@ namespace SelraTix.UI.Permissions
     }
 
     /// <summary>
-    /// Names of the tables and columns the permission editors write. It was missing from the code
-    /// and is written for its callers.
+    /// Names of the tables and columns the permission editors write.
     /// </summary>
     internal static class AppResources
     {

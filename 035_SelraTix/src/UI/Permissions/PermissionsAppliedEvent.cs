@@ -3,8 +3,7 @@ using SelraTix.Commons.Events;
 namespace SelraTix.UI.Permissions
 {
     /// <summary>
-    /// Published after a permission editor wrote its MsiLockPermissionsEx rows. It was missing from
-    /// the code and is written for its publisher (BasePermissionEditorViewModel) and listeners.
+    /// Published after a permission editor wrote its MsiLockPermissionsEx rows.
     /// </summary>
     public class PermissionsAppliedEvent : ApplicationEvent
     {

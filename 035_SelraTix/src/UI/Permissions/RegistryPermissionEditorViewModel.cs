@@ -11,8 +11,7 @@ namespace SelraTix.UI.Permissions
     /// <summary>
     /// Permissions of one registry key. MsiLockPermissionsEx locks Registry rows, so the key's
     /// permissions are stored on a row of the key (the first of its rows that has permissions, or
-    /// its first row). It was missing from the code and is written for its caller (the registry
-    /// editor's commands), after the folder editor (DirectoryPermissionEditorViewModel).
+    /// its first row).
     /// </summary>
     internal class RegistryPermissionEditorViewModel : BasePermissionEditorViewModel<RegistrySecurity, RegistryAccessRule>
     {

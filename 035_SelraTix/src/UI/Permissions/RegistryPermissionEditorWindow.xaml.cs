@@ -1,8 +1,7 @@
 namespace SelraTix.UI.Permissions
 {
     /// <summary>
-    /// Window of the registry key permission editor (RegistryPermissionEditorViewModel). It was missing from the
-    /// code and is written for its caller (the registry editor).
+    /// Window of the registry key permission editor (RegistryPermissionEditorViewModel).
     /// </summary>
     public partial class RegistryPermissionEditorWindow
     {

@@ -5,8 +5,7 @@ using SelraTix.Presentation;
 namespace SelraTix.UI.Property
 {
     /// <summary>
-    /// Edits one Property table row; IsVisible is the editor's text filter. It was missing from the
-    /// code and is written for its caller (PropertyEditorViewModel).
+    /// Edits one Property table row; IsVisible is the editor's text filter.
     /// </summary>
     public class PropertyEditorModel : GenericSmartUIEditorModel
     {

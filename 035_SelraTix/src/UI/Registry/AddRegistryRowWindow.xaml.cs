@@ -3,7 +3,7 @@ using System.Windows.Data;
 namespace SelraTix.UI.Registry
 {
     /// <summary>
-    /// Window of AddRegistryRowViewModel: the name, type, value and component of a new registry value. It was missing from the code and is written for its caller.
+    /// Window of AddRegistryRowViewModel: the name, type, value and component of a new registry value.
     /// </summary>
     public partial class AddRegistryRowWindow
     {

@@ -1,8 +1,7 @@
 namespace SelraTix.UI.Registry
 {
     /// <summary>
-    /// Directory keys every package has. It was missing from the code and is written for its caller
-    /// (RegistryEditorViewModel).
+    /// Directory keys every package has.
     /// </summary>
     public static class BuiltInDirectories
     {

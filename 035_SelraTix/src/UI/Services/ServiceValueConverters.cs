@@ -8,8 +8,7 @@ using System.Windows.Markup;
 using SelraTix.Commons;
 using SelraTix.Database;
 
-// The service and service control views name these in the XAML namespace SelraTix.Converter. They
-// were missing from the code and are written for those views.
+// The service and service control views name these in the XAML namespace SelraTix.Converter.
 namespace SelraTix.Converter
 {
     /// <summary>

@@ -3,8 +3,7 @@ namespace SelraTix.UI.SummaryInfo
     /// <summary>
     /// Flags of the summary information's Word Count property (the source image type). The flag the
     /// editor reads is 8, "elevated privileges are not required": the package requires
-    /// administrator rights while it is clear. It was missing from the code and is written for its
-    /// caller (SummaryInformationViewModel).
+    /// administrator rights while it is clear.
     /// </summary>
     public enum SecuritySummaryInfoOptions
     {

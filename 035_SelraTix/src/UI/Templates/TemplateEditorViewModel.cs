@@ -17,8 +17,7 @@ namespace SelraTix.ViewModels
     /// The template editor: the templates of the TemplateManager (013) with the properties,
     /// registry entries, custom actions and summary information of the selected one, the
     /// PowerShell template properties, and applying the selected template to the open database
-    /// (TemplateService). It was missing from the code and is written for its callers (the locator,
-    /// the "add to template" view models and the template views).
+    /// (TemplateService).
     /// </summary>
     public class TemplateEditorViewModel : NotifyPropertyChangedSupport
     {

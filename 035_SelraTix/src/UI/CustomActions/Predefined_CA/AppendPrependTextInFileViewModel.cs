@@ -4,8 +4,7 @@ using SelraTix.Presentation;
 namespace SelraTix.UI.CustomActions.Predefined_CA
 {
     /// <summary>
-    /// One line of the append/prepend text action, as edited in its window. It was missing from the
-    /// code and is written for its callers (the custom action editor).
+    /// One line of the append/prepend text action, as edited in its window.
     /// </summary>
     public class AppendPrependTextInFileWindowModel : NotifyDataErrorInfoSupport
     {

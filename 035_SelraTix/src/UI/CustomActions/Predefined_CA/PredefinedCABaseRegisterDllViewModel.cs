@@ -11,8 +11,7 @@ namespace SelraTix.UI.CustomActions.Predefined_CA
 {
     /// <summary>
     /// Shared base of the Register DLL and Unregister DLL actions: Target holds the DLLs as
-    /// "[#fileKey]" references separated by '|'. It was missing from the code and is written for
-    /// its two subclasses, after the driver actions' base (PredefinedCABaseInstallDriverViewModel).
+    /// "[#fileKey]" references separated by '|'.
     /// </summary>
     public abstract class PredefinedCABaseRegisterDllViewModel : PredefinedCABaseViewModel
     {

@@ -7,8 +7,7 @@ namespace SelraTix.UI.CustomActions.Predefined_CA
 {
     /// <summary>
     /// Shared base of the MSIX package actions (MP_InstallMsixPackage.dll): Target holds the
-    /// command line the MSI builder also writes, -Path "package" [-ExternalLocation "folder"]. It
-    /// was missing from the code and is written for its callers (the custom action editor).
+    /// command line the MSI builder also writes, -Path "package" [-ExternalLocation "folder"].
     /// </summary>
     public abstract class PredefinedCABaseMsixPackageViewModel : PredefinedCABaseViewModel
     {

@@ -7,9 +7,7 @@ namespace SelraTix.UI.CustomActions.Predefined_CA
     /// <summary>
     /// Removes a path below the user profiles at uninstall (MP_RemoveFromUserProfile.dll): from the
     /// profiles of existing users and/or the default profile. Target holds
-    /// "path=…|deleteFromUsers=…|deleteFromDefault=…". It was missing from the code and is written
-    /// for its callers (the custom action editor and the Copy to UserProfile action, which keeps one
-    /// of these in step with what it copies).
+    /// "path=…|deleteFromUsers=…|deleteFromDefault=…".
     /// </summary>
     public class PredefinedCARemoveFromUserProfileViewModel : PredefinedCABaseViewModel
     {
