@@ -77,7 +77,7 @@ namespace SelraTix.Msi.Builder {
                 // gives "Prop4"; once the number was cut to fit, it continues from the cut one.
                 if (QuickSearchForNumber.ContainsKey(key)) {
                     lastNumber = cutNumber ?? QuickSearchForNumber[key];
-                    lastNumber = lastNumber == null ? (BigInteger?) null : lastNumber + 1;
+                    lastNumber = lastNumber == null ? null : lastNumber + 1;
                     if (cutNumber != null) cutNumber = lastNumber;
                     uniqueKey = key + lastNumber + suffix;
                 }

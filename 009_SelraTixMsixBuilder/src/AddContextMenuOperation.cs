@@ -95,7 +95,7 @@ internal class AddContextMenuOperation : IMsixBuildOperation
             string fileType;
             // Any-file, directory and directory-background types are written as their names; every
             // other type is treated as a file extension, e.g. "txt" becomes ".txt".
-            if ((SelraTix.Package.EnumString)contextMenu.FileType == (SelraTix.Package.EnumString)SelraTix.Package.ContextMenuType.AnyFileType || (SelraTix.Package.EnumString)contextMenu.FileType == (SelraTix.Package.EnumString)SelraTix.Package.ContextMenuType.Directory || (SelraTix.Package.EnumString)contextMenu.FileType == (SelraTix.Package.EnumString)SelraTix.Package.ContextMenuType.DirectoryBackground)
+            if (contextMenu.FileType == SelraTix.Package.ContextMenuType.AnyFileType || contextMenu.FileType == SelraTix.Package.ContextMenuType.Directory || contextMenu.FileType == SelraTix.Package.ContextMenuType.DirectoryBackground)
             {
                 fileType = contextMenu.FileType.ToString();
             }

@@ -211,9 +211,9 @@ namespace SelraTix.Msix.Builder
                 }
             }
 
-            if (((BasePackage)context.Request).Shortcuts.IsNotEmpty())
+            if (context.Request.Shortcuts.IsNotEmpty())
             {
-                foreach (var shortcut in ((BasePackage)context.Request).Shortcuts)
+                foreach (var shortcut in context.Request.Shortcuts)
                 {
                     // only executable shortcuts are supported.
                     if (".exe".Equals(Path.GetExtension(shortcut.Target), StringComparison.OrdinalIgnoreCase))

@@ -16,12 +16,12 @@ namespace SelraTix.Msix.Builder
     {
         public void Execute(MsixBuildContext context)
         {
-            if (((BasePackage)context.Request).Startup.IsEmpty())
+            if (context.Request.Startup.IsEmpty())
                 return;
 
             context.ProgressCallback.SetMessage("Adding startup configuration...");
 
-            foreach(Startup startup in ((BasePackage)context.Request).Startup)
+            foreach(Startup startup in context.Request.Startup)
             {
                 if(startup.Type == StartupType.OnLogin)
                 {

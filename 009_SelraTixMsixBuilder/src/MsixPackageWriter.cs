@@ -342,7 +342,7 @@ namespace SelraTix.Msix.Builder
                         _stream.Write(buffer, 0, read);
                     }
 
-                    entry.Blocks.Add(new BlockInfo(Convert.ToBase64String(hash.GetHashAndReset()), compress ? _stream.Position - blockStart : (long?)null));
+                    entry.Blocks.Add(new BlockInfo(Convert.ToBase64String(hash.GetHashAndReset()), compress ? _stream.Position - blockStart : null));
                 }
 
                 deflate?.Dispose();
