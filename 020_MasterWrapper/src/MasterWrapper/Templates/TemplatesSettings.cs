@@ -17,7 +17,7 @@ public class TemplatesSettings() : SelraTix.Commons.Config.AppSettingsConfig(
         get
         {
             // The user's stored list is created and saved empty when none exists yet.
-            List<Template>? returnValue = (List<Template>?)base.Get<List<Template>>(nameof(this.Templates));
+            List<Template>? returnValue = base.Get<List<Template>>(nameof(this.Templates));
             if (returnValue == null)
             {
                 returnValue = [];

@@ -385,7 +385,7 @@ internal partial class PsadtParameterItem
     {
         return attribute.NamedArguments.ToDictionary(
             static argument => argument.ArgumentName,
-            static argument => argument.ExpressionOmitted ? (object?)true : GetValue(argument.Argument),
+            static argument => argument.ExpressionOmitted ? true : GetValue(argument.Argument),
             StringComparer.OrdinalIgnoreCase);
     }
 

@@ -39,7 +39,7 @@ internal partial class UpgradeViewModel : AbstractAppDeployToolkitViewModel
 
     protected override void DoRead(AppDeployToolkitProject project, ProjectAction projectAction)
     {
-        _upgradeActions = ((IPreInstallScript)project.DeployApplicationPs1File.PreInstall!).Upgrade;
+        _upgradeActions = project.DeployApplicationPs1File.PreInstall!.Upgrade;
         Actions.Clear();
         foreach (var action in _upgradeActions.Actions)
         {
