@@ -397,7 +397,7 @@ namespace SelraTix.Updater
                 {
                     // An explicit interval wins, then InitialDelay, then a positive Interval. With
                     // none of these the timer stays stopped.
-                    interval ??= this._config.Scheduling.InitialDelay ?? (this._config.Scheduling.Interval > 0 ? this._config.Scheduling.Interval.Value : (int?)null);
+                    interval ??= this._config.Scheduling.InitialDelay ?? (this._config.Scheduling.Interval > 0 ? this._config.Scheduling.Interval.Value : null);
                     if (interval > 0)
                     {
                         this._scheduler.Interval = interval.Value;
