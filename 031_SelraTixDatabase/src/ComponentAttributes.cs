@@ -5,7 +5,7 @@ namespace SelraTix.Database
     /// </summary>
     public enum ComponentAttributes
     {
-        ComponentRegistryKeyPath = (int)MsiComponentAttributesFlags.msidbComponentAttributesRegistryKeyPath,
-        Component_64bit = (int)MsiComponentAttributesFlags.msidbComponentAttributes64bit
+        ComponentRegistryKeyPath = MsiComponentAttributesFlags.msidbComponentAttributesRegistryKeyPath,
+        Component_64bit = MsiComponentAttributesFlags.msidbComponentAttributes64bit
     }
 }

@@ -331,9 +331,9 @@ public static class MsiDatabaseConstants
     /// </summary>
     public enum ServiceStartType
     {
-        Automatic = (int)ServiceStartTypes.ServiceStartTypeAutoStart,
-        Manual = (int)ServiceStartTypes.ServiceStartTypeDemandStart,
-        Disabled = (int)ServiceStartTypes.ServiceStartTypeDisabled
+        Automatic = ServiceStartTypes.ServiceStartTypeAutoStart,
+        Manual = ServiceStartTypes.ServiceStartTypeDemandStart,
+        Disabled = ServiceStartTypes.ServiceStartTypeDisabled
     }
 
     /// <summary>
@@ -341,9 +341,9 @@ public static class MsiDatabaseConstants
     /// </summary>
     public enum ServiceErrorControl
     {
-        Ignore = (int)ServiceErrorControlTypes.ServiceErrorControlIgnore,
-        Normal = (int)ServiceErrorControlTypes.ServiceErrorControlNormal,
-        Critical = (int)ServiceErrorControlTypes.ServiceErrorControlCritical
+        Ignore = ServiceErrorControlTypes.ServiceErrorControlIgnore,
+        Normal = ServiceErrorControlTypes.ServiceErrorControlNormal,
+        Critical = ServiceErrorControlTypes.ServiceErrorControlCritical
     }
     #endregion
 
