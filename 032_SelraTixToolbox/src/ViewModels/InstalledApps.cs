@@ -617,7 +617,7 @@ namespace SelraTix.Toolbox.ViewModels
 					// Falls back to the CN part of the publisher identity: CN=Sample, C=US gives
 					// Sample.
 					var packagePublisher = ReadPackageData(package, p => p.PublisherDisplayName, p => Regex.Match(p.Id.Publisher, "(?<=CN=)[^,]+")?.Value);
-					var packageInstalledOn = ReadPackageData(package, p => (DateTime?)p.InstalledDate.LocalDateTime, p => (DateTime?)null);
+					var packageInstalledOn = ReadPackageData(package, p => (DateTime?)p.InstalledDate.LocalDateTime, p => null);
 					var packageInstallLocation = ReadPackageData(package, p => p.InstalledPath, null);
 					var packageInstalledAs = ReadMsixInstalledAs(packageFullName);
 
@@ -1007,9 +1007,9 @@ namespace SelraTix.Toolbox.ViewModels
 			}
 
 			int i = 0;
-			while (Math.Round((decimal)j / 1024, 0) >= 1)
+			while (Math.Round(j / 1024, 0) >= 1)
 			{
-				j = (decimal)j / 1024;
+				j = j / 1024;
 				i++;
 			}
 
