@@ -98,8 +98,8 @@ namespace SelraTix.UI.AdvancedEditor
             DataContext = ViewModel;
 
             var content = new Grid();
-            AddView(content, editor.QuickView, editor.View != null ? AdvancedEditorViewType.Grid : (AdvancedEditorViewType?)null);
-            AddView(content, editor.View, editor.QuickView != null ? AdvancedEditorViewType.Single : (AdvancedEditorViewType?)null);
+            AddView(content, editor.QuickView, editor.View != null ? AdvancedEditorViewType.Grid : null);
+            AddView(content, editor.View, editor.QuickView != null ? AdvancedEditorViewType.Single : null);
             foreach (var (flyout, isOpenPath) in editor.Flyouts)
             {
                 var flyoutControl = flyout();

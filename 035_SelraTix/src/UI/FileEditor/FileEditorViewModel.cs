@@ -803,7 +803,7 @@ namespace SelraTix.UI.FileEditor
                             // file's key becomes both the component key seed and the KeyPath. For
                             // example, moving a.txt and b.txt gives a component keyed on a.txt's
                             // File key.
-                            fileChunk = chunk.OrderBy(x => Path.Combine(MsiDatabaseManager.GetDatabase().MsiFilePath, MsiDatabaseManager.GetDatabase().GetSourcePath(x["File"].ValueAsString(), false))).ToList() as List<MsiDataRow>;
+                            fileChunk = chunk.OrderBy(x => Path.Combine(MsiDatabaseManager.GetDatabase().MsiFilePath, MsiDatabaseManager.GetDatabase().GetSourcePath(x["File"].ValueAsString(), false))).ToList();
                         }
 
                         // If the target directory has no row, it is inserted directly under

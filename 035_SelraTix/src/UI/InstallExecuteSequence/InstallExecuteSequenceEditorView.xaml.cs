@@ -116,7 +116,7 @@ namespace SelraTix.UI.InstallExecuteSequence
 
             // Every item must be a StaticValue or Cast throws. A value matching an item shows that
             // item's display text; anything else is shown as given.
-            var itemsSource = (cb.ItemsSource as IEnumerable);
+            var itemsSource = cb.ItemsSource;
             if (itemsSource != null
                 && itemsSource.Cast<StaticValue>()
                     .Where(item => string.Equals(newText, item.Value))

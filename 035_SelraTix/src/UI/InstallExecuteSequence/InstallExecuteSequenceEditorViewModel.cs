@@ -32,7 +32,7 @@ namespace SelraTix.UI.InstallExecuteSequence
         /// Each read builds a new view over Models, so sorting or filtering set on one instance
         /// does not carry over to the next.
         /// </summary>
-        public ListCollectionView ModelsCollectionView => new ListCollectionView((System.Collections.IList)Models);
+        public ListCollectionView ModelsCollectionView => new ListCollectionView(Models);
 
         public ICommand OpenCustomActionEditorCommand { get; }
 

@@ -481,7 +481,7 @@ public class RegistryEditorViewModel : NotifyPropertyChangedSupport
 
   private void WalkTreeUpWithAction(RegistryTreeViewNode node, Action<RegistryTreeViewNode> action)
   {
-    var current = node as RegistryTreeViewNode;
+    var current = node;
 
     while (current != null)
     {
