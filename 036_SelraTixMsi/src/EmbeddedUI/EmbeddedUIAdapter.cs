@@ -28,7 +28,7 @@ namespace SelraTix.Msi.EmbeddedUI
             {
                 // Passing false means the wrapper does not own the handle, so disposing it never
                 // closes the engine's session.
-                session = Session.FromHandle((System.IntPtr)sessionHandle, false);
+                session = Session.FromHandle(sessionHandle, false);
                 _uiInstance = new EmbeddedUI();
             }
             catch (System.Exception exception)
@@ -74,7 +74,7 @@ namespace SelraTix.Msi.EmbeddedUI
                 {
                     // A zero handle gives a null record; the record does not own the handle, so
                     // disposing it leaves the engine's handle open.
-                    using (Record record = (0 != recordHandle) ? Record.FromHandle((System.IntPtr)recordHandle, false) : null)
+                    using (Record record = (0 != recordHandle) ? Record.FromHandle(recordHandle, false) : null)
                     {
                         // Only the top byte, the message type, is kept; flag bits below it are
                         // dropped.
