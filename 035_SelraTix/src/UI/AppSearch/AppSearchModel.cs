@@ -389,19 +389,19 @@ namespace SelraTix.UI.AppSearch
         /// </summary>
         private MsiDataRow GetRowRowForSignature(string tableName, string columnName, string signatureValue)
         {
-            var regLocatorTable = MsiDatabaseManager.GetDatabase().FindTable(tableName);
-            if (regLocatorTable == null)
+            var table = MsiDatabaseManager.GetDatabase().FindTable(tableName);
+            if (table == null)
             {
-                regLocatorTable = MsiDatabaseManager.GetDatabase().CreatePredefinedTable(tableName);
+                table = MsiDatabaseManager.GetDatabase().CreatePredefinedTable(tableName);
             }
 
-            var regLocatorRow = regLocatorTable.FindRows().Where(columnName, signatureValue).GetSingleResult();
-            if (regLocatorRow == null)
+            var row = table.FindRows().Where(columnName, signatureValue).GetSingleResult();
+            if (row == null)
             {
-                regLocatorRow = regLocatorTable.CreateRow();
+                row = table.CreateRow();
             }
 
-            return regLocatorRow;
+            return row;
         }
 
         private class AreAllCapsValidator : IPropertyValidator
