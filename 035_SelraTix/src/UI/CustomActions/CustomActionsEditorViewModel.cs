@@ -840,12 +840,12 @@ namespace SelraTix.UI.CustomActions
 
         private void SelectFileFromMsi()
         {
-            var dir = new SelectFileFromMsiViewModel(EditedModel.Source, false);
-            WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(dir);
-            dir.ShowModalWindow();
-            if (dir.Confirmed)
+            var viewModel = new SelectFileFromMsiViewModel(EditedModel.Source, false);
+            WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(viewModel);
+            viewModel.ShowModalWindow();
+            if (viewModel.Confirmed)
             {
-                EditedModel.Source = dir.SelectedFile.FileKey;
+                EditedModel.Source = viewModel.SelectedFile.FileKey;
             }
         }
 
@@ -862,12 +862,12 @@ namespace SelraTix.UI.CustomActions
 
         private void SelectDirectory()
         {
-            var dir = new SelectDirectoryFromMsiViewModel(EditedModel.Source, false);
-            WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(dir);
-            dir.ShowModalWindow();
-            if (dir.Confirmed && dir.SelectedDirectory != null)
+            var viewModel = new SelectDirectoryFromMsiViewModel(EditedModel.Source, false);
+            WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(viewModel);
+            viewModel.ShowModalWindow();
+            if (viewModel.Confirmed && viewModel.SelectedDirectory != null)
             {
-                EditedModel.Source = dir.SelectedDirectory.Directory;
+                EditedModel.Source = viewModel.SelectedDirectory.Directory;
             }
         }
 
@@ -887,12 +887,12 @@ namespace SelraTix.UI.CustomActions
             // TrimStart takes a set of characters, not a prefix. Any leading '[' or '#' characters
             // are stripped, so "[#File1]" becomes "File1".
             var existingValueFormatted = existingValue?.TrimStart("[#".ToArray()).TrimEnd(']');
-            var dir = new SelectFileFromMsiViewModel(existingValueFormatted, false);
-            WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(dir);
-            dir.ShowModalWindow();
-            if (dir.Confirmed)
+            var viewModel = new SelectFileFromMsiViewModel(existingValueFormatted, false);
+            WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(viewModel);
+            viewModel.ShowModalWindow();
+            if (viewModel.Confirmed)
             {
-                return "[#" + dir.SelectedFile.FileKey + "]";
+                return "[#" + viewModel.SelectedFile.FileKey + "]";
             }
             // On cancel the caller gets the value it passed in, unchanged.
             return existingValue;
@@ -976,14 +976,14 @@ namespace SelraTix.UI.CustomActions
             var windowModel = new AppendPrependTextInFileWindowModel(SelectedAppendPrependTextInFileLine);
             // The original line text is kept as the key for the edit, because the dialog may
             // change the line.
-            var existingModel = SelectedAppendPrependTextInFileLine;
+            var existingLine = SelectedAppendPrependTextInFileLine;
 
             var lineViewModel = new SelraTix.UI.CustomActions.Predefined_CA.AppendPrependTextInFileViewModel(windowModel, "Save");
             var window = WindowManager.CreateWindow<AppendPrependTextInFileLineWindow>(lineViewModel);
             lineViewModel.ShowModalWindow();
             if (lineViewModel.Confirmed && lineViewModel.SelectedModel != null)
             {
-                SelectedModel.EditAppendPrependTextInFileLine(existingModel, lineViewModel.SelectedModel.Line);
+                SelectedModel.EditAppendPrependTextInFileLine(existingLine, lineViewModel.SelectedModel.Line);
                 OnPropertyChanged(nameof(SelectedModel));
             }
         }
@@ -1035,19 +1035,19 @@ namespace SelraTix.UI.CustomActions
             if (SelectedModel != null && !SelectedModel.IsAddedToInstallExecuteSequenceTable)
             {
                 // insert new sequence
-                var insEszTable = MsiDatabaseManager.GetDatabase().FindTable("InstallExecuteSequence");
-                if (insEszTable == null)
+                var installExecuteSequenceTable = MsiDatabaseManager.GetDatabase().FindTable("InstallExecuteSequence");
+                if (installExecuteSequenceTable == null)
                 {
-                    insEszTable = MsiDatabaseManager.GetDatabase().CreatePredefinedTable("InstallExecuteSequence");
+                    installExecuteSequenceTable = MsiDatabaseManager.GetDatabase().CreatePredefinedTable("InstallExecuteSequence");
                 }
 
                 // do not insert to end but to particular place
-                MsiDataRow installFinalizeRow = insEszTable.FindRows().Where("Action", "InstallFinalize").GetSingleResult();
+                MsiDataRow installFinalizeRow = installExecuteSequenceTable.FindRows().Where("Action", "InstallFinalize").GetSingleResult();
                 // If there is no InstallFinalize row, this stays null and the code falls back to
                 // using the maximum sequence plus one.
                 int? installFinalizeSequence = installFinalizeRow?["Sequence"].Value.ToNullableInt();
 
-                var newRow = insEszTable.CreateRow();
+                var newRow = installExecuteSequenceTable.CreateRow();
                 newRow["Action"].Value = SelectedModel.Action;
                 newRow["Condition"].Value = "NOT Installed";
                 
@@ -1057,7 +1057,7 @@ namespace SelraTix.UI.CustomActions
                     // The new action goes right after the last action sequenced before
                     // InstallFinalize. Example: rows at 6400, 6500 and InstallFinalize at 6600
                     // give 6501. If nothing comes before it, the new sequence is 1.
-                    var previousRow = insEszTable.Rows.Where(row => row["Sequence"].Value.ToInt() < installFinalizeSequence.GetValueOrDefault())
+                    var previousRow = installExecuteSequenceTable.Rows.Where(row => row["Sequence"].Value.ToInt() < installFinalizeSequence.GetValueOrDefault())
                         .OrderByDescending(row => row["Sequence"].Value.ToInt()).FirstOrDefault();
 
                     int? previousSequence = previousRow?["Sequence"].Value.ToNullableInt();
@@ -1065,22 +1065,22 @@ namespace SelraTix.UI.CustomActions
                 }
                 else
                 {
-                    var rowWithMaxSequence = insEszTable.Rows.OrderByDescending(row => row["Sequence"].Value.ToInt()).FirstOrDefault();
+                    var rowWithMaxSequence = installExecuteSequenceTable.Rows.OrderByDescending(row => row["Sequence"].Value.ToInt()).FirstOrDefault();
                     int? maxSequence = rowWithMaxSequence?["Sequence"].Value.ToNullableInt();
                     newSequence = maxSequence.GetValueOrDefault() + 1;
                 }
 
                 newRow["Sequence"].Value = newSequence;
-                insEszTable.AddRow(newRow, null);
+                installExecuteSequenceTable.AddRow(newRow, null);
                 // The row is added before UpdateSequences is called, so the renumbering can see
                 // the new row. The row itself is passed in, presumably so it keeps newSequence
                 // while its neighbours are shifted.
-                MsiDatabaseUtils.UpdateSequences(insEszTable, newSequence, newRow);
+                MsiDatabaseUtils.UpdateSequences(installExecuteSequenceTable, newSequence, newRow);
                 // A table created just above exists only in memory until it is attached here. The
                 // row insert comes first, so the table is attached already filled.
-                if (!insEszTable.AddedToDatabase)
+                if (!installExecuteSequenceTable.AddedToDatabase)
                 {
-                    MsiDatabaseManager.GetDatabase().AddTable(insEszTable);
+                    MsiDatabaseManager.GetDatabase().AddTable(installExecuteSequenceTable);
                 }
                 SelectedModel.NotifyPropertyChanged(nameof(CustomActionsEditorModel.IsAddedToInstallExecuteSequenceTable));
             }
