@@ -94,7 +94,7 @@ namespace SelraTix.UI.CustomActions.Predefined_CA {
                 UserProfileSource = GetCAParamValue("source=");
                 UserProfileTarget = GetCAParamValue("destination=");
                 // A missing or unparsable value counts as false.
-                Overwrite = bool.TryParse(GetCAParamValue("replace="), out var flag) && flag;
+                Overwrite = bool.TryParse(GetCAParamValue("replace="), out var overwrite) && overwrite;
             } finally {
                 _isReading = false;
             }
