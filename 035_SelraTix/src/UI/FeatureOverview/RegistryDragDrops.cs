@@ -38,11 +38,11 @@ namespace SelraTix.UI.FeatureOverview
                     var sourceNode = source as FeatureOverviewComponentItemNode;
                     foreach (var node in sourceNode.Children)
                     {
-                        var fileNode = node as FeatureOverviewRegistryNode;
+                        var registryNode = node as FeatureOverviewRegistryNode;
                         // The old and new primary keys are the same, since only the Component_
                         // column changes.
-                        var changedObject = new CellModifiedInfo(fileNode.Row.Table.TableName, fileNode.Row.PrimaryKey, fileNode.Row.PrimaryKey, "Component_", targetNode.ComponentName);
-                        fileNode.ComponentFK = targetNode.ComponentName;
+                        var changedObject = new CellModifiedInfo(registryNode.Row.Table.TableName, registryNode.Row.PrimaryKey, registryNode.Row.PrimaryKey, "Component_", targetNode.ComponentName);
+                        registryNode.ComponentFK = targetNode.ComponentName;
                         @event.ModifiedCells.Add(changedObject);
                     }
                 }
