@@ -545,9 +545,9 @@ namespace SelraTix.UI.FileEditor
         private void MergeDirectoryTreeNodes(DirectoryTreeNode mergeTarget,
             IEnumerable<DirectoryTreeNode> mergeSources)
         {
-            foreach (var toMergeInto in mergeSources)
+            foreach (var mergeSource in mergeSources)
             {
-                mergeTarget.MergeWith(toMergeInto);
+                mergeTarget.MergeWith(mergeSource);
             }
         }
 
@@ -606,9 +606,9 @@ namespace SelraTix.UI.FileEditor
             }
 
             if(_lastSuccesfulBuild.Count > 0) {
-                foreach(var node in _lastSuccesfulBuild) {
-                    var prevNode = node.Value;
-                    var newNode = _directoryTreeNodeCache[node.Key];
+                foreach(var entry in _lastSuccesfulBuild) {
+                    var prevNode = entry.Value;
+                    var newNode = _directoryTreeNodeCache[entry.Key];
 
                     if (newNode != null)
                     {

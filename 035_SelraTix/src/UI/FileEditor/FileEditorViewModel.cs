@@ -601,9 +601,9 @@ namespace SelraTix.UI.FileEditor
             SelectedItem.IsEditing = false;
             // The selection is cleared and set again so that SelectedItem raises change
             // notifications and the view refreshes the node after editing ends.
-            DirectoryTreeNode tmp = SelectedItem;
+            DirectoryTreeNode editedItem = SelectedItem;
             SelectedItem = null;
-            SelectedItem = tmp;
+            SelectedItem = editedItem;
         }
 
         private async Task DeleteDirectory()
@@ -644,7 +644,7 @@ namespace SelraTix.UI.FileEditor
             }
 
             var directoryTable = MsiDatabaseManager.GetDatabase().FindTable("Directory");
-            var componentTable = MsiDatabaseManager.GetDatabase().FindTable("Component")?.Rows.Where(x => x["Directory_"].ValueAsString().Equals(SelectedItem.Directory));
+            var componentRows = MsiDatabaseManager.GetDatabase().FindTable("Component")?.Rows.Where(x => x["Directory_"].ValueAsString().Equals(SelectedItem.Directory));
 
             string componentKey = string.Empty;
             string directoryKey = SelectedItem.Directory;
@@ -652,9 +652,9 @@ namespace SelraTix.UI.FileEditor
             // An existing component in the directory is reused, and the first one found wins. A
             // new component is created only when the directory has none; a default feature is
             // ensured first so the component can be linked to it.
-            if (componentTable?.Count() > 0)
+            if (componentRows?.Count() > 0)
             {
-                componentKey = componentTable.First()["Component"].ValueAsString();
+                componentKey = componentRows.First()["Component"].ValueAsString();
             }
             else
             {
@@ -815,9 +815,9 @@ namespace SelraTix.UI.FileEditor
                             InsertNewDirectory(directoryTable, fileMoveInfo.TargetDir.Directory, "TARGETDIR", fileMoveInfo.TargetDir.Directory);
                         }
 
-                        var defaultDirOfCurrentFile = fileChunk.First()["File"].ValueAsString();
+                        var firstFileKey = fileChunk.First()["File"].ValueAsString();
 
-                        var componentRow = InitComponentRow(componentTable, defaultDirOfCurrentFile, fileMoveInfo.TargetDir.Directory, defaultDirOfCurrentFile);
+                        var componentRow = InitComponentRow(componentTable, firstFileKey, fileMoveInfo.TargetDir.Directory, firstFileKey);
                         string actualComponentKey = componentRow["Component"].ValueAsString();
 
                         componentTable.AddRow(componentRow, null);
@@ -827,8 +827,8 @@ namespace SelraTix.UI.FileEditor
                         {
                             row["Component_"].Value = actualComponentKey;
 
-                            string fqp = Path.Combine(MsiDatabaseManager.GetDatabase().MsiFilePath, MsiDatabaseManager.GetDatabase().GetSourcePath(row["File"].ValueAsString(), false));
-                            existingFilesToNewComponentMap[fqp] = row;
+                            string fullSourcePath = Path.Combine(MsiDatabaseManager.GetDatabase().MsiFilePath, MsiDatabaseManager.GetDatabase().GetSourcePath(row["File"].ValueAsString(), false));
+                            existingFilesToNewComponentMap[fullSourcePath] = row;
                         }
                     }
 
@@ -1099,10 +1099,10 @@ namespace SelraTix.UI.FileEditor
                     }
                     // The component the file left is re-evaluated, so it gets a new key path or is
                     // removed when empty. An empty old value skips this.
-                    string oldComponentKeyFirst = appEvent.OldValue.SafeToString();
-                    if (oldComponentKeyFirst.IsNotEmpty())
+                    string oldComponentKey = appEvent.OldValue.SafeToString();
+                    if (oldComponentKey.IsNotEmpty())
                     {
-                        ComponentUtils.EvaluateKeyPathOrCleanup(new List<string>() { oldComponentKeyFirst });
+                        ComponentUtils.EvaluateKeyPathOrCleanup(new List<string>() { oldComponentKey });
                     }
                 }
             }
