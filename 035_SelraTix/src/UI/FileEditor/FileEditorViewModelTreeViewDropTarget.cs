@@ -92,7 +92,7 @@ namespace SelraTix.UI.FileEditor
                     && targetDirTreeNode.Items.IsEmpty();
 
                 var table = MsiDatabaseManager.GetDatabase().FindTable("Directory");
-                var dirParentRow = table.FindRows().Where("Directory", dirTreeNode.Directory).GetSingleResult();
+                var movedDirectoryRow = table.FindRows().Where("Directory", dirTreeNode.Directory).GetSingleResult();
 
                 // A predefined target that has no Directory row yet is first added under TARGETDIR
                 // so the moved row's parent key points to an existing row.
@@ -104,7 +104,7 @@ namespace SelraTix.UI.FileEditor
 
                 // Only the parent key in the table changes; the tree is rebuilt from the table, so
                 // the node is looked up again by name below.
-                dirParentRow["Directory_Parent"].Value = targetDirTreeNode.Directory;
+                movedDirectoryRow["Directory_Parent"].Value = targetDirTreeNode.Directory;
 
                 dirTreeNode = _fileEditorViewModel.DirectoryTree.GetNodeByDirName(dirTreeNode.Directory);
 
