@@ -76,16 +76,16 @@ namespace SelraTix.UI.FileExtensions
 
                         if (iconTable != null && iconName != null)
                         {
-                            var icon = iconTable.FindRows().Where("Name", iconName).GetSingleResult();
+                            var iconRow = iconTable.FindRows().Where("Name", iconName).GetSingleResult();
 
-                            if (icon != null)
+                            if (iconRow != null)
                             {
-                                using (Stream ns = icon["Data"].Value as Stream)
+                                using (Stream iconStream = iconRow["Data"].Value as Stream)
                                 {
-                                    List<Icon> iconList = IconExtractor.ExtractIcons(ns);
+                                    List<Icon> iconList = IconExtractor.ExtractIcons(iconStream);
                                     // SetIcon also schedules a write of this icon name back to the
                                     // ProgId row, with the existing Icon row name as the key.
-                                    SetIcon(icon["Name"].ValueAsString(), iconList.FirstOrDefault());
+                                    SetIcon(iconRow["Name"].ValueAsString(), iconList.FirstOrDefault());
                                 }
                             }
                         }
@@ -212,10 +212,10 @@ namespace SelraTix.UI.FileExtensions
         {
             System.Action action = (() =>
             {
-                var keyVal = fileName;
+                var iconName = fileName;
                 // An empty file name means the icon is not stored yet. A new Icon row is added
                 // under a unique name ending in .ico.
-                if (keyVal.IsEmpty())
+                if (iconName.IsEmpty())
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {
@@ -225,10 +225,10 @@ namespace SelraTix.UI.FileExtensions
                         // byte.
                         ms.Seek(0, SeekOrigin.Begin);
 
-                        keyVal = new UniqueColumnValueGenerator(icons, "Name", ".ico", true).GenerateUniqueFor("Icon");
+                        iconName = new UniqueColumnValueGenerator(icons, "Name", ".ico", true).GenerateUniqueFor("Icon");
 
                         var iconRow = icons.CreateRow();
-                        iconRow["Name"].Value = keyVal;
+                        iconRow["Name"].Value = iconName;
                         iconRow["Data"].Value = ms;
                         icons.AddRow(iconRow);
                     }
@@ -240,7 +240,7 @@ namespace SelraTix.UI.FileExtensions
                     var row = progIdTable.FindRows().Where("ProgId", ProgIdFk.SafeToString()).GetSingleResult();
                     if (row == null)
                         return;
-                    row["Icon_"].Value = keyVal;
+                    row["Icon_"].Value = iconName;
                     // The index is always 0 because only a single icon image is stored.
                     row["IconIndex"].Value = 0;
                 }
