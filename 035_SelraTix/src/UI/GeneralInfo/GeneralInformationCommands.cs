@@ -71,10 +71,10 @@ namespace SelraTix.UI.GeneralInfo
                     var installDirRow = dirTable.FindRows().Where("Directory", "INSTALLDIR").GetSingleResult();
                     // Null when the selected folder has no row yet; it is created in the else
                     // branch below.
-                    var newDirTable = dirTable.FindRows().Where("Directory", selectDirVM.SelectedDirectory.MainEntry.Directory).GetSingleResult();
+                    var selectedDirRow = dirTable.FindRows().Where("Directory", selectDirVM.SelectedDirectory.MainEntry.Directory).GetSingleResult();
 
                     // INSTALLDIR already points to selected dir
-                    if (newDirTable is not null && installDirRow == newDirTable)
+                    if (selectedDirRow is not null && installDirRow == selectedDirRow)
                     {
                         return;
                     }
@@ -87,9 +87,9 @@ namespace SelraTix.UI.GeneralInfo
                     }
 
                     // subfolder of an existing row - just update INSTALLDIR:Directory_Parent
-                    if (newDirTable is not null && !selectDirVM.SelectedDirectory.IsWindowsFolder)
+                    if (selectedDirRow is not null && !selectDirVM.SelectedDirectory.IsWindowsFolder)
                     {
-                        installDirRow["Directory_Parent"].Value = newDirTable["Directory"].Value;
+                        installDirRow["Directory_Parent"].Value = selectedDirRow["Directory"].Value;
                     }
                     else
                     {
@@ -103,13 +103,13 @@ namespace SelraTix.UI.GeneralInfo
                             dirTable.AddRow(targetDirRow);
                         }
 
-                        if (newDirTable is null)
+                        if (selectedDirRow is null)
                         {
-                            newDirTable = dirTable.CreateRow();
-                            newDirTable["Directory"].Value = selectDirVM.SelectedDirectory.MainEntry.Directory;
-                            newDirTable["Directory_Parent"].Value = selectDirVM.SelectedDirectory.MainEntry.Parent;
-                            newDirTable["DefaultDir"].Value = selectDirVM.SelectedDirectory.MainEntry.DefaultDir;
-                            dirTable.AddRow(newDirTable);
+                            selectedDirRow = dirTable.CreateRow();
+                            selectedDirRow["Directory"].Value = selectDirVM.SelectedDirectory.MainEntry.Directory;
+                            selectedDirRow["Directory_Parent"].Value = selectDirVM.SelectedDirectory.MainEntry.Parent;
+                            selectedDirRow["DefaultDir"].Value = selectDirVM.SelectedDirectory.MainEntry.DefaultDir;
+                            dirTable.AddRow(selectedDirRow);
                         }
 
                         // new folder -> update INSTALLDIR:Directory_Parent

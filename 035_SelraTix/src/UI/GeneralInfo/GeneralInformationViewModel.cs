@@ -231,14 +231,14 @@ namespace SelraTix.UI.GeneralInfo
         /// </summary>
         private async Task SelectInstallDir()
         {
-            var currentDirRealPath = MsiDatabaseManager.GetDatabase()?
+            var installDir = MsiDatabaseManager.GetDatabase()?
                 .FindTable("Directory")?
                 .FindRows()
                 .Where("Directory", "INSTALLDIR")
                 .GetSingleResult()
                 ?["Directory"]
                 .ValueAsString();
-            var selectDirVM = new SelectDirectoryFromMsiViewModel(currentDirRealPath,  false);
+            var selectDirVM = new SelectDirectoryFromMsiViewModel(installDir,  false);
             WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(selectDirVM);
             selectDirVM.ShowModalWindow();
             
