@@ -392,47 +392,47 @@ public class IniFileEditorViewModel : GenericSmartUIEditorViewModel<IniFileEdito
 
     private void SelectDirectory()
     {
-        var parameters = new SelectDirectoryFromMsiViewModel(EditedModel.DirProperty);
-        var window = WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(parameters);
-        parameters.ShowModalWindow();
+        var viewModel = new SelectDirectoryFromMsiViewModel(EditedModel.DirProperty);
+        var window = WindowManager.CreateWindow<SelectDirectoryOrFileFromMsiWindow>(viewModel);
+        viewModel.ShowModalWindow();
 
         // The folder changes only when the dialog was confirmed and a non-empty directory was
         // chosen.
-        if (parameters.Confirmed == true && parameters.SelectedDirectory != null && parameters.SelectedDirectory.Directory.IsNotEmpty() == true)
+        if (viewModel.Confirmed == true && viewModel.SelectedDirectory != null && viewModel.SelectedDirectory.Directory.IsNotEmpty() == true)
         {
-            EditedModel.SetDirectory(parameters.SelectedDirectory);
+            EditedModel.SetDirectory(viewModel.SelectedDirectory);
         }
     }
 
     private void OpenIniEditor()
     {
-        var parameters = new ScriptEditorViewModel();
+        var viewModel = new ScriptEditorViewModel();
         // Empty or missing content opens the editor with an empty string.
         if (EditedModel.IniFileContent.IsNotEmpty() == true)
         {
-            parameters.Text = this.EditedModel.IniFileContent;
+            viewModel.Text = this.EditedModel.IniFileContent;
         }
         else
         {
-            parameters.Text = string.Empty;
+            viewModel.Text = string.Empty;
         }
 
-        parameters.SetLanguage("Ini File");
-        parameters.SetSupportedLanguages(new string[] { "Ini File" });
-        var window = WindowManager.CreateWindow<ScriptEditorWindow>(parameters);
+        viewModel.SetLanguage("Ini File");
+        viewModel.SetSupportedLanguages(new string[] { "Ini File" });
+        var window = WindowManager.CreateWindow<ScriptEditorWindow>(viewModel);
 
         if (EditedModel.FileName.IsNotEmpty() == true)
         {
-            parameters.WindowTitle = EditedModel.FileName;
+            viewModel.WindowTitle = EditedModel.FileName;
         }
 
-        parameters.ShowModalWindow();
+        viewModel.ShowModalWindow();
 
-        if (parameters.IsConfirmed == true)
+        if (viewModel.IsConfirmed == true)
         {
             // Content is stored and committed only when the editor was confirmed; cancelling
             // leaves the model as it was.
-            EditedModel.IniFileContent = parameters.Text;
+            EditedModel.IniFileContent = viewModel.Text;
             this.EditedModel.CommitIniFileContentCommand.Execute(null);
         }
     }
