@@ -108,10 +108,10 @@ namespace SelraTix.UI.InstallExecuteSequence
             var newText = e.NewValue.SafeToString();
             // The item list is refreshed from its binding first, so a value that was just added
             // can be matched.
-            var uie = cb.GetBindingExpression(ItemsControl.ItemsSourceProperty);
-            if (uie != null)
+            var itemsSourceBinding = cb.GetBindingExpression(ItemsControl.ItemsSourceProperty);
+            if (itemsSourceBinding != null)
             {
-                uie.UpdateTarget();
+                itemsSourceBinding.UpdateTarget();
             }
 
             // Every item must be a StaticValue or Cast throws. A value matching an item shows that

@@ -275,30 +275,30 @@ namespace SelraTix.UI.InstallExecuteSequence
         {
             new Action(() =>
             {
-                List<InstallExecuteSequenceEditorModel> rowsToDelete = new List<InstallExecuteSequenceEditorModel>();
+                List<InstallExecuteSequenceEditorModel> modelsToRemove = new List<InstallExecuteSequenceEditorModel>();
 
                 var tableNames = appEvent.DeletedRows.Select(x => x.Table.TableName).Distinct();
                 if (tableNames.Contains(GetManagedTableName()))
                 {
-                    rowsToDelete = appEvent.DeletedRows
+                    modelsToRemove = appEvent.DeletedRows
                         .Where(x => x.Table.TableName.Equals(GetManagedTableName()))
                         .Join(Models, row => row.PrimaryKey, model => model.Row.PrimaryKey, (row, model) => model).ToList();
                 }
 
-                var istableDropped = tableNames.Contains("CustomAction");
-                if (rowsToDelete.IsNotEmpty() || istableDropped)
+                var areCustomActionRowsDeleted = tableNames.Contains("CustomAction");
+                if (modelsToRemove.IsNotEmpty() || areCustomActionRowsDeleted)
                 {
                     // The finally block reattaches handlers even if removal or refresh throws.
                     try
                     {
                         Models.ForEach(x => x.PropertyChanged -= OnPropertyChanged);
 
-                        if (rowsToDelete.IsNotEmpty())
+                        if (modelsToRemove.IsNotEmpty())
                         {
-                            Models.RemoveRange(rowsToDelete);
+                            Models.RemoveRange(modelsToRemove);
                         }
 
-                        if (istableDropped)
+                        if (areCustomActionRowsDeleted)
                         {
                             Models.ForEach(x => x.RefreshActionType());
                         }
