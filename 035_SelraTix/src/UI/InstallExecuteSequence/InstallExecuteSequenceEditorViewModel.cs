@@ -25,7 +25,7 @@ namespace SelraTix.UI.InstallExecuteSequence
     {
         public InstallExecuteSequenceEditorViewModel()
         {
-            this.OpenCustomActionEditorCommand = new CommandDelegate(new Action(this.OpenCustomActionEditor));
+            this.OpenCustomActionEditorCommand = new CommandDelegate(this.OpenCustomActionEditor);
         }
 
         /// <summary>
