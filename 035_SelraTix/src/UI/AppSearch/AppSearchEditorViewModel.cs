@@ -410,32 +410,32 @@ namespace SelraTix.UI.AppSearch
         {
             // The selection is copied first because deleting rows raises events that can change
             // SelectedModels during the loop.
-            foreach (var processModel in SelectedModels.ToList())
+            foreach (var model in SelectedModels.ToList())
             {
                 // An entry of type None has no supporting rows yet, so only its AppSearch row is
                 // deleted.
-                if (processModel.AppSearchType == AppSearchType.None)
+                if (model.AppSearchType == AppSearchType.None)
                 {
-                    processModel.AppSearchRow.Table.DeleteRow(processModel.AppSearchRow);
+                    model.AppSearchRow.Table.DeleteRow(model.AppSearchRow);
                 }
-                else if (processModel.AppSearchType == AppSearchType.Registry)
+                else if (model.AppSearchType == AppSearchType.Registry)
                 {
-                    processModel.RegLocatorRow.Table.DeleteRow(processModel.RegLocatorRow);
-                    processModel.AppSearchRow.Table.DeleteRow(processModel.AppSearchRow);
+                    model.RegLocatorRow.Table.DeleteRow(model.RegLocatorRow);
+                    model.AppSearchRow.Table.DeleteRow(model.AppSearchRow);
                 }
-                else if (processModel.AppSearchType == AppSearchType.Directory)
+                else if (model.AppSearchType == AppSearchType.Directory)
                 {
-                    processModel.DrLocatorRow.Table.DeleteRow(processModel.DrLocatorRow);
-                    processModel.AppSearchRow.Table.DeleteRow(processModel.AppSearchRow);
+                    model.DrLocatorRow.Table.DeleteRow(model.DrLocatorRow);
+                    model.AppSearchRow.Table.DeleteRow(model.AppSearchRow);
                 }
-                else if (processModel.AppSearchType == AppSearchType.File)
+                else if (model.AppSearchType == AppSearchType.File)
                 {
                     // A file search spans Signature, DrLocator and AppSearch rows, so all three
                     // are deleted. A registry search uses only RegLocator and a directory search
                     // only DrLocator, beside the AppSearch row.
-                    processModel.SignatureRow.Table.DeleteRow(processModel.SignatureRow);
-                    processModel.DrLocatorRow.Table.DeleteRow(processModel.DrLocatorRow);
-                    processModel.AppSearchRow.Table.DeleteRow(processModel.AppSearchRow);
+                    model.SignatureRow.Table.DeleteRow(model.SignatureRow);
+                    model.DrLocatorRow.Table.DeleteRow(model.DrLocatorRow);
+                    model.AppSearchRow.Table.DeleteRow(model.AppSearchRow);
                 }
             }
         }
