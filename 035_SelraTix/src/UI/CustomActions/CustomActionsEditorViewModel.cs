@@ -729,10 +729,10 @@ namespace SelraTix.UI.CustomActions
             List<CustomActionsEditorModel> customActionMPModelsToRemoveSelected = new List<CustomActionsEditorModel>();
             foreach (var selectedModel in SelectedModels)
             {
-                var customActionMPModelsToRemoveSelectedTemp = Models.Where(x => x.Action == selectedModel.Source || x.Action == selectedModel.Action);
-                if (customActionMPModelsToRemoveSelectedTemp.IsNotEmpty())
+                var matchingModels = Models.Where(x => x.Action == selectedModel.Source || x.Action == selectedModel.Action);
+                if (matchingModels.IsNotEmpty())
                 {
-                    customActionMPModelsToRemoveSelected.AddRange(customActionMPModelsToRemoveSelectedTemp);
+                    customActionMPModelsToRemoveSelected.AddRange(matchingModels);
                 }
             }
 
@@ -902,11 +902,11 @@ namespace SelraTix.UI.CustomActions
         {
             // Path.GetDirectoryName gives null for a null or root path. It throws on a path with
             // invalid characters.
-            var select = OpenFileServiceHelpers.SelectFileWithDialog(null, null, Path.GetDirectoryName(path));
+            var selectedFile = OpenFileServiceHelpers.SelectFileWithDialog(null, null, Path.GetDirectoryName(path));
 
-            if (select.IsNotEmpty())
+            if (selectedFile.IsNotEmpty())
             {
-                return select;
+                return selectedFile;
             }
             return path;
         }
