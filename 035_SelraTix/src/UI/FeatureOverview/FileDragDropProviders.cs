@@ -57,9 +57,9 @@ namespace SelraTix.UI.FeatureOverview
                     foreach (var node in sourceNode.Children)
                     {
                         var fileNode = node as FeatureOverviewFileNode;
-                        var changedObject = new CellModifiedInfo(fileNode.Row.Table.TableName, fileNode.Row.PrimaryKey, fileNode.Row.PrimaryKey, "Component_", componentNode.ComponentName);
+                        var modifiedCell = new CellModifiedInfo(fileNode.Row.Table.TableName, fileNode.Row.PrimaryKey, fileNode.Row.PrimaryKey, "Component_", componentNode.ComponentName);
                         fileNode.ComponentFk = componentNode.ComponentName;
-                        @event.ModifiedCells.Add(changedObject);
+                        @event.ModifiedCells.Add(modifiedCell);
                     }
                 }
                 finally

@@ -41,9 +41,9 @@ namespace SelraTix.UI.FeatureOverview
                         var registryNode = node as FeatureOverviewRegistryNode;
                         // The old and new primary keys are the same, since only the Component_
                         // column changes.
-                        var changedObject = new CellModifiedInfo(registryNode.Row.Table.TableName, registryNode.Row.PrimaryKey, registryNode.Row.PrimaryKey, "Component_", targetNode.ComponentName);
+                        var modifiedCell = new CellModifiedInfo(registryNode.Row.Table.TableName, registryNode.Row.PrimaryKey, registryNode.Row.PrimaryKey, "Component_", targetNode.ComponentName);
                         registryNode.ComponentFK = targetNode.ComponentName;
-                        @event.ModifiedCells.Add(changedObject);
+                        @event.ModifiedCells.Add(modifiedCell);
                     }
                 }
                 finally
