@@ -70,7 +70,7 @@ namespace SelraTix.UI.FileEditor
             _dirName_CompName_IndexMap.Clear();
             _directory_Files_IndexMap.Clear();
 
-            var tmpNodeCache = new SafeKeyAccessDictionary<string, DirectoryTreeNode>();
+            var nodesByDirectory = new SafeKeyAccessDictionary<string, DirectoryTreeNode>();
 
             // WindowsVolume is left out of the predefined folders; a Directory row with that key
             // still gets a node in the next loop.
@@ -86,7 +86,7 @@ namespace SelraTix.UI.FileEditor
                 {
                     IsVisible = true
                 };
-                tmpNodeCache[dir.Directory] = directoryTreeNode;
+                nodesByDirectory[dir.Directory] = directoryTreeNode;
             }
 
             var directoryRows = _databaseProvider.Invoke().FindTable("Directory")?.Rows;
@@ -101,19 +101,19 @@ namespace SelraTix.UI.FileEditor
                 var dirKey = row["Directory"].ValueAsString();
                 // A predefined folder takes precedence over a Directory table row with the same
                 // key, so the row's parent and DefaultDir are ignored.
-                if (tmpNodeCache[dirKey] == null)
+                if (nodesByDirectory[dirKey] == null)
                 {
                     var dirKeyParent = row["Directory_Parent"].ValueAsString();
                     var defaultDir = DbFileNameUtils.GetTargetName(row["DefaultDir"].ValueAsString(), false);
                     var node = new DirectoryTreeNode(new PredefinedDirectory(dirKey, dirKeyParent, defaultDir));
 
-                    tmpNodeCache[dirKey] = node;
+                    nodesByDirectory[dirKey] = node;
                     node.IsVisible = true;
                 }
             }
 
             var errorRootNode = new ErrorRootNode();
-            foreach (var node in tmpNodeCache.Values)
+            foreach (var node in nodesByDirectory.Values)
             {
                 if (cancellationToken.IsCancellationRequested)
                 {
@@ -122,7 +122,7 @@ namespace SelraTix.UI.FileEditor
 
                 // A node with no known parent goes under the error root. TARGETDIR usually lands
                 // there too and is taken back out below.
-                var parent = tmpNodeCache[node.DirectoryParent];
+                var parent = nodesByDirectory[node.DirectoryParent];
                 if (parent != null)
                 {
                     if (parent.Equals(node))
@@ -158,7 +158,7 @@ namespace SelraTix.UI.FileEditor
                 }
             }
 
-            var mainRootNode = GetMainRootNode(tmpNodeCache.Values);
+            var mainRootNode = GetMainRootNode(nodesByDirectory.Values);
             // Runs even when mainRootNode is null, so the error root must accept a null removal.
             errorRootNode.RemoveChildNode(mainRootNode);
             if (mainRootNode != null)
@@ -185,7 +185,7 @@ namespace SelraTix.UI.FileEditor
             MergeDefaultDirsWithDot(_rootNodes);
 
             // Root nodes are left out of the merge, and only nodes with a MainEntry take part.
-            MergeDupliateRealTargetPaths(tmpNodeCache.Values.Where(x => x.MainEntry != null), _rootNodes);
+            MergeDupliateRealTargetPaths(nodesByDirectory.Values.Where(x => x.MainEntry != null), _rootNodes);
 
             foreach (var rootNode in _rootNodes)
             {

@@ -28,7 +28,7 @@ namespace SelraTix.UI.FileEditor
         private void OnOpenedChanged(object sender, EventArgs args)
         {
             var advancedView = VisualTreeHelpers.FindVisualChild<AdvancedEditorView>(WindowManager.GetMainWindow(), null);
-            var checkboxChecked = advancedView.FeatureOverviewEditor.IsChecked ?? false;
+            var isFeatureOverviewChecked = advancedView.FeatureOverviewEditor.IsChecked ?? false;
 
             var editor = VisualTreeHelpers.FindVisualChild<FileEditorView>(WindowManager.GetMainWindow(), null);
 
@@ -60,7 +60,7 @@ namespace SelraTix.UI.FileEditor
 
                 // When the feature-overview box is checked, selection is not restored on close and
                 // the file-editor toggle is left as it is.
-                if (!checkboxChecked)
+                if (!isFeatureOverviewChecked)
                 {
                     if (selectedItem != null)
                     {
