@@ -25,11 +25,11 @@ namespace SelraTix.UI.Permissions
         private IAccessRuleModel selectedAccessRule;
         private bool isRulesInitialized;
 
-        public BasePermissionEditorViewModel(string lockObject, string tableColumn) : this(lockObject.ToSingletonList(), tableColumn)
+        public BasePermissionEditorViewModel(string lockObject, string tableName) : this(lockObject.ToSingletonList(), tableName)
         {
         }
 
-        public BasePermissionEditorViewModel(IEnumerable<string> lockObjects, string tableColumn)
+        public BasePermissionEditorViewModel(IEnumerable<string> lockObjects, string tableName)
         {
             AccessRules = new ObservableList<IAccessRuleModel>();
 
@@ -43,7 +43,7 @@ namespace SelraTix.UI.Permissions
 
             // Init must run before selection so the first loaded rule, if any, starts selected;
             // with no stored SDDL the list is empty and the selection stays null.
-            Init(lockObjects, tableColumn);
+            Init(lockObjects, tableName);
             SelectedAccessRule = AccessRules.FirstOrDefault();
         }
 
@@ -109,7 +109,7 @@ namespace SelraTix.UI.Permissions
 
         public string LockObject { get; protected set; }
 
-        private void Init(IEnumerable<string> lockObjects, string tableColumn)
+        private void Init(IEnumerable<string> lockObjects, string tableName)
         {
             // With no MsiLockPermissionsEx table, Sddl stays null and the editor opens with no
             // rules and no preset chosen.
@@ -122,7 +122,7 @@ namespace SelraTix.UI.Permissions
                 var recordListForObjects = lockObjects.Select(lockObject =>
                     {
                         return permissionsTable
-                            .FindRows().Where("Table", tableColumn)
+                            .FindRows().Where("Table", tableName)
                             .Where("LockObject", lockObject)
                             .GetResultList();
                     })
@@ -199,7 +199,7 @@ namespace SelraTix.UI.Permissions
                         // explicit rules are left to purge one SID at a time.
                         securityObject.SetAccessRuleProtection(true, false);
 
-                        foreach (var sid in GetAccesRules(securityObject).Select(rule => rule.IdentityReference.Value).Distinct().Select(ruleName => new SecurityIdentifier(ruleName)))
+                        foreach (var sid in GetAccesRules(securityObject).Select(rule => rule.IdentityReference.Value).Distinct().Select(sidValue => new SecurityIdentifier(sidValue)))
                         {
                             securityObject.PurgeAccessRules(sid);
                         }
@@ -283,13 +283,13 @@ namespace SelraTix.UI.Permissions
 
         protected virtual void AddRule()
         {
-            var confirmation = new AddPrincipalWindowViewModel();
-            WindowManager.CreateWindow<AddPrincipalWindow>(confirmation, isOwned: true);
-            confirmation.ShowModalWindow();
+            var addPrincipalViewModel = new AddPrincipalWindowViewModel();
+            WindowManager.CreateWindow<AddPrincipalWindow>(addPrincipalViewModel, isOwned: true);
+            addPrincipalViewModel.ShowModalWindow();
 
-            if (confirmation.Confirmed && (confirmation.Principal != null))
+            if (addPrincipalViewModel.Confirmed && (addPrincipalViewModel.Principal != null))
             {
-                IAccessRuleModel ruleModel = NewRuleModel(confirmation.Principal);
+                IAccessRuleModel ruleModel = NewRuleModel(addPrincipalViewModel.Principal);
                 AccessRules.Add(ruleModel);
                 SelectedAccessRule = ruleModel;
                 IsRulesInitialized = true;

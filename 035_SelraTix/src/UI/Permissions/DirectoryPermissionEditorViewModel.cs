@@ -88,36 +88,36 @@ namespace SelraTix.UI.Permissions
             // Only a component with no KeyPath on this directory is reused. If there is none, a
             // new one is made; its key is built from DirectoryKey with the "_C" suffix, made
             // unique within the table, and it gets a fresh GUID.
-            var dfExistingComponent = componentTable.FindRows()
+            var componentRow = componentTable.FindRows()
                     .Where(AppResources.Mappings.Component.KeyPath, null)
                             .Where(AppResources.Mappings.Component.Directory_, this.DirectoryKey)
                                     .GetSingleResult();
 
-            if (dfExistingComponent == null)
+            if (componentRow == null)
             {
-                dfExistingComponent = componentTable.CreateRow();
-                dfExistingComponent[AppResources.Mappings.Component.Component].Value = MsiDatabaseUtils.GenerateUniqueKey(table: componentTable, columnName: AppResources.Mappings.Component.Component, value: this.DirectoryKey, suffix: "_C");
-                dfExistingComponent[AppResources.Mappings.Component.ComponentId].Value = MsiDatabaseUtils.GenerateGuid();
-                dfExistingComponent[AppResources.Mappings.Component.Directory_].Value = this.DirectoryKey;
-                dfExistingComponent[AppResources.Mappings.Component.Attributes].Value = 0;
+                componentRow = componentTable.CreateRow();
+                componentRow[AppResources.Mappings.Component.Component].Value = MsiDatabaseUtils.GenerateUniqueKey(table: componentTable, columnName: AppResources.Mappings.Component.Component, value: this.DirectoryKey, suffix: "_C");
+                componentRow[AppResources.Mappings.Component.ComponentId].Value = MsiDatabaseUtils.GenerateGuid();
+                componentRow[AppResources.Mappings.Component.Directory_].Value = this.DirectoryKey;
+                componentRow[AppResources.Mappings.Component.Attributes].Value = 0;
 
-                componentTable.AddRow(dfExistingComponent, null);
+                componentTable.AddRow(componentRow, null);
 
                 // The new component is attached to the main feature so that it gets installed.
-                MsiDatabaseUtils.ConnectComponentToMainFeature(dfExistingComponent[AppResources.Mappings.Component.Component].ValueAsString());
+                MsiDatabaseUtils.ConnectComponentToMainFeature(componentRow[AppResources.Mappings.Component.Component].ValueAsString());
             }
 
             // An existing CreateFolder row is kept as it is, even if it points at a different
             // component from the one found or created above.
-            var dfNewCreateFolder = createFolderTable.FindRows().Where(AppResources.Mappings.CreateFolder.Directory_, this.DirectoryKey).GetSingleResult();
+            var createFolderRow = createFolderTable.FindRows().Where(AppResources.Mappings.CreateFolder.Directory_, this.DirectoryKey).GetSingleResult();
 
-            if (dfNewCreateFolder == null)
+            if (createFolderRow == null)
             {
-                dfNewCreateFolder = createFolderTable.CreateRow();
-                dfNewCreateFolder[AppResources.Mappings.CreateFolder.Directory_].Value = this.DirectoryKey;
-                dfNewCreateFolder[AppResources.Mappings.CreateFolder.Component_].Value = dfExistingComponent[AppResources.Mappings.Component.Component].ValueAsString();
+                createFolderRow = createFolderTable.CreateRow();
+                createFolderRow[AppResources.Mappings.CreateFolder.Directory_].Value = this.DirectoryKey;
+                createFolderRow[AppResources.Mappings.CreateFolder.Component_].Value = componentRow[AppResources.Mappings.Component.Component].ValueAsString();
 
-                createFolderTable.AddRow(dfNewCreateFolder, null);
+                createFolderTable.AddRow(createFolderRow, null);
             }
 
             this.AddOrUpdateMsiLockPermissionTable(

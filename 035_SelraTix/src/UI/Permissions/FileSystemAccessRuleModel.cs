@@ -290,14 +290,14 @@ namespace SelraTix.UI.Permissions
                 {
                     // Unticking ReadAndExecute keeps Read, and keeps Write only if Write was fully
                     // present; any other bits are lost.
-                    var generic = FileSystemRights.Read;
+                    var keptRights = FileSystemRights.Read;
 
                     if ((this.FileSystemRights & FileSystemRights.Write) == FileSystemRights.Write)
                     {
-                        generic |= FileSystemRights.Write;
+                        keptRights |= FileSystemRights.Write;
                     }
 
-                    this.FileSystemRights = generic;
+                    this.FileSystemRights = keptRights;
                 }
 
                 this.InitAccessControlValues();
@@ -310,14 +310,14 @@ namespace SelraTix.UI.Permissions
                 }
                 else
                 {
-                    var generic = FileSystemRights.Read;
+                    var keptRights = FileSystemRights.Read;
 
                     if ((this.FileSystemRights & FileSystemRights.Write) == FileSystemRights.Write)
                     {
-                        generic |= FileSystemRights.Write;
+                        keptRights |= FileSystemRights.Write;
                     }
 
-                    this.FileSystemRights = generic;
+                    this.FileSystemRights = keptRights;
                 }
 
                 this.InitAccessControlValues();

@@ -13,7 +13,7 @@ namespace SelraTix.UI.Permissions
     internal abstract class FileSystemPermissionEditorViewModel<T> : BasePermissionEditorViewModel<T, FileSystemAccessRule>
         where T : FileSystemSecurity
     {
-        protected FileSystemPermissionEditorViewModel(string lockObject, string tableColumn) : base(lockObject, tableColumn)
+        protected FileSystemPermissionEditorViewModel(string lockObject, string tableName) : base(lockObject, tableName)
         {
         }
 
