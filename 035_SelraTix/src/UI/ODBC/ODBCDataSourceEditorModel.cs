@@ -175,8 +175,8 @@ namespace SelraTix.UI.ODBC
                     int? installAttributesValue = componentRow["Attributes"].Value.ToNullableInt();
                     var installAttribute = DependencyManager.Find<CellValueLookupConfig>().FindSingleAttributeForGroupAndValue("Group3", installAttributesValue, "Component", "Attributes");
                     // 64-bit only when the Group3 attribute found for the component's Attributes
-                    // equals 0b100000000 (256).
-                    return installAttribute != null && installAttribute.Value == 0b100000000;
+                    // equals Is64Bit (256).
+                    return installAttribute != null && installAttribute.Value == (int)MsiComponentAttributes.Is64Bit;
                 }
             }
             return false;
@@ -214,13 +214,12 @@ namespace SelraTix.UI.ODBC
                         componentRow = MsiDatabaseUtils.InsertNewComponent(_componentFk);
                         if (_is64Bit)
                         {
-                            // 0b100100000 is 288, which is 0b000100000 (32) plus the 256 64-bit
-                            // bit.
-                            componentRow["Attributes"].Value = 0b100100000;
+                            // 288 is ODBCDataSource (32) plus the 256 64-bit bit.
+                            componentRow["Attributes"].Value = (int)(MsiComponentAttributes.ODBCDataSource | MsiComponentAttributes.Is64Bit);
                         }
                         else
                         {
-                            componentRow["Attributes"].Value = 0b000100000;
+                            componentRow["Attributes"].Value = (int)MsiComponentAttributes.ODBCDataSource;
                         }
                         if (_dataSource != null)
                         {
@@ -251,11 +250,11 @@ namespace SelraTix.UI.ODBC
                         {
                             // Adds or subtracts 256 rather than setting the bit, so it relies on
                             // the flag having really changed; e.g. 32 becomes 288 and back.
-                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() + 0b100000000;
+                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() + (int)MsiComponentAttributes.Is64Bit;
                         }
                         else
                         {
-                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() - 0b100000000;
+                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() - (int)MsiComponentAttributes.Is64Bit;
                         }
                     }
                 }
