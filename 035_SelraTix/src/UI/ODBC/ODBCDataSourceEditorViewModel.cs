@@ -547,11 +547,11 @@ namespace SelraTix.UI.ODBC
 
 		private void EditAttribute()
 		{
-			var winViewModel = new ODBCAttributeWindowModel();
-			var viewModel = new ODBCAttributeWindowViewModel(winViewModel);
-			winViewModel.ForeignKey = this.SelectedEditedModelAttribute.Row["DataSource_"].ValueAsString();
-			winViewModel.Attribute = this.SelectedEditedModelAttribute.Row["Attribute"].ValueAsString();
-			winViewModel.Value = this.SelectedEditedModelAttribute.Row["Value"].ValueAsString();
+			var windowModel = new ODBCAttributeWindowModel();
+			var viewModel = new ODBCAttributeWindowViewModel(windowModel);
+			windowModel.ForeignKey = this.SelectedEditedModelAttribute.Row["DataSource_"].ValueAsString();
+			windowModel.Attribute = this.SelectedEditedModelAttribute.Row["Attribute"].ValueAsString();
+			windowModel.Value = this.SelectedEditedModelAttribute.Row["Value"].ValueAsString();
 
 			WindowManager.CreateWindow<ODBCAttributeWindow>(viewModel, true, false);
 			viewModel.ShowModalWindow();
@@ -585,11 +585,11 @@ namespace SelraTix.UI.ODBC
 					var foundAttributes = odbcSourceAttributeTable.FindRows().Where("DataSource_", EditedModel.DataSource).GetResultList();
 					if(foundAttributes.IsNotEmpty())
 					{
-						var selectedAttributeModels = foundAttributes.Select(x => new ODBCSourceAttributeModel(x));
+						var attributeModels = foundAttributes.Select(x => new ODBCSourceAttributeModel(x));
 						// Each refresh rebuilds the attribute models from the table rows matching
 						// the edited data source key. Earlier model instances, including the
 						// selected one, are replaced.
-						this.EditedModelAttributes.Reset(selectedAttributeModels);
+						this.EditedModelAttributes.Reset(attributeModels);
 					}
 					else
 					{

@@ -217,8 +217,8 @@ namespace SelraTix.UI.ODBC
                     ICollection<MsiDataRow> filteredRows = attributeTable.FindRows().Where("Driver_", EditedModel.Driver).GetResultList();
                     if (filteredRows.IsNotEmpty())
                     {
-                        IEnumerable<ODBCAttributeEditorModel> drivers = filteredRows.Select(x => new ODBCAttributeEditorModel(x));
-                        EditedModelAttributes.Reset(drivers);
+                        IEnumerable<ODBCAttributeEditorModel> attributeModels = filteredRows.Select(x => new ODBCAttributeEditorModel(x));
+                        EditedModelAttributes.Reset(attributeModels);
                     }
                     else
                     {
