@@ -133,10 +133,10 @@ namespace SelraTix.UI.Upgrade
         }
 
         /// <summary>
-        /// NewMSIText returns the previous package's label and OldMSIText the current one's; the
+        /// OldMSIText returns the previous package's label and NewMSIText the current one's; the
         /// window binds them by these names.
         /// </summary>
-        public string NewMSIText => this.oldMSIText;
+        public string OldMSIText => this.oldMSIText;
 
         public string OldProductCode => this.oldProductCode;
 
@@ -146,7 +146,7 @@ namespace SelraTix.UI.Upgrade
 
         public string OldProductVersion => this.oldProductVersion;
 
-        public string OldMSIText => this.newMSIText;
+        public string NewMSIText => this.newMSIText;
 
         public bool Confirmed
         {
