@@ -25,7 +25,7 @@ namespace SelraTix.UI.Upgrade
     /// Collapses runs of separators, e.g. "A;;;B" becomes "A;B", after list entries are joined or
     /// removed.
     /// </summary>
-    private static readonly Regex Rgx = new Regex(";+");
+    private static readonly Regex RepeatedSemicolonsRegex = new Regex(";+");
 
     public UpgradeEditorViewModel()
     {
@@ -110,7 +110,7 @@ namespace SelraTix.UI.Upgrade
 
           // Rebuilt with a leading ';' on each entry, then trimmed. Example: "A;B" minus B gives
           // ";A", then "A". If nothing is left, the whole row is deleted.
-          value = Rgx.Replace(value, ";");
+          value = RepeatedSemicolonsRegex.Replace(value, ";");
           //Remove the first and last ';' if they exist
           if (value.IsNotEmpty())
           {
@@ -214,7 +214,7 @@ namespace SelraTix.UI.Upgrade
         // Appends the name, then collapses doubled ';' and drops a leading one left by an empty
         // existing value.
         var value = securedProperty["Value"].Value + ";" + actionPropertyValue;
-        value = Rgx.Replace(value, ";");
+        value = RepeatedSemicolonsRegex.Replace(value, ";");
         if (value.Substring(0, 1) == ";")
         {
           value = value.Substring(1, value.Length - 1);
@@ -429,10 +429,10 @@ namespace SelraTix.UI.Upgrade
       }
 
       var installExecuteSequence = database.FindTable("InstallExecuteSequence") ?? database.CreatePredefinedTable("InstallExecuteSequence");
-      var currentValue = MsiDatabaseUtils
+      var findRelatedProductsSequence = MsiDatabaseUtils
         .AddStandartAction(installExecuteSequence, "FindRelatedProducts", 300)["Sequence"].Value.ToInt();
 
-      MsiDatabaseUtils.AddStandartAction(installExecuteSequence, "CA_NEWERPRODUCTFOUND", ++currentValue, "NEWERPRODUCTFOUND");
+      MsiDatabaseUtils.AddStandartAction(installExecuteSequence, "CA_NEWERPRODUCTFOUND", ++findRelatedProductsSequence, "NEWERPRODUCTFOUND");
 
       if (!installExecuteSequence.AddedToDatabase)
       {
