@@ -56,11 +56,11 @@ namespace SelraTix.UI.MSISigning
 
                 // A lookup that throws means unreadable. A null result passes here and is reported
                 // by CertificateExistsValidator instead.
-                if (objectToValidate is string x && x.IsNotEmpty())
+                if (objectToValidate is string thumbprint && thumbprint.IsNotEmpty())
                 {
                     try
                     {
-                        var certificate = CertificateHelpers.FindCertificateByThumbprint(x, out _, out _);
+                        var certificate = CertificateHelpers.FindCertificateByThumbprint(thumbprint, out _, out _);
 
                         if (certificate != null)
                             vm._certificate = certificate;

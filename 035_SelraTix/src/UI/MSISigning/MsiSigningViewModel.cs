@@ -167,7 +167,7 @@ namespace SelraTix.UI.MSISigning
         private void DoSign()
         {
             MsiDatabase currentDatabase = MsiDatabaseManager.GetDatabase();
-            string open = currentDatabase.MsiFilePath;
+            string msiFilePath = currentDatabase.MsiFilePath;
 
             // The database is closed so the sign tool can open and rewrite the file.
             currentDatabase.Close();
@@ -175,7 +175,7 @@ namespace SelraTix.UI.MSISigning
             try
             {
                 // With no method selected nothing is signed, yet the database is still reloaded.
-                _selectedSigningMethod?.Sign(open);
+                _selectedSigningMethod?.Sign(msiFilePath);
 
                 StatusBarUpdateModel statusBarUpdateModel =
                     new StatusBarUpdateModel(DateTime.Now.ToString("HH:mm:ss"), "MSI was successfully signed.");
@@ -184,7 +184,7 @@ namespace SelraTix.UI.MSISigning
             finally
             {
                 //The signing tool loads the file to recalculate the DB hash, so we need to reload the DB
-                currentDatabase.OpenDatabase(open, null);
+                currentDatabase.OpenDatabase(msiFilePath, null);
 
                 // Notify all listeners that we refreshed the database
                 DependencyManager.Find<ApplicationEventManager>().PublishEvent(new DatabaseRefreshedEvent());
