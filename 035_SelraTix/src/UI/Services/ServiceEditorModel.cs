@@ -253,16 +253,16 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
         {
             if (value != false)
             {
-                var key = Convert.ToInt32(Row["ServiceType"].Value);
+                var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
                 // The flag's value is added or subtracted, not ORed or cleared. This only stays
                 // right when the setter is called with a value different from the current one. For
                 // example, setting it true twice adds the flag twice.
-                Row["ServiceType"].Value = key + (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
+                Row["ServiceType"].Value = serviceType + (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
             }
             else
             {
-                var key = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = key - (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
+                var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
+                Row["ServiceType"].Value = serviceType - (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
             }
 
             OnPropertyChanged(nameof(IsServiceTypeOwnProcess));
@@ -280,13 +280,13 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
         {
             if (value != false)
             {
-                var key = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = key + (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
+                var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
+                Row["ServiceType"].Value = serviceType + (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
             }
             else
             {
-                var key = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = key - (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
+                var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
+                Row["ServiceType"].Value = serviceType - (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
             }
 
             OnPropertyChanged(nameof(IsServiceTypeShareProcess));
@@ -304,13 +304,13 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
         {
             if (value != false)
             {
-                var key = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = key + (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
+                var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
+                Row["ServiceType"].Value = serviceType + (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
             }
             else
             {
-                var key = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = key - (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
+                var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
+                Row["ServiceType"].Value = serviceType - (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
             }
 
             OnPropertyChanged(nameof(IsServiceTypeInteractive));
@@ -338,12 +338,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
         var keyPath = componentRow["KeyPath"].ValueAsString();
         // A new component is needed when the current component has no KeyPath, or when its KeyPath
         // file is not the chosen file.
-        var childFileExists = keyPath.IsEmpty();
+        var needsNewComponent = keyPath.IsEmpty();
 
         if (keyPath.IsNotEmpty())
-            childFileExists = fileTable.FindRows().Where("File", componentRow["KeyPath"].ValueAsString())
+            needsNewComponent = fileTable.FindRows().Where("File", componentRow["KeyPath"].ValueAsString())
                                   .GetSingleResult() != file.Row;
-        if (childFileExists)
+        if (needsNewComponent)
             ScheduleCommit("Component_", () =>
             {
                 componentTable.CreateRow();
