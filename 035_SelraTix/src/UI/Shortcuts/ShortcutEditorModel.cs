@@ -615,8 +615,8 @@ public class ShortcutEditorModel : GenericSmartUIEditorModel
     /// </summary>
     public void SetTarget(DirectoryTreeNodeFile file)
     {
-        var componentKey = GetFeatureKeyForComponent(file.ComponentFK);
-        if (componentKey.IsEmpty()) throw new AppRuntimeException("Selected File is connected to Component that is not connected to Feature.");
+        var featureKey = GetFeatureKeyForComponent(file.ComponentFK);
+        if (featureKey.IsEmpty()) throw new AppRuntimeException("Selected File is connected to Component that is not connected to Feature.");
         SetPropertyWithValidaton(val =>
         {
             ComponentFk = file.ComponentFK;
@@ -660,7 +660,7 @@ public class ShortcutEditorModel : GenericSmartUIEditorModel
             }
                 
 
-        }, componentKey, nameof(Target));
+        }, featureKey, nameof(Target));
         
     }
     
