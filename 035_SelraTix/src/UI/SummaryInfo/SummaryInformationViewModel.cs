@@ -531,9 +531,9 @@ namespace SelraTix.UI.SummaryInfo
         {
             get
             {
-                var msiDatabaseOpen = (MsiDatabaseManager.GetDatabase());
+                var msiDatabase = (MsiDatabaseManager.GetDatabase());
 
-                return !(msiDatabaseOpen?.IsTransform == true);
+                return !(msiDatabase?.IsTransform == true);
             }
         }
 
