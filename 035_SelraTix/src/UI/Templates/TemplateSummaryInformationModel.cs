@@ -17,9 +17,9 @@ namespace SelraTix.UI.Templates
         /// The template is held by reference, not copied, so edits here are visible to anyone else
         /// holding the same Template.
         /// </summary>
-        public TemplateSummaryInformationModel(Template templateConfig)
+        public TemplateSummaryInformationModel(Template template)
         {
-            this.underlyingTemplate = templateConfig;
+            this.underlyingTemplate = template;
             // Every getter and setter dereferences SummaryInformation without a null check;
             // creating an empty one here is what keeps a template with no summary from throwing on
             // first binding.

@@ -111,16 +111,16 @@ namespace SelraTix.UI.TitleBar
             var mainApplication = DependencyManager.Find<MainApplicationViewModel>();
 
             // Find NODE by component id
-            string componentId = rowToOpen["Component_"].ValueAsString();
+            string componentKey = rowToOpen["Component_"].ValueAsString();
 
-            if (componentId.IsEmpty())
+            if (componentKey.IsEmpty())
             {
                 return;
             }
 
             // Files are reached through the directory node of their component, so a file row with
             // no component cannot be shown.
-            var node = fileEditor.DirectoryTree.GetDirNodeForComponent(componentId);
+            var node = fileEditor.DirectoryTree.GetDirNodeForComponent(componentKey);
 
             if (node == null)
             {
