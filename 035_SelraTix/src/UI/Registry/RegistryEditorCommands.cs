@@ -541,13 +541,13 @@ namespace SelraTix.UI.Registry
 
         private void RemoveSelectedRegistryOnInstall()
         {
-            var removeSubKeysWorker = new WorkerWithProgressDialog();
-            removeSubKeysWorker.ExecuteAction(() =>
+            var removeSelectedWorker = new WorkerWithProgressDialog();
+            removeSelectedWorker.ExecuteAction(() =>
             {
                 try
                 {
                     _viewModel.SuppressTreeRebuild();
-                    removeSubKeysWorker.SetMessage("Preparing registry tree...");
+                    removeSelectedWorker.SetMessage("Preparing registry tree...");
 
                     bool isRemoveRegistryCurrentlySelected = _viewModel.SelectedRegistry.IsRemoveRegistry;
 
@@ -561,7 +561,7 @@ namespace SelraTix.UI.Registry
 
                     if (isRemoveRegistryCurrentlySelected)
                     {
-                        removeSubKeysWorker.SetMessage("Creating new registry item...");
+                        removeSelectedWorker.SetMessage("Creating new registry item...");
                         // This toggles the selected entry between the Registry and RemoveRegistry
                         // tables. A "-" name (remove key) becomes "+" (create key) and the
                         // reverse; any other name is kept.
@@ -569,13 +569,13 @@ namespace SelraTix.UI.Registry
                     }
                     else
                     {
-                        removeSubKeysWorker.SetMessage("Creating new remove registry item...");
+                        removeSelectedWorker.SetMessage("Creating new remove registry item...");
                         CreateRemoveRegistryRow(currentRoot, currentKey, "+".Equals(currentName) ? "-" : currentName);
                     }
                 }
                 finally
                 {
-                    removeSubKeysWorker.SetMessage("Updating registry tree...");
+                    removeSelectedWorker.SetMessage("Updating registry tree...");
                     _viewModel.UnsuppressTreeRebuild();
                     _viewModel.RebuildRegistryTree();
                     _viewModel.RefreshView();
