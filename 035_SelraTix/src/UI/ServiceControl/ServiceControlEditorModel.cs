@@ -142,8 +142,8 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
         {
             // Convert.ToInt32 returns 0 for a null Event, so an empty column reads as no flags
             // set.
-            var value = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
-            return value.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StartOnInstall);
+            var eventTypes = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
+            return eventTypes.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StartOnInstall);
         }
 
         set
@@ -173,8 +173,8 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            var value = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
-            return value.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StopOnInstall);
+            var eventTypes = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
+            return eventTypes.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StopOnInstall);
         }
 
         set
@@ -199,8 +199,8 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            var value = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
-            return value.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnInstall);
+            var eventTypes = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
+            return eventTypes.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnInstall);
         }
 
         set
@@ -225,8 +225,8 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            var value = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
-            return value.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StartOnUninstall);
+            var eventTypes = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
+            return eventTypes.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StartOnUninstall);
         }
 
         set
@@ -251,8 +251,8 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            var value = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
-            return value.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StopOnUninstall);
+            var eventTypes = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
+            return eventTypes.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.StopOnUninstall);
         }
 
         set
@@ -277,8 +277,8 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
     {
         get
         {
-            var value = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
-            return value.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnUninstall);
+            var eventTypes = (MsiDatabaseConstants.ServiceControlEventTypes)Convert.ToInt32(this.Row["Event"].Value);
+            return eventTypes.HasFlag(MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnUninstall);
         }
 
         set
