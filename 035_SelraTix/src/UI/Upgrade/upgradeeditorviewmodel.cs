@@ -251,18 +251,18 @@ namespace SelraTix.UI.Upgrade
         }
 
         ImportUpgradeViewModel validationViewModel;
-        var tempDatabase = new MsiDatabase();
-        var sourceDatabase = MsiDatabaseManager.GetDatabase();
+        var previousDatabase = new MsiDatabase();
+        var currentDatabase = MsiDatabaseManager.GetDatabase();
         // The imported package is closed right after its values are read into the view model, even
         // if reading fails.
         try
         {
-          tempDatabase.OpenDatabase(path);
-          validationViewModel = new ImportUpgradeViewModel(tempDatabase, sourceDatabase);
+          previousDatabase.OpenDatabase(path);
+          validationViewModel = new ImportUpgradeViewModel(previousDatabase, currentDatabase);
         }
         finally
         {
-          tempDatabase.Close();
+          previousDatabase.Close();
         }
 
         validationViewModel.Validate();
@@ -284,7 +284,7 @@ namespace SelraTix.UI.Upgrade
         MsiDatabaseUtils.SetProperty("UpgradeCode", validationViewModel.UpgradeCode, true);
         MsiDatabaseUtils.SetProperty("ProductVersion", validationViewModel.ProductVersion, true);
 
-        sourceDatabase.SummaryInfo.PackageCode = validationViewModel.PackageCode;
+        currentDatabase.SummaryInfo.PackageCode = validationViewModel.PackageCode;
 
         // Refuses to import when a row for the old upgrade code already reaches above the old
         // version, because the upgrade is then already set up.
@@ -354,7 +354,7 @@ namespace SelraTix.UI.Upgrade
         // versions.
         if (validationViewModel.OldUpgradeCode == validationViewModel.UpgradeCode)
         {
-          SetNewProductFoundProperty(sourceDatabase, validationViewModel.OldUpgradeCode, validationViewModel.ProductVersion);
+          SetNewProductFoundProperty(currentDatabase, validationViewModel.OldUpgradeCode, validationViewModel.ProductVersion);
         }
       });
     }
