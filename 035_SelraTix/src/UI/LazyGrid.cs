@@ -31,15 +31,15 @@ namespace SelraTix.UI
             if (newControl == null) return;
 
             // hide the current control, then show an already loaded one or load the new one
-            var oldControl = parent.FindChildren<UserControl>().Where(control => control.GetType() == newControl.GetType()).FirstOrDefault();
+            var loadedControl = parent.FindChildren<UserControl>().Where(control => control.GetType() == newControl.GetType()).FirstOrDefault();
             // Collapse rather than remove, so only one page is visible while earlier pages stay
             // loaded.
             if (parent.DisplayedContent != null) {
                 parent.DisplayedContent.Visibility = Visibility.Collapsed;
             }
-            if (oldControl != null) {
-                oldControl.Visibility = Visibility.Visible;
-                parent.DisplayedContent = oldControl;
+            if (loadedControl != null) {
+                loadedControl.Visibility = Visibility.Visible;
+                parent.DisplayedContent = loadedControl;
             } else {
                 parent.Children.Add(newControl);
                 parent.DisplayedContent = newControl;
