@@ -256,12 +256,12 @@ public class RegistryImportExportService : IRegistryImportExportService
                         var componentKey = $"{MsiDatabaseConstants.RegComponentNames[registryRoot]}_C";
 
                         // component attributes
-                        var componentAttributes = 0b000_0000_0100;
+                        var componentAttributes = (int)MsiComponentAttributes.RegistryKeyPath;
 
                         if (importFile.Has64BitPaths && item.Has64BitPath)
                         {
                             // Adding 0b1_0000_0000 (256) gives 260, a 64-bit component.
-                            componentAttributes += 0b001_0000_0000; // change component attributes to 64 bit registry
+                            componentAttributes += (int)MsiComponentAttributes.Is64Bit; // change component attributes to 64 bit registry
 
                             // change component key name if component with 32 bit registry attributes is in database
                             var presentComponentRow = compTable.FindRows().Where("Component", componentKey).GetSingleResult();
@@ -270,7 +270,7 @@ public class RegistryImportExportService : IRegistryImportExportService
                                 // An existing component of the same name that lacks the 64-bit bit
                                 // would mix 32-bit and 64-bit entries, so the 64-bit items get
                                 // their own _X64_C component.
-                                if ((presentComponentRow["Attributes"].Value.ToInt() & 0b001_0000_0000) != 0b001_0000_0000)
+                                if ((presentComponentRow["Attributes"].Value.ToInt() & (int)MsiComponentAttributes.Is64Bit) != (int)MsiComponentAttributes.Is64Bit)
                                 {
                                     componentKey = $"{MsiDatabaseConstants.RegComponentNames[registryRoot]}_X64_C";
                                 }
