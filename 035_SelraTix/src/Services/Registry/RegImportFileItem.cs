@@ -65,10 +65,9 @@ namespace SelraTix.Services.Registry
 		private static string GetTextWithBracketsReplaced(string finalText)
 		{
 			StringBuilder finalTextBuilder = new StringBuilder();
-			string strSource = finalText;
-			for (int i = 0; i < strSource.Length; i++)
+			for (int i = 0; i < finalText.Length; i++)
 			{
-				char currentChar = strSource[i];
+				char currentChar = finalText[i];
 				if (currentChar == '[')
 				{
 					// Each bracket becomes a bracketed escape: "[" turns into "[\[]" and "]" into
