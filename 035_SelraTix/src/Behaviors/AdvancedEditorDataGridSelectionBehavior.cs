@@ -85,7 +85,7 @@ namespace SelraTix.Behaviors
 
         private void HandleSelectionChanged(object sender, SelectionChangedEventArgs eventArgs)
         {
-            int selectedIndexTmp = _lastKnownSelectedIndex;
+            int previousSelectedIndex = _lastKnownSelectedIndex;
             _lastKnownSelectedIndex = AssociatedObject.SelectedIndex;
 
             // A change that both adds and removes items is a plain move of the selection, not a
@@ -99,16 +99,16 @@ namespace SelraTix.Behaviors
             // two removed becomes 2.
             if (_lastKnownCollectionSize > dataGridSize)
             {
-                if (selectedIndexTmp >= dataGridSize)
+                if (previousSelectedIndex >= dataGridSize)
                 {
-                    selectedIndexTmp = dataGridSize - 1;
+                    previousSelectedIndex = dataGridSize - 1;
                 }
                 // An empty grid clamps to -1, which leaves nothing to select.
-                if (selectedIndexTmp < 0)
+                if (previousSelectedIndex < 0)
                 {
                     return;
                 }
-                _lastKnownSelectedIndex = selectedIndexTmp;
+                _lastKnownSelectedIndex = previousSelectedIndex;
                 // The restore waits for CollectionChanged because at this point the view may not
                 // yet reflect the removal.
                 _selectNextItemAfterCollectionChanged = true;

@@ -22,12 +22,12 @@ namespace SelraTix.Converters
             {
                 // The column is looked up by its header text, so the header must match the column
                 // name.
-                TableEditorCell td = row[cell.Column.Header.ToString()];
+                TableEditorCell editorCell = row[cell.Column.Header.ToString()];
 
                 ICollection<ICEValidationResult> errors =
                     DependencyManager
                     .Find<ICEValidationTableViewModel>()
-                    .GetErrors(row.Table.TableName, row.PrimaryKey, td.Column.ColumnName);
+                    .GetErrors(row.Table.TableName, row.PrimaryKey, editorCell.Column.ColumnName);
 
                 if (errors.IsNotEmpty())
                 {

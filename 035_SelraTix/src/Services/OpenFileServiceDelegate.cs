@@ -97,9 +97,9 @@ namespace SelraTix.Services
 
             if (filesNotSupported.Count() > 0)
             {
-                var pluralize = filesNotSupported.Count() > 1 ? "are" : "is";
-                var pluralize2 = filesNotSupported.Count() > 1 ? "s" : string.Empty;
-                throw new AppRuntimeException(string.Join(", ", filesNotSupported) + $" extension{pluralize2} {pluralize} not supported.");
+                var pluralVerb = filesNotSupported.Count() > 1 ? "are" : "is";
+                var pluralSuffix = filesNotSupported.Count() > 1 ? "s" : string.Empty;
+                throw new AppRuntimeException(string.Join(", ", filesNotSupported) + $" extension{pluralSuffix} {pluralVerb} not supported.");
             }
 
             // Grouping here uses the extension as written, not lowercased. "a.msi" and "b.MSI"

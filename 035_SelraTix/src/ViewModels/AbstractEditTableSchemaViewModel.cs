@@ -130,11 +130,11 @@ namespace SelraTix.ViewModels {
         }
 
         protected void AddNewColumn() {
-            var newC = CerateDefaultColumnModel();
+            var newColumn = CerateDefaultColumnModel();
            
-            _mainModel.Columns.Add(newC);
-            _addedColumns.Add(newC);
-            SelectedColumn = newC;
+            _mainModel.Columns.Add(newColumn);
+            _addedColumns.Add(newColumn);
+            SelectedColumn = newColumn;
             OnPropertyChanged("PkCount");
         }
 
