@@ -89,7 +89,7 @@ namespace SelraTix.Views
 
                 // Plain value lookups, excluding those that are also attribute lookups, so flag
                 // columns are not shown as a single-choice list.
-                var value = DependencyManager.Find<CellValueLookupConfig>().GetCellValueLookups(dataObject.Column.Table.TableName, dataObject.Column.ColumnName)
+                var valueLookups = DependencyManager.Find<CellValueLookupConfig>().GetCellValueLookups(dataObject.Column.Table.TableName, dataObject.Column.ColumnName)
                     .Except(DependencyManager.Find<CellValueLookupConfig>().GetAttributeValueLookups(dataObject.Column.Table.TableName, dataObject.Column.ColumnName))
                     .OrderBy(x => x.Order);
 
@@ -97,20 +97,20 @@ namespace SelraTix.Views
                 PredefinedColumn predefinedColumn = predefinedTable?.GetPredefinedColumn(dataObject.Column.ColumnName);
 
                 // order is important!
-                if (value.Count() > 0)
+                if (valueLookups.Count() > 0)
                 {
-                    SelectItemCECViewModel viewModel = new SelectItemCECViewModel(dataObject, value);
+                    SelectItemCECViewModel viewModel = new SelectItemCECViewModel(dataObject, valueLookups);
                     ShowSelectItemCEC(cell, viewModel, inputText);
                     return;
                 }
 
                 // The bit-flag editor is used only when exactly one attribute lookup exists. With
                 // none or several, the foreign key and type checks decide instead.
-                var attributeValue = DependencyManager.Find<CellValueLookupConfig>().GetAttributeValueLookups(dataObject.Column.Table.TableName, dataObject.Column.ColumnName)
+                var attributeValueLookups = DependencyManager.Find<CellValueLookupConfig>().GetAttributeValueLookups(dataObject.Column.Table.TableName, dataObject.Column.ColumnName)
                    .OrderBy(x => x.Order);
-                if (attributeValue.Count() == 1)
+                if (attributeValueLookups.Count() == 1)
                 {
-                    AttributeDataGridCECViewModel viewModel = new AttributeDataGridCECViewModel(dataObject, attributeValue.First());
+                    AttributeDataGridCECViewModel viewModel = new AttributeDataGridCECViewModel(dataObject, attributeValueLookups.First());
                     ShowAttributeCEC(cell, viewModel, inputText);
                     return;
                 }
