@@ -144,8 +144,7 @@ namespace SelraTix.ViewModels
                 // is ignored.
                 if (interactiveMode)
                 {
-                    IEnumerable<MsiDataRow> msiDataRows = new List<MsiDataRow>();
-                    return msiDataRows;
+                    return new List<MsiDataRow>();
                 }
             }
             return cascadeDeleteViewModel.GetSelectedRowsForDeletion();
@@ -230,7 +229,6 @@ namespace SelraTix.ViewModels
                 // stop the rest.
                 ActionsExtensions.SafeInvoke(() =>
                 {
-                    MsiDataObject msiDataObject = updatedDataObject;
                     MsiDataObject dataObject = referenceToUpdate.ReferencedRow[referenceToUpdate.PredefinedReference.Column];
                     if (referenceToUpdate.PredefinedReference?.CascadeUpdateAction != null)
                     {
@@ -238,7 +236,7 @@ namespace SelraTix.ViewModels
                     }
                     else
                     {
-                        dataObject.Value = msiDataObject.Value;
+                        dataObject.Value = updatedDataObject.Value;
                     }
                 });
             }
@@ -250,8 +248,7 @@ namespace SelraTix.ViewModels
                 {
                     ActionsExtensions.SafeInvoke(() =>
                     {
-                        MsiDataObject msiDataObject = updatedDataObject;
-                        referenceToUpdate.ReferencedRow[columnToUpdate].Value = msiDataObject.Value;
+                        referenceToUpdate.ReferencedRow[columnToUpdate].Value = updatedDataObject.Value;
                     });
                 }));
             }
