@@ -123,12 +123,12 @@ namespace SelraTix.Behaviors
             // Refresh first so the deleted items are gone before counting and indexing.
             view.Refresh();
 
-            var filtered = view.Cast<object>().Count();
-            if (filtered == 0)
+            var filteredCount = view.Cast<object>().Count();
+            if (filteredCount == 0)
             {
                 AssociatedObject.SelectedItem = null;
             }
-            else if (beforeDeleteRowsIndex >= filtered)
+            else if (beforeDeleteRowsIndex >= filteredCount)
             {
                 AssociatedObject.SelectedItem = view.Cast<object>().Last();
             }
