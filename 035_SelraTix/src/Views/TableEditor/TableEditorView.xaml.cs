@@ -506,29 +506,29 @@ namespace SelraTix.Views.TableEditor
                 // Stream pointer
                 if (editingStartedCallback != null) editingStartedCallback();
 
-                string dataTable = null;
+                string dataTableName = null;
                 string name = null;
 
                 if (cell.Value.SafeToString().StartsWith("Binary."))
                 {
-                    dataTable = "Binary";
+                    dataTableName = "Binary";
                     // 7 and 5 are the lengths of the "Binary." and "Icon." prefixes.
                     name = cell.Value.SafeToString().SafeSubstring(7, cell.Value.SafeToString().Length - 7);
                 }
                 else if (cell.Value.SafeToString().StartsWith("Icon."))
                 {
-                    dataTable = "Icon";
+                    dataTableName = "Icon";
                     name = cell.Value.SafeToString().SafeSubstring(5, cell.Value.SafeToString().Length - 5);
                 }
 
                 // A bare prefix with no name after it is not a stream pointer, so nothing happens.
-                if (!dataTable.IsNotEmpty() || !name.IsNotEmpty())
+                if (!dataTableName.IsNotEmpty() || !name.IsNotEmpty())
                 {
                     return;
                 }
 
                 // Navigate to the referenced table row
-                var table = MsiDatabaseManager.GetDatabase().FindTable(dataTable);
+                var table = MsiDatabaseManager.GetDatabase().FindTable(dataTableName);
                 // Assumes the referenced table exists and exactly one row has this Name.
                 var row = table.FindRows().Where("Name", name).GetSingleResult();
                 var viewModel = TableEditorDataGrid.DataContext as TableEditorViewModel;
