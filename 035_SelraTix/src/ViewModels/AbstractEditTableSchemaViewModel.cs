@@ -75,9 +75,9 @@ namespace SelraTix.ViewModels {
         [PropertyValidator("PkCount", Validator = typeof(PkCountValidator), Error = "Updating primary key count results in duplicate rows.")]
         public int PkCount {
             get {
-                var primaryKeys = _mainModel.Columns.Where(x => x.IsPrimaryKey).ToList().Count;
+                var primaryKeyCount = _mainModel.Columns.Where(x => x.IsPrimaryKey).ToList().Count;
 
-                return primaryKeys > 0 ? primaryKeys : 0;
+                return primaryKeyCount > 0 ? primaryKeyCount : 0;
             }
             set {
                 var index = 1;
