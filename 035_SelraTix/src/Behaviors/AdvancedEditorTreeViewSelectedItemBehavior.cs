@@ -107,16 +107,16 @@ namespace SelraTix.Behaviors
 
                     ItemsControl expandedNode = treeView;
                     bool firstLoad = false;
-                    foreach (ITreeNodeBase currentOrnament in hierarchy)
+                    foreach (ITreeNodeBase currentViewModel in hierarchy)
                     {
                         // Try to get the container of the node, updating the layout if it is not generated yet
-                        TreeViewItem? currentNode = expandedNode.ItemContainerGenerator.ContainerFromItem(currentOrnament) as TreeViewItem;
+                        TreeViewItem? currentNode = expandedNode.ItemContainerGenerator.ContainerFromItem(currentViewModel) as TreeViewItem;
                         // A missing container can be created by a layout pass once the parent is
                         // expanded.
                         if (currentNode == null)
                         {
                             expandedNode.UpdateLayout();
-                            currentNode = expandedNode.ItemContainerGenerator.ContainerFromItem(currentOrnament) as TreeViewItem;
+                            currentNode = expandedNode.ItemContainerGenerator.ContainerFromItem(currentViewModel) as TreeViewItem;
 
                             // We are not scrolling to a previous location, we are scrolling to the newly selected item
                             firstLoad = true;
@@ -135,7 +135,7 @@ namespace SelraTix.Behaviors
 
 
                             // Try to find the item's index and ask the virtualising panel to make sure this node is visible
-                            int nodeIndex = expandedNode.Items.IndexOf(currentOrnament);
+                            int nodeIndex = expandedNode.Items.IndexOf(currentViewModel);
                             if (nodeIndex < 0)
                             {
                                 return;
@@ -155,7 +155,7 @@ namespace SelraTix.Behaviors
                             return;
                         }
 
-                        if (currentOrnament == selectedViewModel)
+                        if (currentViewModel == selectedViewModel)
                         {
                             currentNode.IsSelected = true;
                             currentNode.Focus();
