@@ -34,9 +34,9 @@ namespace SelraTix.AttachedProperties
 				return;
 			var text = GetTableSearchMatch(obj).TextContainigMatch;
 			int currentIndex = 0;
-			foreach (var tResult in GetTableSearchMatch(obj).Matches)
+			foreach (var match in GetTableSearchMatch(obj).Matches)
 			{
-				int index = tResult.Index;
+				int index = match.Index;
 
 				// Plain text between the end of the previous match and the start of this one;
 				// matches that touch add no plain run.
@@ -48,12 +48,12 @@ namespace SelraTix.AttachedProperties
 				}
 
 				Run matchedText = new Run();
-				matchedText.Text = tResult.Value;
+				matchedText.Text = match.Value;
 				matchedText.FontWeight = FontWeights.Bold;
 				textBlock.Inlines.Add(matchedText);
 
 				// Example: a match at index 4 with value "abc" moves the cursor to 7.
-				currentIndex = tResult.Index + tResult.Value.Length;
+				currentIndex = match.Index + match.Value.Length;
 			}
 
 			// Adds the remaining tail, so text "a foo b" with one match "foo" at 2 gives the runs

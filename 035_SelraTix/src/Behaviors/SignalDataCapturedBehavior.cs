@@ -69,10 +69,10 @@ namespace SelraTix.Behaviors
                 {
                     // The command may take focus away; focus and the caret position are put back
                     // so typing can go on in place.
-                    int last = box.CaretIndex;
+                    int caretIndex = box.CaretIndex;
                     Commit();
                     box.Focus();
-                    box.CaretIndex = last;
+                    box.CaretIndex = caretIndex;
                 }
                 else
                 {
