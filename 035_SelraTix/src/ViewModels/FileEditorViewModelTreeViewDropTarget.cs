@@ -177,9 +177,9 @@ namespace SelraTix.ViewModels
         private DirectoryTreeNode FindDirectoryForFile(DirectoryTreeNodeFile file)
         {
             DirectoryTreeNode result = null;
-            foreach (var rootNodes in fileEditorViewModel.DirectoryTree.GetRootNodes())
+            foreach (var rootNode in fileEditorViewModel.DirectoryTree.GetRootNodes())
             {
-                rootNodes.WalkTreeDownWithAction(node =>
+                rootNode.WalkTreeDownWithAction(node =>
                 {
                     if (node.Items.Contains(file))
                     {
