@@ -17,9 +17,9 @@ namespace SelraTix.ViewModels {
             MainModel = new EditSchemaModel(MsiDatabaseManager.GetDatabase().CreateCustomTable(), false);
             AddNewColumn();
 
-            var c = Columns.First();
-            c.IsPrimaryKey = true;
-            SelectedColumn = c;
+            var firstColumn = Columns.First();
+            firstColumn.IsPrimaryKey = true;
+            SelectedColumn = firstColumn;
 
             ConfirmCommand = new CommandDelegate(ConfirmAction);
             CancelCommand = new CommandDelegate(CloseWindow);

@@ -149,10 +149,10 @@ namespace SelraTix.ViewModels
                     {
                         // Matching lowercases both sides, so the property and the row name may
                         // differ in case.
-                        var iconInternalName = icontable.Rows.Where(x => x["Name"].ValueAsString().ToLower().Equals(arpProductIconValue.ToString().ToLower(), StringComparison.Ordinal)).FirstOrDefault();
-                        if (iconInternalName != null)
+                        var iconRow = icontable.Rows.Where(x => x["Name"].ValueAsString().ToLower().Equals(arpProductIconValue.ToString().ToLower(), StringComparison.Ordinal)).FirstOrDefault();
+                        if (iconRow != null)
                         {
-                            MsiStream stream = (MsiStream)iconInternalName["Data"].Value;
+                            MsiStream stream = (MsiStream)iconRow["Data"].Value;
                             if (stream != null)
                             {
                                 var icon = Presentation.IconExtractor.ExtractIcons(stream).FirstOrDefault();
