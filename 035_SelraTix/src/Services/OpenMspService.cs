@@ -22,7 +22,7 @@ namespace SelraTix.Services
         {
             // Only the first ".msp" path is used. With none, null is passed on to OpenDatabase.
             string? mspFilePath = OpenFileServiceHelpers.GetFilePathsForExtension(filePaths, ".msp").FirstOrDefault();
-            OpenMsi(mspFilePath, progress);
+            OpenMsp(mspFilePath, progress);
         }
 
 
@@ -48,15 +48,15 @@ namespace SelraTix.Services
 
 
 
-        private void OpenMsi(string msiFilePath, ProgressCallback? progress = null)
+        private void OpenMsp(string mspFilePath, ProgressCallback? progress = null)
         {
             // The progress total counts only the listeners of the opened event; opening the
             // database reports through the same callback.
             progress?.AddTotal(DependencyManager.Find<ApplicationEventManager>().CountListeners<DatabaseOpenedEvent>());
-            MsiDatabaseManager.OpenDatabase(msiFilePath, progress);
+            MsiDatabaseManager.OpenDatabase(mspFilePath, progress);
             DependencyManager.Find<ApplicationEventManager>().PublishEvent(new DatabaseOpenedEvent(progress));
             // The file is recorded as recently opened only after every listener has been notified.
-            DependencyManager.Find<RecentlyOpenedFileManager>().Insert(msiFilePath);
+            DependencyManager.Find<RecentlyOpenedFileManager>().Insert(mspFilePath);
         }
     }
 }
