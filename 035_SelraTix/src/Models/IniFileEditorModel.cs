@@ -79,9 +79,9 @@ namespace SelraTix.Models
             // "Ordered3" component, "Ordered4" file name, then "Oredered5" content. The misspelt
             // last key still sorts after the others, so the content rewrite runs last and sees the
             // final field values.
-            foreach (var a in CommitQueue.OrderBy(x => x.Key).Select(x => x.Value).ToList())
+            foreach (var commitAction in CommitQueue.OrderBy(x => x.Key).Select(x => x.Value).ToList())
             {
-                a();
+                commitAction();
             }
 
             // The queue is cleared only after every action has run. If one throws, all of the
@@ -109,9 +109,9 @@ namespace SelraTix.Models
 
         public void RemoveRows(IEnumerable<MsiDataRow> rows)
         {
-            foreach (var a in rows)
+            foreach (var row in rows)
             {
-                this.rows.Remove(a);
+                this.rows.Remove(row);
             }
             SetProperty(ref iniFile, GetIniFileContent(), nameof(IniFile));
         }
@@ -141,9 +141,9 @@ namespace SelraTix.Models
                     InsertNewDirectory(dirTable, node.Directory, node.DirectoryParent, node.DefaultDir);
                 }
 
-                foreach (var a in rows.ToList())
+                foreach (var row in rows.ToList())
                 {
-                    a["DirProperty"].Value = node.Directory;
+                    row["DirProperty"].Value = node.Directory;
                 }
             };
             
@@ -338,9 +338,9 @@ namespace SelraTix.Models
                 {
                     Action action = () =>
                     {
-                        foreach (var a in rows.ToList())
+                        foreach (var row in rows.ToList())
                         {
-                            a["Action"].Value = value;
+                            row["Action"].Value = value;
                         }
                     };
 
