@@ -44,13 +44,13 @@ namespace SelraTix.ViewModels
             }
             // Suffixes start at 1, so a taken name and a taken first suffix give UPGRADEPROPERTY,
             // then UPGRADEPROPERTY1, then UPGRADEPROPERTY2.
-            int t = 1;
+            int suffix = 1;
             this.EditedModel.ActionProperty = value;
             while (table.Rows.Where(x => x["ActionProperty"].ValueAsString().Equals(value)).Count() > 0)
             {
-                value = "UPGRADEPROPERTY" + t.ToString();
+                value = "UPGRADEPROPERTY" + suffix.ToString();
                 this.EditedModel.ActionProperty = value;
-                t++;
+                suffix++;
             }
         }
 
@@ -97,7 +97,7 @@ namespace SelraTix.ViewModels
             var row = dbTable.FindRows().Where("Property", "SecureCustomProperties").GetSingleResult();
 
             // This Regex are used to evaluate if the Row SecureCustomProperties contains the row that we do not need to search
-            Regex rg = new Regex(@"" + ActionPropertyValue + @";+|;+" + ActionPropertyValue + @";+|^" + ActionPropertyValue + @"$|;" + ActionPropertyValue + "$|^" + ActionPropertyValue + @";");
+            Regex actionPropertyRegex = new Regex(@"" + ActionPropertyValue + @";+|;+" + ActionPropertyValue + @";+|^" + ActionPropertyValue + @"$|;" + ActionPropertyValue + "$|^" + ActionPropertyValue + @";");
 
             // A new row holds only this property, so no separators are needed.
             if (row == null)
@@ -111,7 +111,7 @@ namespace SelraTix.ViewModels
             else
             {
                 //else update the row by adding the ActionPropertyValue
-                if (!rg.Match(row["Value"].ValueAsString()).Success)
+                if (!actionPropertyRegex.Match(row["Value"].ValueAsString()).Success)
                 {
                     // Null Value gives a leading separator, so null plus X becomes ";X" and is
                     // trimmed below.
