@@ -423,8 +423,8 @@ namespace SelraTix.ViewModels
         private void MergeDupliateRealTargetPaths(IEnumerable<DirectoryTreeNode> nodesToMerge, IEnumerable<DirectoryTreeNode> except)
         {
             // Groups non-root nodes by resolved target path, keeping only groups of two or more.
-            var rgs = (from x in nodesToMerge.Except(except) group x by x.RealTargetPath into g where g.Count() > 1 select g).ToList();
-            foreach (var realTargetGroup in rgs)
+            var realTargetGroups = (from x in nodesToMerge.Except(except) group x by x.RealTargetPath into g where g.Count() > 1 select g).ToList();
+            foreach (var realTargetGroup in realTargetGroups)
             {
                 var windowsNodes = realTargetGroup.Where(x => x.IsWindowsFolder);
                 // The Windows folder node is preferred as the target; other Windows folder nodes

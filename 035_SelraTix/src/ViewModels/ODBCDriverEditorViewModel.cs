@@ -193,11 +193,11 @@ namespace SelraTix.ViewModels
 		/// </summary>
 		public void EditAttribute()
 		{
-			var m = new ODBCAttributeWindowModel();
-			var vm = new ODBCAttributeWindowViewModel(m);
-			m.ForeignKey = SelectedEditedModelAttribute.Row["Driver_"].ValueAsString();
-			m.Attribute = SelectedEditedModelAttribute.Row["Attribute"].ValueAsString();
-			m.Value = SelectedEditedModelAttribute.Row["Value"].ValueAsString();
+			var windowModel = new ODBCAttributeWindowModel();
+			var vm = new ODBCAttributeWindowViewModel(windowModel);
+			windowModel.ForeignKey = SelectedEditedModelAttribute.Row["Driver_"].ValueAsString();
+			windowModel.Attribute = SelectedEditedModelAttribute.Row["Attribute"].ValueAsString();
+			windowModel.Value = SelectedEditedModelAttribute.Row["Value"].ValueAsString();
 
 			WindowManager.CreateWindow<ODBCAttributeWindow>(vm);
 			vm.ShowModalWindow();
