@@ -66,10 +66,10 @@ namespace SelraTix.ViewModels
         private void LoadRecenlyOpenedFiles()
         {
             RecentlyOpenedFiles.Clear();
-            var recentlyOpenedNames = DependencyManager.Find<RecentlyOpenedFileManager>().RecentlyOpenedFiles;
+            var recentlyOpenedPaths = DependencyManager.Find<RecentlyOpenedFileManager>().RecentlyOpenedFiles;
 
-            if (recentlyOpenedNames != null)
-                RecentlyOpenedFiles.AddRange(recentlyOpenedNames.Select(path => new RecentlyOpenedFileModel(path)));
+            if (recentlyOpenedPaths != null)
+                RecentlyOpenedFiles.AddRange(recentlyOpenedPaths.Select(path => new RecentlyOpenedFileModel(path)));
         }
 
         #endregion
