@@ -137,13 +137,13 @@ namespace SelraTix.ViewModels
                     // The numeric Type is mapped through the lookup config's Group1 attribute for
                     // CustomAction.Type to decide whether the action's Source names a Binary row.
                     var type = rowData.Type.ToNullableInt();
-                    var keyValueType = DependencyManager.Find<CellValueLookupConfig>()
+                    var typeAttribute = DependencyManager.Find<CellValueLookupConfig>()
                         .FindSingleAttributeForGroupAndValue("Group1", type, "CustomAction", "Type");
-                    if (keyValueType != null)
+                    if (typeAttribute != null)
                     {
                         // For these attribute values the Binary row whose Name equals Source is
                         // read fully into memory and stored with the template.
-                        if (keyValueType.Value == CustomActionTypeConstants.VbScriptInBinaryTable || keyValueType.Value == CustomActionTypeConstants.JScriptInBinaryTable || keyValueType.Value == CustomActionTypeConstants.DllInBinaryTable || keyValueType.Value == CustomActionTypeConstants.ExeInBinaryTable)
+                        if (typeAttribute.Value == CustomActionTypeConstants.VbScriptInBinaryTable || typeAttribute.Value == CustomActionTypeConstants.JScriptInBinaryTable || typeAttribute.Value == CustomActionTypeConstants.DllInBinaryTable || typeAttribute.Value == CustomActionTypeConstants.ExeInBinaryTable)
                         {
                             // Exactly one matching Binary row is expected; both streams are
                             // disposed after the bytes are copied.
