@@ -38,12 +38,12 @@ public abstract class ObservableValidatorExt : ObservableValidator
     /// </summary>
     public void SubscribeToChildErrorsChangedEvents()
     {
-        FieldInfo[] properties = GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
-        foreach (FieldInfo property in properties)
+        FieldInfo[] fields = GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach (FieldInfo field in fields)
         {
-            if (property.GetCustomAttribute<ValidAttribute>() != null)
+            if (field.GetCustomAttribute<ValidAttribute>() != null)
             {
-                SubscribeToChildErrorsChangedEvents(property);
+                SubscribeToChildErrorsChangedEvents(field);
             }
         }
     }
@@ -54,12 +54,12 @@ public abstract class ObservableValidatorExt : ObservableValidator
     /// </summary>
     public void Validate()
     {
-        FieldInfo[] properties = GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
-        foreach (FieldInfo property in properties)
+        FieldInfo[] fields = GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach (FieldInfo field in fields)
         {
-            if (property.GetCustomAttribute<ValidAttribute>() != null)
+            if (field.GetCustomAttribute<ValidAttribute>() != null)
             {
-                var value = property.GetValue(this);
+                var value = field.GetValue(this);
 
                 // Items that are not ObservableValidatorExt are skipped.
                 if (value is IEnumerable enumerable)
