@@ -25,12 +25,12 @@ public class StringArrayToStringConverter : IValueConverter
 
     public object ConvertBack(object value, Type targetType, object parameter, string language)
     {
-        if (value is not string strings)
+        if (value is not string text)
         {
             return Array.Empty<string>();
         }
 
-        if (strings.IsEmpty())
+        if (text.IsEmpty())
         {
             return Array.Empty<string>();
         }
@@ -38,6 +38,6 @@ public class StringArrayToStringConverter : IValueConverter
         string? separator = parameter as string ?? Separator;
         // Empty entries are kept, so "a;;b" gives three items with an empty middle one; the
         // separator should match the one Convert used.
-        return strings.Split(separator);
+        return text.Split(separator);
     }
 }
