@@ -17,9 +17,9 @@ public class ValidAttribute : ValidationAttribute
     protected override ValidationResult? IsValid(object? value, ValidationContext validationContext)
     {
         // A single child with errors yields the shared marker, not its own messages.
-        if (value is ObservableValidator observableObjectValidatorExt)
+        if (value is ObservableValidator observableValidator)
         {
-            bool hasErrors = observableObjectValidatorExt.HasErrors;
+            bool hasErrors = observableValidator.HasErrors;
             if (hasErrors)
                 return ObjectValidationResult.Error;
         }
