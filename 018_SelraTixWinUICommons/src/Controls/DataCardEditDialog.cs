@@ -25,7 +25,7 @@ public class DataCardEditDialog : ContentControl
     public DataCardEditDialog()
     {
         HorizontalContentAlignment = HorizontalAlignment.Stretch;
-        DataContextChanged += EditContentDialog_DataContextChanged;
+        DataContextChanged += DataCardEditDialog_DataContextChanged;
     }
 
     private static void SetBinding(FrameworkElement control, DependencyProperty dp, string propertyName)
@@ -216,7 +216,7 @@ public class DataCardEditDialog : ContentControl
         parentPanel.Children.Add(control);
     }
 
-    private void EditContentDialog_DataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
+    private void DataCardEditDialog_DataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
     {
         if (args.NewValue is not null)
         {
