@@ -20,9 +20,9 @@ internal partial class MstExecuteInstallerCommandBuilder : IExecuteInstallerComm
     {
         var msiDb = MsiDatabaseManager.GetDatabase();
 
-        var dbPath = Path.GetFileName(msiDb.MsiFilePath);
+        var msiFileName = Path.GetFileName(msiDb.MsiFilePath);
 
-        var mstPath = Path.GetFileName(msiDb.MstFilePath);
+        var mstFileName = Path.GetFileName(msiDb.MstFilePath);
 
         var propertyTable = msiDb.FindTable("Property");
 
@@ -48,21 +48,21 @@ internal partial class MstExecuteInstallerCommandBuilder : IExecuteInstallerComm
 
         // This comment line records the source files and product identity above the command,
         // because the command itself names only the product code.
-        var uninstallScript = $"#{dbPath}; {mstPath}; ProductName: {productName}; ProductVersion: {productVersion}";
+        var uninstallComment = $"#{msiFileName}; {mstFileName}; ProductName: {productName}; ProductVersion: {productVersion}";
 
         // Uninstall targets the product code rather than a file, so no transform is passed.
         var uninstallCommand = DoBuildCommand("Uninstall", productCode, "ProductCode", version);
 
-        return $"{uninstallScript}{Environment.NewLine}{uninstallCommand}";
+        return $"{uninstallComment}{Environment.NewLine}{uninstallCommand}";
     }
 
     public string BuildRepairCommand(string filePath, AdtVersion version)
     {
         var msiDb = MsiDatabaseManager.GetDatabase();
 
-        var dbPath = Path.GetFileName(msiDb.MsiFilePath);
+        var msiFileName = Path.GetFileName(msiDb.MsiFilePath);
 
-        var mstPath = Path.GetFileName(msiDb.MstFilePath);
+        var mstFileName = Path.GetFileName(msiDb.MstFilePath);
 
         var propertyTable = msiDb.FindTable("Property");
 
@@ -84,12 +84,12 @@ internal partial class MstExecuteInstallerCommandBuilder : IExecuteInstallerComm
             .GetSingleResult()?["Value"]
             .ValueAsString().Trim();
 
-        var repairScript = $"#{dbPath}; {mstPath}; ProductName: {productName}; ProductVersion: {productVersion}";
+        var repairComment = $"#{msiFileName}; {mstFileName}; ProductName: {productName}; ProductVersion: {productVersion}";
 
         // Repair also targets the product code, so it works without the original files.
         var repairCommand = DoBuildCommand("Repair", productCode, "ProductCode", version);
 
-        return $"{repairScript}{Environment.NewLine}{repairCommand}";
+        return $"{repairComment}{Environment.NewLine}{repairCommand}";
     }
 
     public string SupportedFileExtension()
