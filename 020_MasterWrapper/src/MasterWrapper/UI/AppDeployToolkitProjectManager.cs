@@ -118,17 +118,17 @@ namespace MasterWrapper.UI {
 
             // Order matters: forbidden locations are refused first, then overwriting an existing
             // script is confirmed, and only then is the folder content checked.
-            if (await _dialogManager.PickFolder() is { Path: { Length: > 0 } filePath } && (await CheckIfDirectoryAllowed(filePath))) {
-                var path = Path.Combine(filePath, _project.FilesAndFolders.ADTScriptRelativePath);
+            if (await _dialogManager.PickFolder() is { Path: { Length: > 0 } folderPath } && (await CheckIfDirectoryAllowed(folderPath))) {
+                var path = Path.Combine(folderPath, _project.FilesAndFolders.ADTScriptRelativePath);
                 if (!await OverwriteProject(path))
                     return false;
 
                 if (!await CheckIfDirectoryValid(path))
                     return false;
 
-                var saveResult = await DoSave(filePath);
+                var saveResult = await DoSave(folderPath);
                 if (saveResult && _mwAppSettings.PromptToOpenFilesDirectory) {
-                    var filesDir = Path.Combine(filePath, "Files");
+                    var filesDir = Path.Combine(folderPath, "Files");
                     if (Directory.Exists(filesDir)) {
                         const string content = """
                             It is required to place all installers in the "Files" folder. Would you like to open the "Files" folder?
@@ -281,8 +281,8 @@ namespace MasterWrapper.UI {
         /// Runs only the synchronous processors, ordered by Order for this action, and stops at the
         /// first one that sets Handled.
         /// </summary>
-        private void Process(ProjectAction state) {
-            ProjectActionProcessorArgs args = new(state, _project!);
+        private void Process(ProjectAction action) {
+            ProjectActionProcessorArgs args = new(action, _project!);
             foreach (var processor in Ioc.Default.GetServices<IProjectActionProcessor>().Where(p => p is not IAsyncProjectActionProcessor).OrderBy(p => p.Order(args))) {
                 processor.Process(args);
                 if (args.Handled)
@@ -294,8 +294,8 @@ namespace MasterWrapper.UI {
         /// Runs both kinds of processor in one ordering. Async ones are awaited in turn, never
         /// concurrently.
         /// </summary>
-        private async Task ProcessAsync(ProjectAction state) {
-            ProjectActionProcessorArgs args = new(state, _project!);
+        private async Task ProcessAsync(ProjectAction action) {
+            ProjectActionProcessorArgs args = new(action, _project!);
             var processors = Ioc.Default.GetServices<IProjectActionProcessor>().OrderBy(pla => pla.Order(args));
             foreach (var processor in processors) {
                 if (processor is IAsyncProjectActionProcessor asyncProcessor) {
@@ -348,18 +348,18 @@ namespace MasterWrapper.UI {
             Process(ProjectAction.Modified);
         }
 
-        private async Task<bool> CheckIfDirectoryAllowed(string filePath) {
+        private async Task<bool> CheckIfDirectoryAllowed(string directoryPath) {
             foreach (var notAllowed in NotAllowedDirectories) {
-                if (notAllowed.Match(filePath).Success) {
+                if (notAllowed.Match(directoryPath).Success) {
                     string error;
-                    var r = notAllowed.ToString();
+                    var pattern = notAllowed.ToString();
                     // Only subfolder patterns end in ".*". Stripping the suffix and unescaping gives
                     // the folder, e.g. "C:\\Windows(?![^\\]).*" gives "C:\Windows".
-                    if (r.EndsWith(".*")) {
-                        var dir = Regex.Unescape(r[..^@"(?![^\\]).*".Length]);
+                    if (pattern.EndsWith(".*")) {
+                        var dir = Regex.Unescape(pattern[..^@"(?![^\\]).*".Length]);
                         error = $"It is not allowed to save the project under \"{dir}\" or any of its subfolders.";
                     } else {
-                        error = $"Please create a subfolder for this project. It is not allowed to save the project directly to \"{filePath}\".";
+                        error = $"Please create a subfolder for this project. It is not allowed to save the project directly to \"{directoryPath}\".";
                     }
                     await _dialogManager.ShowErrorAsync("Invalid directory", error);
                     return false;
