@@ -30,7 +30,7 @@ internal class SelectorBarSelectedIndexBehavior : Microsoft.Xaml.Interactivity.B
     /// <summary>
     /// Default index 0 selects the first item when nothing is bound.
     /// </summary>
-    public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.RegisterAttached("SelectedIndex", typeof(int), typeof(SelectorBarSelectedIndexBehavior), new PropertyMetadata(0, DependencyProperty_SelectedItemChanged));
+    public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.RegisterAttached("SelectedIndex", typeof(int), typeof(SelectorBarSelectedIndexBehavior), new PropertyMetadata(0, DependencyProperty_SelectedIndexChanged));
 
     public int SelectedIndex
     {
@@ -49,7 +49,7 @@ internal class SelectorBarSelectedIndexBehavior : Microsoft.Xaml.Interactivity.B
         AssociatedObject.SelectionChanged -= AssociatedObject_SelectionChanged;
     }
 
-    private static void DependencyProperty_SelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void DependencyProperty_SelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var behaviour = ((SelectorBarSelectedIndexBehavior)d);
         // Before attach there is no bar to update; Loaded applies the stored index later.
