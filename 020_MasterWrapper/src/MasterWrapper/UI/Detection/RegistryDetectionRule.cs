@@ -83,9 +83,9 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         _dialogManager = dialogManager;
         _keyPath = rule.KeyPath;
         _valueName = rule.ValueName;
-        _detectionMethods = SetDetectionMethods(_valueName);
+        _detectionMethods = GetDetectionMethods(_valueName);
         _selectedDetectionMethod = rule.Method;
-        _operators = SetOperators(_selectedDetectionMethod);
+        _operators = GetOperators(_selectedDetectionMethod);
         _selectedOperator = rule.Operator;
         _value = rule.Value;
         // A missing flag is treated as false.
@@ -97,9 +97,9 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         _dialogManager = dialogManager;
         _keyPath = rule.KeyPath;
         _valueName = rule.ValueName;
-        _detectionMethods = SetDetectionMethods(_valueName);
+        _detectionMethods = GetDetectionMethods(_valueName);
         _selectedDetectionMethod = rule.DetectionMethod;
-        _operators = SetOperators(_selectedDetectionMethod);
+        _operators = GetOperators(_selectedDetectionMethod);
         _selectedOperator = rule.Operator;
         _value = rule.Value;
         _is32bit = rule.Is32bit;
@@ -279,7 +279,7 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         }
     }
 
-    private List<KeyValuePair<string, string>> SetOperators(string detectionMethod)
+    private List<KeyValuePair<string, string>> GetOperators(string detectionMethod)
     {
         return detectionMethod switch
         {
@@ -288,9 +288,9 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         };
     }
 
-    private List<KeyValuePair<string, string>> SetDetectionMethods(string value)
+    private List<KeyValuePair<string, string>> GetDetectionMethods(string valueName)
     {
-        return !string.IsNullOrEmpty(value) ? DetectionMethodsValueCollection.ToList() : DetectionMethodsKeyCollection.ToList();
+        return !string.IsNullOrEmpty(valueName) ? DetectionMethodsValueCollection.ToList() : DetectionMethodsKeyCollection.ToList();
     }
 
     partial void OnValueNameChanging(string value)
@@ -299,7 +299,7 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         // and value lists share the same keys and differ only in labels, so the selection stays
         // valid when a value name is added or cleared.
         string selectedDetectionMethod = SelectedDetectionMethod;
-        DetectionMethods = SetDetectionMethods(value);
+        DetectionMethods = GetDetectionMethods(value);
         SelectedDetectionMethod = selectedDetectionMethod;
     }
 
@@ -307,7 +307,7 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
     {
         // Every method change resets the operator to the first entry of the new list. Both
         // operator lists are non-empty, so index 0 always exists.
-        Operators = SetOperators(value);
+        Operators = GetOperators(value);
         SelectedOperator = Operators[0].Key;
     }
 }
