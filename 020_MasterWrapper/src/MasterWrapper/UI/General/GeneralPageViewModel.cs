@@ -200,7 +200,7 @@ internal partial class GeneralPageViewModel : AbstractAppDeployToolkitViewModel
 
     private void ApplyBlueprint(ApplyBlueprintMessage message)
     {
-        var lookup = message.Blueprint;
+        var lookup = message.BlueprintLookup;
         var blueprint = lookup?.Blueprint?.FirstOrDefault();
         if (!IsEditable || lookup is null || blueprint is null)
         {

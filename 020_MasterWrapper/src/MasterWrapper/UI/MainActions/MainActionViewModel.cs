@@ -169,7 +169,7 @@ internal abstract partial class MainActionViewModel : AbstractAppDeployToolkitVi
 
     private void ApplyBlueprint(ApplyBlueprintMessage message)
     {
-        var actions = message.Blueprint?.Blueprint?.FirstOrDefault()?.MainActions;
+        var actions = message.BlueprintLookup?.Blueprint?.FirstOrDefault()?.MainActions;
         if (!IsEditable || actions is null)
         {
             return;

@@ -7,10 +7,10 @@ namespace MasterWrapper.UI.Messages;
 /// </summary>
 internal class ApplyBlueprintMessage
 {
-    public ApplyBlueprintMessage(BlueprintLookup blueprint)
+    public ApplyBlueprintMessage(BlueprintLookup blueprintLookup)
     {
-        Blueprint = blueprint;
+        BlueprintLookup = blueprintLookup;
     }
 
-    public BlueprintLookup Blueprint { get; }
+    public BlueprintLookup BlueprintLookup { get; }
 }

@@ -143,7 +143,7 @@ internal partial class ProcessesViewModel : AbstractAppDeployToolkitViewModel
     {
         // Applying a template replaces the whole list rather than merging into it.
         Processes.Clear();
-        var processes = message.Blueprint?.Blueprint?.FirstOrDefault()?.PreActions?.Processes ?? [];
+        var processes = message.BlueprintLookup?.Blueprint?.FirstOrDefault()?.PreActions?.Processes ?? [];
         foreach (var process in processes)
         {
             // Blueprint names may carry an ".exe" suffix; it is dropped so entries match the bare
