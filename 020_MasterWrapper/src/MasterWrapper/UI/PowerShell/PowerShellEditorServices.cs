@@ -213,7 +213,7 @@ internal class PowerShellEditorServices : IDisposable
             // NamedPipeClientStream takes the bare pipe name, so the \\.\pipe\ prefix is removed.
             var namedPipeName = languageServicePipeName.Substring(@"\\.\pipe\".Length);
 
-            var npcs = new NamedPipeClientStream(
+            var namedPipeClientStream = new NamedPipeClientStream(
                 ".",
                 namedPipeName,
                 PipeDirection.InOut,
@@ -221,7 +221,7 @@ internal class PowerShellEditorServices : IDisposable
 
             try
             {
-                npcs.Connect(timeout: 5000);
+                namedPipeClientStream.Connect(timeout: 5000);
             }
             catch
             {
@@ -233,7 +233,7 @@ internal class PowerShellEditorServices : IDisposable
                     $"Process startup command '{executable} {arguments}'");
             }
 
-            var psesServer = new PowerShellEditorServices(process, npcs, sessionTempDir, psesTempDirPath);
+            var psesServer = new PowerShellEditorServices(process, namedPipeClientStream, sessionTempDir, psesTempDirPath);
             // Subscribed only after construction so an early exit disposes this instance and
             // raises Terminated(true).
             process.Exited += psesServer.Process_ExitedFromOutside;
@@ -253,8 +253,8 @@ internal class PowerShellEditorServices : IDisposable
         using var binaryHeaderWriter = new BinaryWriter(_namedPipeClientStream, Encoding.ASCII, leaveOpen: true);
         using var binaryWriter = new BinaryWriter(_namedPipeClientStream, Encoding.UTF8, leaveOpen: true);
         var messageContentBytes = Encoding.UTF8.GetBytes(message);
-        byte[] headerString = Encoding.ASCII.GetBytes($"Content-Length: {messageContentBytes.Length}\r\n\r\n");
-        binaryHeaderWriter.Write(headerString);
+        byte[] headerBytes = Encoding.ASCII.GetBytes($"Content-Length: {messageContentBytes.Length}\r\n\r\n");
+        binaryHeaderWriter.Write(headerBytes);
         binaryWriter.Write(messageContentBytes);
     }
 
@@ -391,8 +391,8 @@ internal class PowerShellEditorServices : IDisposable
                 // the loop always stops once contentLength is covered.
                 while (totalRead < contentLength)
                 {
-                    var instanceSize = contentLength - totalRead;
-                    var bufferToRead = bufferSize > instanceSize ? instanceSize : bufferSize;
+                    var remainingSize = contentLength - totalRead;
+                    var bufferToRead = bufferSize > remainingSize ? remainingSize : bufferSize;
                     byte[] buffer = binaryReader.ReadBytes(bufferToRead);
                     messageStream.Write(buffer);
                     totalRead += bufferSize;
