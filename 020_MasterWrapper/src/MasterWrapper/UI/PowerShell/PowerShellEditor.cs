@@ -637,7 +637,7 @@ namespace MasterWrapper.UI.PowerShell
             // Lowercased so the value is a valid JavaScript boolean literal, "true" or "false".
             string enableMinimap = this.EnableMinimap.ToString().ToLower();
 
-            var editor = $$"""
+            var editorOptions = $$"""
                 {
                     "workspace": "{{escapedWorkspace}}",
                     "suggestWidgetDimensions": {{minimumSizeConfig}},
@@ -645,7 +645,7 @@ namespace MasterWrapper.UI.PowerShell
                     "enableMinimap": {{enableMinimap}},
                 }
                 """;
-            this.ExecuteScriptAsync($"editor.create({editor})");
+            this.ExecuteScriptAsync($"editor.create({editorOptions})");
         }
 
         /// <summary>
