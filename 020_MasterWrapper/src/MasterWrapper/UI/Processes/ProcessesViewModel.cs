@@ -33,25 +33,25 @@ internal partial class ProcessesViewModel : AbstractAppDeployToolkitViewModel
     protected override void DoRead(AppDeployToolkitProject project, ProjectAction projectAction)
     {
         Processes.Clear();
-        if (project.DeployApplicationPs1File.SessionVariables is IAdtSessionVariables attrs)
+        if (project.DeployApplicationPs1File.SessionVariables is IAdtSessionVariables sessionVariables)
         {
-            var processes = attrs.AppProcessesToClose;
+            var processes = sessionVariables.AppProcessesToClose;
             // With no saved entries the list stays cleared.
             if (processes.IsEmpty())
             {
                 return;
             }
 
-            foreach (var ps in processes)
+            foreach (var process in processes)
             {
-                AppendProcessToClose(ps.Name, ps.Description, ps.UseShortFormat);
+                AppendProcessToClose(process.Name, process.Description, process.UseShortFormat);
             }
         }
     }
 
     protected override void DoWrite(AppDeployToolkitProject project)
     {
-        if (project.DeployApplicationPs1File.SessionVariables is IAdtSessionVariables attrs)
+        if (project.DeployApplicationPs1File.SessionVariables is IAdtSessionVariables sessionVariables)
         {
             List<AppProcessToClose> processes = [];
             foreach (var process in Processes)
@@ -66,7 +66,7 @@ internal partial class ProcessesViewModel : AbstractAppDeployToolkitViewModel
 
             // The saved list is rebuilt from the current entries, so deleted entries disappear
             // from the script settings.
-            attrs.AppProcessesToClose = processes;
+            sessionVariables.AppProcessesToClose = processes;
         }
     }
 
