@@ -8,9 +8,9 @@ namespace MasterWrapper.UI;
 /// </summary>
 public class ProjectActionProcessorArgs
 {
-    public ProjectActionProcessorArgs(ProjectAction state, AppDeployToolkitProject project)
+    public ProjectActionProcessorArgs(ProjectAction action, AppDeployToolkitProject project)
     {
-        Action = state;
+        Action = action;
         Project = project;
     }
 
