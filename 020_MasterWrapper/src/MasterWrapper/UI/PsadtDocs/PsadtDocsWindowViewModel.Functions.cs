@@ -17,7 +17,7 @@ internal partial class PsadtDocsWindowViewModel
     /// without that list, those named like the toolkit's commands (Verb-ADTNoun). Only the syntax
     /// tree is read; no script runs.
     /// </summary>
-    private static List<(FunctionDefinitionAst, CommentHelpInfo)> ReadFunctions(AppDeployToolkitProject project)
+    private static List<(FunctionDefinitionAst Function, CommentHelpInfo Help)> ReadFunctions(AppDeployToolkitProject project)
     {
         var toolkitDirectory = Path.Combine(project.IsUpgrade ? project.FilesAndFolders.DefaultToolkitDirectory : project.Path!, "PSAppDeployToolkit");
         var module = Parser.ParseFile(Path.Combine(toolkitDirectory, "PSAppDeployToolkit.psm1"), out _, out var errors);

@@ -183,7 +183,7 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
             var functions = await Task.Run(() => ReadFunctions(project));
 
             // Convert the results of ReadFunctions() to the items which are to be shown.
-            this.AllFunctions = [.. functions.Select(function => new PsadtFunctionItem(function.Item1, function.Item2))];
+            this.AllFunctions = [.. functions.Select(function => new PsadtFunctionItem(function.Function, function.Help))];
 
             // Finish loading
             this.Summary = CreateSummary(project.Version, this.AllFunctions.Count, project.IsUpgrade);
