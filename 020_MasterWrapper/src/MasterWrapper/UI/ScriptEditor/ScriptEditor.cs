@@ -87,15 +87,15 @@ public class ScriptEditor : WebView2
     }
     private void CoreWebView2_WebMessageReceived(CoreWebView2 sender, CoreWebView2WebMessageReceivedEventArgs args)
     {
-        var s = args.TryGetWebMessageAsString();
+        var message = args.TryGetWebMessageAsString();
         
-        if (s.IsEmpty()) return;
+        if (message.IsEmpty()) return;
         
-        if (s.StartsWith("changing:"))
+        if (message.StartsWith("changing:"))
         {
             // Only the text after the "changing:" prefix becomes the new value; an empty payload
             // after the prefix sets Text to an empty string.
-            s = s["changing:".Length..];
+            message = message["changing:".Length..];
             
             try
             {
@@ -104,14 +104,14 @@ public class ScriptEditor : WebView2
                 // it even if setting Text throws.
                 _isTextPropertyUpdating = true;
                 
-                Text = s;
+                Text = message;
             }
             finally
             {
                 _isTextPropertyUpdating = false;
             }
         }
-        else if (s.StartsWith("saving:"))
+        else if (message.StartsWith("saving:"))
         {
             // Focus moves to the root frame first so the injected key goes to the app rather than
             // to this WebView, where browser accelerator keys are disabled.
@@ -121,13 +121,13 @@ public class ScriptEditor : WebView2
             
             // Only the S key is injected, so any modifier such as Ctrl must already be held down
             // for the app to see a save shortcut.
-            var info0 = new InjectedInputKeyboardInfo
+            var saveKeyInfo = new InjectedInputKeyboardInfo
             {
                 VirtualKey = (ushort)Windows.System.VirtualKey.S,
                 KeyOptions = InjectedInputKeyOptions.None
             };
 
-            inputInjector.InjectKeyboardInput([info0]);
+            inputInjector.InjectKeyboardInput([saveKeyInfo]);
             
             // Focus comes back to the editor after the keystroke so typing can continue.
             Focus(FocusState.Programmatic);
