@@ -30,7 +30,7 @@ internal class QuickActionsNavigationService : INavigationService
     public void Navigate(object content)
     {
         // Content without a registered page is ignored and nothing navigates.
-        if (NavigationRegistry.TryGetValue(content.GetType(), out Type? moduleType))
+        if (NavigationRegistry.TryGetValue(content.GetType(), out Type? pageType))
         {
             // Returning to the list slides in from the left, and opening an action slides in from
             // the right.
@@ -44,7 +44,7 @@ internal class QuickActionsNavigationService : INavigationService
             };
 
             // The view model itself is passed as the navigation parameter for the page.
-            _windowProvider.Provide().ContentFrame.Navigate(moduleType, content, slideNavigationTransitionInfo);
+            _windowProvider.Provide().ContentFrame.Navigate(pageType, content, slideNavigationTransitionInfo);
         }
     }
 }
