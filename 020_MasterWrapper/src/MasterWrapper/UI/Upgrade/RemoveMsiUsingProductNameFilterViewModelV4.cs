@@ -182,8 +182,7 @@ internal partial class RemoveMsiUsingProductNameFilterViewModelV4 : ObservableVa
     /// </summary>
     public RemoveMsiUsingProductNameFilterViewModelV4 Clone()
     {
-        var self = this;
-        return new RemoveMsiUsingProductNameFilterViewModelV4(self);
+        return new RemoveMsiUsingProductNameFilterViewModelV4(this);
     }
 
     [RelayCommand]
