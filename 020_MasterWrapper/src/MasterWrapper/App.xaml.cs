@@ -85,51 +85,51 @@ namespace MasterWrapper
             // can already log.
             Logger.Configure("mw", version);
 
-            var sp = new ServiceCollection();
+            var services = new ServiceCollection();
 
-            sp.AddSingleton(appInfo);
+            services.AddSingleton(appInfo);
 
             TemplatesSettings templatesSettings = new();
             MwAppSettings appSettings = new(templatesSettings);
 
-            sp.AddSingleton(appSettings);
-            sp.AddSingleton(templatesSettings);
-            sp.AddSingleton<SigningSettings>();
-            sp.AddSingleton<MwFilesAndDirectories>();
+            services.AddSingleton(appSettings);
+            services.AddSingleton(templatesSettings);
+            services.AddSingleton<SigningSettings>();
+            services.AddSingleton<MwFilesAndDirectories>();
             // A factory is used because the constructor takes plain values (product name, version,
             // certificate resource name), which the container cannot supply.
-            sp.AddSingleton<LicenseManager>(p => new LicenseManager("Master Wrapper", version, "MasterWrapper.Resources.SelraTix.cer"));
+            services.AddSingleton<LicenseManager>(p => new LicenseManager("Master Wrapper", version, "MasterWrapper.Resources.SelraTix.cer"));
 
             // Several implementations are registered against the same interface. A consumer that
             // asks for an IEnumerable receives all of them in registration order.
-            sp.AddSingleton<IOpenDatabaseAction, OpenMsiAction>();
-            sp.AddSingleton<IOpenDatabaseAction, OpenMstAction>();
-            sp.AddSingleton<OpenDatabaseService>();
+            services.AddSingleton<IOpenDatabaseAction, OpenMsiAction>();
+            services.AddSingleton<IOpenDatabaseAction, OpenMstAction>();
+            services.AddSingleton<OpenDatabaseService>();
 
             // Each installer type registers its own builder below. A new installer type needs
             // another IExecuteInstallerCommandBuilder line here.
-            sp.AddSingleton<ExecuteInstallerCommandBuilderLocator>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, MsiExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, MstExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, MspExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, ExeExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, AppXExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, MsixExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, MsixBundleExecuteInstallerCommandBuilder>();
-            sp.AddSingleton<IExecuteInstallerCommandBuilder, AppXBundleExecuteInstallerCommandBuilder>();
+            services.AddSingleton<ExecuteInstallerCommandBuilderLocator>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, MsiExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, MstExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, MspExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, ExeExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, AppXExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, MsixExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, MsixBundleExecuteInstallerCommandBuilder>();
+            services.AddSingleton<IExecuteInstallerCommandBuilder, AppXBundleExecuteInstallerCommandBuilder>();
 
-            sp.AddSingleton<SnippetsManager>();
+            services.AddSingleton<SnippetsManager>();
 
-            sp.AddSingleton<WindowProvider<MainWindow>>();
-            sp.AddSingleton<WindowProvider<ScriptExplorerWindow>>();
-            sp.AddSingleton<WindowProvider<UI.Blueprints.BlueprintsWindow>>();
-            sp.AddSingleton<WindowProvider<PsadtDocsWindow>>();
+            services.AddSingleton<WindowProvider<MainWindow>>();
+            services.AddSingleton<WindowProvider<ScriptExplorerWindow>>();
+            services.AddSingleton<WindowProvider<UI.Blueprints.BlueprintsWindow>>();
+            services.AddSingleton<WindowProvider<PsadtDocsWindow>>();
 
-            sp.AddSingleton<IWindowManager, WindowManager<MainWindow>>();
+            services.AddSingleton<IWindowManager, WindowManager<MainWindow>>();
             // Maps each view model type to the dialog that edits it. Several view models share
             // DataCardEditDialog. Because this is a collection initializer, a duplicate key throws
             // the first time the dialog manager is resolved.
-            sp.AddSingleton<IDialogManager>(sp =>
+            services.AddSingleton<IDialogManager>(sp =>
             {
                 var dialogMap = new Dictionary<Type, TypeDescriptor>
                 {
@@ -174,13 +174,13 @@ namespace MasterWrapper
                 return new DialogManager<MainWindow>(sp.GetService<WindowProvider<MainWindow>>(), dialogMap);
             });
 
-            sp.AddKeyedSingleton<IWindowManager, WindowManager<ScriptExplorerWindow>>("ScriptExplorerWindowManager");
-            sp.AddKeyedSingleton<IWindowManager, WindowManager<UI.Blueprints.BlueprintsWindow>>("BlueprintsWindowManager");
-            sp.AddKeyedSingleton<IWindowManager, WindowManager<PsadtDocsWindow>>("PsadtDocsWindowManager");
+            services.AddKeyedSingleton<IWindowManager, WindowManager<ScriptExplorerWindow>>("ScriptExplorerWindowManager");
+            services.AddKeyedSingleton<IWindowManager, WindowManager<UI.Blueprints.BlueprintsWindow>>("BlueprintsWindowManager");
+            services.AddKeyedSingleton<IWindowManager, WindowManager<PsadtDocsWindow>>("PsadtDocsWindowManager");
             // The Script Explorer gets its own keyed dialog manager, so its dialogs are hosted by
             // that window rather than by the main window. This is why ProgressDialogViewModel also
             // appears in the main map.
-            sp.AddKeyedSingleton<IDialogManager>("ScriptExplorerDialogManager", (sp, key) =>
+            services.AddKeyedSingleton<IDialogManager>("ScriptExplorerDialogManager", (sp, key) =>
             {
                 var dialogMap = new Dictionary<Type, TypeDescriptor>
                 {
@@ -190,127 +190,127 @@ namespace MasterWrapper
 
                 return new DialogManager<ScriptExplorerWindow>(sp.GetService<WindowProvider<ScriptExplorerWindow>>(), dialogMap);
             });
-            sp.AddSingleton<IAppDeployToolkitProjectManager, AppDeployToolkitProjectManager>();
+            services.AddSingleton<IAppDeployToolkitProjectManager, AppDeployToolkitProjectManager>();
 
-            sp.AddSingleton<MainWindowNavigationService>();
-            sp.AddKeyedSingleton<INavigationService, QuickActionsNavigationService>("QuickActionsNavigationService");
-            sp.AddKeyedSingleton<INavigationService, PsadtDocsNavigationService>("PsadtDocsNavigationService");
+            services.AddSingleton<MainWindowNavigationService>();
+            services.AddKeyedSingleton<INavigationService, QuickActionsNavigationService>("QuickActionsNavigationService");
+            services.AddKeyedSingleton<INavigationService, PsadtDocsNavigationService>("PsadtDocsNavigationService");
 
-            sp.AddSingleton<IDetectionRuleFactory, FileDetectionRuleFactory>();
-            sp.AddSingleton<IDetectionRuleFactory, MsiDetectionRuleFactory>();
-            sp.AddSingleton<IDetectionRuleFactory, RegistryDetectionRuleFactory>();
-            sp.AddSingleton<IDetectionRuleFactory, ScriptDetectionRuleFactory>();
+            services.AddSingleton<IDetectionRuleFactory, FileDetectionRuleFactory>();
+            services.AddSingleton<IDetectionRuleFactory, MsiDetectionRuleFactory>();
+            services.AddSingleton<IDetectionRuleFactory, RegistryDetectionRuleFactory>();
+            services.AddSingleton<IDetectionRuleFactory, ScriptDetectionRuleFactory>();
 
-            sp.AddSingleton<HyperlinkCommands>();
-            sp.AddSingleton<ClipboardCommands>();
+            services.AddSingleton<HyperlinkCommands>();
+            services.AddSingleton<ClipboardCommands>();
 
             //MainWindow
 
-            sp.AddSingleton<MainWindowViewModel>();
+            services.AddSingleton<MainWindowViewModel>();
 
-            sp.AddSingleton<BlueprintsWindowViewModel>();
+            services.AddSingleton<BlueprintsWindowViewModel>();
             // The factory forwards to the already registered singleton, so the concrete type and
             // IProjectActionProcessor resolve to one shared instance. A plain
             // AddSingleton<IProjectActionProcessor, T>() would build a second instance with
             // separate state. The same pattern repeats for every processor below.
-            sp.AddSingleton<IProjectActionProcessor, BlueprintsWindowViewModel>(p => p.GetService<BlueprintsWindowViewModel>());
+            services.AddSingleton<IProjectActionProcessor, BlueprintsWindowViewModel>(p => p.GetService<BlueprintsWindowViewModel>());
 
-            sp.AddSingleton<PsadtDocsWindowViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PsadtDocsWindowViewModel>(p => p.GetService<PsadtDocsWindowViewModel>());
+            services.AddSingleton<PsadtDocsWindowViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PsadtDocsWindowViewModel>(p => p.GetService<PsadtDocsWindowViewModel>());
 
-            sp.AddSingleton<StartupPageViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, StartupPageViewModel>(p => p.GetService<StartupPageViewModel>());
+            services.AddSingleton<StartupPageViewModel>();
+            services.AddSingleton<IProjectActionProcessor, StartupPageViewModel>(p => p.GetService<StartupPageViewModel>());
 
             // MainMenu
-            sp.AddSingleton<MainMenuPageViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, MainMenuPageViewModel>(p => p.GetService<MainMenuPageViewModel>());
+            services.AddSingleton<MainMenuPageViewModel>();
+            services.AddSingleton<IProjectActionProcessor, MainMenuPageViewModel>(p => p.GetService<MainMenuPageViewModel>());
 
             // TitleBar
-            sp.AddSingleton<TitleBarViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, TitleBarViewModel>(p => p.GetService<TitleBarViewModel>());
+            services.AddSingleton<TitleBarViewModel>();
+            services.AddSingleton<IProjectActionProcessor, TitleBarViewModel>(p => p.GetService<TitleBarViewModel>());
 
             // General
-            sp.AddSingleton<GeneralPageViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, GeneralPageViewModel>(p => p.GetService<GeneralPageViewModel>());
+            services.AddSingleton<GeneralPageViewModel>();
+            services.AddSingleton<IProjectActionProcessor, GeneralPageViewModel>(p => p.GetService<GeneralPageViewModel>());
 
             // Main Actions
-            sp.AddSingleton<InstallViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, InstallViewModel>(p => p.GetService<InstallViewModel>());
-            sp.AddSingleton<UninstallViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, UninstallViewModel>(p => p.GetService<UninstallViewModel>());
-            sp.AddSingleton<RepairViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, RepairViewModel>(p => p.GetService<RepairViewModel>());
+            services.AddSingleton<InstallViewModel>();
+            services.AddSingleton<IProjectActionProcessor, InstallViewModel>(p => p.GetService<InstallViewModel>());
+            services.AddSingleton<UninstallViewModel>();
+            services.AddSingleton<IProjectActionProcessor, UninstallViewModel>(p => p.GetService<UninstallViewModel>());
+            services.AddSingleton<RepairViewModel>();
+            services.AddSingleton<IProjectActionProcessor, RepairViewModel>(p => p.GetService<RepairViewModel>());
 
             // Processes
-            sp.AddSingleton<ProcessesViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, ProcessesViewModel>(p => p.GetService<ProcessesViewModel>());
+            services.AddSingleton<ProcessesViewModel>();
+            services.AddSingleton<IProjectActionProcessor, ProcessesViewModel>(p => p.GetService<ProcessesViewModel>());
 
             // Install - Pre Actions
-            sp.AddSingleton<PreInstallViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PreInstallViewModel>(p => p.GetService<PreInstallViewModel>());
-            sp.AddSingleton<PreUninstallViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PreUninstallViewModel>(p => p.GetService<PreUninstallViewModel>());
-            sp.AddSingleton<PreRepairViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PreRepairViewModel>(p => p.GetService<PreRepairViewModel>());
+            services.AddSingleton<PreInstallViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PreInstallViewModel>(p => p.GetService<PreInstallViewModel>());
+            services.AddSingleton<PreUninstallViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PreUninstallViewModel>(p => p.GetService<PreUninstallViewModel>());
+            services.AddSingleton<PreRepairViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PreRepairViewModel>(p => p.GetService<PreRepairViewModel>());
 
             // Install - Post Actions
-            sp.AddSingleton<PostInstallViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PostInstallViewModel>(p => p.GetService<PostInstallViewModel>());
-            sp.AddSingleton<PostUninstallViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PostUninstallViewModel>(p => p.GetService<PostUninstallViewModel>());
-            sp.AddSingleton<PostRepairViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PostRepairViewModel>(p => p.GetService<PostRepairViewModel>());
+            services.AddSingleton<PostInstallViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PostInstallViewModel>(p => p.GetService<PostInstallViewModel>());
+            services.AddSingleton<PostUninstallViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PostUninstallViewModel>(p => p.GetService<PostUninstallViewModel>());
+            services.AddSingleton<PostRepairViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PostRepairViewModel>(p => p.GetService<PostRepairViewModel>());
 
             // Upgrade
 
-            sp.AddSingleton<UpgradeViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, UpgradeViewModel>(p => p.GetService<UpgradeViewModel>());
+            services.AddSingleton<UpgradeViewModel>();
+            services.AddSingleton<IProjectActionProcessor, UpgradeViewModel>(p => p.GetService<UpgradeViewModel>());
 
             // Script
-            sp.AddSingleton<ScriptEditorViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, ScriptEditorViewModel>(p => p.GetService<ScriptEditorViewModel>());
+            services.AddSingleton<ScriptEditorViewModel>();
+            services.AddSingleton<IProjectActionProcessor, ScriptEditorViewModel>(p => p.GetService<ScriptEditorViewModel>());
 
             // Config
-            sp.AddSingleton<ConfigPageViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, ConfigPageViewModel>(p => p.GetService<ConfigPageViewModel>());
+            services.AddSingleton<ConfigPageViewModel>();
+            services.AddSingleton<IProjectActionProcessor, ConfigPageViewModel>(p => p.GetService<ConfigPageViewModel>());
 
             // Templates
-            sp.AddSingleton<TemplatesViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, TemplatesViewModel>(p => p.GetService<TemplatesViewModel>());
+            services.AddSingleton<TemplatesViewModel>();
+            services.AddSingleton<IProjectActionProcessor, TemplatesViewModel>(p => p.GetService<TemplatesViewModel>());
 
             // Digital Signature
-            sp.AddSingleton<DigitalSignaturePageViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, DigitalSignaturePageViewModel>(p => p.GetService<DigitalSignaturePageViewModel>());
+            services.AddSingleton<DigitalSignaturePageViewModel>();
+            services.AddSingleton<IProjectActionProcessor, DigitalSignaturePageViewModel>(p => p.GetService<DigitalSignaturePageViewModel>());
 
             // PowerShell Editor
-            sp.AddSingleton<PowerShellEditorWorkspaceViewModel>();
-            sp.AddSingleton<IProjectActionProcessor, PowerShellEditorWorkspaceViewModel>(p => p.GetService<PowerShellEditorWorkspaceViewModel>());
+            services.AddSingleton<PowerShellEditorWorkspaceViewModel>();
+            services.AddSingleton<IProjectActionProcessor, PowerShellEditorWorkspaceViewModel>(p => p.GetService<PowerShellEditorWorkspaceViewModel>());
 
             // Settings
-            sp.AddSingleton<SettingsPageViewModel>();
-            sp.AddSingleton<AboutAppViewModel>();
+            services.AddSingleton<SettingsPageViewModel>();
+            services.AddSingleton<AboutAppViewModel>();
 
             // Script Explorer
-            sp.AddSingleton<ScriptExplorerWindowViewModel>();
-            sp.AddSingleton<BuiltInSnippetsPageViewModel>();
+            services.AddSingleton<ScriptExplorerWindowViewModel>();
+            services.AddSingleton<BuiltInSnippetsPageViewModel>();
             // The same forwarding rule applies here: the searchable list and the page share one
             // instance.
-            sp.AddSingleton<ISearchableScriptExplorerViewModel, BuiltInSnippetsPageViewModel>(p => p.GetService<BuiltInSnippetsPageViewModel>());
-            sp.AddSingleton<UserSnippetsPageViewModel>();
-            sp.AddSingleton<ISearchableScriptExplorerViewModel, UserSnippetsPageViewModel>(p => p.GetService<UserSnippetsPageViewModel>());
-            sp.AddSingleton<QuickActionsPageViewModel>();
-            sp.AddSingleton<ISearchableScriptExplorerViewModel, QuickActionsPageViewModel>(p => p.GetService<QuickActionsPageViewModel>());
+            services.AddSingleton<ISearchableScriptExplorerViewModel, BuiltInSnippetsPageViewModel>(p => p.GetService<BuiltInSnippetsPageViewModel>());
+            services.AddSingleton<UserSnippetsPageViewModel>();
+            services.AddSingleton<ISearchableScriptExplorerViewModel, UserSnippetsPageViewModel>(p => p.GetService<UserSnippetsPageViewModel>());
+            services.AddSingleton<QuickActionsPageViewModel>();
+            services.AddSingleton<ISearchableScriptExplorerViewModel, QuickActionsPageViewModel>(p => p.GetService<QuickActionsPageViewModel>());
 
             // Transient, so each activation dialog starts with a fresh view model.
-            sp.AddTransient<ActivateLicenseDialogViewModel>();
+            services.AddTransient<ActivateLicenseDialogViewModel>();
             // The injected Func resolves a new transient view model on every call, so a singleton
             // can open the dialog repeatedly without holding on to an old instance.
-            sp.AddSingleton<Func<ActivateLicenseDialogViewModel>>((sp) =>
+            services.AddSingleton<Func<ActivateLicenseDialogViewModel>>((sp) =>
             {
                 return () => sp.GetRequiredService<ActivateLicenseDialogViewModel>();
             });
 
-            sp.AddSingleton<ITelemetryOfflineNotificationProvider, TelemetryOfflineNotificationProvider>();
+            services.AddSingleton<ITelemetryOfflineNotificationProvider, TelemetryOfflineNotificationProvider>();
 
             var defaultTelemetryConfig = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "telemetry.config");
             var packagedTelemetryConfig = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "telemetry.config");
@@ -319,26 +319,26 @@ namespace MasterWrapper
             // directory.
             if (File.Exists(defaultTelemetryConfig))
             {
-                sp.AddTelemetry(defaultTelemetryConfig);
+                services.AddTelemetry(defaultTelemetryConfig);
             }
             else if (File.Exists(packagedTelemetryConfig))
             {
-                sp.AddTelemetry(packagedTelemetryConfig);
+                services.AddTelemetry(packagedTelemetryConfig);
             }
             else
             {
-                sp.AddTelemetry("telemetry.config");
+                services.AddTelemetry("telemetry.config");
             }
 
             // The token provider receives the LicenseManager singleton, so API calls authenticate
             // with credentials taken from the current license.
-            sp.AddBlueprintsApi("https://blueprints.example/api/v1", sp =>
+            services.AddBlueprintsApi("https://blueprints.example/api/v1", sp =>
             {
                 return new BaseBearerTokenAuthenticationProvider(new BlueprintAccessTokenProvider(sp.GetRequiredService<LicenseManager>()));
             });
 
             // Registrations made after this point are not visible through Ioc.Default.
-            Ioc.Default.ConfigureServices(sp.BuildServiceProvider());
+            Ioc.Default.ConfigureServices(services.BuildServiceProvider());
 
             // The migration starts here but is only awaited further down, so it overlaps with
             // license validation and view model construction.
