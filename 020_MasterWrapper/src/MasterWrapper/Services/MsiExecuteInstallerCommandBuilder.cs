@@ -104,12 +104,12 @@ internal class MsiExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
 		var addArguments = !string.IsNullOrWhiteSpace(arguments);
 		// Doubles each single quote, because the value is placed inside single quotes below;
 		// "O'Neil.msi" becomes 'O''Neil.msi'.
-		var quotedFilePathArg = filePathArg?.Replace("'", "''");
+		var escapedFilePathArg = filePathArg?.Replace("'", "''");
 		// Any version other than V4 gets the Execute-MSI form, which always uses -Path whatever
 		// argument name the caller passed.
 		if (version == AdtVersion.V4)
 		{
-			string cmd = $"Start-ADTMsiProcess -Action '{action}' -{filePathArgName} '{quotedFilePathArg}'";
+			string cmd = $"Start-ADTMsiProcess -Action '{action}' -{filePathArgName} '{escapedFilePathArg}'";
 			if (addArguments)
 			{
 				cmd += " -AdditionalArgumentList " + arguments.EncloseString(quote);
@@ -118,7 +118,7 @@ internal class MsiExecuteInstallerCommandBuilder : IExecuteInstallerCommandBuild
 		}
 		else
 		{
-			string cmd = $"Execute-MSI -Action '{action}' -Path '{quotedFilePathArg}'";
+			string cmd = $"Execute-MSI -Action '{action}' -Path '{escapedFilePathArg}'";
 			if (addArguments)
 			{
 				cmd += " -AddParameters " + arguments.EncloseString(quote);
