@@ -153,17 +153,17 @@ internal partial class ExeExecuteInstallerCommandBuilder(LicenseManager licenseM
         var hasArgs = !string.IsNullOrWhiteSpace(arg);
         if (version == AdtVersion.V4)
         {
-            var builder = "Start-ADTProcess -FilePath " + ScriptUtils.EncloseString(filePath, filePathWrapper);
+            var command = "Start-ADTProcess -FilePath " + ScriptUtils.EncloseString(filePath, filePathWrapper);
             if (hasArgs)
-                builder += " -ArgumentList " + ScriptUtils.EncloseString(arg, argWrapper);
-            return builder;
+                command += " -ArgumentList " + ScriptUtils.EncloseString(arg, argWrapper);
+            return command;
         }
         else
         {
-            var builder = "Execute-Process -Path " + ScriptUtils.EncloseString(filePath, filePathWrapper);
+            var command = "Execute-Process -Path " + ScriptUtils.EncloseString(filePath, filePathWrapper);
             if (hasArgs)
-                builder += " -Parameters " + ScriptUtils.EncloseString(arg, argWrapper);
-            return builder;
+                command += " -Parameters " + ScriptUtils.EncloseString(arg, argWrapper);
+            return command;
         }
     }
 }
