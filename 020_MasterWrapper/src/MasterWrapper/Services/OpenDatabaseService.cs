@@ -116,9 +116,9 @@ public class OpenDatabaseService
         {
             var verb = notSupportedExtensions.Count() > 1 ? "are" : "is";
 
-            var sExt = notSupportedExtensions.Count() > 1 ? "s" : string.Empty;
+            var pluralSuffix = notSupportedExtensions.Count() > 1 ? "s" : string.Empty;
 
-            throw new AppRuntimeException($"{string.Join(", ", notSupportedExtensions)} extension{sExt} {verb} not supported.");
+            throw new AppRuntimeException($"{string.Join(", ", notSupportedExtensions)} extension{pluralSuffix} {verb} not supported.");
         }
 
         // Grouping is case sensitive here, so "a.MSI" and "b.msi" are not counted as duplicates.
