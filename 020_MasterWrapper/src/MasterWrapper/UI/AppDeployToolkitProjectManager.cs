@@ -296,7 +296,7 @@ namespace MasterWrapper.UI {
         /// </summary>
         private async Task ProcessAsync(ProjectAction action) {
             ProjectActionProcessorArgs args = new(action, _project!);
-            var processors = Ioc.Default.GetServices<IProjectActionProcessor>().OrderBy(pla => pla.Order(args));
+            var processors = Ioc.Default.GetServices<IProjectActionProcessor>().OrderBy(processor => processor.Order(args));
             foreach (var processor in processors) {
                 if (processor is IAsyncProjectActionProcessor asyncProcessor) {
                     await asyncProcessor.ProcessAsync(args);
