@@ -16,7 +16,7 @@ namespace SelraTix.Intune
         {
             using (var aes = System.Security.Cryptography.Aes.Create())
             {
-                var outputByteArray = new byte[48];
+                var headerByteArray = new byte[48];
                 int readCount;
 
                 var keyByteArray = System.Convert.FromBase64String(encryptionKey);
@@ -25,7 +25,7 @@ namespace SelraTix.Intune
                 using (var transform = aes?.CreateDecryptor(keyByteArray, ivByteArray))
                 using (var cryptoStream = new CryptoStream(targetFileStream, transform, CryptoStreamMode.Write))
                 {
-                    sourceFileStream.Read(outputByteArray, 0, 48);
+                    sourceFileStream.Read(headerByteArray, 0, 48);
                     var inputByteArray = new byte[BufferSize];
 
                     var totalBytes = sourceFileStream.Length - 48;
