@@ -158,7 +158,7 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
 
             // Step 6: Get contents file
             CheckCancellation(ct);
-            using IntunewinFile.Entry detectionFileStream = intunewinFile.GetFile(intunewinFile.ContentsFilePath);
+            using IntunewinFile.Entry contentsFileEntry = intunewinFile.GetFile(intunewinFile.ContentsFilePath);
 
             // Step 7:
             MobileAppContentFile mobileAppContentFile = null!;
@@ -166,7 +166,7 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
             {
                 Name = intunewinFile.FileName,
                 Size = intunewinFile.DetectionFile.UnencryptedContentSize,
-                SizeEncrypted = detectionFileStream.Length,
+                SizeEncrypted = contentsFileEntry.Length,
                 Manifest = null,
                 IsDependency = false
             };
@@ -206,7 +206,7 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
             progressCallback?.NextStage();
             // The stage total is the encrypted byte count, matching the bytes the blob progress
             // handler reports.
-            progressCallback?.AddTotal(detectionFileStream.Length);
+            progressCallback?.AddTotal(contentsFileEntry.Length);
 
             StorageTransferOptions storageTransferOptions = new()
             {
@@ -217,9 +217,9 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
 
             // InitialTransferSize is capped at the file length, so a file smaller than the
             // configured initial size is sent in one request of exactly its own size.
-            if (storageTransferOptions.InitialTransferSize > detectionFileStream.Length)
+            if (storageTransferOptions.InitialTransferSize > contentsFileEntry.Length)
             {
-                storageTransferOptions.InitialTransferSize = detectionFileStream.Length;
+                storageTransferOptions.InitialTransferSize = contentsFileEntry.Length;
             }
 
             // increase retry count to up to "affectively" infinite to drastically decrease probability for failed uploads
@@ -249,7 +249,7 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
             {
                 try
                 {
-                    using Stream contentStream = detectionFileStream.Stream;
+                    using Stream contentStream = contentsFileEntry.Stream;
                     await blobClient.UploadAsync(contentStream, blobUploadOptions, ct);
                 }
                 catch
