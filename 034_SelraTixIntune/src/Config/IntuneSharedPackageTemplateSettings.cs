@@ -19,16 +19,16 @@ namespace SelraTix.Intune.Config
             bool fixesApplied = false;
 
             // Uninstallation switch syntax corrections
-            string pv3un = _intuneSettings.Get<string>("Intune.DefaultValues.PSADTv3UninstallCommand", false);
+            string psadtV3UninstallCommand = _intuneSettings.Get<string>("Intune.DefaultValues.PSADTv3UninstallCommand", false);
             // The comparison is ordinal and case-sensitive, so a value that differs only in case
             // or spacing is not rewritten.
-            if (pv3un != null && pv3un.Equals("Deploy-Application.exe -DeploymentType 'Uninstall'"))
+            if (psadtV3UninstallCommand != null && psadtV3UninstallCommand.Equals("Deploy-Application.exe -DeploymentType 'Uninstall'"))
             {
                 _intuneSettings.Set("Intune.DefaultValues.PSADTv3UninstallCommand", "Deploy-Application.exe -DeploymentType Uninstall", false);
                 fixesApplied = true;
             }
-            string pv4un = _intuneSettings.Get<string>("Intune.DefaultValues.PSADTv4UninstallCommand", false);
-            if (pv4un != null && pv4un.Equals("Invoke-AppDeployToolkit.exe -DeploymentType 'Uninstall'"))
+            string psadtV4UninstallCommand = _intuneSettings.Get<string>("Intune.DefaultValues.PSADTv4UninstallCommand", false);
+            if (psadtV4UninstallCommand != null && psadtV4UninstallCommand.Equals("Invoke-AppDeployToolkit.exe -DeploymentType 'Uninstall'"))
             {
                 _intuneSettings.Set("Intune.DefaultValues.PSADTv4UninstallCommand", "Invoke-AppDeployToolkit.exe -DeploymentType Uninstall", false);
                 fixesApplied = true;
