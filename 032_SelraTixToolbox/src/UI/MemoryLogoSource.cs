@@ -24,9 +24,9 @@ namespace SelraTix.Toolbox.UI
         {
             // ToArray copies the whole buffer regardless of Position. Other streams are copied
             // from their current position. The stream is never disposed here.
-            if (stream is System.IO.MemoryStream ms0)
+            if (stream is System.IO.MemoryStream memoryStream)
             {
-                return new MemoryLogoSource(ms0.ToArray());
+                return new MemoryLogoSource(memoryStream.ToArray());
             }
 
             using var ms = new System.IO.MemoryStream();
