@@ -133,9 +133,9 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         _dialogManager = dialogManager;
         _keyPath = rule.KeyPath;
         _valueName = rule.ValueName;
-        _detectionMethods = SetDetectionMethods(_valueName);
+        _detectionMethods = GetDetectionMethods(_valueName);
         _selectedDetectionMethod = rule.DetectionMethod;
-        _operators = SetOperators(_selectedDetectionMethod);
+        _operators = GetOperators(_selectedDetectionMethod);
         _selectedOperator = rule.Operator;
         _value = rule.Value;
         _is32bit = rule.Is32bit;
@@ -265,23 +265,23 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
             _ => Win32LobAppRegistryRuleOperationType.NotConfigured
         };
 
-    private static ImmutableList<KeyValuePair<string, string>> SetOperators(string detectionMethod)
+    private static ImmutableList<KeyValuePair<string, string>> GetOperators(string detectionMethod)
     {
         return detectionMethod == "StringComparison" ? StringOperatorCollection : OperatorCollection;
     }
 
-    private static ImmutableList<KeyValuePair<string, string>> SetDetectionMethods(string value)
+    private static ImmutableList<KeyValuePair<string, string>> GetDetectionMethods(string valueName)
     {
-        return !string.IsNullOrEmpty(value) ? DetectionMethodsValueCollection : DetectionMethodsKeyCollection;
+        return !string.IsNullOrEmpty(valueName) ? DetectionMethodsValueCollection : DetectionMethodsKeyCollection;
     }
 
     [RelayCommand(CanExecute = nameof(CanEditRule))]
     private async Task Edit()
     {
         var clone = new RegistryDetectionRule(this);
-        var content = await _dialogManager.ShowDialogAsync(clone);
+        var result = await _dialogManager.ShowDialogAsync(clone);
         
-        if (content == ContentDialogResult.Primary)
+        if (result == ContentDialogResult.Primary)
         {
             // Order matters: ValueName first because it swaps the method list, then the method
             // because changing it resets the operator, and only then the operator, or the clone's
@@ -326,13 +326,13 @@ internal partial class RegistryDetectionRule : ObservableValidatorExt, IAppDetec
         // Both method lists share the same keys, so the saved key stays valid after the swap; it
         // is put back so replacing the list does not lose the selection.
         var selected = SelectedDetectionMethod;
-        DetectionMethods = SetDetectionMethods(value);
+        DetectionMethods = GetDetectionMethods(value);
         SelectedDetectionMethod = selected;
     }
 
     partial void OnSelectedDetectionMethodChanging(string value)
     {
-        Operators = SetOperators(value);
+        Operators = GetOperators(value);
         // A new method always starts on the first operator of its list, Equals in both lists.
         SelectedOperator = Operators[0].Key;
     }
