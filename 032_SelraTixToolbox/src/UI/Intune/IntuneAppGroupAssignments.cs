@@ -50,15 +50,15 @@ internal partial class IntuneAppGroupAssignments : ObservableValidatorExt
             var selectionIncludedGroupIds = new Dictionary<string, HashSet<string>>();
             foreach (var selection in selections)
             {
-                var builder = new HashSet<string>();
+                var includedGroupIds = new HashSet<string>();
                 // Lookups are keyed by selection Name, so each mode name must be distinct. With a
                 // duplicate name, the later mode would overwrite the earlier entry.
-                selectionIncludedGroupIds[selection.Name!] = builder;
+                selectionIncludedGroupIds[selection.Name!] = includedGroupIds;
                 foreach (var group in selection.Groups)
                 {
                     if (group.IsIncluded)
                     {
-                        builder.Add(group.Group.Id);
+                        includedGroupIds.Add(group.Group.Id);
                     }
                 }
             }
