@@ -172,10 +172,10 @@ internal partial class IntuneAppTemplate : ObservableObject
     {
         // Maps a picked label back to its key, so "Current user name" is stored as
         // "CurrentUserName". Any other text is stored exactly as typed.
-        string? trValue = PredefinedValuesConfig.Where((e) => e.Value.Equals(value)).Select((e) => e.Key).FirstOrDefault();
-        if (trValue.IsNotEmpty())
+        string? predefinedKey = PredefinedValuesConfig.Where((e) => e.Value.Equals(value)).Select((e) => e.Key).FirstOrDefault();
+        if (predefinedKey.IsNotEmpty())
         {
-            PackagerValue = trValue;
+            PackagerValue = predefinedKey;
         }
         else
         {
@@ -186,10 +186,10 @@ internal partial class IntuneAppTemplate : ObservableObject
     partial void OnOwnerValueTextChanged(string value)
     {
         // Same label-to-key mapping as for the packager text.
-        string? trValue = PredefinedValuesConfig.Where((e) => e.Value.Equals(value)).Select((e) => e.Key).FirstOrDefault();
-        if (trValue.IsNotEmpty())
+        string? predefinedKey = PredefinedValuesConfig.Where((e) => e.Value.Equals(value)).Select((e) => e.Key).FirstOrDefault();
+        if (predefinedKey.IsNotEmpty())
         {
-            OwnerValue = trValue;
+            OwnerValue = predefinedKey;
         }
         else
         {
