@@ -65,9 +65,9 @@ internal partial class IntuneConnectionSettingsViewModel : ObservableObject
 	{
 		// The dialog edits a copy, so nothing here changes unless the dialog returns Primary. Any
 		// other result discards the edits.
-		IntuneConnectionSettingsViewModel serializedInstance = new(this);
+		IntuneConnectionSettingsViewModel editedModel = new(this);
 
-		await DoEditConnectionSettings(serializedInstance);
+		await DoEditConnectionSettings(editedModel);
 	}
 
 	private async Task DoEditConnectionSettings(IntuneConnectionSettingsViewModel intuneConnectionSettings)
