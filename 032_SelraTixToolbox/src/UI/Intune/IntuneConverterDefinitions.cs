@@ -28,12 +28,12 @@ internal partial class IntuneMinOSVersionConverter : IValueConverter
   {
     // Only exact, case-sensitive codes are renamed; any other string, including new codes, falls
     // through to its raw text, and a null value gives null.
-    return value is not string str
+    return value is not string osVersion
         ? value?.ToString()
-        : str is "1607" ? "Windows 10 1607" : str is "1703" ? "Windows 10 1703" : str is "1709" ? "Windows 10 1709" : str is "1803" ? "Windows 10 1803" : str is "1809" ? "Windows 10 1809"
-        : str is "1903" ? "Windows 10 1903" : str is "1909" ? "Windows 10 1909" : str is "2004" ? "Windows 10 2004" : str is "2H20" ? "Windows 10 20H2" : str is "21H1" ? "Windows 10 21H1"
-        : str is "Windows10_21H2" ? "Windows 10 21H2" : str is "Windows10_22H2" ? "Windows 10 22H2" : str is "Windows11_21H2" ? "Windows 11 21H2" : str is "Windows11_22H2" ? "Windows 11 22H2"
-        : str is "Windows11_23H2" ? "Windows 11 23H2" : value?.ToString();
+        : osVersion is "1607" ? "Windows 10 1607" : osVersion is "1703" ? "Windows 10 1703" : osVersion is "1709" ? "Windows 10 1709" : osVersion is "1803" ? "Windows 10 1803" : osVersion is "1809" ? "Windows 10 1809"
+        : osVersion is "1903" ? "Windows 10 1903" : osVersion is "1909" ? "Windows 10 1909" : osVersion is "2004" ? "Windows 10 2004" : osVersion is "2H20" ? "Windows 10 20H2" : osVersion is "21H1" ? "Windows 10 21H1"
+        : osVersion is "Windows10_21H2" ? "Windows 10 21H2" : osVersion is "Windows10_22H2" ? "Windows 10 22H2" : osVersion is "Windows11_21H2" ? "Windows 11 21H2" : osVersion is "Windows11_22H2" ? "Windows 11 22H2"
+        : osVersion is "Windows11_23H2" ? "Windows 11 23H2" : value?.ToString();
   }
 
   public object ConvertBack(object value, Type targetType, object parameter, string culture)

@@ -17,20 +17,20 @@ internal class IntuneSettingsArrayToStringConverter : IValueConverter
     public object? Convert(object? value, Type targetType, object? parameter, string language)
     {
         // A null or non-array value shows as "-" when NullAsDash is set, otherwise null.
-        if (value is not string[] arrayObj)
+        if (value is not string[] values)
             return NullAsDash ? "-" : null;
-        if (arrayObj is null || arrayObj.Length == 0)
+        if (values is null || values.Length == 0)
             return NullAsDash ? "-" : null;
-        return string.Join(";", arrayObj);
+        return string.Join(";", values);
     }
 
     public object? ConvertBack(object? value, Type targetType, object? parameter, string language)
     {
-        if (value is not string strObj)
+        if (value is not string text)
             return Array.Empty<string>();
-        if (strObj.IsEmpty())
+        if (text.IsEmpty())
             return Array.Empty<string>();
         // Empty segments are kept, so "a;;b" gives three items.
-        return strObj.Split(';');
+        return text.Split(';');
     }
 }

@@ -10,17 +10,17 @@ internal class ValidUrlAttribute : ValidationAttribute
     /// </summary>
     public override bool IsValid(object? value)
     {
-        if (value is not string str)
+        if (value is not string url)
         {
             return true;
         }
 
-        if (string.IsNullOrEmpty(str))
+        if (string.IsNullOrEmpty(url))
         {
             return true;
         }
 
-        if (!Uri.TryCreate(str, UriKind.Absolute, out var uri))
+        if (!Uri.TryCreate(url, UriKind.Absolute, out var uri))
         {
             return false;
         }
