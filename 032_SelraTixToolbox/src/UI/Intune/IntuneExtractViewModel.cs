@@ -76,13 +76,13 @@ partial class IntuneExtractViewModel : ObservableRecipient
             // the item.
             _ = Task.Run(async () =>
             {
-                var interpolator = new ProgressDispatcher(_uiDispatcher, progress => app.Progress = progress);
+                var progressDispatcher = new ProgressDispatcher(_uiDispatcher, progress => app.Progress = progress);
 
                 var callback = new IntuneProgressCallback(ipc =>
                 {
                     // This callback runs on the worker thread. A stage change sets the state and
                     // progress together in one UI-thread call. Other reports within the same stage
-                    // go through the interpolator.
+                    // go through the progress dispatcher.
                     if (ipc.CurrentStage?.Name == "Decoding" &&
                         app.State != IntuneExtractItem.IntuneExtractItemState.Decoding)
                     {
@@ -108,7 +108,7 @@ partial class IntuneExtractViewModel : ObservableRecipient
                     }
                     else
                     {
-                        interpolator.EnqueueProgressAsync(ipc.Progress);
+                        progressDispatcher.EnqueueProgressAsync(ipc.Progress);
                     }
                 });
 
