@@ -214,7 +214,7 @@ namespace SelraTix.Toolbox.UI.PMPC
         {
             protected override ValidationResult? IsValid(object? value, ValidationContext context)
             {
-                string defaultErrorMemberName = "Process names must include extension \".exe\".";
+                string errorMessage = "Process names must include extension \".exe\".";
 
                 // Any value that is not a string array, including null, counts as valid.
                 if (value is not string[] { } processNames)
@@ -233,7 +233,7 @@ namespace SelraTix.Toolbox.UI.PMPC
                     // check.
                     if (!processName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
                     {
-                        return new ValidationResult(defaultErrorMemberName);
+                        return new ValidationResult(errorMessage);
                     }
                 }
 
