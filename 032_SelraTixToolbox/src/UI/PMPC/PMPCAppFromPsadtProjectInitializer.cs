@@ -87,7 +87,7 @@ internal partial class PMPCAppFromPsadtProjectInitializer : IPMPCAppInitializer
         }
 
         // AdtSessionVariables stores PowerShell array syntax as a user-friendly string.
-        value = HereStringStartRegex().Replace(value, string.Empty);
+        value = ArrayStartRegex().Replace(value, string.Empty);
         value = EndBracketRegex().Replace(value, string.Empty);
         // Description values are stripped so their quoted text is not picked up as a process name.
         value = DescriptionRegex().Replace(value, string.Empty);
@@ -124,7 +124,7 @@ internal partial class PMPCAppFromPsadtProjectInitializer : IPMPCAppInitializer
     }
 
     [GeneratedRegex(@"^\s*@\(\s*")]
-    private static partial Regex HereStringStartRegex();
+    private static partial Regex ArrayStartRegex();
 
     [GeneratedRegex(@"\s*\)\s*$")]
     private static partial Regex EndBracketRegex();
