@@ -25,13 +25,13 @@ internal class PMPCAppVersionInitializer : IPMPCAppInitializer
         // reports none, the existing list is left as is.
         if (selectedApp.Deployment.ConflictingProcesses != null)
         {
-            System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> conflictingProcesses = new System.Collections.Generic.List<string>();
             if (app.Deployment.ConflictingProcesses != null)
             {
-                list.AddRange(app.Deployment.ConflictingProcesses);
+                conflictingProcesses.AddRange(app.Deployment.ConflictingProcesses);
             }
-            list.AddRange(selectedApp.Deployment.ConflictingProcesses);
-            app.Deployment.ConflictingProcesses = list.Distinct().ToArray();
+            conflictingProcesses.AddRange(selectedApp.Deployment.ConflictingProcesses);
+            app.Deployment.ConflictingProcesses = conflictingProcesses.Distinct().ToArray();
         }
 
         // The display name and MSI product code are copied only when a product code is required.
