@@ -299,12 +299,12 @@ namespace SelraTix.Toolbox.UI.PMPC
                 {
                     // Apps with no Id are local drafts; they survive the reload and stay at the
                     // top, ahead of the remote results.
-                    List<PMPCApp> apps = new(), drafts = new();
+                    List<PMPCApp> remoteApps = new(), drafts = new();
                     foreach (var app in Apps)
                     {
                         if (app.Id is not null)
                         {
-                            apps.Add(app);
+                            remoteApps.Add(app);
                         }
                         else
                         {
@@ -330,20 +330,20 @@ namespace SelraTix.Toolbox.UI.PMPC
                         }
                     }
 
-                    ObservableCollection<PMPCApp> apps2 = new();
+                    ObservableCollection<PMPCApp> reloadedApps = new();
                     foreach (var draft in drafts)
                     {
-                        apps2.Add(draft);
+                        reloadedApps.Add(draft);
                     }
                     foreach (var app in newApps)
                     {
-                        apps2.Add(app);
+                        reloadedApps.Add(app);
                     }
 
                     // The list is replaced rather than edited in place, and only the previous
                     // remote apps are disposed; drafts are reused in the new list.
-                    Apps = apps2;
-                    foreach (var app in apps)
+                    Apps = reloadedApps;
+                    foreach (var app in remoteApps)
                     {
                         app.Dispose();
                     }
@@ -353,13 +353,13 @@ namespace SelraTix.Toolbox.UI.PMPC
             {
                 // do nothing
             }
-            catch (PMPCApiException pae)
+            catch (PMPCApiException apiException)
             {
                 // A broker error with code OPERATION_CANCELLED is treated like a cancellation and
                 // swallowed.
-                if (pae.Error.Code != "OPERATION_CANCELLED")
+                if (apiException.Error.Code != "OPERATION_CANCELLED")
                 {
-                    Logger.Error(pae.Message, pae);
+                    Logger.Error(apiException.Message, apiException);
                     throw;
                 }
             }
@@ -425,9 +425,9 @@ namespace SelraTix.Toolbox.UI.PMPC
 
             for (int i = 0; i < Apps.Count; ++i)
             {
-                var a = Apps[i];
+                var listedApp = Apps[i];
                 // Entries without a date are passed over.
-                if (a.LastModified is DateTimeOffset lm && lastModified >= lm)
+                if (listedApp.LastModified is DateTimeOffset listedLastModified && lastModified >= listedLastModified)
                 {
                     return i;
                 }
