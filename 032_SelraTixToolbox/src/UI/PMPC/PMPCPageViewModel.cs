@@ -34,10 +34,10 @@ internal partial class PMPCPageViewModel : ObservableRecipient, INavigableViewMo
         // Accounts is null until the first account is saved, so it falls back to an empty list.
         // Each saved account becomes one tenant.
         var tenants = mptAppSettings.PMPC.Accounts?.Select(account => _tenantFactory.Create(account)) ?? [];
-        var cols = new ObservableCollection<PMPCTenant>();
-        foreach (var t in tenants)
-            cols.Add(t);
-        Tenants = cols;
+        var tenantCollection = new ObservableCollection<PMPCTenant>();
+        foreach (var tenant in tenants)
+            tenantCollection.Add(tenant);
+        Tenants = tenantCollection;
 
         // Tenants are watched for Status changes so the delete command can re-evaluate whether it
         // may run.
