@@ -326,9 +326,9 @@ internal abstract partial class EntraIDTenant : ObservableObject, INavigableView
     {
         private readonly EntraIDTenant _tenant;
 
-        public SilentAccessTokenProvider(EntraIDTenant intuneConnection)
+        public SilentAccessTokenProvider(EntraIDTenant tenant)
         {
-            _tenant = intuneConnection;
+            _tenant = tenant;
         }
 
         public AllowedHostsValidator AllowedHostsValidator { get; }
