@@ -95,11 +95,11 @@ internal class MsalAuthenticationProvider : ITenantAuthenticationProvider
 
         // Throws MsalUiRequiredException when the cached token cannot be renewed silently; callers
         // catch this and treat it as a failed connection.
-        var acquireTokenSilent = await _app
+        var authenticationResult = await _app
             .AcquireTokenSilent(_scopes, account)
             .ExecuteAsync();
 
-        return acquireTokenSilent;
+        return authenticationResult;
     }
 
     private static async Task ConfigureCache(IPublicClientApplication app, string cacheDirectory, string cacheFileName)
