@@ -52,11 +52,11 @@ namespace SelraTix.Toolbox.UI.WIM
                 // Example: for C:\src it tries C:\src.wim, then C:\src (1).wim, then C:\src
                 // (2).wim, until a name is free.
                 var targetPath = SourcePath + ".wim";
-                var num = 0;
+                var counter = 0;
                 while (File.Exists(targetPath))
                 {
-                    num++;
-                    targetPath = $"{SourcePath} ({num}).wim";
+                    counter++;
+                    targetPath = $"{SourcePath} ({counter}).wim";
                 }
 
                 TargetPath = targetPath;

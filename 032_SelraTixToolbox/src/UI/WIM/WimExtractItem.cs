@@ -59,21 +59,21 @@ namespace SelraTix.Toolbox.UI.WIM
         {
             var directory = Path.GetDirectoryName(SourcePath)!;
             var fileName = Path.GetFileNameWithoutExtension(SourcePath)!;
-            var combined = Path.Combine(directory, fileName);
+            var targetPath = Path.Combine(directory, fileName);
             int count = 0;
             // For "C:\img\setup.wim" this tries "C:\img\setup", then "setup (1)", "setup (2)" and
             // so on; an existing empty folder is reused rather than skipped.
-            while (Directory.Exists(combined) && Directory.EnumerateFileSystemEntries(combined).Any())
+            while (Directory.Exists(targetPath) && Directory.EnumerateFileSystemEntries(targetPath).Any())
             {
                 count++;
-                combined = Path.Combine(directory, $"{fileName} ({count})");
+                targetPath = Path.Combine(directory, $"{fileName} ({count})");
             }
-            await _uiDispatcher.EnqueueAsync(() => TargetPath = combined);
+            await _uiDispatcher.EnqueueAsync(() => TargetPath = targetPath);
 
             try
             {
-                if (!Directory.Exists(combined))
-                    Directory.CreateDirectory(combined);
+                if (!Directory.Exists(targetPath))
+                    Directory.CreateDirectory(targetPath);
                 using (var wim = Wim.OpenWim(SourcePath, OpenFlags.None))
                 {
                     var dispatcher = new ProgressDispatcher(_uiDispatcher, progress => Progress = progress);
