@@ -47,18 +47,18 @@ internal partial class WimExtractViewModel : ObservableRecipient
         PickFileResult result = await _dialogManager.PickFile([".wim"]);
         if (result != null && !string.IsNullOrEmpty(result.Path))
         {
-            var existingApp = Apps.FirstOrDefault(a => a.SourcePath.Equals(result.Path, StringComparison.OrdinalIgnoreCase));
+            var item = Apps.FirstOrDefault(a => a.SourcePath.Equals(result.Path, StringComparison.OrdinalIgnoreCase));
             // A listed path blocks a new entry only while its state orders before Opened.
             // Otherwise a fresh item is added beside the old one, so one path can appear more than
             // once.
-            if (existingApp is null || existingApp.State >= WimExtractItem.WimExtractItemState.Opened)
+            if (item is null || item.State >= WimExtractItem.WimExtractItemState.Opened)
             {
-                existingApp = new WimExtractItem(result.Path, _dialogManager, _uiDispatcher);
-                Apps.Add(existingApp);
+                item = new WimExtractItem(result.Path, _dialogManager, _uiDispatcher);
+                Apps.Add(item);
                 IsExpanded = true;
 
                 // Extraction runs on the thread pool unawaited, so Browse returns without waiting.
-                _ = Task.Run(existingApp.Extract);
+                _ = Task.Run(item.Extract);
             }
         }
     }
