@@ -27,12 +27,12 @@ internal class PMPCAuthenticationProvider : ITenantAuthenticationProvider
     {
         // Throws if the SDK type is absent. A renamed private field makes GetField return null,
         // which then fails with a null reference.
-        Type type = Assembly.GetAssembly(typeof(IAppCatBroker)).GetType("pmpc.appcatbroker.sdk.Providers.AadTokenProvider", throwOnError: true);
-        object service = Ioc.Default.GetService(type);
-        IPublicClientApplication publicClientApp = (IPublicClientApplication)type.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+        Type tokenProviderType = Assembly.GetAssembly(typeof(IAppCatBroker)).GetType("pmpc.appcatbroker.sdk.Providers.AadTokenProvider", throwOnError: true);
+        object tokenProvider = Ioc.Default.GetService(tokenProviderType);
+        IPublicClientApplication publicClientApp = (IPublicClientApplication)tokenProviderType.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tokenProvider);
         _applicationId = publicClientApp.AppConfig.ClientId;
         _graphApiScopes = new string[1] { "Organization.Read.All" };
-        _pmpcApiScopes = (string[])type.GetField("_scopes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+        _pmpcApiScopes = (string[])tokenProviderType.GetField("_scopes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tokenProvider);
 
         // The "organizations" tenant accepts only work or school accounts. The native-client
         // redirect is the one used for desktop sign-in.
@@ -40,7 +40,7 @@ internal class PMPCAuthenticationProvider : ITenantAuthenticationProvider
 
         // The SDK's token provider gets the same client instance as this provider, so both share
         // sign-in state.
-        type.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, publicClientApp);
+        tokenProviderType.GetField("_publicClientApp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tokenProvider, publicClientApp);
         // Tokens are cached under the app data folder in the "msal-cache-pmpc" cache.
         _authenticationProvider = new MsalAuthenticationProvider(publicClientApp, accountIdentifier, _graphApiScopes, _pmpcApiScopes, MptAppSettings.AppDataDir, "msal-cache-pmpc");
     }
