@@ -126,7 +126,7 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
 
                 // Each category is linked by its full OData URL, for example
                 // ".../mobileAppCategories/{id}", posted to the app's categories "$ref" endpoint.
-                string requestUrl = $"{_graphServiceClient.DeviceAppManagement.MobileAppCategories.ToGetRequestInformation().URI}";
+                string categoriesUrl = $"{_graphServiceClient.DeviceAppManagement.MobileAppCategories.ToGetRequestInformation().URI}";
                 string uploadUrl = $"{_graphServiceClient.DeviceAppManagement.MobileApps[app.Id].Categories.ToGetRequestInformation().URI}/$ref";
 
                 foreach (MobileAppCategory category in categories)
@@ -135,7 +135,7 @@ public class IntuneDeviceAppManager : IIntuneDeviceAppManager, IDisposable
 
                     StringContent postData = new(JsonSerializer.Serialize(new MobileAppCategoryRef
                     {
-                        Id = $"{requestUrl}/{category.Id}"
+                        Id = $"{categoriesUrl}/{category.Id}"
                     }), Encoding.UTF8, "application/json");
 
                     HttpRequestMessage request = new(HttpMethod.Post, uploadUrl);
