@@ -90,22 +90,22 @@ namespace SelraTix.Intune.Config
         /// Only the references of the group arrays are copied, so this template and its source
         /// share the same group objects.
         /// </summary>
-        public IntuneAppTemplateSettings(IntuneSharedPackageTemplateSettings self)
+        public IntuneAppTemplateSettings(IntuneSharedPackageTemplateSettings sharedTemplate)
         {
             // PSADT v3 and v4 commands are kept apart because the two toolkit versions use
             // different scripts.
-            PSADTv3InstallCommand = self.PSADTv3InstallCommand;
-            PSADTv3UninstallCommand = self.PSADTv3UninstallCommand;
+            PSADTv3InstallCommand = sharedTemplate.PSADTv3InstallCommand;
+            PSADTv3UninstallCommand = sharedTemplate.PSADTv3UninstallCommand;
 
-            PSADTv4InstallCommand = self.PSADTv4InstallCommand;
-            PSADTv4UninstallCommand = self.PSADTv4UninstallCommand;
+            PSADTv4InstallCommand = sharedTemplate.PSADTv4InstallCommand;
+            PSADTv4UninstallCommand = sharedTemplate.PSADTv4UninstallCommand;
 
-            PackagerValue = self.PackagerValue;
-            OwnerValue = self.OwnerValue;
+            PackagerValue = sharedTemplate.PackagerValue;
+            OwnerValue = sharedTemplate.OwnerValue;
 
-            RequiredGroups = self.RequiredGroups;
-            AvailableForEnrolledServicesGroups = self.AvailableForEnrolledServicesGroups;
-            UninstallGroups = self.UninstallGroups;
+            RequiredGroups = sharedTemplate.RequiredGroups;
+            AvailableForEnrolledServicesGroups = sharedTemplate.AvailableForEnrolledServicesGroups;
+            UninstallGroups = sharedTemplate.UninstallGroups;
         }
 
         /// <summary>
