@@ -28,14 +28,14 @@ internal class FileDetectionMethodDataTemplateSelector : DataTemplateSelector
     private DataTemplate DoSelectTemplate(object item)
     {
         // Non-string items, including null, get the empty template.
-        if (item is not string s)
+        if (item is not string detectionMethod)
         {
             return EmptyTemplate;
         }
         
         // Matching is exact and case-sensitive; any other method name falls through to the empty
         // template.
-        return s switch
+        return detectionMethod switch
         {
             "DateModified" => DateTemplate,
             "DateCreated" => DateTemplate,
