@@ -921,9 +921,9 @@ namespace SelraTix.Toolbox.ViewModels
 		private string ReadUpgradeCode(string productCode)
 		{
 			var shortGuid = ToShortInstallerGuid(productCode);
-			if (_upgradeCodesByProductGuid.TryGetValue(shortGuid, out string longUpgradeCode))
+			if (_upgradeCodesByProductGuid.TryGetValue(shortGuid, out string packedUpgradeCode))
 			{
-				return ToLongInstallerGuid(longUpgradeCode);
+				return ToLongInstallerGuid(packedUpgradeCode);
 			}
 
 			return null;
