@@ -753,23 +753,23 @@ namespace SelraTix.Toolbox.ViewModels
 		private InstalledApp.InstalledAppType ReadInstalledAppType(string uninstallSubKey)
 		{
 			var productCode = ToShortInstallerGuid(uninstallSubKey);
-			using (var infKey = Registry.ClassesRoot.OpenSubKey(Path.Combine(InstallerProductSubKey, productCode)))
+			using (var machineProductKey = Registry.ClassesRoot.OpenSubKey(Path.Combine(InstallerProductSubKey, productCode)))
 			{
-				if (infKey != null)
+				if (machineProductKey != null)
 				{
 					return InstalledApp.InstalledAppType.Msi;
 				}
 
-				using (var bootKey = Registry.Users.OpenSubKey(Path.Combine(HKEYSystemInstallerProductSubKey, productCode)))
+				using (var systemProductKey = Registry.Users.OpenSubKey(Path.Combine(HKEYSystemInstallerProductSubKey, productCode)))
 				{
-					if (bootKey != null)
+					if (systemProductKey != null)
 					{
 						return InstalledApp.InstalledAppType.Msi;
 					}
 
-					using (var sysKey = Registry.CurrentUser.OpenSubKey(Path.Combine(HKCUInstallerProductSubKey, productCode)))
+					using (var currentUserProductKey = Registry.CurrentUser.OpenSubKey(Path.Combine(HKCUInstallerProductSubKey, productCode)))
 					{
-						if (sysKey != null)
+						if (currentUserProductKey != null)
 						{
 							return InstalledApp.InstalledAppType.Msi;
 						}
