@@ -423,13 +423,13 @@ namespace SelraTix.Toolbox.ViewModels
 												var value = componentKey.GetValue(valueName).ToString();
 												if (value.IsNotEmpty() && value.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
 												{
-													if (!_executablesByProductGuid.TryGetValue(valueName, out List<string> exeNames))
+													if (!_executablesByProductGuid.TryGetValue(valueName, out List<string> executablePaths))
 													{
-														exeNames = new List<string>();
-														_executablesByProductGuid[valueName] = exeNames;
+														executablePaths = new List<string>();
+														_executablesByProductGuid[valueName] = executablePaths;
 													}
 
-													exeNames.Add(value);
+													executablePaths.Add(value);
 												}
 											}
 										}
@@ -1186,9 +1186,9 @@ namespace SelraTix.Toolbox.ViewModels
 				}
 
 				var shortProductCode = ToShortInstallerGuid(productCode);
-				if (_executablesByProductGuid.TryGetValue(shortProductCode, out List<string> exeNames))
+				if (_executablesByProductGuid.TryGetValue(shortProductCode, out List<string> executablePaths))
 				{
-					return GetLongestCommonPath(exeNames);
+					return GetLongestCommonPath(executablePaths);
 				}
 			}
 			else if (installedAppType == InstalledApp.InstalledAppType.Exe && uninstallString.IsNotEmpty())
