@@ -627,7 +627,7 @@ namespace SelraTix.Toolbox.ViewModels
 					var platform = ReadMsixPlatform(package);
 
 					// One snippet is built and used for both PSADT versions.
-					var psadtV3UninstallCommand = GenerateMsixPSADTUninstallCommand(packageFullName, packageName, packageVersionString);
+					var psadtUninstallCommand = GenerateMsixPSADTUninstallCommand(packageFullName, packageName, packageVersionString);
 
 					var appSignatureState = ReadMsixPackageSignatureState(packageInstallLocation);
 					var appSignatureKind = ReadMsixPackageSignatureKind(package);
@@ -653,8 +653,8 @@ namespace SelraTix.Toolbox.ViewModels
 
 						IsSystemComponent = packageIsSystemComponent,
 
-						PsadtV3UninstallCommand = psadtV3UninstallCommand,
-						PsadtV4UninstallCommand = psadtV3UninstallCommand,
+						PsadtV3UninstallCommand = psadtUninstallCommand,
+						PsadtV4UninstallCommand = psadtUninstallCommand,
 
 						SignatureState = appSignatureState,
 						SignatureKind = appSignatureKind,
