@@ -1001,19 +1001,19 @@ namespace SelraTix.Toolbox.ViewModels
 			}
 
 			string[] formatTypes = { "KB", "MB", "GB" };
-			if (!(Decimal.TryParse(sizeAsString, out decimal j)))
+			if (!(Decimal.TryParse(sizeAsString, out decimal size)))
 			{
 				return sizeAsString;
 			}
 
 			int i = 0;
-			while (Math.Round(j / 1024, 0) >= 1)
+			while (Math.Round(size / 1024, 0) >= 1)
 			{
-				j = j / 1024;
+				size = size / 1024;
 				i++;
 			}
 
-			return string.Format("{0:n0} {1}", j, formatTypes[i]);
+			return string.Format("{0:n0} {1}", size, formatTypes[i]);
 		}
 
 		/// <summary>
