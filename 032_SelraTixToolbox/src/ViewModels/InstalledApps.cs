@@ -1023,20 +1023,20 @@ namespace SelraTix.Toolbox.ViewModels
 		/// </summary>
 		private string ReadWin32InstalledAs(string rootName, string productCode)
 		{
-			var productCodePath = ToShortInstallerGuid(productCode);
+			var shortProductCode = ToShortInstallerGuid(productCode);
 			if (Registry.CurrentUser.Name.Equals(rootName))
 			{
 				return Win32Environment.UserName;
 			}
 
-			using (var currentUserEntryKey = Registry.CurrentUser.OpenSubKey(Path.Combine(HKCUInstallerProductSubKey, productCodePath)))
+			using (var currentUserEntryKey = Registry.CurrentUser.OpenSubKey(Path.Combine(HKCUInstallerProductSubKey, shortProductCode)))
 			{
 				if (currentUserEntryKey != null)
 				{
 					return Win32Environment.UserName;
 				}
 
-				using (var localSystemEntryKey = Registry.Users.OpenSubKey(Path.Combine(HKEYSystemInstallerProductSubKey, productCodePath)))
+				using (var localSystemEntryKey = Registry.Users.OpenSubKey(Path.Combine(HKEYSystemInstallerProductSubKey, shortProductCode)))
 				{
 					if (localSystemEntryKey != null)
 					{
