@@ -339,8 +339,8 @@ namespace SelraTix.Msi.Builder
                 }
                 else if (line.Contains("=") && currentSection != null)
                 {
-                    var splitStr = line.Split(new[] { "=" }, System.StringSplitOptions.None);
-                    var key = splitStr[0];
+                    var keyAndValue = line.Split(new[] { "=" }, System.StringSplitOptions.None);
+                    var key = keyAndValue[0];
                     // The value is everything after the first "=". Replace also removes every
                     // later "key=" inside the line, so "a=x a=y" gives "x y".
                     var value = line.Replace(key + "=", null);

@@ -643,11 +643,11 @@ namespace SelraTix.Services
             }
             var currentSection = string.Empty;
 
-            var iniFileKey = context.FindDirectoryKey(node.Path.PathInPackage);
-            var componentRow = AddNullKeyPathComponent(context, iniFile.FileName, iniFileKey);
+            var directoryKey = context.FindDirectoryKey(node.Path.PathInPackage);
+            var componentRow = AddNullKeyPathComponent(context, iniFile.FileName, directoryKey);
             // Attributes are replaced with the ones from the folder's ancestors, so a CreateFolder
             // entry still comes from AddNullKeyPathComponent.
-            UpdateComponentAttributes(context, componentRow, iniFileKey);
+            UpdateComponentAttributes(context, componentRow, directoryKey);
 
             foreach (var item in iniContent)
             {
@@ -657,8 +657,8 @@ namespace SelraTix.Services
                 }
                 else if (item.Contains("=") && currentSection != string.Empty)
                 {
-                    string[] temp = item.Split(new string[] { "=" }, StringSplitOptions.None);
-                    string currentKey = temp[0];
+                    string[] keyAndValue = item.Split(new string[] { "=" }, StringSplitOptions.None);
+                    string currentKey = keyAndValue[0];
 
                     // A key already written for the same file name and section is skipped; the
                     // first value wins, also across files that share the short name.
@@ -675,7 +675,7 @@ namespace SelraTix.Services
                     var iniKeyName = context.IniFileUCVG.GenerateUniqueFor(iniFile.FileName);
                     newRow["IniFile"].Value = iniKeyName;
                     newRow["FileName"].Value = shortFileName;
-                    newRow["DirProperty"].Value = iniFileKey;
+                    newRow["DirProperty"].Value = directoryKey;
                     newRow["Section"].Value = currentSection;
                     // Brackets are escaped before paths become [#key] or [dir] references, so only
                     // the references stay active.
@@ -1141,11 +1141,11 @@ namespace SelraTix.Services
                 if (targetPath.StartsWith("\""))
                 {
                     // "C:\Program Files\My Application\MyApp.exe" Arg1 "Arg 2"
-                    var regex = Regex.Matches(targetPath, FilePathInQuotesOrWithoutQuotesPattern);
-                    if (regex.Count > 0)
+                    var matches = Regex.Matches(targetPath, FilePathInQuotesOrWithoutQuotesPattern);
+                    if (matches.Count > 0)
                     {
                         // C:\Program Files\My Application\MyApp.exe
-                        var filePath = regex[0].Value.SafeToString().Trim('"');
+                        var filePath = matches[0].Value.SafeToString().Trim('"');
                         if (filePath.IsPathRooted())
                         {
                             return DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(filePath);
@@ -1217,9 +1217,9 @@ namespace SelraTix.Services
 
                         var matchSec = Regex.Match(line, regExSecString, RegexOptions.IgnoreCase);
                         var matchPair = Regex.Match(line, regExPairString, RegexOptions.IgnoreCase);
-                        var res = Rgx.Replace(line, regReplaceString);
+                        var lineWithoutWhitespace = Rgx.Replace(line, regReplaceString);
 
-                        if (!matchSec.Success && !matchPair.Success && res.Length > 0) { return false; }
+                        if (!matchSec.Success && !matchPair.Success && lineWithoutWhitespace.Length > 0) { return false; }
 
                         if (line.StartsWith("[") && line.EndsWith("]") && !line.Contains("="))
                         {
@@ -1231,8 +1231,8 @@ namespace SelraTix.Services
 
                         if (line.Contains("=") && currentSection != string.Empty)
                         {
-                            var temp = line.Split(new string[] { "=" }, StringSplitOptions.None);
-                            var currentKey = temp[0];
+                            var keyAndValue = line.Split(new string[] { "=" }, StringSplitOptions.None);
+                            var currentKey = keyAndValue[0];
 
                             if (currentKey.IsEmpty())
                             {
