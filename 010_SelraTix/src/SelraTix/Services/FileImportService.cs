@@ -1244,8 +1244,7 @@ namespace SelraTix.Services
                                 //Malformed line - duplicate property.
                                 return false;
                             }
-                            var tmp = new IniFileObject { FileName = fileName, Section = currentSection, Key = currentKey };
-                            iniList.Add(tmp);
+                            iniList.Add(new IniFileObject { FileName = fileName, Section = currentSection, Key = currentKey });
                         }
                     }
                 }
