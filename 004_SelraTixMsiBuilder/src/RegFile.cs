@@ -100,17 +100,17 @@ namespace SelraTix.Msi.Builder
 
 		private bool TryCreateItem(string key, string nameValueLine, out RegistryImportItem item)
 		{
-            var registryKey = string.Empty;
+            var registryName = string.Empty;
             var betweenQuotes = Regex.Matches(nameValueLine, BetweenQuotesRegex).Cast<Match>().Select(x => x.Value).ToList();
             // A name is taken only from a line that does not start with "@=", and only when it
             // holds one or two quoted strings. A quoted "@" name becomes the empty (default) name.
             if (betweenQuotes.IsNotEmpty() && betweenQuotes.Count <= 2 && !nameValueLine.StartsWith(DefaultNameValuePattern))
             {
-                registryKey = betweenQuotes.First().Substring(1);//remove to get off enclosing "
-                registryKey = registryKey.Remove(registryKey.Length - 1); //remove to get off enclosing "
-                registryKey = EmptyRegistryName.Equals(registryKey) ? string.Empty : registryKey;
-                registryKey = registryKey.Replace(@"\\", @"\");
-                registryKey = registryKey.Replace(@"\""", @"""");
+                registryName = betweenQuotes.First().Substring(1);//remove to get off enclosing "
+                registryName = registryName.Remove(registryName.Length - 1); //remove to get off enclosing "
+                registryName = EmptyRegistryName.Equals(registryName) ? string.Empty : registryName;
+                registryName = registryName.Replace(@"\\", @"\");
+                registryName = registryName.Replace(@"\""", @"""");
             }
 
             // A quoted value, either "name"="value" or @="value", is a plain string. Escaped
@@ -124,7 +124,7 @@ namespace SelraTix.Msi.Builder
                 value = value.Replace(@"\\", @"\");
                 value = value.Replace(@"\""", @"""");
                 value = value.Replace(@"\""", @"""");
-                item = new RegistryImportItem { Key = key, Type = RegistryType.String, Name = registryKey, Value = value };
+                item = new RegistryImportItem { Key = key, Type = RegistryType.String, Name = registryName, Value = value };
                 return true;
             }
 
@@ -228,7 +228,7 @@ namespace SelraTix.Msi.Builder
                     }
                 }
 
-                item = new RegistryImportItem {Key = key, Type = type, Name = registryKey, Value = value };
+                item = new RegistryImportItem {Key = key, Type = type, Name = registryName, Value = value };
                 return true;
             }
 
