@@ -37,15 +37,15 @@ namespace SelraTix.Msi.Builder {
             foreach (var row in table.Rows) {
                 var columnValue = row[columnName].ValueAsString();
                 // The suffix is stripped before reading digits, so "Prop3" with suffix ".x" stores
-                // key "Prop" and number 3.
+                // prefix "Prop" and number 3.
                 var valueWithoutSuffix = suffix != null && columnValue.EndsWith(suffix) ? columnValue.Remove(columnValue.Length - suffix.Length) : columnValue;
                 var number = GetLastNumeric(valueWithoutSuffix);
-                var key = valueWithoutSuffix.TrimEnd(Digits);
+                var prefix = valueWithoutSuffix.TrimEnd(Digits);
 
                 // Lifted comparison with a null number is false, so a value without digits records
-                // 0 only when its key is new.
-                if (!QuickSearchForNumber.ContainsKey(key) || QuickSearchForNumber[key] < number) {
-                    QuickSearchForNumber[key] = number ?? 0;
+                // 0 only when its prefix is new.
+                if (!QuickSearchForNumber.ContainsKey(prefix) || QuickSearchForNumber[prefix] < number) {
+                    QuickSearchForNumber[prefix] = number ?? 0;
                 }
 
                 // The full value, suffix included, is what later candidates are checked against.
@@ -60,7 +60,7 @@ namespace SelraTix.Msi.Builder {
                 uniqueKey += suffix;
             }
 
-            string key = null;
+            string prefix = null;
             BigInteger? lastNumber = null;
             BigInteger? cutNumber = null;
             var queue = new Stack<string>();
@@ -71,33 +71,33 @@ namespace SelraTix.Msi.Builder {
                 uniqueKey = queue.Pop();
                 var valueWithoutSuffix = suffix != null && uniqueKey.EndsWith(suffix) ? uniqueKey.Remove(uniqueKey.Length - suffix.Length) : uniqueKey;
                 lastNumber = GetLastNumeric(valueWithoutSuffix);
-                key = valueWithoutSuffix.TrimEnd(Digits);
+                prefix = valueWithoutSuffix.TrimEnd(Digits);
             
-                // A known key continues from its recorded number, e.g. "Prop" with 3 recorded
+                // A known prefix continues from its recorded number, e.g. "Prop" with 3 recorded
                 // gives "Prop4"; once the number was cut to fit, it continues from the cut one.
-                if (QuickSearchForNumber.ContainsKey(key)) {
-                    lastNumber = cutNumber ?? QuickSearchForNumber[key];
+                if (QuickSearchForNumber.ContainsKey(prefix)) {
+                    lastNumber = cutNumber ?? QuickSearchForNumber[prefix];
                     lastNumber = lastNumber == null ? null : lastNumber + 1;
                     if (cutNumber != null) cutNumber = lastNumber;
-                    uniqueKey = key + lastNumber + suffix;
+                    uniqueKey = prefix + lastNumber + suffix;
                 }
 
                 if (uniqueKey.Length > maxLength) {
                     var exceedingCharacters = uniqueKey.Length - maxLength;
-                    // Trimming the key is preferred, so "LongName12" over a limit of 9 becomes
+                    // Trimming the prefix is preferred, so "LongName12" over a limit of 9 becomes
                     // "LongNam12".
-                    if (key.Length > exceedingCharacters) {
-                        key = key.Remove(key.Length - exceedingCharacters);
-                        uniqueKey = lastNumber != null ? key + lastNumber + suffix : key + suffix;
+                    if (prefix.Length > exceedingCharacters) {
+                        prefix = prefix.Remove(prefix.Length - exceedingCharacters);
+                        uniqueKey = lastNumber != null ? prefix + lastNumber + suffix : prefix + suffix;
                     }
                     else {
-                        // Only when the key is too short is the number cut, dropping its last
+                        // Only when the prefix is too short is the number cut, dropping its last
                         // digits: 1234 short by two becomes 12.
                         var lastNumberTextVersion = lastNumber.ToString();
                         lastNumberTextVersion = lastNumberTextVersion.ToString().Remove(lastNumberTextVersion.Length - exceedingCharacters);
                         lastNumber = BigInteger.Parse(lastNumberTextVersion);
                         cutNumber = lastNumber - 1;
-                        uniqueKey = key + lastNumber + suffix;
+                        uniqueKey = prefix + lastNumber + suffix;
                     }
 
                     queue.Push(uniqueKey);
@@ -107,9 +107,9 @@ namespace SelraTix.Msi.Builder {
                 }
             }
 
-            // The highest number is recorded so the next call for this key starts above it.
-            if (!QuickSearchForNumber.ContainsKey(key) || QuickSearchForNumber[key] < lastNumber) {
-                QuickSearchForNumber[key] = lastNumber ?? 0;
+            // The highest number is recorded so the next call for this prefix starts above it.
+            if (!QuickSearchForNumber.ContainsKey(prefix) || QuickSearchForNumber[prefix] < lastNumber) {
+                QuickSearchForNumber[prefix] = lastNumber ?? 0;
             }
 
             LoadedAndGenerated.Add(uniqueKey);

@@ -42,15 +42,15 @@ namespace SelraTix.Shared {
             this.maxLength = table.GetColumn(columnName).Size;
 
             foreach (var row in table.Rows) {
-                var valueStr = row[columnName].ValueAsString();
+                var columnValue = row[columnName].ValueAsString();
 
                 // The suffix is stripped before splitting prefix and number, so "File12.ico" with
                 // suffix ".ico" records prefix "File" with number 12.
-                var originalValue = suffix.IsNotEmpty() && valueStr.EndsWith(suffix) ? valueStr.Remove(valueStr.Length - suffix.Length) : valueStr;
+                var valueWithoutSuffix = suffix.IsNotEmpty() && columnValue.EndsWith(suffix) ? columnValue.Remove(columnValue.Length - suffix.Length) : columnValue;
 
-                var lastNumber = GetLastNumeric(originalValue);
+                var lastNumber = GetLastNumeric(valueWithoutSuffix);
 
-                var prefix = originalValue.TrimEnd(Digits);
+                var prefix = valueWithoutSuffix.TrimEnd(Digits);
 
                 if (!QuickSearchForNumber.ContainsKey(prefix) || QuickSearchForNumber[prefix] < lastNumber) {
                     // A value with no trailing digits records 0, so the first generated duplicate
@@ -58,7 +58,7 @@ namespace SelraTix.Shared {
                     QuickSearchForNumber[prefix] = lastNumber ?? 0;
                 }
 
-                LoadedAndGenerated.Add(valueStr);
+                LoadedAndGenerated.Add(columnValue);
             }
         }
 
@@ -69,7 +69,7 @@ namespace SelraTix.Shared {
                 baseValue += suffix;
             }
 
-            string uniqueValue = null;
+            string prefix = null;
             BigInteger? uniqueNumber = null;
 
             // Candidates are retried through this stack until one fits the column size and is not
@@ -81,20 +81,20 @@ namespace SelraTix.Shared {
                 baseValue = generationQueue.Pop();
 
                 // remove suffix
-                var originalValue = suffix.IsNotEmpty() && baseValue.EndsWith(suffix) ? baseValue.Remove(baseValue.Length - suffix.Length) : baseValue;
+                var valueWithoutSuffix = suffix.IsNotEmpty() && baseValue.EndsWith(suffix) ? baseValue.Remove(baseValue.Length - suffix.Length) : baseValue;
 
-                uniqueNumber = GetLastNumeric(originalValue);
-                uniqueValue = originalValue.TrimEnd(Digits);
+                uniqueNumber = GetLastNumeric(valueWithoutSuffix);
+                prefix = valueWithoutSuffix.TrimEnd(Digits);
 
                 // A known prefix always takes its stored maximum plus one, even when the requested
                 // value was itself free.
-                if (QuickSearchForNumber.ContainsKey(uniqueValue)) {
-                    uniqueNumber = QuickSearchForNumber[uniqueValue];
+                if (QuickSearchForNumber.ContainsKey(prefix)) {
+                    uniqueNumber = QuickSearchForNumber[prefix];
 
                     BigInteger? newValue = uniqueNumber == null ? null : uniqueNumber + 1;
 
                     uniqueNumber = newValue;
-                    baseValue = uniqueValue + newValue + suffix;
+                    baseValue = prefix + newValue + suffix;
                 }
 
                 if (baseValue.Length > maxLength) {
@@ -102,12 +102,12 @@ namespace SelraTix.Shared {
                     // Trimming the text prefix is preferred; digits are cut only when the prefix
                     // is too short to absorb the excess. Because the trimmed prefix is looked up
                     // again, its own counter applies on the next pass.
-                    if (uniqueValue.Length > numberOfCharsToRemove) {
-                        uniqueValue = uniqueValue.Remove(uniqueValue.Length - numberOfCharsToRemove);
+                    if (prefix.Length > numberOfCharsToRemove) {
+                        prefix = prefix.Remove(prefix.Length - numberOfCharsToRemove);
 
                         baseValue = uniqueNumber.HasValue
-                            ? uniqueValue + uniqueNumber + suffix
-                            : uniqueValue + suffix;
+                            ? prefix + uniqueNumber + suffix
+                            : prefix + suffix;
                     }
                     else {
                         var numberStr = uniqueNumber.ToString();
@@ -119,14 +119,14 @@ namespace SelraTix.Shared {
 
                         uniqueNumber = BigInteger.Parse(numberStr);
 
-                        baseValue = uniqueValue + uniqueNumber + suffix;
+                        baseValue = prefix + uniqueNumber + suffix;
 
                         while (LoadedAndGenerated.Contains(baseValue)) {
                             uniqueNumber++;
                             if (uniqueNumber.ToString().Length > maxDigits) {
-                                throw new InvalidOperationException("No free value fits the column size for " + uniqueValue);
+                                throw new InvalidOperationException("No free value fits the column size for " + prefix);
                             }
-                            baseValue = uniqueValue + uniqueNumber + suffix;
+                            baseValue = prefix + uniqueNumber + suffix;
                         }
                         continue;
                     }
@@ -139,8 +139,8 @@ namespace SelraTix.Shared {
             }
 
             // Records the chosen number so the next call for the same prefix continues after it.
-            if (!QuickSearchForNumber.ContainsKey(uniqueValue) || QuickSearchForNumber[uniqueValue] < uniqueNumber) {
-                QuickSearchForNumber[uniqueValue] = uniqueNumber ?? 0;
+            if (!QuickSearchForNumber.ContainsKey(prefix) || QuickSearchForNumber[prefix] < uniqueNumber) {
+                QuickSearchForNumber[prefix] = uniqueNumber ?? 0;
             }
 
             LoadedAndGenerated.Add(baseValue);
