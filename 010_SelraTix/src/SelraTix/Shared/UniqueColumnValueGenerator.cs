@@ -91,10 +91,9 @@ namespace SelraTix.Shared {
                 if (QuickSearchForNumber.ContainsKey(prefix)) {
                     uniqueNumber = QuickSearchForNumber[prefix];
 
-                    BigInteger? newValue = uniqueNumber == null ? null : uniqueNumber + 1;
+                    uniqueNumber = uniqueNumber == null ? null : uniqueNumber + 1;
 
-                    uniqueNumber = newValue;
-                    baseValue = prefix + newValue + suffix;
+                    baseValue = prefix + uniqueNumber + suffix;
                 }
 
                 if (baseValue.Length > maxLength) {
