@@ -101,7 +101,7 @@ namespace SelraTix.Services
 
         private IEnumerable<MsiDataRow> CreateRegistry(RegistryImportContext context, IEnumerable<RegistryImportItem> registryImportItems, string selectedComponentKey)
         {
-            var list = new List<MsiDataRow>();
+            var registryRows = new List<MsiDataRow>();
             foreach (var registryImportItem in registryImportItems)
             {
                 if (!context.IsImported(registryImportItem))
@@ -127,12 +127,12 @@ namespace SelraTix.Services
                         row[MsiTableConstants.Registry_Column_Name].Value = FormatValue(context, registryImportItem.Name);
                         row[MsiTableConstants.Registry_Column_Value].Value = TransformValue(context, registryImportItem.Key, registryImportItem.Type, registryImportItem.Value);
                         row[MsiTableConstants.Registry_Column_Component_].Value = component;
-                        list.Add(row);
+                        registryRows.Add(row);
                         context.MarkImported(registryImportItem);
                     }
                 }
             }
-            return list;
+            return registryRows;
         }
 
         protected virtual string CreateComponent(RegistryImportItem importItem, string componetKey, string keyPath)
