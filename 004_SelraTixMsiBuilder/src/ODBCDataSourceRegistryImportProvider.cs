@@ -33,8 +33,8 @@ namespace SelraTix.Msi.Builder
                     // the machine branches below.
                     if (odbcDataSourceRegItem.Name.IsNotEmpty())
                     {
-                        string valueRegKey = odbcDataSourceRegItem.Name;
-                        string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
+                        string dataSourceName = odbcDataSourceRegItem.Name;
+                        string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", dataSourceName, "_ODBC");
                         string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKCUODBCDataSourcesKey, 1);
                         var componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0);
                         // Attribute 32 is set on every data source component; the machine-wide
@@ -57,8 +57,8 @@ namespace SelraTix.Msi.Builder
                 foreach (RegistryImportItem odbcDataSourceRegItem in hklmODBCDataSourcesNode.Items)
                 {
                     if (!odbcDataSourceRegItem.Name.IsNotEmpty()) continue;
-                    string valueRegKey = odbcDataSourceRegItem.Name;
-                    string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
+                    string dataSourceName = odbcDataSourceRegItem.Name;
+                    string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", dataSourceName, "_ODBC");
                     string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKLMODBCDataSourcesKey);
                     var componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0);
                     componentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
@@ -79,8 +79,8 @@ namespace SelraTix.Msi.Builder
                 foreach (RegistryImportItem odbcDataSourceRegItem in hklmWOW64ODBCDataSourcesNode.Items)
                 {
                     if (!odbcDataSourceRegItem.Name.IsNotEmpty()) continue;
-                    string valueRegKey = odbcDataSourceRegItem.Name;
-                    string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", valueRegKey, "_ODBC");
+                    string dataSourceName = odbcDataSourceRegItem.Name;
+                    string componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", dataSourceName, "_ODBC");
                     string dataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSourceRegItem, componentKey, HKLMWOW64ODBCDataSourcesKey);
                     var componentRow = MsiDatabaseUtils.InsertNewComponent(componentKey, 0);
                     componentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;

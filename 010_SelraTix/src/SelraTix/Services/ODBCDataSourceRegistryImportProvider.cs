@@ -31,8 +31,8 @@ namespace SelraTix.Services
 					// Unnamed entries, such as the key's default value, are no data sources.
 					if (odbcDataSource.Name.IsNotEmpty())
 					{
-						var value = odbcDataSource.Name;
-						var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", value, "_ODBC");
+						var dataSourceName = odbcDataSource.Name;
+						var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", dataSourceName, "_ODBC");
 						var odbcDataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSource, componentKey,
 							HKCUODBCDataSourcesKey, 1);
 						MsiDataRow newComponentRow = MsiDatabaseUtils.InsertNewComponent(componentKey);
@@ -57,8 +57,8 @@ namespace SelraTix.Services
 				{
 					if (!odbcDataSource.Name.IsNotEmpty())
 						continue;
-					var value = odbcDataSource.Name;
-					var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", value, "_ODBC");
+					var dataSourceName = odbcDataSource.Name;
+					var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", dataSourceName, "_ODBC");
 					var odbcDataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSource, componentKey,
 						HKLMODBCDataSourcesKey);
 
@@ -82,19 +82,19 @@ namespace SelraTix.Services
 
 			if (hklmWOW64OdbcNode != null && hklmWOW64OdbcNode.Items.IsNotEmpty())
 			{
-				foreach (var odbcDriver in hklmWOW64OdbcNode.Items)
+				foreach (var odbcDataSource in hklmWOW64OdbcNode.Items)
 				{
-					if (!odbcDriver.Name.IsNotEmpty())
+					if (!odbcDataSource.Name.IsNotEmpty())
 						continue;
-					var value = odbcDriver.Name;
-					var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", value, "_ODBC");
-					var odbcDataSourceKey = CreateODBCDataSourceRows(importContext, odbcDriver, componentKey,
+					var dataSourceName = odbcDataSource.Name;
+					var componentKey = MsiDatabaseUtils.GenerateUniqueKey(componentTable, "Component", dataSourceName, "_ODBC");
+					var odbcDataSourceKey = CreateODBCDataSourceRows(importContext, odbcDataSource, componentKey,
 						HKLMWOW64ODBCDataSourcesKey, 0);
 
 					MsiDataRow newComponentRow = MsiDatabaseUtils.InsertNewComponent(componentKey);
 					newComponentRow["Attributes"].Value = 32;
 					newComponentRow["KeyPath"].Value = odbcDataSourceKey;
-					importContext.MarkImported(odbcDriver);
+					importContext.MarkImported(odbcDataSource);
 				}
 
 				MarkImportedIfEmpty(importContext,
