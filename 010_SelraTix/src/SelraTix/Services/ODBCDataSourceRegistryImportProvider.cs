@@ -38,7 +38,7 @@ namespace SelraTix.Services
 						MsiDataRow newComponentRow = MsiDatabaseUtils.InsertNewComponent(componentKey);
 						// 32 is the component attribute for registry key paths, since the data
 						// source row serves as key path.
-						newComponentRow["Attributes"].Value = 32;
+						newComponentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
 						newComponentRow["KeyPath"].Value = odbcDataSourceKey;
 						importContext.MarkImported(odbcDataSource);
 					}
@@ -63,7 +63,7 @@ namespace SelraTix.Services
 						HKLMODBCDataSourcesKey);
 
 					MsiDataRow newComponentRow = MsiDatabaseUtils.InsertNewComponent(componentKey);
-					newComponentRow["Attributes"].Value = 32;
+					newComponentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
 					if (Environment.Is64BitOperatingSystem)
 					{
 						// 288 adds the 64-bit flag (256) to 32, matching the native machine view
@@ -92,7 +92,7 @@ namespace SelraTix.Services
 						HKLMWOW64ODBCDataSourcesKey, 0);
 
 					MsiDataRow newComponentRow = MsiDatabaseUtils.InsertNewComponent(componentKey);
-					newComponentRow["Attributes"].Value = 32;
+					newComponentRow["Attributes"].Value = MsiDatabaseConstants.ODBCDataSourceKeyPathAttribute;
 					newComponentRow["KeyPath"].Value = odbcDataSourceKey;
 					importContext.MarkImported(odbcDataSource);
 				}
