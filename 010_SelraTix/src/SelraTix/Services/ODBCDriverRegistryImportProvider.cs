@@ -28,7 +28,6 @@ namespace SelraTix.Services
 			{
 				foreach (var odbcDriver in hklmOdbcNode.Items)
 				{
-					var name = odbcDriver.Name;
 					if (Environment.Is64BitOperatingSystem)
 					{
 						// Drivers from the native view count as 64-bit only when the OS is 64-bit;
@@ -48,7 +47,6 @@ namespace SelraTix.Services
 			{
 				foreach (var odbcDriver in hklmWOW64OdbcNode.Items)
 				{
-					var name = odbcDriver.Name;
 					CreateODBCDriverRows(importContext, odbcDriver, ODBCDriverRegistryImportProvider.HKLMWOW64ODBCDriversKey);
 					importContext.MarkImported(odbcDriver);
 				}
