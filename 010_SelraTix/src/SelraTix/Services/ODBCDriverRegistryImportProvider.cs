@@ -198,17 +198,17 @@ namespace SelraTix.Services
 				{
 					if (MsiDatabaseConstants.SystemFolders.Contains(nextKey))
 					{
-						attrToAdd += 16;
+						attrToAdd += (int)MsiComponentAttributesFlags.msidbComponentAttributesPermanent;
 					}
 
 					if (MsiDatabaseConstants.SharedDllCountFolders.Contains(nextKey))
 					{
-						attrToAdd += 8;
+						attrToAdd += (int)MsiComponentAttributesFlags.msidbComponentAttributesSharedDllRefCount;
 					}
 				});
 			if (is64bit)
 			{
-				attrToAdd += 256;
+				attrToAdd += (int)MsiComponentAttributesFlags.msidbComponentAttributes64bit;
 			}
 
 			componentRow["Attributes"].Value = attrToAdd;
