@@ -48,24 +48,24 @@ namespace SelraTix.Msi.Builder
 
                 // An exact match means ImagePath is the file path alone, so there are no arguments
                 // to extract.
-                var filePath = context.FindFileKey(itemPath);
+                var fileKey = context.FindFileKey(itemPath);
                 var filePathForServiceCheck = GetFilePathForService(itemPath);
                 var extraArgs = true;
-                if (filePath.IsNotEmpty())
+                if (fileKey.IsNotEmpty())
                 {
                     extraArgs = false;
                 }
 
-                if (filePath.IsEmpty())
+                if (fileKey.IsEmpty())
                 {
                     // Otherwise the executable is taken out of the command line and looked up
                     // again.
-                    filePath = filePathForServiceCheck != null ? context.FindFileKey(filePathForServiceCheck.Item1) : string.Empty;
+                    fileKey = filePathForServiceCheck != null ? context.FindFileKey(filePathForServiceCheck.Item1) : string.Empty;
                 }
 
-                if (filePath.IsNotEmpty())
+                if (fileKey.IsNotEmpty())
                 {
-                    var componentKey = GetComponentKey(filePath);
+                    var componentKey = GetComponentKey(fileKey);
 
                     var serviceInstallTable = MsiDatabaseUtils.FindOrInitPredefinedTable(Tables.ServiceInstall);
                     var serviceInstallRow = serviceInstallTable.CreateRow();

@@ -47,25 +47,24 @@ namespace SelraTix.Services
             {
                 //This is rule is not always true - however after test with many softwares - it had 100% accuracy
                 //If there is no key in there, one could use the information of the file path from the service
-                RegistryImportItem iPathItem = node.FindRegValueByName(ImagePathRegValue);
-                string itemPath = TransformValue(context, iPathItem?.Key, iPathItem?.Type, iPathItem?.Value, false).SafeToString();
+                RegistryImportItem imagePathRegistryItem = node.FindRegValueByName(ImagePathRegValue);
+                string itemPath = TransformValue(context, imagePathRegistryItem?.Key, imagePathRegistryItem?.Type, imagePathRegistryItem?.Value, false).SafeToString();
                 // First tries the whole ImagePath as a file path. If that matches a file key,
-                // arguments are not extracted later, even though the variable's name suggests
-                // quoting.
+                // arguments are not extracted later.
                 string fileKey = context.FindFileKey(itemPath);
 
-                Tuple<string, string> fileKeyInfo = GetFilePathForService(itemPath);
-                bool isNotQuoted = true;
+                Tuple<string, string> filePathForServiceCheck = GetFilePathForService(itemPath);
+                bool extraArgs = true;
                 if (fileKey.IsNotEmpty())
                 {
-                    isNotQuoted = false;
+                    extraArgs = false;
                 }
 
                 if (fileKey.IsEmpty())
                 {
                     // Falls back to the path parsed out of ImagePath, taken from the quoted part
                     // or from the first rooted token.
-                    fileKey = fileKeyInfo.IsNotEmpty() ? context.FindFileKey(fileKeyInfo.Item1) : string.Empty;
+                    fileKey = filePathForServiceCheck.IsNotEmpty() ? context.FindFileKey(filePathForServiceCheck.Item1) : string.Empty;
                 }
 
                 if (fileKey.IsNotEmpty())
@@ -102,11 +101,11 @@ namespace SelraTix.Services
                     row["StartName"].Value = TransformValue(context, objectName?.Key, objectName?.Type, objectName?.Value, true);
                     row["Description"].Value = TransformValue(context, description?.Key, description?.Type, description?.Value, true);
 
-                    if (isNotQuoted)
+                    if (extraArgs)
                     {
                         //Adding the Arguments
                         //Path would come from original value, with removing trimming the value of everything after the file name
-                        string arguments = itemPath.Replace(fileKeyInfo.Item2, string.Empty).Trim().TrimStart('\"');
+                        string arguments = itemPath.Replace(filePathForServiceCheck.Item2, string.Empty).Trim().TrimStart('\"');
                         row["Arguments"].Value = FormatValue(context,arguments);
                     }
 
@@ -128,7 +127,7 @@ namespace SelraTix.Services
                     svcControl.AddRow(ctrlRow);
 
                     //Marking registry entries as imported
-                    MarkImported(context, iPathItem);
+                    MarkImported(context, imagePathRegistryItem);
                     MarkImported(context, displayName);
                     MarkImported(context, type);
                     MarkImported(context, start);
@@ -171,10 +170,10 @@ namespace SelraTix.Services
                         string expandedPath = Environment.ExpandEnvironmentVariables(pathToSearch);
                         if (expandedPath.IsPathRooted())
                         {
-                            string fileKey = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(expandedPath);
-                            if (fileKey.IsNotEmpty())
+                            string wellFormattedFileSystemObjectPath = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(expandedPath);
+                            if (wellFormattedFileSystemObjectPath.IsNotEmpty())
                             {
-                                return Tuple.Create(fileKey, pathToSearch);
+                                return Tuple.Create(wellFormattedFileSystemObjectPath, pathToSearch);
                             }
                         }
                     }
@@ -189,10 +188,10 @@ namespace SelraTix.Services
                         string expandedElement = Environment.ExpandEnvironmentVariables(element.SafeToString());
                         if (expandedElement.IsPathRooted())
                         {
-                            string fileKey = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(expandedElement);
-                            if (fileKey.IsNotEmpty())
+                            string wellFormattedFileSystemObjectPath = DbFileNameUtils.ExpandAndHandlePathsWithoutExtensions(expandedElement);
+                            if (wellFormattedFileSystemObjectPath.IsNotEmpty())
                             {
-                                return Tuple.Create(fileKey, element.SafeToString());
+                                return Tuple.Create(wellFormattedFileSystemObjectPath, element.SafeToString());
                             }
                         }
                     }
