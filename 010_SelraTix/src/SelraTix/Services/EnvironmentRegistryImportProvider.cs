@@ -61,10 +61,10 @@ namespace SelraTix.Services {
                 string beforeValue = item.OriginalValue.SafeToString();
                 string afterValue = item.Value.SafeToString();
                 // Entries present after capture but not before; removed entries are never emitted.
-                List<string> lastEnvVars = GetEnvVarDiff(beforeValue, afterValue);
+                List<string> diff = GetEnvVarDiff(beforeValue, afterValue);
 
                 // add one row only if this item is not equal to PATH and only has 1 different env var
-                if (!PathEnvVar.Equals(item.Name, StringComparison.OrdinalIgnoreCase) && lastEnvVars.Count == 1 && afterValue.Split(new[] { EnvVarSeperator }, StringSplitOptions.RemoveEmptyEntries).Except(lastEnvVars).Count() == 0) {
+                if (!PathEnvVar.Equals(item.Name, StringComparison.OrdinalIgnoreCase) && diff.Count == 1 && afterValue.Split(new[] { EnvVarSeperator }, StringSplitOptions.RemoveEmptyEntries).Except(diff).Count() == 0) {
                     MsiDataRow envRow = envTable.CreateRow();
                     envRow[MsiColumnNames.Environment].Value = MsiDatabaseUtils.GenerateUniqueKey(envTable, MsiTableNames.Environment, item.Name, "_E");
                     envRow[MsiColumnNames.Name].Value = namePrefix + item.Name;
@@ -78,16 +78,16 @@ namespace SelraTix.Services {
                     List<string> prependValues = new List<string>();
                     List<string> appendValues = new List<string>();
 
-                    foreach (string s in lastEnvVars) {
-                        checkString = checkString + s + ";";
+                    foreach (string diffValue in diff) {
+                        checkString = checkString + diffValue + ";";
 
                         // Entries in the leading run become prepend rows ("value;[~]"); the rest
                         // become append rows ("[~];value"). For before "C:\a" and after
                         // "C:\x;C:\y;C:\a;C:\z", C:\x and C:\y are prepends and C:\z is an append.
                         if (beforeValue.IsNotEmpty() && afterValue.StartsWith(checkString.TrimEnd(EnvVarSeperator))) {
-                            prependValues.Add(TransformValue(importContext, item.Key, item.Type, s).SafeToString().Trim(EnvVarSeperator) + ";" + AppendEnvVarSymbol);
+                            prependValues.Add(TransformValue(importContext, item.Key, item.Type, diffValue).SafeToString().Trim(EnvVarSeperator) + ";" + AppendEnvVarSymbol);
                         } else {
-                            appendValues.Add(AppendEnvVarSymbol + ";" + TransformValue(importContext, item.Key, item.Type, s).SafeToString());
+                            appendValues.Add(AppendEnvVarSymbol + ";" + TransformValue(importContext, item.Key, item.Type, diffValue).SafeToString());
                         }
                     }
 
@@ -97,13 +97,13 @@ namespace SelraTix.Services {
 
                     // Union also drops duplicate fragment strings, so identical fragments produce
                     // only one row.
-                    foreach (string s in prependValues.Union(appendValues)) {
+                    foreach (string environmentValue in prependValues.Union(appendValues)) {
                         MsiDataRow envRow = envTable.CreateRow();
                         // Each fragment gets its own unique key, so one variable can own several
                         // rows.
                         envRow[MsiColumnNames.Environment].Value = MsiDatabaseUtils.GenerateUniqueKey(envTable, MsiTableNames.Environment, item.Name, "_E");
                         envRow[MsiColumnNames.Name].Value = namePrefix + item.Name;
-                        envRow[MsiColumnNames.Value].Value = s;
+                        envRow[MsiColumnNames.Value].Value = environmentValue;
                         envRow["Component_"].Value = componentKey;
                         envTable.AddRow(envRow);
                     }
