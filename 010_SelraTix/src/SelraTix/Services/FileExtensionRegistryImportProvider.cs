@@ -77,24 +77,24 @@ namespace SelraTix.Services
                 //Find the ProgId the extension is linked to. The link can be found in
                 //HKCU (or HKLM)\Software\classes\.ext, where the (Default) value
                 //is the name of the ProgID key located in HKLM (or HKCU)\Software\Classes
-                RegistryImportTreeNode node = FindProgIdNode(importContext, currentClassesKey, progIdItem.Value.SafeToString());
+                RegistryImportTreeNode progIdNode = FindProgIdNode(importContext, currentClassesKey, progIdItem.Value.SafeToString());
 
-                if (node != null)
+                if (progIdNode != null)
                 {
                     //The component where the file of this extension is
-                    PathToKeySearchResult fileKeyInfo = GetProgIdFileKeyInfo(importContext, node.Key);
+                    PathToKeySearchResult fileKeyInfo = GetProgIdFileKeyInfo(importContext, progIdNode.Key);
                     if (fileKeyInfo == null)
                     {
                         return;
                     }
                     String componentKey = GetComponentKey(fileKeyInfo.Key);
 
-                    // Despite the name, this flag is set when the extension has a ShellNew subkey.
+                    // This flag is set when the extension has a ShellNew subkey.
                     // In that case the whole extension key goes through the generic Registry rows
                     // instead of the Extension table, and nothing more is done for it.
-                    bool isMissingVerbKeys = importContext.FindNode(CombineKey(extNode.Key, ShellNewSubKey)) != null;
+                    bool hasShellNewSubKey = importContext.FindNode(CombineKey(extNode.Key, ShellNewSubKey)) != null;
 
-                    if (isMissingVerbKeys)
+                    if (hasShellNewSubKey)
                     {
                         CreateRegistryRowsForNode(importContext, extNode, componentKey);
                         return;
@@ -178,22 +178,22 @@ namespace SelraTix.Services
                         progIdRow["ProgId"].Value = progIdItem.Value.SafeToString();
 
                         //Populate Description value
-                        RegistryImportItem progDescription = node.FindRegValueByName(null);
+                        RegistryImportItem progDescription = progIdNode.FindRegValueByName(null);
                         if (progDescription != null)
                         {
-                            progIdRow["Description"].Value = node.FindRegValueByName(null)?.Value;
+                            progIdRow["Description"].Value = progIdNode.FindRegValueByName(null)?.Value;
                             importContext.MarkImported(progDescription);
                         }
                         
 
-                        RegistryImportItem classItem = importContext.FindNode(CombineKey(node.Key, CLSIDSubKey))?.FindRegValueByName(null);
+                        RegistryImportItem classItem = importContext.FindNode(CombineKey(progIdNode.Key, CLSIDSubKey))?.FindRegValueByName(null);
                         if (classItem != null)
                         {
                             progIdRow["Class_"].Value = classItem.Value;
                             importContext.MarkImported(classItem);
                         }
 
-                        RegistryImportItem currentVersionItem = node.FindRegValueByName(CurVerName);
+                        RegistryImportItem currentVersionItem = progIdNode.FindRegValueByName(CurVerName);
                         if (currentVersionItem != null)
                         {
                             progIdRow["ProgId_Parent"].Value = currentVersionItem.Value;
@@ -202,7 +202,7 @@ namespace SelraTix.Services
 
                         // Runs before the existence check just below. The Icon row it adds stays
                         // even when the ProgId row itself is not added.
-                        CreateIcon(importContext, node, progIdRow, fileKeyInfo);
+                        CreateIcon(importContext, progIdNode, progIdRow, fileKeyInfo);
 
                         if (progId.FindRows().Where("ProgId", progIdItem.Value.SafeToString()).GetSingleResult().IsEmpty())
                         {
@@ -210,7 +210,7 @@ namespace SelraTix.Services
                         }
                     }
 
-                    RegistryImportTreeNode shellNode = importContext.FindNode(CombineKey(node.Key, ShellSubKey));
+                    RegistryImportTreeNode shellNode = importContext.FindNode(CombineKey(progIdNode.Key, ShellSubKey));
                     // Each child of the shell key becomes one Verb row for this extension, with
                     // the child's subkey used as the verb name.
                     if (shellNode != null && shellNode.Children.IsNotEmpty())
