@@ -276,11 +276,11 @@ namespace SelraTix.Services
         /// </summary>
         private PathToKeySearchResult GetProgIdFileKeyInfo(RegistryImportContext context, string progIdKey)
         {
-            RegistryImportTreeNode node = context.FindNode(CombineKey(progIdKey, ShellSubKey));
-            if (node != null)
+            RegistryImportTreeNode shellNode = context.FindNode(CombineKey(progIdKey, ShellSubKey));
+            if (shellNode != null)
             {
                 List<PathToKeySearchResult> similarPathResults = new List<PathToKeySearchResult>();
-                foreach (RegistryImportTreeNode cmd in node.Children)
+                foreach (RegistryImportTreeNode cmd in shellNode.Children)
                 {
                     RegistryImportTreeNode cmdCommandNode = context.FindNode(CombineKey(cmd.Key,CommandSubKey));
                     if (cmdCommandNode != null)
@@ -309,7 +309,7 @@ namespace SelraTix.Services
                 {
                     //Check if there is only one file key / path amongst all verbs
                     //in such case, this is the file resolved
-                    if (similarPathResults.Select(x => x.Key).Count() == node.Children.Where(x => context.FindNode(CombineKey(x.Key, CommandSubKey)) != null).Count())
+                    if (similarPathResults.Select(x => x.Key).Count() == shellNode.Children.Where(x => context.FindNode(CombineKey(x.Key, CommandSubKey)) != null).Count())
                     {
                         // Only one distinct file key across all verbs makes the result
                         // unambiguous. Two different executables yield null.
@@ -340,16 +340,16 @@ namespace SelraTix.Services
                 {
                     remaining = remaining.TrimEnd(word.ToCharArray()).TrimEnd();
                     string fileName = remaining.Trim('\"');
-                    RegistryImportTreeNode item = context.FindNode(CombineKey(AppPathKey, fileName));
+                    RegistryImportTreeNode appPathsNode = context.FindNode(CombineKey(AppPathKey, fileName));
                     //Try searching with the .exe extension as app paths is always .exe - this should fix lot of issues with VLC but also potentially other apps that don't have .exe in command
-                    if (item == null && !fileName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
+                    if (appPathsNode == null && !fileName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
                     {
-                        item = context.FindNode(CombineKey(AppPathKey, fileName + ".exe"));
+                        appPathsNode = context.FindNode(CombineKey(AppPathKey, fileName + ".exe"));
                     }
 
-                    if (item != null)
+                    if (appPathsNode != null)
                     {
-                        RegistryImportItem pathItem = item.FindRegValueByName(null);
+                        RegistryImportItem pathItem = appPathsNode.FindRegValueByName(null);
                         // Uses the App Paths default value, which holds the full path of the
                         // executable, to look up the captured file.
                         if (pathItem != null && pathItem.Value.SafeToString().IsNotEmpty())
@@ -444,8 +444,8 @@ namespace SelraTix.Services
             {
                 remaining = remaining.TrimEnd(word.ToCharArray()).TrimEnd();
                 string fileName = remaining.Trim('\"');
-                RegistryImportTreeNode item = context.FindNode(CombineKey(AppPathKey, fileName)) ?? context.FindNode(CombineKey(AppPathKey, fileName + ".exe"));
-                if (item != null && item.FindRegValueByName(null)?.Value.SafeToString().IsNotEmpty() == true)
+                RegistryImportTreeNode appPathsNode = context.FindNode(CombineKey(AppPathKey, fileName)) ?? context.FindNode(CombineKey(AppPathKey, fileName + ".exe"));
+                if (appPathsNode != null && appPathsNode.FindRegValueByName(null)?.Value.SafeToString().IsNotEmpty() == true)
                 {
                     return remaining;
                 }
