@@ -51,10 +51,10 @@ namespace SelraTix.Msi.Builder
                 isForeignX64 = true;
             }
 
-            var data = MsiDatabaseManager.GetDatabase();
+            var database = MsiDatabaseManager.GetDatabase();
             // The component is created only once. Later rows reuse it, and its KeyPath stays the
             // one from the first call.
-            var component = data.FindTable("Component")?.FindRows().Where("Component", componentKey).GetSingleResult();
+            var component = database.FindTable("Component")?.FindRows().Where("Component", componentKey).GetSingleResult();
             if (component == null)
             {
                 // Create a new HKLM registry component
