@@ -473,23 +473,23 @@ namespace SelraTix.Msi.Builder
         /// </summary>
         private IList<string> GetPredefinedDirectoryPaths(PredefinedDirectory predefinedDirectory)
         {
-            var list = new List<string>();
+            var predefinedPaths = new List<string>();
             if (!Environment.Is64BitOperatingSystem && predefinedDirectory.IsX64)
             {
-                return list;
+                return predefinedPaths;
             }
 
             if (Environment.Is64BitOperatingSystem)
             {
-                list = predefinedDirectory.Paths.Where(x => x.IsX64Path).Select(x => x.Path).ToList();
+                predefinedPaths = predefinedDirectory.Paths.Where(x => x.IsX64Path).Select(x => x.Path).ToList();
             }
 
-            if (list.IsEmpty())
+            if (predefinedPaths.IsEmpty())
             {
-                list = predefinedDirectory.Paths.Where(x => !x.IsX64Path).Select(x => x.Path).ToList();
+                predefinedPaths = predefinedDirectory.Paths.Where(x => !x.IsX64Path).Select(x => x.Path).ToList();
             }
 
-            return list;
+            return predefinedPaths;
         }
 
         /// <summary>
