@@ -1184,10 +1184,10 @@ namespace SelraTix.Msi.Builder
 
                 var offset = lastSequence - originalSequence;
 
-                foreach (MsiDataRow myRow in remainingFileRows)
+                foreach (MsiDataRow fileRow in remainingFileRows)
                 {
-                    int sequence = myRow["Sequence"].Value.ToInt();
-                    myRow["Sequence"].Value = sequence + offset;
+                    int sequence = fileRow["Sequence"].Value.ToInt();
+                    fileRow["Sequence"].Value = sequence + offset;
                 }
 
                 foreach (MsiDataRow mediaRow in mediaRowsToFix)
