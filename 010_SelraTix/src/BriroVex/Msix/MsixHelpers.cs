@@ -70,12 +70,12 @@ namespace BriroVex.Msix
         /// </summary>
         private static CommandExecutableAndArgs ExtractCommandExecutableAndArgsByPathTraverse(MsixBuildContext context, string command)
         {
-            var commandsWithForwardSlash = command.Split(Path.DirectorySeparatorChar);
+            var parts = command.Split(Path.DirectorySeparatorChar);
             var possibleExe = string.Empty;
             CommandExecutableAndArgs executableAndArgs = null;
-            foreach (var commandWithForwardSlash in commandsWithForwardSlash)
+            foreach (var part in parts)
             {
-                var split = commandWithForwardSlash.Split(' ');
+                var split = part.Split(' ');
                 for (var i = 0; i < split.Length; ++i)
                 {
                     var token = split[i];
