@@ -73,11 +73,11 @@ namespace BriroVex.Models
             {
                 // The old value is kept so the exclusion notice fires only on a real change, not
                 // when the same value is set again.
-                var first = _isExcluded;
+                var wasExcluded = _isExcluded;
 
                 SetProperty(ref _isExcluded, value, nameof(IsExcluded));
 
-                if (first != _isExcluded)
+                if (wasExcluded != _isExcluded)
                 {
                     // Raised after SetProperty has stored the value, so handlers read the new
                     // state; with no subscriber attached nothing is raised.

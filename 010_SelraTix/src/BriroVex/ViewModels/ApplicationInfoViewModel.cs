@@ -204,9 +204,9 @@ namespace BriroVex.ViewModels
             // "\"%ProgramFiles%\\App\\app.exe\",0"; environment variables are expanded and
             // surrounding quotes removed. A missing index means 0. Returns null when the index is
             // not an integer or the file does not exist.
-            var path = registryValue.Split(",".ToCharArray());
-            var exePath = Environment.ExpandEnvironmentVariables(path[0]).Trim(new char[] { '\u0022' });
-            var resourceIndex = path.Length > 1 ? path[1] : "0";
+            var iconLocationSplit = registryValue.Split(",".ToCharArray());
+            var exePath = Environment.ExpandEnvironmentVariables(iconLocationSplit[0]).Trim(new char[] { '\u0022' });
+            var resourceIndex = iconLocationSplit.Length > 1 ? iconLocationSplit[1] : "0";
             if (exePath.IsNotEmpty() && resourceIndex.IsNotEmpty() && resourceIndex.IsInt() && File.Exists(exePath))
             {
                 MemoryStream stream = SelraTix.Commons.IconExtractor.ExtractIconAsStream(exePath, resourceIndex.ToInt());
