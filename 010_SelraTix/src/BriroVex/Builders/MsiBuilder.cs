@@ -165,16 +165,16 @@ namespace BriroVex.Builders {
             var mediaTable = MsiDatabaseManager.GetDatabase().FindTable("Media");
             if (mediaTable != null) {
 
-                int i = 1;
+                int cabNumber = 1;
 
                 var extension = System.IO.Path.GetExtension(cabName).IsNotEmpty() ? System.IO.Path.GetExtension(cabName) : ".cab";
                 var nameWithoutExtension = Path.GetFileNameWithoutExtension(cabName);
 
-                newCabName = nameWithoutExtension + i + extension;
+                newCabName = nameWithoutExtension + cabNumber + extension;
 
                 while (mediaTable.FindRows().Where("Cabinet", newCabName).GetResultList().IsNotEmpty()) {
-                    i++;
-                    newCabName = nameWithoutExtension + i + extension;
+                    cabNumber++;
+                    newCabName = nameWithoutExtension + cabNumber + extension;
                 }
             }
 
