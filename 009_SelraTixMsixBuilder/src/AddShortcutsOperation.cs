@@ -180,18 +180,18 @@ namespace SelraTix.Msix.Builder
 
                 var advertisedPath = MsixHelpers.GetAdvertisedShortcutTarget(shortcutSourcePath);
 
-                var shortcutDescription = GetShortcutTargetFile(shortcutSourcePath);
+                var targetFile = GetShortcutTargetFile(shortcutSourcePath);
 
                 // Skips files that are neither advertised nor readable with a target, so the
                 // fallback below never reads a null description for its target.
                 if (advertisedPath.IsEmpty()
-                    && (shortcutDescription == null || shortcutDescription.TargetPath.IsEmpty()))
+                    && (targetFile == null || targetFile.TargetPath.IsEmpty()))
                 {
                     continue;
                 }
 
                 // An advertised target wins over the link's own target path.
-                string targetPath = advertisedPath.IsNotEmpty() ? advertisedPath : shortcutDescription.TargetPath;
+                string targetPath = advertisedPath.IsNotEmpty() ? advertisedPath : targetFile.TargetPath;
 
                 // only executable shortcuts are supported.
                 if (".exe".Equals(Path.GetExtension(targetPath), StringComparison.OrdinalIgnoreCase))
@@ -200,10 +200,10 @@ namespace SelraTix.Msix.Builder
                     {
                         Name = Path.GetFileNameWithoutExtension(shortcutSourcePath),
                         Target = targetPath,
-                        Arguments = shortcutDescription?.Arguments,
-                        WorkingDirectory = shortcutDescription?.WorkingDirectory,
+                        Arguments = targetFile?.Arguments,
+                        WorkingDirectory = targetFile?.WorkingDirectory,
                         Location = Path.GetDirectoryName(shortcutSourcePath),
-                        Icon = (shortcutDescription != null ? IconSource.FromPath(shortcutDescription.IconLocation) : null) 
+                        Icon = (targetFile != null ? IconSource.FromPath(targetFile.IconLocation) : null) 
                             ?? IconSource.FromPath(targetPath)
                     };
 
