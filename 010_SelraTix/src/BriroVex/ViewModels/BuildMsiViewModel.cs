@@ -220,15 +220,15 @@ namespace BriroVex.ViewModels
             return productName;
         }
 
-        private static bool HandleFileImportErrorsCallback(IReadOnlyCollection<FileImportError> fir)
+        private static bool HandleFileImportErrorsCallback(IReadOnlyCollection<FileImportError> fileImportErrors)
         {
             // With no import errors the build continues without showing any window.
-            if (fir.IsEmpty())
+            if (fileImportErrors.IsEmpty())
             {
                 return true;
             }
 
-            var viewModel = new FileImportErrorViewModel(fir);
+            var viewModel = new FileImportErrorViewModel(fileImportErrors);
             // The error window is shown on the UI thread because this callback is invoked from the
             // background build; its answer decides whether the build goes on.
             return PresentationExtensions.RunOnUIThread(() =>
