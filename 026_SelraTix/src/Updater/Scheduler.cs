@@ -59,13 +59,13 @@ namespace SelraTix.Updater
         /// </summary>
         public string StartUpdate()
         {
-            (Process process, string pid) = StartOrFindUpdateProcess();
+            (Process process, string sessionId) = StartOrFindUpdateProcess();
 
             // The Process object is only needed to find or start the updater; disposing it
             // releases the handle without stopping the child.
             using (process)
             {
-                return pid;
+                return sessionId;
             }
         }
 
@@ -224,7 +224,7 @@ namespace SelraTix.Updater
             return installedVersion < latestVersion;
         }
 
-        private (Process process, string pid) StartOrFindUpdateProcess()
+        private (Process process, string sessionId) StartOrFindUpdateProcess()
         {
             // The lock keeps two callers from both missing the search and starting two updaters.
             lock (this._updateLock)
@@ -246,7 +246,7 @@ namespace SelraTix.Updater
                         using (ManagementObject process = collection.Cast<ManagementObject>().FirstOrDefault())
                         {
                             Process startedProcess = null;
-                            string createdPid = null;
+                            string sessionId = null;
 
                             if (process != null)
                             {
@@ -260,7 +260,7 @@ namespace SelraTix.Updater
                                         startedProcess = Process.GetProcessById(pid);
                                         // The id is taken from whatever follows "-updater" on that
                                         // process's command line.
-                                        createdPid = commandLine.Substring(commandLine.IndexOf("-updater")).Substring("-updater".Length).Trim();
+                                        sessionId = commandLine.Substring(commandLine.IndexOf("-updater")).Substring("-updater".Length).Trim();
                                     }
                                     catch { }
                                 }
@@ -270,11 +270,11 @@ namespace SelraTix.Updater
                             {
                                 // A new GUID becomes the id the updater is launched with and the
                                 // id returned to the caller.
-                                createdPid = Guid.NewGuid().ToString();
-                                startedProcess = ProcessHelpers.CreateProcess(exePath, $"-updater {createdPid}");
+                                sessionId = Guid.NewGuid().ToString();
+                                startedProcess = ProcessHelpers.CreateProcess(exePath, $"-updater {sessionId}");
                             }
 
-                            return (startedProcess, createdPid);
+                            return (startedProcess, sessionId);
                         }
                     }
                 }
