@@ -25,15 +25,15 @@ namespace SelraTix.Msi
         /// </summary>
         public static int GetParentProcessId(int id)
         {
-            using (var variantSearcher = new ManagementObjectSearcher($"SELECT ParentProcessId FROM Win32_Process WHERE ProcessId = {id}"))
-            using (var variants = variantSearcher.Get())
+            using (var searcher = new ManagementObjectSearcher($"SELECT ParentProcessId FROM Win32_Process WHERE ProcessId = {id}"))
+            using (var processes = searcher.Get())
             {
-                if (variants == null)
+                if (processes == null)
                 {
                     return 0;
                 }
 
-                using (var enumerator = variants.GetEnumerator())
+                using (var enumerator = processes.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
@@ -41,13 +41,13 @@ namespace SelraTix.Msi
                         // only the collection.
                         using (enumerator.Current)
                         {
-                            var variant = enumerator.Current;
-                            if (variant == null)
+                            var process = enumerator.Current;
+                            if (process == null)
                             {
                                 continue;
                             }
 
-                            string parentProcessId = variant["ParentProcessId"]?.ToString();
+                            string parentProcessId = process["ParentProcessId"]?.ToString();
                             if (parentProcessId != null && int.TryParse(parentProcessId, out int result))
                             {
                                 return result;
