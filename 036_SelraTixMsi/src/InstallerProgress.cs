@@ -165,11 +165,11 @@ namespace SelraTix.Msi
             }
             // Drops tokens containing ':', which keeps only the bare numeric fields. For example,
             // "1: 2 2: 100 3: 0" becomes ["2", "100", "0"].
-            var info = message.Trim().Split(' ').Where(item => !item.Contains(':')).ToArray();
+            var progressItems = message.Trim().Split(' ').Where(item => !item.Contains(':')).ToArray();
 
-            int infoCount = info.Length;
+            int itemCount = progressItems.Length;
 
-            int messageType = GetInt(info, 0);
+            int messageType = GetInt(progressItems, 0);
 
             switch (messageType)
             {
@@ -177,14 +177,14 @@ namespace SelraTix.Msi
                 // being 0 means forward, otherwise backward.
                 case 0:
                     {
-                        if (infoCount < 4)
+                        if (itemCount < 4)
                         {
                             return;
                         }
 
                         _phase++;
-                        _total = GetInt(info, 1);
-                        _moveForward = GetInt(info, 2) == 0;
+                        _total = GetInt(progressItems, 1);
+                        _moveForward = GetInt(progressItems, 2) == 0;
 
                         if (_moveForward)
                         {
@@ -216,14 +216,14 @@ namespace SelraTix.Msi
                     break;
                 case 1:
                     {
-                        if (infoCount < 3)
+                        if (itemCount < 3)
                         {
                             return;
                         }
 
                         // Type 1 sets the per-ActionData tick size. Field 2 being 0 turns
                         // ActionData ticks off.
-                        bool enableMessage = GetInt(info, 2) != 0;
+                        bool enableMessage = GetInt(progressItems, 2) != 0;
                         if (!enableMessage)
                         {
                             _enableActionData = false;
@@ -231,32 +231,32 @@ namespace SelraTix.Msi
                         }
 
                         _enableActionData = true;
-                        _step = GetInt(info, 1);
+                        _step = GetInt(progressItems, 1);
                     }
                     break;
                 case 2:
                     {
                         // Increments are ignored before any reset has set a total, which avoids
                         // dividing by zero.
-                        if (infoCount < 2 || _total == 0)
+                        if (itemCount < 2 || _total == 0)
                         {
                             return;
                         }
 
                         if (_moveForward)
                         {
-                            _completed += GetInt(info, 1);
+                            _completed += GetInt(progressItems, 1);
                         }
                         else
                         {
-                            _completed -= GetInt(info, 1);
+                            _completed -= GetInt(progressItems, 1);
                         }
                         UpdateProgress();
                     }
                     break;
                 // Type 3 grows the current total without resetting the count.
                 case 3:
-                    _total += GetInt(info, 1);
+                    _total += GetInt(progressItems, 1);
                     break;
             }
         }
