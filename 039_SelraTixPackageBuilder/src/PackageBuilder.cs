@@ -591,7 +591,7 @@ public partial class PackageBuilder : IPackageBuilder
         }
 
         warnings.ForEach(warning => progressCallback.SetWarning($"{warning.XPath} | {warning.Message}"));
-        errors.ForEach(warning => progressCallback.SetError($"{warning.XPath} | {warning.Message}"));
+        errors.ForEach(error => progressCallback.SetError($"{error.XPath} | {error.Message}"));
 
         // Only errors stop the build. Warnings are reported and the build goes on.
         return errors.IsNotEmpty();
