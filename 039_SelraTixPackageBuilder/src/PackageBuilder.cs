@@ -267,8 +267,8 @@ public partial class PackageBuilder : IPackageBuilder
                 if (shortcut.Icon is not null)
                 {
                     string shortcutIconFullPath = Path.GetFullPath(shortcut.Icon.SourcePath);
-                    string fileFullPathAsAbsolute = Path.GetFullPath(originalSourcePath);
-                    if (shortcutIconFullPath.Equals(fileFullPathAsAbsolute, StringComparison.OrdinalIgnoreCase)) // path ignore case used for building on Windows
+                    string originalSourceFullPath = Path.GetFullPath(originalSourcePath);
+                    if (shortcutIconFullPath.Equals(originalSourceFullPath, StringComparison.OrdinalIgnoreCase)) // path ignore case used for building on Windows
                     {
                         shortcut.Icon = IconSource.FromPath(fileFullPath, returnInvalid: false);
                     }
@@ -691,8 +691,8 @@ public partial class PackageBuilder : IPackageBuilder
                     // For example, for "MyApp\SomeFolder" in both packages, but for one definition, only the EXE file was stipulated in the list of files
                     // while the other package included the entire SomeFolder directory the EXE will be grouped by target path,
                     // so that matching the file by SorcePath, it will only be copied once, and the staging directory will reflect the correct list of files for the package build (SomeFolder with the EXE).
-                    var filesGroupedBySourceFile = packagesGroupedByOutputDirSigAndExclusions.GroupBy(f => f.FilesSystemEntry.TargetPath);
-                    foreach (var groupedFile in filesGroupedBySourceFile)
+                    var filesGroupedByTargetPath = packagesGroupedByOutputDirSigAndExclusions.GroupBy(f => f.FilesSystemEntry.TargetPath);
+                    foreach (var groupedFile in filesGroupedByTargetPath)
                     {
                         // Packages agree on this target only if all point at one source. In that
                         // case one staged copy serves them all. Otherwise each output type gets
