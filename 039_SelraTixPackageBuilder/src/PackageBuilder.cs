@@ -199,7 +199,6 @@ public partial class PackageBuilder : IPackageBuilder
                 return Directory.GetFileSystemEntries(fse.SourcePath, "*", SearchOption.AllDirectories)
                     .Select(path =>
                     {
-                        string sourcePath = path;
                         // This assumes the enumerated paths start with fse.SourcePath exactly as
                         // written, so the slice leaves only the relative part.
                         string relativePath = path[fse.SourcePath.Length..].TrimStart('\\');
@@ -207,7 +206,7 @@ public partial class PackageBuilder : IPackageBuilder
 
                         return new FileSystemEntry
                         {
-                            SourcePath = sourcePath,
+                            SourcePath = path,
                             TargetPath = targetPath
                         };
                     });
