@@ -489,7 +489,7 @@ namespace SelraTix.Database
                             // A null callback result maps to the enum's zero value; only Apply
                             // commits the merge, so any other outcome closes the database without
                             // saving the merged changes.
-                            mergeErrorHandlingAction = msmProperties.ErrorHandlingCallback?.Invoke(errors) ?? 0;
+                            mergeErrorHandlingAction = msmProperties.ErrorHandlingCallback?.Invoke(errors) ?? MsmErrorHandlingAction.Apply;
                         }
                     }
                     catch (COMException msmLanguageEx)
