@@ -1490,21 +1490,21 @@ namespace SelraTix.Database
 
                 foreach (KeyValuePair<string, InstallState> kvp in featureState)
                 {
-                    MsiDataRow propertyRow = featTable.FindRows().Where("Feature", kvp.Key).GetSingleResult();
+                    MsiDataRow featureRow = featTable.FindRows().Where("Feature", kvp.Key).GetSingleResult();
 
-                    if (propertyRow != null)
+                    if (featureRow != null)
                     {
-                        int currentFeatureLevel = propertyRow["Level"].ValueAsString().ToInt();
+                        int currentFeatureLevel = featureRow["Level"].ValueAsString().ToInt();
 
                         // Level 0 features stay disabled; only features currently on by default
                         // that were left Unknown are pushed above the install level.
                         if (currentFeatureLevel <= selectedDefaultLevel && currentFeatureLevel != 0 && kvp.Value == InstallState.Unknown)
                         {
-                            propertyRow["Level"].Value = deselectedDefaultLevel;
+                            featureRow["Level"].Value = deselectedDefaultLevel;
                         }
                         else if (currentFeatureLevel > selectedDefaultLevel && kvp.Value == InstallState.Local)
                         {
-                            propertyRow["Level"].Value = selectedDefaultLevel;
+                            featureRow["Level"].Value = selectedDefaultLevel;
                         }
                     }
                 }
