@@ -53,12 +53,12 @@ namespace SelraTix.Database.Services
                 level = AddAll(levels.ElementAt(i), level);
             }
 
-            List<List<T>> theFinalList = new List<List<T>>();
+            List<List<T>> allPaths = new List<List<T>>();
             // Each path is copied from a stack, which enumerates newest first, so the paths are
             // reversed afterwards to restore level order.
-            Traverse(root, root, new Stack<T>(), theFinalList);
-            InverseOutput(theFinalList);
-            return theFinalList;
+            Traverse(root, root, new Stack<T>(), allPaths);
+            InverseOutput(allPaths);
+            return allPaths;
         }
 
         /// <summary>
@@ -90,13 +90,13 @@ namespace SelraTix.Database.Services
         private void CreateForeignKeyConstraint(MsiDataTable fkHolder, List<MsiDataColumn> pkColumns, 
             MultiMap<MsiDataColumn, MsiDataColumn> mappedKeys)
         {
-            foreach (List<MsiDataColumn> fkCandidate in GetAllPaths(ConvertMappedKeysAsArrayOfLists(mappedKeys)))
+            foreach (List<MsiDataColumn> fkColumns in GetAllPaths(ConvertMappedKeysAsArrayOfLists(mappedKeys)))
             { 
                 // Skips mapping a table's own primary key onto itself, which happens when the
                 // holder is the key table and the columns match in the same order.
-                if (!pkColumns.SequenceEqual(fkCandidate))
+                if (!pkColumns.SequenceEqual(fkColumns))
                 {
-                    MsiForeignKey key = new MsiForeignKey(pkColumns, fkCandidate);
+                    MsiForeignKey key = new MsiForeignKey(pkColumns, fkColumns);
                     fkHolder.ForeignKeys.Add(key);
                 }
             }
