@@ -99,12 +99,12 @@ namespace SelraTix.Package.Validation
 
             // The password belongs to a Service, so the parent context is expected to hold one;
             // the null-forgiving cast gives a null reference below if it does not.
-            var server = (validationContext.GetParentContext().ObjectInstance as Service)!;
+            var service = (validationContext.GetParentContext().ObjectInstance as Service)!;
 
             // Any custom account may take a password; only the three built-in accounts reject it.
-            if (server.StartAccount != ServiceStartAccount.LocalSystem
-                && server.StartAccount != ServiceStartAccount.LocalService
-                && server.StartAccount != ServiceStartAccount.NetworkService)
+            if (service.StartAccount != ServiceStartAccount.LocalSystem
+                && service.StartAccount != ServiceStartAccount.LocalService
+                && service.StartAccount != ServiceStartAccount.NetworkService)
             {
                 return ValidationResult.Success;
             }
