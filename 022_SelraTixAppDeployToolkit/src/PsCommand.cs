@@ -122,9 +122,7 @@ public class PsCommand
             return;
         }
 
-        var commandText = CommandLine.Text;
-
-        if (ScriptUtils.HasArg(commandText, argName))
+        if (ScriptUtils.HasArg(CommandLine.Text, argName))
         {
             return;
         }
