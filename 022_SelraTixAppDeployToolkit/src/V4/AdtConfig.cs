@@ -542,12 +542,12 @@ public partial class AdtConfig : IAdtConfig
     {
         // Iterates over a copy because entries are removed from _valuesByName inside the loop;
         // removing while enumerating the live dictionary would throw.
-        foreach (var (key, thisConfig) in _valuesByName.ToDictionary(entry => entry.Key, entry => entry.Value))
+        foreach (var (key, thisEntry) in _valuesByName.ToDictionary(entry => entry.Key, entry => entry.Value))
         {
-            if (config._valuesByName.TryGetValue(key, out var newConfig))
+            if (config._valuesByName.TryGetValue(key, out var newEntry))
             {
                 // We are overwriting a default value, do not save it and let inherited one handle this
-                if (string.Equals(thisConfig.Value, newConfig.Value) && 
+                if (string.Equals(thisEntry.Value, newEntry.Value) && 
                     !"Assets.Logo".Equals(key) && 
                     !"Assets.LogoDark".Equals(key) && 
                     !"Assets.Banner".Equals(key) && 
@@ -555,9 +555,9 @@ public partial class AdtConfig : IAdtConfig
                 {
                     _valuesByName.Remove(key);
                 }
-                else if (thisConfig.Comment.IsEmpty() && newConfig.Comment.IsNotEmpty())
+                else if (thisEntry.Comment.IsEmpty() && newEntry.Comment.IsNotEmpty())
                 {
-                    thisConfig.Comment = newConfig.Comment;
+                    thisEntry.Comment = newEntry.Comment;
                 }
             }
             else
@@ -801,9 +801,9 @@ public partial class AdtConfig : IAdtConfig
 
     private string? GetAssetValue([CallerMemberName] string option = null!)
     {
-        var resolvedPath = GetStringValue(option);
+        var assetPath = GetStringValue(option);
 
-        return ResolveAssetFullPath(resolvedPath);
+        return ResolveAssetFullPath(assetPath);
     }
 
     private class AdtConfigEntry(string value, string? comment = null)
