@@ -32,8 +32,8 @@ namespace SelraTix.Package.Validation
                 default:
                     // The field sits inside a nested package, so the enclosing Package is searched
                     // before the nested one.
-                    var packager = validationContext.FindParentInstance<Package>();
-                    if (HasFileInPackage(packager, path)) return ValidationResult.Success;
+                    var mainPackage = validationContext.FindParentInstance<Package>();
+                    if (HasFileInPackage(mainPackage, path)) return ValidationResult.Success;
                     if(HasFileInPackage(fieldOwnerPackage, path)) return ValidationResult.Success;
                     break;
             }
