@@ -115,14 +115,14 @@ namespace SelraTix.Package.Validation
         private bool CheckIfDigitalSignatureSectionIsProvided(ValidationContext validationContext)
         {
             // Assumes a parent BasePackage exists; a null result would throw.
-            var parentInstanceDesProvided = validationContext.GetParentInstance<BasePackage>();
-            var desProvided = parentInstanceDesProvided.DigitalSignature != null;
+            var parentPackage = validationContext.GetParentInstance<BasePackage>();
+            var desProvided = parentPackage.DigitalSignature != null;
             if (desProvided)
             {
                 return desProvided;
             }
 
-            if (parentInstanceDesProvided is Package fullFidelityPackageInstance)
+            if (parentPackage is Package fullFidelityPackageInstance)
             {
                 // For the top-level package, both MSI and MSIX sections must carry signatures; one
                 // alone is not enough.
