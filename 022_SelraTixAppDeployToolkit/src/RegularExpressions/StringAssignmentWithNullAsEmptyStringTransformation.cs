@@ -22,14 +22,14 @@ public class StringAssignmentWithNullAsEmptyStringTransformation : IValueTransfo
         if (fromFile.IsEmpty()) return fromFile!;
 
         // Remove spaces and '='
-        string res = fromFile!.TrimStart(" =".ToCharArray());
+        string enclosedValue = fromFile!.TrimStart(" =".ToCharArray());
         // Remove enclosing quotes
 
-        if (res.Length < 2) return res;
+        if (enclosedValue.Length < 2) return enclosedValue;
 
         // Values shorter than two characters can't carry an opening and a closing quote, so they
         // were returned above as they stood.
-        char firstChar = res.First(), lastChar = res.Last();
+        char firstChar = enclosedValue.First(), lastChar = enclosedValue.Last();
         if (firstChar is '\'' or '"')
         {
             // Only a matching pair counts as enclosing quotes: "'abc\"" is returned with its
@@ -37,14 +37,14 @@ public class StringAssignmentWithNullAsEmptyStringTransformation : IValueTransfo
             if (firstChar == lastChar)
             {
                 _lastReadEnclosingQuotes = firstChar.ToString();
-                res = res.RemoveFirst().RemoveLast();
+                enclosedValue = enclosedValue.RemoveFirst().RemoveLast();
                 // Unescaping uses the same quote character that enclosed the value, e.g. " =
                 // 'it''s'" could yield "it's" if doubling is the escape.
-                res = ScriptUtils.UnEscapeString(res, _lastReadEnclosingQuotes);
+                enclosedValue = ScriptUtils.UnEscapeString(enclosedValue, _lastReadEnclosingQuotes);
             }
         }
 
-        return res;
+        return enclosedValue;
     }
 
     public string ToFile(string fromDomain)
