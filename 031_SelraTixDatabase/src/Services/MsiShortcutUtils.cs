@@ -47,9 +47,9 @@ namespace SelraTix.Database.Services
             MsiDataRow fileRow = GetFileForAdvertisedShortcut(database, target, componentKey);
             if (fileRow != null)
             {
-                string path = fileRow["FileName"].ValueAsString();
-                return path.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
-                        ? MsiDatabaseUtils.GetTargetName(path, false) 
+                string fileName = fileRow["FileName"].ValueAsString();
+                return fileName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
+                        ? MsiDatabaseUtils.GetTargetName(fileName, false) 
                         : null;
             }
 
@@ -72,11 +72,11 @@ namespace SelraTix.Database.Services
 
                     if (referencedFileRow == null) return null;
 
-                    string path = referencedFileRow?["FileName"].ValueAsString();
-                    if (path == null) return null;
+                    string fileName = referencedFileRow?["FileName"].ValueAsString();
+                    if (fileName == null) return null;
 
-                    return path.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
-                            ? MsiDatabaseUtils.GetTargetName(path, false) 
+                    return fileName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
+                            ? MsiDatabaseUtils.GetTargetName(fileName, false) 
                             : null;
                 }
             }
