@@ -101,10 +101,10 @@ public abstract class InstallPhaseFragment : BaseInstallPhaseFragment, IInstallP
                         bool addSpace = previousFragment == null || previousFragment.Text.EndsWith(Environment.NewLine);
 
                         StringBuilder stringBuilder = new();
-                        var array = fragment.Text.Split(Environment.NewLine);
-                        for (int j = 0; j < array.Length; j++)
+                        var lines = fragment.Text.Split(Environment.NewLine);
+                        for (int j = 0; j < lines.Length; j++)
                         {
-                            string text = array[j];
+                            string text = lines[j];
                             if (addSpace && j == 0)
                             {
                                 stringBuilder.Append(this.LeftPadding);
