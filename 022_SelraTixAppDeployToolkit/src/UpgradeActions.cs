@@ -71,10 +71,10 @@ public abstract class UpgradeActions : IUpgradeActions
                  * we'll insert after the last non-empty fragment
                  * or at the beginning of the fragment if none exists
                  */
-                var firstChild = _fragment.Children
+                var lastChild = _fragment.Children
                     .Where(child => !string.IsNullOrWhiteSpace(child.Text))
                     .LastOrDefault(child => !ScriptUtils.IsInstallPhaseMarkerComment(child.Text));
-                var insertPosition = firstChild == null ? 0 : _fragment.Children.IndexOf(firstChild) + 1;
+                var insertPosition = lastChild == null ? 0 : _fragment.Children.IndexOf(lastChild) + 1;
 
                 /*
                  * clean up empty lines before the insert position
