@@ -49,14 +49,14 @@ namespace SelraTix.Package.Validation
 			}
 
 			// Any key under HKEY_USERS or HKEY_CURRENT_CONFIG only warns. It does not fail.
-			if (!TryValidateRegistryKey(key, "HKEY_USERS", validationContext, out var tmpResult))
+			if (!TryValidateRegistryKey(key, "HKEY_USERS", validationContext, out var warningResult))
 			{
-				return tmpResult;
+				return warningResult;
 			}
 
-			if (!TryValidateRegistryKey(key, "HKEY_CURRENT_CONFIG", validationContext, out tmpResult))
+			if (!TryValidateRegistryKey(key, "HKEY_CURRENT_CONFIG", validationContext, out warningResult))
 			{
-				return tmpResult;
+				return warningResult;
 			}
 
 			// See https://stackoverflow.com/a/35284027
@@ -64,18 +64,18 @@ namespace SelraTix.Package.Validation
 					key,
 					"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall",
 					validationContext,
-					out tmpResult))
+					out warningResult))
 			{
-				return tmpResult;
+				return warningResult;
 			}
 
 			if (!TryValidateRegistryKey(
 					key,
 					"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Active Setup",
 					validationContext,
-					out tmpResult))
+					out warningResult))
 			{
-				return tmpResult;
+				return warningResult;
 			}
 
 			// This is a prefix match, so it also covers numbered sets such as "ControlSet001".
@@ -83,9 +83,9 @@ namespace SelraTix.Package.Validation
 					key,
 					"HKEY_LOCAL_MACHINE\\SYSTEM\\ControlSet",
 					validationContext,
-					out tmpResult))
+					out warningResult))
 			{
-				return tmpResult;
+				return warningResult;
 			}
 
 			// See https://github.com/wixtoolset/issues/issues/4328#issuecomment-466755356
