@@ -28,7 +28,7 @@ namespace SelraTix.Package.Validation
             var nameDupes = new List<string>();
 
             var package = validationContext.GetParentInstance<BasePackage>();
-            List<string> allNames;
+            List<string> duplicateNames;
 
             // On the top-level package both sections are checked; on a section, its own shortcuts
             // are compared with the enclosing package's.
@@ -53,10 +53,10 @@ namespace SelraTix.Package.Validation
                 nameDupes.AddRange(CheckForDuplicates(concretePackage, package));
             }
 
-            allNames = nameDupes.Distinct().ToList();
+            duplicateNames = nameDupes.Distinct().ToList();
             // Each occurrence of a duplicated name fails, so every field holding that name gets
             // the error.
-            if (allNames.IsNotEmpty() && allNames.Contains(name))
+            if (duplicateNames.IsNotEmpty() && duplicateNames.Contains(name))
             {
                 return new ValidationResult(
                     $"Url shortcut names must be unique. Duplicate name detected - \"{name}\"",
