@@ -66,8 +66,8 @@ namespace SelraTix.Commons.Events
             foreach (var listener in orderedListeners)
             {
                 // A listener whose owner has no instance available is skipped silently.
-                object o = DependencyManager.Find(listener.Owner);
-                if(o != null)
+                object owner = DependencyManager.Find(listener.Owner);
+                if(owner != null)
                 {
                     // Any method with parameters receives the event as its only argument; a
                     // signature that does not accept it makes Invoke throw.
@@ -75,11 +75,11 @@ namespace SelraTix.Commons.Events
                     {
                         // An exception from a listener stops dispatch, and the remaining listeners
                         // do not run.
-                        listener.MethodInfo.Invoke(o, new []{appEvent});
+                        listener.MethodInfo.Invoke(owner, new []{appEvent});
                     }
                     else
                     {
-                        listener.MethodInfo.Invoke(o, null);
+                        listener.MethodInfo.Invoke(owner, null);
                     }
                 }
             }
