@@ -17,18 +17,18 @@ public static class CommandLineToArg
             return lst;
         }
 
-        var ptrToCommandLine = PInvoke.CommandLineToArgvW(text, out var arguments);
+        var argv = PInvoke.CommandLineToArgvW(text, out var argumentCount);
 
         // A null pointer from the native call means failure, and an empty list is returned.
-        if (ptrToCommandLine != IntPtr.Zero)
+        if (argv != IntPtr.Zero)
         {
             try
             {
-                for (var i = 0; i < arguments; i++)
+                for (var i = 0; i < argumentCount; i++)
                 {
                     // The result is an array of pointers to wide strings, so each entry is read at
                     // i times the pointer size.
-                    var arg = Marshal.PtrToStringUni(Marshal.ReadIntPtr(ptrToCommandLine, i * IntPtr.Size));
+                    var arg = Marshal.PtrToStringUni(Marshal.ReadIntPtr(argv, i * IntPtr.Size));
                     lst.Add(arg);
                 }
             }
@@ -36,7 +36,7 @@ public static class CommandLineToArg
             {
                 // The native call allocates one block for the whole array, freed here even if
                 // reading fails.
-                PInvoke.LocalFree(ptrToCommandLine);
+                PInvoke.LocalFree(argv);
             }
         }
 
