@@ -36,7 +36,7 @@ namespace SelraTix.Commons.Config
                 Directory.CreateDirectory(dirPath);
 
             // The settings are written to a temporary file first, so a failed write leaves the old file in place.
-            var fileName = target + ".tmp";
+            var tempFile = target + ".tmp";
 
             // UTF8Encoding(false) writes no byte-order mark, and the XML declaration is omitted.
             var settings = new XmlWriterSettings
@@ -47,7 +47,7 @@ namespace SelraTix.Commons.Config
                 OmitXmlDeclaration = true
             };
 
-            using (XmlWriter writer = XmlWriter.Create(fileName, settings))
+            using (XmlWriter writer = XmlWriter.Create(tempFile, settings))
             {
                 serializer.WriteObject(writer, config);
                 writer.Flush();
@@ -55,7 +55,7 @@ namespace SelraTix.Commons.Config
 
             if (File.Exists(target))
                 File.Delete(target);
-            File.Move(fileName, target);
+            File.Move(tempFile, target);
         }
     }
 }
