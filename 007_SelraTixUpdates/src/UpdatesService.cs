@@ -49,12 +49,12 @@ namespace SelraTix.Updates
                     // the first check can prompt.
                     var lastUpdateShownDate = _updatesSettings.LastUpdateShownDate ?? DateTime.MinValue;
 
-                    var parsedVersion = Version.TryParse(_updatesSettings.LastUpdateVersionShown, out var result);
+                    var isVersionParsed = Version.TryParse(_updatesSettings.LastUpdateVersionShown, out var parsedVersion);
 
                     // An unparsable or missing saved version becomes null, which never triggers an
                     // automatic prompt below.
                     var lastUpdateVersionShown =
-                        parsedVersion ? result : null;
+                        isVersionParsed ? parsedVersion : null;
 
                     // When the window is suppressed, an automatic check prompts only for a release
                     // newer than the one last shown; the reminder interval is ignored.
