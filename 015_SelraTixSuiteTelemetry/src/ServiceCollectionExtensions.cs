@@ -19,8 +19,8 @@ namespace SelraTix.Suite.Telemetry
                     ITelemetryProvider telemetryProvider = new SelraTix.Telemetry.TelemetryProvider(settings.ConnectionString, settings.ControlUrl, settings.SubscriptionKey);
                     // The offline notifier is optional; GetService returns null when none is
                     // registered, and the provider then just skips the notice.
-                    var offlineOption = sp.GetService<ITelemetryOfflineNotificationProvider>();
-                    return new TelemetryProvider(settings, telemetryProvider, offlineOption);
+                    var offlineNotificationProvider = sp.GetService<ITelemetryOfflineNotificationProvider>();
+                    return new TelemetryProvider(settings, telemetryProvider, offlineNotificationProvider);
                 });
         }
 
