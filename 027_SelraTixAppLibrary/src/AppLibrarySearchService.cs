@@ -296,19 +296,19 @@ namespace SelraTix.AppLibrary
         /// token is put into the pattern unescaped, so any regex metacharacters in it act as
         /// syntax. Case-insensitive unless caseSensitive is true.
         /// </summary>
-        private static string StringReplaceWithBrackets(string originalString, string replacement, bool caseSensitive = false)
+        private static string StringReplaceWithBrackets(string originalString, string token, bool caseSensitive = false)
         {
             var caseOption = caseSensitive ? string.Empty : "(?i)";
-            var pattern = string.Format("{0}\\s+\\(?{1}\\)?\\s*$|\\s+\\(?{1}\\)?\\s+", caseOption, replacement);
+            var pattern = string.Format("{0}\\s+\\(?{1}\\)?\\s*$|\\s+\\(?{1}\\)?\\s+", caseOption, token);
             return Regex.Replace(originalString, pattern, " ");
         }
 
-        private static string StringReplaceWithBracketsOrNoBrackets(string originalString, string replacement)
+        private static string StringReplaceWithBracketsOrNoBrackets(string originalString, string token)
         {
             // First pass removes the bare token, even when more characters follow it in the same
             // word; the second removes the bracketed form.
-            originalString = Regex.Replace(originalString, string.Format("(?i)\\s+{0}\\s*", replacement), " ");
-            return Regex.Replace(originalString, string.Format("(?i)\\s+\\(\\s*{0}\\s*\\)\\s*$|\\s+\\(\\s*{0}\\s*\\)\\s+", replacement), " ");
+            originalString = Regex.Replace(originalString, string.Format("(?i)\\s+{0}\\s*", token), " ");
+            return Regex.Replace(originalString, string.Format("(?i)\\s+\\(\\s*{0}\\s*\\)\\s*$|\\s+\\(\\s*{0}\\s*\\)\\s+", token), " ");
         }
     }
 }
