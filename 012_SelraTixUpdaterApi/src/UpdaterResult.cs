@@ -73,11 +73,11 @@ namespace SelraTix.Updater.Api
                         hasFoundValidState = SuccessMessageMatcher.IsMatch(line);
                     }
 
-                    var faultCode = FaultCodeMatcher.Match(line);
+                    var faultMatch = FaultCodeMatcher.Match(line);
                     // The first fault line wins, even if a success line came earlier.
-                    if (faultCode.Success && faultCode.Groups.Count > 1)
+                    if (faultMatch.Success && faultMatch.Groups.Count > 1)
                     {
-                        if (Enum.TryParse(faultCode.Groups[1].Value, out UpdaterServiceFaultType faultType))
+                        if (Enum.TryParse(faultMatch.Groups[1].Value, out UpdaterServiceFaultType faultType))
                         {
                             return new UpdaterResult(new UpdaterServiceFault(faultType));
                         }
