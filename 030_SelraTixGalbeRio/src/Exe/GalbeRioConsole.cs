@@ -49,11 +49,11 @@ namespace SelraTix.GalbeRio.Exe
             var symbol_left_count = symbol_count / 2;
             // This is only the odd remainder (0 or 1), placed on the left. For "[ BUILD ]" (9
             // chars): 61 dashes, left 30 + 1, text, right 30, total 70.
-            var symbol_right_count = symbol_count % 2;
+            var symbol_remainder_count = symbol_count % 2;
 
             StringBuilder sb = new StringBuilder();
             sb.Append(new string('-', symbol_left_count));
-            sb.Append(new string('-', symbol_right_count));
+            sb.Append(new string('-', symbol_remainder_count));
             sb.Append(text);
             sb.Append(new string('-', symbol_left_count));
 
