@@ -45,19 +45,19 @@ namespace SelraTix.Registry
 
 			var keyLine = string.Empty;
 			var valueLine = string.Empty;
-			var itemWithNoValues = false;
+			var keyHasValues = false;
 			foreach (var line in File.ReadLines(filePath))
 			{
 				if (line.StartsWith("[") && line.EndsWith("]"))
 				{
 					// The flag is set once the current key has produced an entry. A key that ends
 					// without any entry gets a placeholder, so it still appears in the list.
-					if (!itemWithNoValues && keyLine.IsNotEmpty())
+					if (!keyHasValues && keyLine.IsNotEmpty())
 					{
 						result.AddItem(new RegImportFileItem(keyLine, "\"REPLACEEMPTYKEY\"=\"\""));
 					}
 					keyLine = line;
-					itemWithNoValues = false;
+					keyHasValues = false;
 					continue;
 				}
 
@@ -71,12 +71,12 @@ namespace SelraTix.Registry
 					{
 						result.AddItem(new RegImportFileItem(keyLine, valueLine.Trim()));
 						valueLine = string.Empty;
-						itemWithNoValues = true;
+						keyHasValues = true;
 					}
 				}
 			}
 			// The last key has no header after it, so its placeholder is added once the loop ends.
-			if (!itemWithNoValues && keyLine.IsNotEmpty())
+			if (!keyHasValues && keyLine.IsNotEmpty())
 			{
 				result.AddItem(new RegImportFileItem(keyLine, "\"REPLACEEMPTYKEY\"=\"\""));
 			}
