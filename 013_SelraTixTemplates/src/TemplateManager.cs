@@ -312,21 +312,21 @@ namespace SelraTix.Templates
         /// </summary>
         private void RemoveAndSerializeWithRecovery<T>(List<T> collection, T itemToRemove, Action serializeAction)
         {
-            var indexOf = collection.IndexOf(itemToRemove);
+            var index = collection.IndexOf(itemToRemove);
             // Not found is a no-op, and nothing is written.
-            if (indexOf == -1)
+            if (index == -1)
             {
                 return;
             }
 
             try
             {
-                collection.RemoveAt(indexOf);
+                collection.RemoveAt(index);
                 serializeAction();
             }
             catch
             {
-                collection.Insert(indexOf, itemToRemove);
+                collection.Insert(index, itemToRemove);
                 throw;
             }
         }
@@ -414,8 +414,8 @@ namespace SelraTix.Templates
                     return new List<Template>();
                 }
 
-                var templatesPath = Directory.GetDirectories(path);
-                foreach (var templatePath in templatesPath)
+                var templatePaths = Directory.GetDirectories(path);
+                foreach (var templatePath in templatePaths)
                 {
                     var template = new Template(templatePath);
 
