@@ -27,16 +27,16 @@ namespace SelraTix.WPF.Commons.Behaviors
         {
             foreach (var child in this.AssociatedObject.Items.OfType<MenuItem>())
             {
-                var ci = child.Command;
+                var command = child.Command;
                 
                 // Reads the event's compiler-generated backing field, which only exists for
                 // field-like events on the command's type.
-                var targset = ci?.GetType().GetField("CanExecuteChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+                var canExecuteChangedField = command?.GetType().GetField("CanExecuteChanged", BindingFlags.NonPublic | BindingFlags.Instance);
                 
-                var canExecute = targset?.GetValue(ci) as MulticastDelegate;
+                var canExecute = canExecuteChangedField?.GetValue(command) as MulticastDelegate;
 
                 // Each subscriber is invoked directly with the command as sender.
-                canExecute?.GetInvocationList().ToList().ForEach(x => x.Method.Invoke(x.Target, new object[] { ci, EventArgs.Empty }));
+                canExecute?.GetInvocationList().ToList().ForEach(x => x.Method.Invoke(x.Target, new object[] { command, EventArgs.Empty }));
             }
         }
     }
