@@ -25,12 +25,12 @@ namespace SelraTix.WPF.Commons.Validation
         {
             // Only non-public instance fields are scanned, which matches generated backing fields
             // such as _name.
-            foreach (var property in this.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+            foreach (var field in this.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
             {
-                var attribute = property.GetCustomAttribute(typeof(ValidAttribute));
+                var attribute = field.GetCustomAttribute(typeof(ValidAttribute));
                 if (attribute != null)
                 {
-                    if (property.GetValue(this) is ObservableValidatorExt validator)
+                    if (field.GetValue(this) is ObservableValidatorExt validator)
                     {
                         validator.Validate();
                     }
@@ -44,14 +44,14 @@ namespace SelraTix.WPF.Commons.Validation
         {
             // Maps a property name to its backing field by lowercasing the first letter: "Child"
             // becomes "_child".
-            var property = this.GetType().GetField($"_{e.PropertyName.First().ToString().ToLower()}{e.PropertyName.Substring(1)}", BindingFlags.NonPublic | BindingFlags.Instance);
+            var field = this.GetType().GetField($"_{e.PropertyName.First().ToString().ToLower()}{e.PropertyName.Substring(1)}", BindingFlags.NonPublic | BindingFlags.Instance);
 
-            if (property == null || property.GetCustomAttribute(typeof(ValidAttribute)) == null)
+            if (field == null || field.GetCustomAttribute(typeof(ValidAttribute)) == null)
             {
                 return;
             }
 
-            var value = property.GetValue(sender);
+            var value = field.GetValue(sender);
             if (value is not ObservableValidatorExt validator)
             {
                 return;
