@@ -176,10 +176,9 @@ namespace SelraTix.Msi.PackageDependencies
                 process.CancelErrorRead();
 
                 // Parse the result from the last output
-                var result = false;
                 // Only text that bool.TryParse accepts counts, such as "True" or "false" in any
                 // letter case. Any other last line, or no output at all, means not installed.
-                return bool.TryParse(lastOutput, out result) && result;
+                return bool.TryParse(lastOutput, out var result) && result;
             }
         }
 
