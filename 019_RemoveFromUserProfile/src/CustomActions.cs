@@ -10,13 +10,13 @@ namespace RemoveFromUserProfile
         public static ActionResult RemoveFromUserProfile(Session session)
         {
             session.Log("Begin RemoveFromUserProfile");
-            string val = session.CustomActionData.ToString();
-            session.Log(val ?? "");
+            string relativePath = session.CustomActionData.ToString();
+            session.Log(relativePath ?? "");
 
             // Don't allow deletion of entire user profile
-            if (val == string.Empty || val == "\\" || Path.IsPathRooted(val) || HasDotOnlySegment(val) || CompareString(val, @"appdata") || CompareString(val, @"appdata\roaming") || CompareString(val, @"appdata\local") || CompareString(val, @"appdata\locallow") || CompareString(val, @"appdata\locallow\Microsoft") || CompareString(val, @"appdata\roaming\Microsoft") || CompareString(val, @"appdata\local\Microsoft"))
+            if (relativePath == string.Empty || relativePath == "\\" || Path.IsPathRooted(relativePath) || HasDotOnlySegment(relativePath) || CompareString(relativePath, @"appdata") || CompareString(relativePath, @"appdata\roaming") || CompareString(relativePath, @"appdata\local") || CompareString(relativePath, @"appdata\locallow") || CompareString(relativePath, @"appdata\locallow\Microsoft") || CompareString(relativePath, @"appdata\roaming\Microsoft") || CompareString(relativePath, @"appdata\local\Microsoft"))
             {
-                session.Log($"It is not allowed to remove {val}.");
+                session.Log($"It is not allowed to remove {relativePath}.");
                 return ActionResult.Failure;
             }
 
@@ -38,18 +38,18 @@ namespace RemoveFromUserProfile
                     && !string.Equals(di.Name, "networkservice", StringComparison.OrdinalIgnoreCase)
                     && File.Exists(Path.Combine(Path.Combine(profilepath, di.Name), "NTUSER.DAT")))
                 {
-                    // val is taken relative to each profile folder, so it may name either a file
+                    // relativePath is taken relative to each profile folder, so it may name either a file
                     // or a folder; a file of that name is removed in preference to a folder.
-                    if (File.Exists(Path.Combine(di.FullName, val)))
+                    if (File.Exists(Path.Combine(di.FullName, relativePath)))
                     {
-                        string fileToBeDeleted = Path.Combine(di.FullName, val);
+                        string fileToBeDeleted = Path.Combine(di.FullName, relativePath);
                         session.Log("Removing " + fileToBeDeleted);
                         File.Delete(fileToBeDeleted);
                     }
-                    else if (Directory.Exists(Path.Combine(di.FullName, val)))
+                    else if (Directory.Exists(Path.Combine(di.FullName, relativePath)))
                     {
-                        DirectoryInfo d = new DirectoryInfo(Path.Combine(di.FullName, val));
-                        string dirToBeDeleted = Path.Combine(di.FullName, val);
+                        DirectoryInfo d = new DirectoryInfo(Path.Combine(di.FullName, relativePath));
+                        string dirToBeDeleted = Path.Combine(di.FullName, relativePath);
                         session.Log("Removing " + dirToBeDeleted);
                         // Recursive delete removes the whole subtree; a locked or read-only entry
                         // throws and ends the action before later profiles are visited.
