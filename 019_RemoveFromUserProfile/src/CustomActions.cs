@@ -48,7 +48,6 @@ namespace RemoveFromUserProfile
                     }
                     else if (Directory.Exists(Path.Combine(di.FullName, relativePath)))
                     {
-                        DirectoryInfo d = new DirectoryInfo(Path.Combine(di.FullName, relativePath));
                         string dirToBeDeleted = Path.Combine(di.FullName, relativePath);
                         session.Log("Removing " + dirToBeDeleted);
                         // Recursive delete removes the whole subtree; a locked or read-only entry
