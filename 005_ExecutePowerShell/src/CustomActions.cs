@@ -40,10 +40,10 @@ namespace ExecutePowerShell
 
                 if (OutputBuilder != null)
                 {
-                    string s = OutputBuilder.ToString();
-                    if (s != null && s != String.Empty)
+                    string output = OutputBuilder.ToString();
+                    if (output != null && output != String.Empty)
                     {
-                        session.Log(s);
+                        session.Log(output);
                     }
                 }
 
