@@ -54,12 +54,12 @@ namespace SelraTix.AppLibrary
         /// Substring match, case-insensitive, against the normalised keys; an input that normalises
         /// to an empty string matches every key.
         /// </summary>
-        public List<AppLibraryKnowledgeArticle> GetMatchingArticles(string article)
+        public List<AppLibraryKnowledgeArticle> GetMatchingArticles(string appName)
         {
-            var searchArticle = GetSearchableString(article);
+            var searchableName = GetSearchableString(appName);
             // Both sides are normalised the same way, so a query like "Foo 2.1 x64" finds the key
             // "Foo".
-            var searchKeys = _searchLibrary.Keys.Where(key => key.ToLower().Contains(searchArticle.ToLower())).ToList();
+            var searchKeys = _searchLibrary.Keys.Where(key => key.ToLower().Contains(searchableName.ToLower())).ToList();
             var matchingArticles = new List<AppLibraryKnowledgeArticle>();
             foreach (var searchKey in searchKeys)
             {
