@@ -85,9 +85,18 @@ namespace BriroVex.Msix
                 packageWriter.Dispose();
 
                 // A certificate is created only when self-signing is chosen, a path is set and no
-                // file exists there yet; an existing file is reused as is.
+                // file exists there yet or it has expired; an existing file is otherwise reused as is.
+                var certificateExpired = false;
                 if (request.SigningPreference == SigningPreference.SelfSigned &&
-                request.SigningPreference.CertificatePath.IsNotEmpty() && !File.Exists(request.SigningPreference.CertificatePath))
+                request.SigningPreference.CertificatePath.IsNotEmpty() && File.Exists(request.SigningPreference.CertificatePath))
+                {
+                    using (var existing = new X509Certificate2(request.SigningPreference.CertificatePath, request.SigningPreference.CertificatePassword))
+                    {
+                        certificateExpired = existing.NotAfter <= DateTime.Now;
+                    }
+                }
+                if (request.SigningPreference == SigningPreference.SelfSigned &&
+                request.SigningPreference.CertificatePath.IsNotEmpty() && (!File.Exists(request.SigningPreference.CertificatePath) || certificateExpired))
                 {
                     //create certificate
                     using (var key = ECDsa.Create())
