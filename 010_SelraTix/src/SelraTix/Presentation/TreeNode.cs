@@ -46,10 +46,9 @@ namespace SelraTix.Presentation {
             children.Add(node);
             node.SetParent((N)this);
 
-            // The child's totals are added to every ancestor including this one. Each ancestor's
-            // own item count also grows, so ItemCountInNode holds more than this node's direct
-            // items.
-            WalkTreeUpWithAction(n => { n.itemCountInNode += node.itemCountInNode; n.itemCountInNodeAndChildren += node.itemCountInNodeAndChildren; });
+            // The child's subtree total is added to every ancestor including this one; their own
+            // item counts stay, as ItemCountInNode holds only a node's direct items.
+            WalkTreeUpWithAction(n => { n.itemCountInNodeAndChildren += node.itemCountInNodeAndChildren; });
         }
 
         public virtual void AddChildNodes(IEnumerable<N> nodes) {
@@ -70,14 +69,15 @@ namespace SelraTix.Presentation {
             if (children.Remove(node)) {
                 node.SetParent(null);
 
-                WalkTreeUpWithAction(n => { n.itemCountInNode -= node.itemCountInNode; n.itemCountInNodeAndChildren -= node.itemCountInNodeAndChildren; });
+                WalkTreeUpWithAction(n => { n.itemCountInNodeAndChildren -= node.itemCountInNodeAndChildren; });
             }
         }
 
         public virtual void AddItem(I item) {
             items.Add(item);
+            itemCountInNode++;
 
-            WalkTreeUpWithAction(n => { n.itemCountInNode++; n.itemCountInNodeAndChildren++; });
+            WalkTreeUpWithAction(n => { n.itemCountInNodeAndChildren++; });
         }
 
         public virtual void AddItems(IEnumerable<I> items) {
