@@ -102,11 +102,9 @@ namespace BriroVex.Models
             WalkTreeUpWithAction(
                 (n) =>
                 {
-                    // Adding a child with 3 items adds 3 to this node and to every ancestor, in
-                    // both counts, so a node's own count also includes items that sit in its
-                    // children.
-                    n.itemCountInNode += node.items.Count;
-                    n.itemCountInNodeAndChildren += node.items.Count;
+                    // Adding a child adds the items of its whole subtree to the total of this
+                    // node and every ancestor; their own counts hold only their direct items.
+                    n.itemCountInNodeAndChildren += node.itemCountInNodeAndChildren;
                 }
             );
         }
@@ -148,10 +146,9 @@ namespace BriroVex.Models
                 node.SetParent(null);
                 WalkTreeUpWithAction(
                     n => {
-                        // Only the removed node's own items are subtracted, matching what
+                        // The removed node's subtree total is subtracted, matching what
                         // AddChildNode added for it.
-                        n.itemCountInNode -= node.items.Count;
-                        n.itemCountInNodeAndChildren -= node.items.Count;
+                        n.itemCountInNodeAndChildren -= node.itemCountInNodeAndChildren;
                     }
                 );
             }
@@ -173,11 +170,11 @@ namespace BriroVex.Models
         public virtual void AddItem(I item)
         {
             items.Add(item);
+            itemCountInNode++;
             WalkTreeUpWithAction(
                 node => {
-                    // Each added item raises both counts by one in this node and in every
-                    // ancestor.
-                    node.itemCountInNode++;
+                    // Each added item raises the total by one in this node and in every
+                    // ancestor; only this node's own count grows.
                     node.itemCountInNodeAndChildren++;
                 }
             );
