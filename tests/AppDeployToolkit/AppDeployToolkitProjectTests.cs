@@ -68,6 +68,16 @@ public class AppDeployToolkitProjectTests : IDisposable
     }
 
     [Fact]
+    public void ProcessesToCloseOnSeparateLinesAreAllRead()
+    {
+        var project = AppDeployToolkitProject.Open(NewProject(new AdtV4FilesAndFolders()));
+        var session = (SelraTix.AppDeployToolkit.V41.IAdtSessionVariables)project.DeployApplicationPs1File.SessionVariables!;
+        session.AppProcessesToCloseAsString = string.Join(Environment.NewLine, "@(", "    'excel'", "    @{ Name = 'winword'; Description = 'Word' }", ")");
+
+        Assert.Equal(["excel", "winword"], session.AppProcessesToClose.Select(p => p.Name));
+    }
+
+    [Fact]
     public void DetectionKeyIsWrittenAfterAMarkerFollowedOnlyByBlankLines()
     {
         var path = NewProject(new AdtV4FilesAndFolders());

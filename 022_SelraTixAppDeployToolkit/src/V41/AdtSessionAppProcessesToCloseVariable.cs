@@ -111,8 +111,9 @@ namespace SelraTix.AppDeployToolkit.V41
                 case ArrayLiteralAst lit:
                     return [.. lit.Elements];
                 case ArrayExpressionAst arrExpr:
-                    // @( ... ) is opened by reading only the first statement inside it.
-                    return CollectElements(arrExpr.SubExpression.Statements.OfType<PipelineAst>().FirstOrDefault());
+                    // @( ... ) is opened by reading every statement inside it, so entries on
+                    // separate lines without commas are all kept.
+                    return [.. arrExpr.SubExpression.Statements.OfType<PipelineAst>().SelectMany(CollectElements)];
                 default:
                     return [expression];
             }
