@@ -100,6 +100,16 @@ public class PackageJsonTests : IDisposable
     }
 
     [Fact]
+    public void ShortcutTargetWithAnIllegalCharacterIsReportedInvalid()
+    {
+        var package = _serializer.Deserialize<SelraTix.Package.Package>(PackageJson("\"shortcuts\": [ { \"target\": \"[INSTALLDIR]read\\u0000me.txt\" } ],"));
+
+        var error = Assert.Single(Errors(package));
+        Assert.Equal("$.shortcuts.0.target", error.XPath);
+        Assert.StartsWith("Invalid file path syntax", error.Message);
+    }
+
+    [Fact]
     public void UnknownFieldIsReportedAtItsOwnPath()
     {
         var package = _serializer.Deserialize<SelraTix.Package.Package>(PackageJson("\"colour\": \"blue\","));

@@ -42,7 +42,7 @@ internal class ValidFilePathAttribute : ValidationAttribute
             }
             return new ValidationResult($"File not found - \"{path}\".", validationContext.MemberName.ToSingletonList());
         }
-        catch (IOException)
+        catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is NotSupportedException || ex is UnauthorizedAccessException)
         {
             return new ValidationResult($"Invalid file path syntax - \"{path}\".", validationContext.MemberName.ToSingletonList());
         }

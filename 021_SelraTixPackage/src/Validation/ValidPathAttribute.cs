@@ -61,10 +61,13 @@ namespace SelraTix.Package.Validation
 				// This can occur for relative path targets
 				return ValidationResult.Success;
 			}
-			catch (IOException ex)
+			catch (Exception ex) when (ex is IOException
+				|| ex is ArgumentException
+				|| ex is NotSupportedException
+				|| ex is UnauthorizedAccessException)
 			{
-				// Any other IO failure is treated as bad syntax, and the HResult is included in
-				// the message.
+				// Any other IO failure, or a path the call rejects or is denied, is treated as bad
+				// syntax, and the HResult is included in the message.
 				return new ValidationResult(
 					$"Invalid file path syntax - \"{path}\". {ex.HResult}",
 					validationContext.MemberName.ToSingletonList());
