@@ -3,6 +3,7 @@ using System.Buffers;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -66,7 +67,16 @@ namespace SelraTix.Package
 			writer.WriteString("key", value.Key.ToString());
 			writer.WriteString("name", value.Name?.ToString());
 			writer.WriteString("type", value.Type.ToString());
-			writer.WriteString("value", value.Value.ToString());
+			// Non-string values are written in the .reg notation that ReadValue parses back.
+			writer.WriteString("value", value.Value == null ? null : value.Type switch
+			{
+				RegistryValueKind.DWord => Convert.ToInt32(value.Value).ToString("X8"),
+				RegistryValueKind.QWord => BitConverter.ToString(BitConverter.GetBytes(Convert.ToInt64(value.Value))).Replace("-", ","),
+				RegistryValueKind.Binary => BitConverter.ToString((byte[])value.Value).Replace("-", ","),
+				RegistryValueKind.MultiString => BitConverter.ToString(Encoding.Unicode.GetBytes(string.Join("\0", (string[])value.Value) + "\0\0")).Replace("-", ","),
+				RegistryValueKind.ExpandString => BitConverter.ToString(Encoding.Unicode.GetBytes(value.Value.ToString())).Replace("-", ","),
+				_ => value.Value.ToString()
+			});
 			writer.WriteEndObject();
 		}
 
