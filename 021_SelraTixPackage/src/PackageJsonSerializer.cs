@@ -97,7 +97,8 @@ namespace SelraTix.Package
 				return valueKind;
 			}
 
-			return RegistryValueKind.Unknown;
+			// A missing or null type takes the default registry type, String; an unknown name stays Unknown.
+			return elem.ValueKind == JsonValueKind.Undefined || elem.ValueKind == JsonValueKind.Null ? RegistryValueKind.String : RegistryValueKind.Unknown;
 		}
 
 		private object ReadValue(JsonElement jsonRootElement)
