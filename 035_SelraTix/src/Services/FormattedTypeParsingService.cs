@@ -71,7 +71,7 @@ namespace SelraTix.Services
                         formattedTextRecursiv.Elements.Add(formattedTextExpression);
                         formattedTextDel.Elements.Add(formattedTextRecursiv);
                         // The recursion adds nested brackets as further elements, so their rows
-                        // and text are combined with the outer expression's.
+                        // are combined with the outer expression's; the text is the outer one's alone.
                         FillFormattedText(formattedTextRecursiv, formattedExpressionResolver, subString, true);
                         // The loop carries on after the matching "]", so the inner text is not
                         // read a second time.
@@ -157,6 +157,11 @@ namespace SelraTix.Services
                     // Text is built by adding one element at a time, so long inputs cost time in
                     // proportion to the square of their length.
                     text = text + element.GetText();
+                    if (element is FormattedTextExpression)
+                    {
+                        // Nested brackets after a bracket's own expression add rows, not text.
+                        break;
+                    }
                 }
                 return text;
             }
