@@ -27,7 +27,7 @@ namespace SelraTix.Views.Flyouts
         [SuppressMessage("ReSharper", "RedundantArgumentDefaultValue")]
         private void Flyout_ClosingFinished(object sender, RoutedEventArgs e)
         {
-            var dataGrid = MahApps.Metro.Controls.TreeHelper.FindChild<DataGrid>(Application.Current.MainWindow, "serviceEditorDataGrid");
+            var dataGrid = MahApps.Metro.Controls.TreeHelper.FindChild<DataGrid>(Application.Current.MainWindow, "serviceControlEditorDataGrid");
             // Layout is forced first so the grid's row containers exist before ContainerFromItem
             // is asked for the selected row.
             dataGrid.UpdateLayout();
