@@ -298,10 +298,12 @@ namespace SelraTix.Templates
         public void RemovePowerShellPropertyFromTemplate(TemplatePowerShellProperty property)
         {
             // The property is removed from both files; a name with copies in each needs both gone,
-            // or the other copy would reappear in the merged view.
+            // or the other copy would reappear in the merged view. The merged view hands out the
+            // user copy, so the shared copy is found by name.
             RemoveAndSerializeWithRecovery(_userPathPshProperties.PowerShellProperties, property,
                 () => { SerializePowerShellProperties(_userPathPshProperties, _userPath); });
-            RemoveAndSerializeWithRecovery(_commonAppDataPshProperties.PowerShellProperties, property,
+            RemoveAndSerializeWithRecovery(_commonAppDataPshProperties.PowerShellProperties,
+                _commonAppDataPshProperties.PowerShellProperties.FirstOrDefault(x => x.Name.Equals(property.Name)),
                 () => { SerializePowerShellProperties(_commonAppDataPshProperties, _commonAppDataPath); });
         }
 

@@ -1,0 +1,35 @@
+using SelraTix.Commons;
+using SelraTix.Templates;
+using Xunit;
+
+namespace SelraTix.Tests.MsiEditor;
+
+/// <summary>
+/// The editor's template manager (013): shared templates and PowerShell properties under one folder, the
+/// user's own under another, the user's copy winning by name.
+/// </summary>
+public class TemplateManagerTests : IDisposable
+{
+    private readonly string _folder = Directory.CreateTempSubdirectory("templates-").FullName;
+
+    private string Shared => Path.Combine(_folder, "shared");
+
+    private string User => Path.Combine(_folder, "user");
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    [Fact]
+    public void RemovingAPowerShellPropertyOfBothFiles_RemovesItFromTheMergedView()
+    {
+        var file = "<TemplatePowerShellProperties><TemplatePowerShellProperty Name=\"OSVERSION\" Path=\"os.ps1\" /></TemplatePowerShellProperties>";
+        Directory.CreateDirectory(Shared);
+        Directory.CreateDirectory(User);
+        File.WriteAllText(Path.Combine(Shared, "PowershellProperties.xml"), file);
+        File.WriteAllText(Path.Combine(User, "PowershellProperties.xml"), file);
+        var manager = new TemplateManager(Shared, User);
+
+        manager.RemovePowerShellPropertyFromTemplate(manager.PowerShellProperties.Single());
+
+        Assert.Empty(manager.PowerShellProperties);
+    }
+}
