@@ -234,11 +234,16 @@ namespace SelraTix.Templates
         }
 
         /// <summary>
-        /// New templates always go under the user path; an existing folder is reused rather than
-        /// rejected.
+        /// New templates always go under the user path; the name of a loaded template is rejected,
+        /// and an existing folder is reused.
         /// </summary>
         public void AddNewTemplate(string newTemplateName)
         {
+            if (_templates.Any(t => t.TemplateName.Equals(newTemplateName)))
+            {
+                throw new TemplateException("Template with this name already exists.");
+            }
+
             var path = Path.Combine(_userPath, newTemplateName);
             if (!Directory.Exists(path))
             {

@@ -32,4 +32,17 @@ public class TemplateManagerTests : IDisposable
 
         Assert.Empty(manager.PowerShellProperties);
     }
+
+    [Fact]
+    public void AddingATemplateOfALoadedName_IsRefused_AndKeepsItsSummary()
+    {
+        Directory.CreateDirectory(Path.Combine(User, "Corporate"));
+        File.WriteAllText(Path.Combine(User, "Corporate", "SummaryInformation.xml"), "<TemplateSummaryInformation Author=\"Packaging Team\" ApplyOn=\"MSI\" />");
+        var manager = new TemplateManager(Shared, User);
+
+        Assert.ThrowsAny<AppRuntimeException>(() => manager.AddNewTemplate("Corporate"));
+
+        Assert.Equal("Packaging Team", Assert.Single(manager.Templates).SummaryInformation.Author);
+        Assert.Contains("Packaging Team", File.ReadAllText(Path.Combine(User, "Corporate", "SummaryInformation.xml")));
+    }
 }
