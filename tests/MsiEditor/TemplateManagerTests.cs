@@ -41,6 +41,7 @@ public class TemplateManagerTests : IDisposable
         var manager = new TemplateManager(Shared, User);
 
         Assert.ThrowsAny<AppRuntimeException>(() => manager.AddNewTemplate("Corporate"));
+        Assert.ThrowsAny<AppRuntimeException>(() => new TemplateConfigManager(User).AddNewTemplate("Corporate"));
 
         Assert.Equal("Packaging Team", Assert.Single(manager.Templates).SummaryInformation.Author);
         Assert.Contains("Packaging Team", File.ReadAllText(Path.Combine(User, "Corporate", "SummaryInformation.xml")));

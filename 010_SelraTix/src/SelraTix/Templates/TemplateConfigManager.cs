@@ -299,11 +299,15 @@ namespace SelraTix.Templates
 
         /// <summary>
         /// Creates the folder if needed and writes a SummaryInformation.xml with ApplyOn "MSI &amp;
-        /// MST", so the template has at least one file on disk. Calling it twice with one name adds
-        /// a second entry with the same name.
+        /// MST", so the template has at least one file on disk. A name already loaded is refused.
         /// </summary>
         public void AddNewTemplate(string newTemplateName)
         {
+            if (TemplateConfig.Any(x => x.TemplateName.Equals(newTemplateName)))
+            {
+                throw new AppRuntimeException($"{newTemplateName} template already exists");
+            }
+
             var newTemplateCustomFolder = Path.Combine(TemplatePath, newTemplateName);
 
             if (!Directory.Exists(newTemplateCustomFolder))
