@@ -34,10 +34,9 @@ namespace SelraTix.WPF.Commons.AttachedProperties
         }
 
         /// <summary>
-        /// The accessor takes an Action&lt;string&gt;, but the callback only installs a filter for
-        /// Func&lt;string, object, bool&gt;, so other values clear the filter.
+        /// The callback installs the filter for a Func&lt;string, object, bool&gt;; null clears it.
         /// </summary>
-        public static void SetFilter(DependencyObject dp, Action<string> value)
+        public static void SetFilter(DependencyObject dp, Func<string, object, bool>? value)
         {
             dp.SetValue(FilterProperty, value);
         }
