@@ -50,9 +50,9 @@ public class ValidatedControl : ContentControl
     /// <summary>
     /// The template used for displaying the validation errors
     /// </summary>
-    public string ValidationTemplate
+    public ControlTemplate ValidationTemplate
     {
-        get => (string)GetValue(ValidationTemplateProperty);
+        get => (ControlTemplate)GetValue(ValidationTemplateProperty);
         set => SetValue(ValidationTemplateProperty, value);
     }
 
