@@ -61,6 +61,11 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
     private readonly MasterWrapper.UI.Navigation.INavigationService _navigationService;
 
     /// <summary>
+    /// Counts the Open and Close actions, so a load started for an earlier project can tell that it is stale.
+    /// </summary>
+    private int _loadVersion;
+
+    /// <summary>
     /// Initializes a new instance of the <see cref="PsadtDocsWindowViewModel"/> class.
     /// </summary>
     /// <param name="navigationService">The navigation service.</param>
@@ -117,7 +122,9 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
         if (args.Action is ProjectAction.Open or ProjectAction.Close)
         {
             // Clearing the list first runs ApplySearch through OnAllFunctionsChanged, so stale
-            // results disappear before the new project is read.
+            // results disappear before the new project is read. A load still running for the
+            // previous project shows nothing once it ends.
+            this._loadVersion++;
             this.AllFunctions = [];
             this.Summary = null;
             // This is cleared after AllFunctions is reset because ApplySearch only touches
@@ -142,7 +149,7 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
             {
                 // The task is discarded on purpose; LoadAsync catches its own exceptions and
                 // reports them through StatusMessage. A second project action while loading can
-                // start another load, and whichever finishes last wins.
+                // start another load, and only the latest one shows its result.
                 _ = this.LoadAsync(args.Project);
             }
         }
@@ -173,6 +180,7 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
     /// <param name="project">The project.</param>
     private async Task LoadAsync(AppDeployToolkitProject project)
     {
+        var version = this._loadVersion;
         this.Summary = ReadingSummary;
         this.IsLoading = true;
 
@@ -181,6 +189,10 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
             // Parsing the module runs on the thread pool so the UI stays responsive; the await
             // resumes on the UI thread, where the observable properties are set.
             var functions = await Task.Run(() => ReadFunctions(project));
+            if (version != this._loadVersion)
+            {
+                return;
+            }
 
             // Convert the results of ReadFunctions() to the items which are to be shown.
             this.AllFunctions = [.. functions.Select(function => new PsadtFunctionItem(function.Function, function.Help))];
@@ -199,6 +211,10 @@ internal partial class PsadtDocsWindowViewModel : ObservableRecipient, IProjectA
             // Any parse or I/O failure ends here, so the window shows the error text instead of
             // crashing the app.
             Logger.Error($"Could not read the PSAppDeployToolkit help of the project \"{project.Path}\".", e);
+            if (version != this._loadVersion)
+            {
+                return;
+            }
 
             this.Summary = null;
             this.StatusMessage = ReadErrorMessagePrefix + e.Message;
