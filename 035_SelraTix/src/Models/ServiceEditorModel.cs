@@ -437,17 +437,12 @@ namespace SelraTix.Models
                 if (value)
                 {
                     var type = Convert.ToInt32(this.Row["ServiceType"].Value);
-                    // The flag is added arithmetically, not with a bitwise OR, so setting true
-                    // when the bit is already on adds it twice and corrupts other bits; the
-                    // binding is expected to send only real changes.
-                    this.Row["ServiceType"].Value = type + (int)MsiDatabaseConstants.ServiceTypes.OwnProcess;
+                    this.Row["ServiceType"].Value = type | (int)MsiDatabaseConstants.ServiceTypes.OwnProcess;
                 }
                 else
                 {
                     var type = Convert.ToInt32(this.Row["ServiceType"].Value);
-                    // Subtracting when the bit is already clear likewise yields a wrong value,
-                    // even a negative one from 0.
-                    this.Row["ServiceType"].Value = type - (int)MsiDatabaseConstants.ServiceTypes.OwnProcess;
+                    this.Row["ServiceType"].Value = type & ~(int)MsiDatabaseConstants.ServiceTypes.OwnProcess;
                 }
 
                 this.OnPropertyChanged(nameof(this.IsServiceTypeOwnProcess));
@@ -471,12 +466,12 @@ namespace SelraTix.Models
                 if (value)
                 {
                     var type = Convert.ToInt32(this.Row["ServiceType"].Value);
-                    this.Row["ServiceType"].Value = type + (int)MsiDatabaseConstants.ServiceTypes.ShareProcess;
+                    this.Row["ServiceType"].Value = type | (int)MsiDatabaseConstants.ServiceTypes.ShareProcess;
                 }
                 else
                 {
                     var type = Convert.ToInt32(this.Row["ServiceType"].Value);
-                    this.Row["ServiceType"].Value = type - (int)MsiDatabaseConstants.ServiceTypes.ShareProcess;
+                    this.Row["ServiceType"].Value = type & ~(int)MsiDatabaseConstants.ServiceTypes.ShareProcess;
                 }
 
                 this.OnPropertyChanged(nameof(this.IsServiceTypeShareProcess));
@@ -500,12 +495,12 @@ namespace SelraTix.Models
                 if (value)
                 {
                     var type = Convert.ToInt32(this.Row["ServiceType"].Value);
-                    this.Row["ServiceType"].Value = type + (int)MsiDatabaseConstants.ServiceTypes.Interactive;
+                    this.Row["ServiceType"].Value = type | (int)MsiDatabaseConstants.ServiceTypes.Interactive;
                 }
                 else
                 {
                     var type = Convert.ToInt32(this.Row["ServiceType"].Value);
-                    this.Row["ServiceType"].Value = type - (int)MsiDatabaseConstants.ServiceTypes.Interactive;
+                    this.Row["ServiceType"].Value = type & ~(int)MsiDatabaseConstants.ServiceTypes.Interactive;
                 }
 
                 this.OnPropertyChanged(nameof(this.IsServiceTypeInteractive));

@@ -254,15 +254,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
             if (value != false)
             {
                 var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
-                // The flag's value is added or subtracted, not ORed or cleared. This only stays
-                // right when the setter is called with a value different from the current one. For
-                // example, setting it true twice adds the flag twice.
-                Row["ServiceType"].Value = serviceType + (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
+                Row["ServiceType"].Value = serviceType | (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
             }
             else
             {
                 var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = serviceType - (int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
+                Row["ServiceType"].Value = serviceType & ~(int)MsiDatabaseConstants.ServiceTypes.OWN_PROCESS;
             }
 
             OnPropertyChanged(nameof(IsServiceTypeOwnProcess));
@@ -281,12 +278,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
             if (value != false)
             {
                 var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = serviceType + (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
+                Row["ServiceType"].Value = serviceType | (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
             }
             else
             {
                 var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = serviceType - (int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
+                Row["ServiceType"].Value = serviceType & ~(int)MsiDatabaseConstants.ServiceTypes.SHARE_PROCESS;
             }
 
             OnPropertyChanged(nameof(IsServiceTypeShareProcess));
@@ -305,12 +302,12 @@ public class ServiceEditorModel : GenericSmartUIEditorModel
             if (value != false)
             {
                 var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = serviceType + (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
+                Row["ServiceType"].Value = serviceType | (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
             }
             else
             {
                 var serviceType = Convert.ToInt32(Row["ServiceType"].Value);
-                Row["ServiceType"].Value = serviceType - (int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
+                Row["ServiceType"].Value = serviceType & ~(int)MsiDatabaseConstants.ServiceTypes.INTERACTIVE;
             }
 
             OnPropertyChanged(nameof(IsServiceTypeInteractive));
