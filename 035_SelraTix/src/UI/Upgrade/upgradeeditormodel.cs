@@ -77,18 +77,15 @@ namespace SelraTix.UI.Upgrade
       get => ((MsiDatabaseConstants.UpgradeAttributes)Convert.ToInt32(Row["Attributes"].Value)).HasFlag(MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect);
       set
       {
-        // Toggles by adding or subtracting, not by OR/AND, so setting the same state twice changes
-        // other bits. Example: Attributes 2, set true again, gives 4, which reads as
-        // IgnoreRemoveFailure.
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
+          Row["Attributes"].Value = current | (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
+          Row["Attributes"].Value = current & ~(int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesOnlyDetect;
         }
         OnPropertyChanged("IsDetectOnly");
       }
