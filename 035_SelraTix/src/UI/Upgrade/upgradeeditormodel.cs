@@ -92,8 +92,7 @@ namespace SelraTix.UI.Upgrade
     }
 
     /// <summary>
-    /// Ignore remove failure: bit 4 of Attributes, toggled the same add/subtract way as
-    /// IsDetectOnly.
+    /// Ignore remove failure: bit 4 of Attributes, toggled the same way as IsDetectOnly.
     /// </summary>
     public bool IsIgnoreRemoveFailure
     {
@@ -103,12 +102,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesIgnoreRemoveFailure;
+          Row["Attributes"].Value = current | (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesIgnoreRemoveFailure;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesIgnoreRemoveFailure;
+          Row["Attributes"].Value = current & ~(int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesIgnoreRemoveFailure;
         }
         OnPropertyChanged("IsIgnoreRemoveFailure");
       }
@@ -126,19 +125,19 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMinInclusive;
+          Row["Attributes"].Value = current | (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMinInclusive;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMinInclusive;
+          Row["Attributes"].Value = current & ~(int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMinInclusive;
         }
         OnPropertyChanged("IsVersionMinInclusive");
       }
     }
 
     /// <summary>
-    /// Maximum version inclusive: bit 512, toggled by add/subtract.
+    /// Maximum version inclusive: bit 512.
     /// </summary>
     public bool IsVersionMaxInclusive
     {
@@ -148,19 +147,19 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMaxInclusive;
+          Row["Attributes"].Value = current | (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMaxInclusive;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMaxInclusive;
+          Row["Attributes"].Value = current & ~(int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesVersionMaxInclusive;
         }
         OnPropertyChanged("IsVersionMaxInclusive");
       }
     }
 
     /// <summary>
-    /// Languages exclusive: bit 1024, toggled by add/subtract.
+    /// Languages exclusive: bit 1024.
     /// </summary>
     public bool IsLanguagesExclusive
     {
@@ -170,12 +169,12 @@ namespace SelraTix.UI.Upgrade
         if (value)
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current + (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesLanguagesExclusive;
+          Row["Attributes"].Value = current | (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesLanguagesExclusive;
         }
         else
         {
           var current = Convert.ToInt32(Row["Attributes"].Value);
-          Row["Attributes"].Value = current - (int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesLanguagesExclusive;
+          Row["Attributes"].Value = current & ~(int)MsiDatabaseConstants.UpgradeAttributes.msidbUpgradeAttributesLanguagesExclusive;
         }
         OnPropertyChanged("IsLanguagesExclusive");
       }
