@@ -248,13 +248,11 @@ namespace SelraTix.UI.ODBC
                     {
                         if (_is64Bit)
                         {
-                            // Adds or subtracts 256 rather than setting the bit, so it relies on
-                            // the flag having really changed; e.g. 32 becomes 288 and back.
-                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() + (int)MsiComponentAttributes.Is64Bit;
+                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() | (int)MsiComponentAttributes.Is64Bit;
                         }
                         else
                         {
-                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() - (int)MsiComponentAttributes.Is64Bit;
+                            componentRow["Attributes"].Value = componentRow["Attributes"].Value.ToInt() & ~(int)MsiComponentAttributes.Is64Bit;
                         }
                     }
                 }
