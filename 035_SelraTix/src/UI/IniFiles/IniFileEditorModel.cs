@@ -344,9 +344,8 @@ public class IniFileEditorModel : GenericSmartUIEditorModel
 
         ScheduleCommit(nameof(FileName), () =>
         {
-            // First() throws when there are no rows. The rename is skipped if the target name is
-            // unchanged.
-            string currentName = DbFileNameUtils.GetTargetName(_rows.First()["FileName"].ValueAsString(), false);
+            // The rename is skipped if the target name is unchanged.
+            string currentName = DbFileNameUtils.GetTargetName(_rows.FirstOrDefault()?["FileName"].ValueAsString(), false);
 
             if (string.Equals(_fileName, currentName))
             {
