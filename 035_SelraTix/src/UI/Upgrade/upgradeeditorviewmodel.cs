@@ -280,12 +280,6 @@ namespace SelraTix.UI.Upgrade
           }
         }
 
-        MsiDatabaseUtils.SetProperty("ProductCode", validationViewModel.ProductCode, true);
-        MsiDatabaseUtils.SetProperty("UpgradeCode", validationViewModel.UpgradeCode, true);
-        MsiDatabaseUtils.SetProperty("ProductVersion", validationViewModel.ProductVersion, true);
-
-        currentDatabase.SummaryInfo.PackageCode = validationViewModel.PackageCode;
-
         // Refuses to import when a row for the old upgrade code already reaches above the old
         // version, because the upgrade is then already set up.
         foreach (var model in Models)
@@ -302,6 +296,12 @@ namespace SelraTix.UI.Upgrade
         // Parse throws on a bad version string, which stops the import before any row is changed.
         Version.Parse(validationViewModel.ProductVersion); // NOSONAR - Gets the value to validate
         var oldVersion = Version.Parse(validationViewModel.OldProductVersion);
+
+        MsiDatabaseUtils.SetProperty("ProductCode", validationViewModel.ProductCode, true);
+        MsiDatabaseUtils.SetProperty("UpgradeCode", validationViewModel.UpgradeCode, true);
+        MsiDatabaseUtils.SetProperty("ProductVersion", validationViewModel.ProductVersion, true);
+
+        currentDatabase.SummaryInfo.PackageCode = validationViewModel.PackageCode;
 
         // Rows whose lower or upper bound equals the old version move to the new version. A new
         // row is added only when none matched.
