@@ -151,17 +151,12 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
             if (value)
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                // The flag is added, not ORed, so the mask stays correct only while the setter
-                // runs when the checkbox state actually changes. For example, setting true twice
-                // adds the flag value twice, which carries into another bit.
-                this.Row["Event"].Value = (eventValue + (int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnInstall);
+                this.Row["Event"].Value = (eventValue | (int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnInstall);
             }
             else
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                // Subtracting a flag that is not set makes the mask wrong, and the result can go
-                // negative.
-                this.Row["Event"].Value = (eventValue - (int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnInstall);
+                this.Row["Event"].Value = (eventValue & ~(int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnInstall);
             }
 
             this.RefreshEventColumn();
@@ -182,12 +177,12 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
             if (value)
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue + (int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnInstall);
+                this.Row["Event"].Value = (eventValue | (int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnInstall);
             }
             else
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue - (int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnInstall);
+                this.Row["Event"].Value = (eventValue & ~(int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnInstall);
             }
 
             this.RefreshEventColumn();
@@ -208,12 +203,12 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
             if (value)
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue + (int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnInstall);
+                this.Row["Event"].Value = (eventValue | (int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnInstall);
             }
             else
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue - (int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnInstall);
+                this.Row["Event"].Value = (eventValue & ~(int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnInstall);
             }
 
             this.RefreshEventColumn();
@@ -234,12 +229,12 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
             if (value)
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue + (int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnUninstall);
+                this.Row["Event"].Value = (eventValue | (int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnUninstall);
             }
             else
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue - (int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnUninstall);
+                this.Row["Event"].Value = (eventValue & ~(int)MsiDatabaseConstants.ServiceControlEventTypes.StartOnUninstall);
             }
 
             this.RefreshEventColumn();
@@ -260,12 +255,12 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
             if (value)
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue + (int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnUninstall);
+                this.Row["Event"].Value = (eventValue | (int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnUninstall);
             }
             else
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue - (int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnUninstall);
+                this.Row["Event"].Value = (eventValue & ~(int)MsiDatabaseConstants.ServiceControlEventTypes.StopOnUninstall);
             }
 
             this.RefreshEventColumn();
@@ -286,12 +281,12 @@ public class ServiceControlEditorModel : GenericSmartUIEditorModel
             if (value)
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue + (int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnUninstall);
+                this.Row["Event"].Value = (eventValue | (int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnUninstall);
             }
             else
             {
                 var eventValue = Convert.ToInt32(this.Row["Event"].Value);
-                this.Row["Event"].Value = (eventValue - (int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnUninstall);
+                this.Row["Event"].Value = (eventValue & ~(int)MsiDatabaseConstants.ServiceControlEventTypes.DeleteOnUninstall);
             }
 
             this.RefreshEventColumn();
