@@ -209,8 +209,8 @@ namespace SelraTix.Views
             viewModel.ShowModalWindow();
             if (viewModel.IsConfirmed)
             {
-                // Leaving the using block disposes the writer and with it the MemoryStream just
-                // assigned, so the stored value is a closed stream.
+                // The value's setter copies the stream, so the writer may dispose its MemoryStream
+                // when the using block ends.
                 using (var writer = new StreamWriter(new MemoryStream()))
                 {
                     writer.Write(viewModel.Text);
