@@ -238,7 +238,7 @@ namespace SelraTix.ViewModels {
             MainModel.Columns.ForEach(x => x.CommitChanges());
 
             foreach (var deletedColumn in _deletedColumns) {
-                MainModel.UnderlyingTable.DropColumn(deletedColumn.ColumnName);
+                MainModel.UnderlyingTable.DropColumn(deletedColumn.UnderlyingColumn.ColumnName);
             }
 
             foreach (var newColumn in _addedColumns) {
