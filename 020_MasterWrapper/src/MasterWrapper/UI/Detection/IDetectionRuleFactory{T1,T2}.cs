@@ -6,7 +6,7 @@ internal interface IDetectionRuleFactory<in T1, out T2> : IDetectionRuleFactory
     where T1 : SelraTix.AppDeployToolkit.Detection.IAppDetectionRule
     where T2 : IAppDetectionRule
 {
-    Type IDetectionRuleFactory.SupportedRuleType => typeof(T1);
+    Type SupportedRuleType => typeof(T1);
 
     T2 Create();
     T2 Create(T1 rule);
@@ -16,5 +16,5 @@ internal interface IDetectionRuleFactory<in T1, out T2> : IDetectionRuleFactory
     /// The cast throws InvalidCastException if the rule is not T1, so check SupportedRuleType
     /// before calling.
     /// </summary>
-    IAppDetectionRule IDetectionRuleFactory.Create(SelraTix.AppDeployToolkit.Detection.IAppDetectionRule rule) => Create((T1)rule);
+    IAppDetectionRule IDetectionRuleFactory.Create(object rule) => Create((T1)rule);
 }
